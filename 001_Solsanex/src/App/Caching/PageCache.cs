@@ -1,0 +1,165 @@
+namespace App.Caching {
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+    using System.Globalization;
+
+    [Serializable]
+    internal sealed class PageCache {
+        private Dictionary<string, ai.ActivatorSpec> entries;
+
+        private static object instance;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static PageCache() => InitializeRuntime();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void Initialize() {
+            Bootstrap3.Bootstrapper.cyp();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private PageCache() {
+            Initialize();
+            RegisterDefaults();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ResolveString(int b) {
+            return Resources3.StringTable.cvp(b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static PageCache GetInstance()
+        {
+            PageCache result;
+            // The null check and creation are not under any lock, so two threads calling this
+            // together can each build a separate instance.
+            bool flag = instance == null;
+            if (flag)
+            {
+                instance = new PageCache();
+            }
+            result = (PageCache)instance;
+            return result;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RegisterDefaults()
+        {
+            // The dictionary is created here rather than at declaration, so every lock on entries
+            // depends on RegisterDefaults having run first.
+            entries = new Dictionary<string, ai.ActivatorSpec>();
+            lock (entries)
+            {
+                entries.Add(ResolveString(27760) as string, new ai.ActivatorSpec(ToType(ResolveTypeHandle(33554556))));
+                entries.Add(ResolveString(26732) as string, new ai.ActivatorSpec(ToType(ResolveTypeHandle(33554551))));
+                entries.Add(ResolveString(26996) as string, new ai.ActivatorSpec(ToType(ResolveTypeHandle(33554549))));
+                entries.Add(ResolveString(26846) as string, new ai.ActivatorSpec(ToType(be.TokenResolver.cyt(33554550))));
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static System.RuntimeTypeHandle ResolveTypeHandle(int token){
+            return be.TokenResolver.cyt(token);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static System.Type ToType(System.RuntimeTypeHandle b){
+            return System.Type.GetTypeFromHandle(b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool HasPage(string b)
+        {
+            Dictionary<string, ai.ActivatorSpec> obj = entries;
+            bool result;
+            lock (obj)
+            {
+                result = entries.ContainsKey(b);
+            }
+            return result;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ToLowerWithCulture(object b, object e) => ((string)b).ToLower((CultureInfo)e);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool AreEqual(object b, object e)=> (string)b == (string)e;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Mime.Headers.MimeHeader CreatePage(string b)
+        {
+            ai.ActivatorSpec dc = null;
+            lock (entries)
+            {
+                // The lookup uses the name exactly as given, while AddEntry stores lower-cased
+                // keys, so a name registered through AddEntry is only found when the caller passes
+                // it in lower case.
+                bool flag = entries.TryGetValue(b, out dc);
+                if (!flag)
+                {
+                    // Unknown names never fail; they fall back to a generic header carrying the
+                    // requested name.
+                    return new ah.HeaderEntry(b);
+                }
+            }
+            // The instance is created outside the lock; the spec is only read here, so a
+            // concurrent RemoveEntry cannot affect a header already being built.
+            return (Mime.Headers.MimeHeader)Activator.CreateInstance(dc.byh, (object[])dc.byi, (object[])null);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void AddEntry(object b, object e, Type i, object o)
+        {
+            bool flag = instance == null;
+            if (flag)
+            {
+                instance = new PageCache();
+            }
+            ai.ActivatorSpec dc =
+                new ai.ActivatorSpec(i, (object[])o);
+            Dictionary<string, ai.ActivatorSpec> expr_22 = ((PageCache)instance).entries;
+            lock (expr_22)
+            {
+                ((PageCache)instance).entries.Add((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), dc);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void RemoveEntry(object b)
+        {
+            bool flag = instance == null;
+            if (flag)
+            {
+                instance = new PageCache();
+            }
+            // The lower-cased copy is used only for the protection check, and Remove below uses
+            // the name as passed, so a mixed-case name passes the check yet removes nothing.
+            string obj = ((string)b).ToLower(new CultureInfo((string)ResolveString(27254)));
+            if (obj != null)
+            {
+                // Built-in names are refused before the lock is taken, so a protected entry is
+                // never removed even briefly.
+                bool isProtected = AreEqual(obj, ResolveString(26846))
+                    || obj == (string)ResolveString(26732)
+                    || obj == (string)ResolveString(26996)
+                    || AreEqual(obj, ResolveString(27788));
+                if (isProtected)
+                {
+                    throw new ArgumentException((string)ResolveString(27800));
+                }
+            }
+            Dictionary<string, ai.ActivatorSpec> expr_93 = ((PageCache)instance).entries;
+            lock (expr_93)
+            {
+                ((PageCache)instance).entries.Remove((string)b);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeRuntime() {
+            Bootstrap4.RuntimeBootstrap.kLjw4iIsCLsZtxc4lksN0j();
+        }
+    }
+}

@@ -1,0 +1,106 @@
+namespace App.Encoding {
+
+    using System;
+    using System.Text;
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Base64 transform: Encode produces Base64 text as bytes, and Decode reverses it while
+    /// tolerating stray characters.
+    /// </summary>
+    [Serializable]
+    internal class Base64Codec : Solsanex.MMS.Codec.IByteTransform {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static Base64Codec() => InitializeResources();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Base64Codec()
+          : base()
+        {
+            PrepareCodec();
+        }
+
+        // Encodes a byte array as Base64 text in the default encoding
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public byte[] Encode(byte[] b) {
+            string i = ToBase64(b) as string;
+            // Encoding.Default is the machine's ANSI code page; Base64 output is pure ASCII, so
+            // the bytes are the same on any ASCII-compatible code page.
+            byte[] e = (byte[])EncodeText(GetDefaultEncoding(), i);
+            return e;
+        }
+
+        // Decodes Base64 text, skipping characters outside the Base64 alphabet; returns the input on failure
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public byte[] Decode(byte[] b) {
+            byte[] result;
+            try {
+                StringBuilder s = new StringBuilder();
+                for (int i = 0; i < b.Length; i++) {
+                    byte c = b[i];
+                    // Accepts '/', digits, letters, '=' and '+'; the range 47–57 starts at '/' so
+                    // one span covers both '/' and the digits. Line breaks and spaces are dropped,
+                    // so wrapped text decodes.
+                    bool valid = (c >= 47 && c <= 57)
+                        || (c >= 65 && c <= 90)
+                        || (c >= 97 && c <= 122)
+                        || c == 61
+                        || c == 43;
+                    if (valid) {
+                        AppendChar(s, (char)c);
+                    }
+                }
+                // After filtering, a length that is not a multiple of four or misplaced padding
+                // makes this throw, which the catch below handles.
+                result = (byte[])FromBase64Text(s.ToString());
+            } catch (Exception e2) {
+                Console.WriteLine((string)GetErrorMessage(e2));
+                // On failure the original bytes are returned, so callers cannot tell an
+                // undecodable input from raw data without checking the result.
+                result = b;
+            }
+            return result;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [SpecialName]
+        public string Label() {
+            return Resources3.StringTable.cvp(27636);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ToBase64(object b) {
+            return Convert.ToBase64String((byte[])b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetDefaultEncoding() {
+            return System.Text.Encoding.Default;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object EncodeText(object b, object e) => ((System.Text.Encoding)b).GetBytes((string)e);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object AppendChar(object b, char e) => ((StringBuilder)b).Append(e);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FromBase64Text(object b) {
+            return Convert.FromBase64String((string)b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetErrorMessage(object b) => ((Exception)b).Message;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void PrepareCodec() {
+            Bootstrap3.Bootstrapper.cyp();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeResources() {
+            Bootstrap4.RuntimeBootstrap.kLjw4iIsCLsZtxc4lksN0j();
+        }
+    }
+}

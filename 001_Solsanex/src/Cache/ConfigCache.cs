@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Runtime.CompilerServices;
+using Mime;
+using Mime.Headers;
+using Resources3;
+
+namespace Cache
+{
+	#pragma warning disable 1591
+	[Serializable]
+	internal class ConfigCache
+	{
+		// Fields
+		internal static readonly char Separator = ':';
+		private readonly Dictionary<string, MimeHeader> _headers;
+
+		// Methods
+		public ConfigCache()
+		{
+			this._headers = new Dictionary<string, MimeHeader>();
+		}
+
+		public void Add(MimeHeader header)
+		{
+			// Indexer assignment, so a duplicate key replaces the earlier header instead of
+			// throwing.
+			this._headers[ToKey(header.Name)] = header;
+		}
+
+		public void Remove(string name)
+		{
+			this._headers.Remove(ToKey(name));
+		}
+
+		/// <summary>
+		/// Names differing only in case or surrounding spaces share one key.
+		/// </summary>
+		private static string ToKey(string name)
+		{
+			return name.ToLower(new CultureInfo(StringTable.cvp(27254))).Trim();
+		}
+
+		public override string ToString()
+		{
+			StringBuilder builder = new StringBuilder();
+			foreach (MimeHeader header in this._headers.Values)
+			{
+				// Each header is followed by MimePart.DefaultValue; order follows dictionary
+				// enumeration.
+				builder.Append(header.ToString());
+				builder.Append(MimePart.DefaultValue);
+			}
+			return builder.ToString();
+		}
+
+		// Properties
+		public int Count
+		{
+			get
+			{
+				return this._headers.Count;
+			}
+		}
+
+		public ICollection<MimeHeader> Values
+		{
+			get
+			{
+				return this._headers.Values;
+			}
+		}
+
+		public ICollection<string> Keys
+		{
+			get
+			{
+				return this._headers.Keys;
+			}
+		}
+
+		public MimeHeader this[string name]
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				string fixedname = ToKey(name);
+				// Unknown names yield null, not an exception.
+				if (!this._headers.ContainsKey(fixedname))
+				{
+					return null;
+				}
+				return this._headers[fixedname];
+			}
+			set
+			{
+				this._headers[ToKey(name)] = value;
+			}
+		}
+	}     
+	#pragma warning restore 1591
+}

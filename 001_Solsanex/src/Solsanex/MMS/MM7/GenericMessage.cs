@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+
+namespace Solsanex.MMS.MM7
+{
+    public class GenericMessage
+    {
+        public string TransactionID { get; set; }
+        public string MM7Version { get; set; }
+
+        /// <summary>
+        /// Shared by every message and filled only through AddNamespace; lookups for unregistered
+        /// versions fail.
+        /// </summary>
+        static readonly Dictionary<string, string> _namespaces;
+
+        /// <summary>
+        /// Registering a version again replaces its namespace instead of throwing on the duplicate
+        /// key.
+        /// </summary>
+        public static void AddNamespace(string version, string ns)
+        {
+            var contains = _namespaces.ContainsKey(version);
+            if (contains)
+                _namespaces[version] = ns;
+            else
+                _namespaces.Add(version, ns);
+        }
+
+        public GenericMessage()
+        {
+            MM7Version = "5.3.0";
+        }
+
+        /// <summary>
+        /// Throws when the current MM7Version has no registered namespace.
+        /// </summary>
+        protected string GetNamespace()
+        {
+            if (!_namespaces.ContainsKey(MM7Version))
+                throw new Exception("MM7 version not supported");
+
+            return _namespaces[MM7Version];
+        }
+    }
+}

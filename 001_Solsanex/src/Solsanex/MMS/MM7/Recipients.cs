@@ -1,0 +1,53 @@
+using System.Diagnostics;
+
+namespace Solsanex.MMS.MM7
+{
+    /// <summary>
+    /// Groups the To, Cc and Bcc address lists. Each list starts as null rather than empty, so
+    /// callers must check for null before counting or iterating.
+    /// </summary>
+    public class Recipients
+    {
+        /// <summary>
+        /// Gets or sets desination addresses
+        /// </summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private AddressCollection _To;
+        public AddressCollection To
+        {
+            get => this._To;
+            set
+            {
+                this._To = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets Cc addresses
+        /// </summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private AddressCollection _Cc;
+        public AddressCollection Cc
+        {
+            get => this._Cc;
+            set
+            {
+                this._Cc = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets Bcc addresses
+        /// </summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private AddressCollection _Bcc;
+        public AddressCollection Bcc
+        {
+            get => this._Bcc;
+            set
+            {
+                this._Bcc = value;
+            }
+        }
+    }
+}

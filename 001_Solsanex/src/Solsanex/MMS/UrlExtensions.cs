@@ -1,0 +1,41 @@
+using System;
+using System.Web;
+
+namespace Solsanex.MMS
+{
+    public static class UrlExtensions
+    {
+        /// <summary>
+        /// Retrieves name value pair from url.
+        /// </summary>
+        /// <param name="url">Url which contains name value pair.</param>
+        /// <param name="parameterName">Name of parameter to be retrieved.</param>
+        /// <returns>Value of mentioned parameter. Null if not exists.</returns>
+        public static string QueryParameter(this Uri url, string parameterName)
+        {
+            // Try to obtain value from the query part.
+            var q = url.Query;
+
+            if (!string.IsNullOrEmpty(q))
+            {
+                // Uri.Query keeps the leading '?'. Empty segments, such as those from "&&", are
+                // skipped below.
+                string[] pairs = q.TrimStart('?').Split('&');
+
+                foreach (var i in pairs)
+                {
+                    if (string.IsNullOrEmpty(i)) continue;
+
+                    string[] nameVal = i.Split('=');
+
+                    // Names match ignoring case under the invariant culture. The first matching
+                    // pair wins, and its value is URL-decoded.
+                    if (string.Compare(nameVal[0], parameterName, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.CompareOptions.IgnoreCase) == 0)
+                        return HttpUtility.UrlDecode(nameVal[1]);
+                }
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace au
+{
+    internal abstract class LicenseBase
+    {
+        public abstract string GetProductName();
+        public abstract string GetEncodedValue();
+        public abstract LicenseBase Normalize();
+    }
+}

@@ -1,0 +1,124 @@
+using Solsanex.SMPP.Builders;
+using Solsanex.SMPP.Common;
+using Solsanex.SMPP.Headers;
+using Solsanex.SMPP.PDU;
+using Solsanex.SMPP.Parameters;
+using Localization;
+using Sms;
+using System;
+using System.Runtime.CompilerServices;
+
+namespace DataSmBuilders
+{
+    /// <summary>
+    /// Builds data_sm PDUs; unlike deliver_sm it also carries registered-delivery flags.
+    /// </summary>
+    internal class DataSmBuilder : SmppRequestBuilderBase<IDataSmBuilder, DataSm>, IDataSmBuilder, IBuilder<DataSm>, ISourceAddressBuilder<IDataSmBuilder>, IDestinationAddressBuilder<IDataSmBuilder>, IParametersBuilder<IDataSmBuilder>, IRegisteredDeliveryBuilder<IDataSmBuilder>
+    {
+        /// <summary>
+        /// Held as object and cast back to Receipt where used; only Receipt(Receipt) assigns it.
+        /// </summary>
+        private object _receipt;
+
+        /// <summary>
+        /// Registered-delivery bit field; each request ORs in its bits, so calls accumulate and can
+        /// never clear a bit.
+        /// </summary>
+        private byte _deliveryReceipt;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IDataSmBuilder DeliveryReceipt(SMSCDeliveryReceipt o)
+        {
+            // Convert.ToByte throws if the enum value is outside 0 to 255.
+            _deliveryReceipt |= System.Convert.ToByte(o);
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IDataSmBuilder Acknowledgement(SMEAcknowledgement o)
+        {
+            _deliveryReceipt |= System.Convert.ToByte(o);
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IDataSmBuilder IntermediateNotification()
+        {
+            _deliveryReceipt |= System.Convert.ToByte(Solsanex.SMPP.Common.IntermediateNotification.Requested);
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IDataSmBuilder Receipt(Receipt o)
+        {
+            // A receipt becomes the message body, so it cannot be combined with text already set;
+            // setting text after the receipt is not checked here.
+            if (ShortMessage != null || MessageText != null)
+            {
+                throw new InvalidOperationException(StringTable.ejz(13558));
+            }
+
+            _receipt = o;
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IDataSmBuilder NationalLanguageSingleShift(NationalLanguage o)
+        {
+            AddUserDataHeader(new NationalLanguageSingleShift(o));
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IDataSmBuilder NationalLanguageLockingShift(NationalLanguage o)
+        {
+            AddUserDataHeader(new NationalLanguageLockingShift(o));
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override DataSm CreatePdu()
+        {
+            DataSm dataSm = new DataSm();
+            dataSm.ServiceType = ServiceTypeValue;
+            dataSm.SourceAddress = SourceAddress;
+            dataSm.DestinationAddress = DestinationAddress;
+            dataSm.DataCoding = DataCoding;
+            // The flags are read when the PDU is created, so every flag call must come before the
+            // build.
+            dataSm.RegisteredDelivery = _deliveryReceipt;
+            return dataSm;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override DataSm[] EncodeSegments(EncodingMapper o)
+        {
+            // The receipt is encoded only at segment time, so the data coding chosen last decides
+            // its encoding.
+            if (_receipt != null)
+            {
+                ShortMessage = ((Receipt)_receipt).cjr(o.GetMappedEncoding(DataCoding));
+                // Convert.ToUInt16 throws OverflowException if the encoded receipt exceeds 65535
+                // bytes.
+                MessagePayloadLength = System.Convert.ToUInt16(ShortMessage.Length);
+                // The receipt parameters are attached through Set, applying them to the PDUs the
+                // base class produces.
+                Set(new Action<DataSm>(ApplyReceipt));
+            }
+
+            return base.EncodeSegments(o);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ApplyReceipt(DataSm o)
+        {
+            Receipt receipt = (Receipt)_receipt;
+            // Marks the PDU as an SMSC delivery receipt; message id, state and GSM network error
+            // code follow as optional parameters.
+            o.MessageType = MessageTypes.SMSCDeliveryReceipt;
+            o.Parameters.Add(new ReceiptedMessageIdParameter(receipt.MessageId));
+            o.Parameters.Add(new MessageStateParameter(receipt.State));
+            o.Parameters.Add(NetworkErrorCodeParameter.GSM(receipt.ErrorCode));
+        }
+    }
+}

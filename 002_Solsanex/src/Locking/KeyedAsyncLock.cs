@@ -1,0 +1,87 @@
+using System;
+using System.Threading.Tasks;
+using System.Threading;
+using System.Runtime.CompilerServices;
+
+namespace Locking
+{
+    class KeyedAsyncLock
+    {
+        object lastTask, lastName; // TASK, string
+        readonly object gate; // SemaphoreSlim
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public KeyedAsyncLock()
+        {
+            this.gate = new SemaphoreSlim(1, 1);
+
+            this.lastTask = Task.FromResult(true);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Task<T> RunExclusiveAsync<T>(string name, Func<Task<T>> taskFunction)
+        {
+            // Unwrap flattens the outer wait into the job's own task, so callers see one task.
+            return RunExclusiveCoreAsync(name, taskFunction).Unwrap();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        async Task<Task<T>> RunExclusiveCoreAsync<T>(string name, Func<Task<T>> taskFunction)
+        {
+            await ((SemaphoreSlim)(this.gate)).WaitAsync().ConfigureAwait(false);
+
+            try
+            {
+                // A job is reused only while unfinished and under an equal name; a different name,
+                // or a finished one, falls through and waits for the previous job.
+                if (!((Task)(this.lastTask)).IsCompleted && (this.lastName as string) == name)
+                    return (Task<T>)(this.lastTask);
+
+                // Awaiting inside the semaphore makes every later caller queue behind this wait;
+                // if the previous job faulted or was canceled, this throws and the new job never
+                // starts.
+                await ((Task)(this.lastTask)).ConfigureAwait(false);
+
+                var result = Task.Run(taskFunction);
+
+                this.lastName = name;
+                this.lastTask = result;
+
+                return result;
+            }
+            finally
+            {
+                ((SemaphoreSlim)(this.gate)).Release();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Task RunExclusiveAsync2(string name, Func<Task> taskFunction)
+        {
+            return RunExclusiveCore2Async(name, taskFunction).Unwrap();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        async Task<Task> RunExclusiveCore2Async(string name, Func<Task> taskFunction)
+        {
+            await ((SemaphoreSlim)(this.gate)).WaitAsync().ConfigureAwait(false);
+
+            try
+            {
+                if (!((Task)(this.lastTask)).IsCompleted && (this.lastName as string) == name)
+                    return (Task)(this.lastTask);
+
+                await ((Task)(this.lastTask)).ConfigureAwait(false);
+
+                this.lastTask = Task.Run(taskFunction);
+                this.lastName = name;
+
+                return (Task)(this.lastTask);
+            }
+            finally
+            {
+                ((SemaphoreSlim)(this.gate)).Release();
+            }
+        }
+    }
+}

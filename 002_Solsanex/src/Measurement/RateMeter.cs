@@ -1,0 +1,151 @@
+using System.Diagnostics;
+using System.Threading;
+using Solsanex.SMPP.Common;
+
+
+namespace Measurement
+{
+
+    /// <summary>
+    /// Class for controlling transactions by rate.
+    /// </summary>
+    internal class RateMeter
+    {
+
+        #region Fields
+
+        /// <summary>
+        /// Guards both value and the stopwatch, so reads, writes and measurements never interleave.
+        /// </summary>
+        private readonly object lockObj;
+
+        /// <summary>
+        /// Holds the LimitRate as object. The check against LimitRate.NoLimit is therefore a
+        /// reference comparison.
+        /// </summary>
+        private object value;
+
+        private readonly Stopwatch timer;
+
+        #endregion Fields
+
+
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the limiting rate.
+        /// </summary>
+        public LimitRate Limit
+        {
+            get
+            {
+                LimitRate limitRate;
+                var  lockWasTaken = false;
+
+                try
+                {
+                    Monitor.Enter(lockObj, ref lockWasTaken);
+
+                    limitRate = (LimitRate)value;
+                }
+                finally
+                {
+                    if (lockWasTaken)
+                        Monitor.Exit(lockObj);
+                }
+
+                return limitRate;
+            }
+
+            set
+            {
+                var lockWasTaken = false;
+
+                try
+                {
+                    Monitor.Enter(lockObj, ref lockWasTaken);
+
+                    this.value = value;
+                }
+                finally
+                {
+                    if (lockWasTaken)
+                        Monitor.Exit(lockObj);
+                }
+            }
+        }
+
+        #endregion Properties
+
+
+
+        #region Methods
+
+        /// <summary>
+        /// Constructs a new instance of <see cref="RateMeter"/>.
+        /// </summary>
+        public RateMeter()
+        {
+            lockObj = new object();
+            Limit = LimitRate.NoLimit;
+            timer = new Stopwatch();
+        }
+
+        #region Description
+        /// <summary>
+        /// Tries to makes a transaction.
+        /// </summary>
+        /// <returns>
+        /// If transaction can be made it returns <b>true</b> and <b>false</b> otherwise.
+        /// </returns>
+        #endregion Description
+        public bool IsOverRate()
+        {
+            var lockWasTaken = false;
+            bool result;
+            object obj = lockObj;
+
+            try
+            {
+                Monitor.Enter(obj, ref lockWasTaken);
+                // Only the NoLimit instance itself skips measuring; an equal but separate
+                // LimitRate is still measured.
+                var isNoLimit = value == LimitRate.NoLimit;
+
+                if (isNoLimit)
+                    result = true;
+
+                else
+                {
+                    // Measures the gap since the previous call, then restarts the stopwatch so the
+                    // next call measures from now. On the very first call the stopwatch has never
+                    // run, ticks is 0, and the call always passes.
+                    timer.Stop();
+                    var elapsedRate = new LimitRate(1, timer.Elapsed);
+                    var ticks = timer.ElapsedTicks;
+                    timer.Reset();
+                    timer.Start();
+
+                    // The result is false only when the single call in the elapsed interval beats
+                    // the allowed rate; true means the call may proceed.
+                    if (ticks > 0 && elapsedRate.IsFasterThan((LimitRate)value))
+                        result = false;
+                    else
+                        result = true;
+                }
+            }
+            finally
+            {
+                if (lockWasTaken)
+                    Monitor.Exit(obj);
+            }
+
+            return result;
+        }
+
+        #endregion Methods
+
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace Solsanex.SMPP.Common
+{
+    public interface IConcatenation
+    {
+        Concatenation Concatenation { get; }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+
+namespace Solsanex.SMPP.Headers
+{
+    public class UserDataHeader
+    {
+        private InformationElementIdentifiers _iei;
+        private byte _iel = byte.MinValue;
+        private byte[] _data = null;
+
+        //Default constructor is required for GET/SET implementation
+        public UserDataHeader() { }
+
+        public UserDataHeader(InformationElementIdentifiers iei, byte[] data)
+        {
+            _iei = iei;
+            // _iel holds the identifier as a byte, not the element body length; Clone rebuilds the
+            // identifier from it.
+            _iel = (byte)iei;
+            _data = data;
+        }
+
+
+        public InformationElementIdentifiers IEI
+        {
+            get { return _iei; }
+            set
+            {
+                _iei = value;
+                _iel = (byte)value;
+            }
+        }
+        public byte[] Data
+        {
+            get { return _data; }
+            set { _data = value; }
+        }
+
+        /// <summary>
+        /// Body length only; a body longer than 255 bytes makes Convert.ToByte throw
+        /// OverflowException.
+        /// </summary>
+        public byte Length
+        {
+            get
+            {
+                if (_data == null)
+                    return 0;
+                else
+                    return Convert.ToByte(_data.Length);
+            }
+        }
+
+        //Cloning
+        public UserDataHeader Clone()
+        {
+            // The copy shares the same Data array, so changing a byte in one header changes the
+            // other.
+            return new UserDataHeader((InformationElementIdentifiers)_iel, _data);
+        }
+
+        //Implicit type conversion to Data Array
+        public static implicit operator Byte[](UserDataHeader header)
+        {
+            return (Byte[])Common.SmppWriter.SerializeUserDataHeader(header);
+        }
+        //Implicit type conversion from Data Array
+        public static implicit operator UserDataHeader(Byte[] headerData)
+        {
+            return (UserDataHeader)Common.SmppReader.ParseUserDataHeader((object)headerData);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Solsanex.SMPP.PDU
+{
+    using Solsanex.SMPP.Common;
+    /// <summary>
+    /// Reply to EnquireLink, the keep-alive request; it carries only the header.
+    /// </summary>
+    public class EnquireLinkResp : SmppResponse<EnquireLink>
+    {
+        public EnquireLinkResp(SmppHeader header) : base(header)
+        {
+        }
+    }
+}
