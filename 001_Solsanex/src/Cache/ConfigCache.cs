@@ -30,6 +30,43 @@ namespace Cache
 			this._headers[ToKey(header.Name)] = header;
 		}
 
+		public MimeHeader GetItem(string name)
+		{
+			return this[name];
+		}
+
+		public void SetItem(string name, MimeHeader header)
+		{
+			this[name] = header;
+		}
+
+		/// <summary>
+		/// Reads a header block: lines end with CR LF, and a line that starts with a space or a tab
+		/// continues the line before it. Each header is made by the header factory from its name
+		/// and given the text after the first separator as its value.
+		/// </summary>
+		public void cat(string block)
+		{
+			List<string> lines = new List<string>();
+			foreach (string line in block.Split(new string[] { "\r\n" }, StringSplitOptions.None))
+			{
+				if (lines.Count > 0 && line.Length > 0 && (line[0] == ' ' || line[0] == '\t'))
+					lines[lines.Count - 1] += line;
+				else
+					lines.Add(line);
+			}
+			foreach (string line in lines)
+			{
+				int split = line.IndexOf(Separator);
+				if (split <= 0)
+					continue;
+				string name = line.Substring(0, split);
+				MimeHeader header = App.Caching.PageCache.GetInstance().CreatePage(ToKey(name));
+				header.SetValue(line.Substring(split + 1).Trim());
+				SetItem(name, header);
+			}
+		}
+
 		public void Remove(string name)
 		{
 			this._headers.Remove(ToKey(name));

@@ -11,6 +11,17 @@ namespace Captions
 	[Serializable()]
 	internal class CaptionedItem : MimeHeader
 	{
+		public CaptionedItem()
+			: base(GetResource(26846))
+		{
+		}
+
+		public CaptionedItem(string caption)
+			: this()
+		{
+			SetValue(caption);
+		}
+
 		/// <summary>
 		/// Получить, установить подпись
 		/// </summary>

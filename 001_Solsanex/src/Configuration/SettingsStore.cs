@@ -15,13 +15,18 @@ namespace Configuration
 	[Serializable()]
 	internal class SettingsStore : MimeHeader
 	{
+		public SettingsStore()
+			: base(GetResource(26996))
+		{
+		}
+
 		/// <summary>
 		/// Разбор значения заголовка
 		/// </summary>
 		/// <param name="value">Строка, содержащая значение заголовка</param>
 		public override void OnValueSet(string value)
 		{
-			SetEncodedValue(MimeParser.ExtractComment(ref value));
+			EncodedValue = MimeParser.ExtractComment(ref value);
 			value = (string)MimeParser.UnquoteHeaderValue(value);
 
 			//Первая часть - основное значение, остальные - параметры

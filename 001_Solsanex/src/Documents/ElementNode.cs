@@ -49,7 +49,7 @@ namespace Documents {
         // A header present on this part wins over anything set on the parent.
         header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
         if (header != null) {
-          result = header.Value();
+          result = header.Value;
                   
           return result;
         }
@@ -82,7 +82,7 @@ namespace Documents {
         // throws on read.
         header = (CaptionedItem)((ConfigCache)headers).GetItem(StringTable.cvp(26846));
         if (header != null) {
-          result = header.Caption();
+          result = header.Caption;
           
           return result;
         }
@@ -108,7 +108,7 @@ namespace Documents {
       
         header = ((ConfigCache)headers).GetItem(StringTable.cvp(26870));
         if (header != null) {
-          result = header.Value();
+          result = header.Value;
         
           return result;
         }

@@ -14,6 +14,10 @@ namespace ElementCollections {
       /// </summary>
       private object owner;
 
+      public ElementList(MimePart owner) {
+        this.owner = owner;
+      }
+
       /// <summary>
       /// Adds the item to the aggregation
       /// </summary>

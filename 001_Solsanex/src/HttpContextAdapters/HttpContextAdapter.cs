@@ -49,6 +49,12 @@ namespace HttpContextAdapters
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             private readonly NameValueCollection _headers;
 
+            public RequestAdapter(MimeMessageCodec message)
+            {
+                _httpContextRef = message;
+                _headers = new NameValueCollection();
+            }
+
             public Uri Url => throw new NotSupportedException();
 
             public string Method => throw new NotSupportedException();

@@ -174,7 +174,7 @@ namespace MimeDecoding
                 MimePart sub = (MimePart)((ElementList)((MimePart)mim).GetPartList()).AddNewElement();
                 sub.SetHeaders(ReadPart(data, ref n));
 
-                if (((ConfigCache)sub.GetHeaders()).Count() > 0)
+                if (((ConfigCache)sub.GetHeaders()).Count > 0)
                 {
                     ContentTypeHeader contentType = (ContentTypeHeader)((ConfigCache)sub.GetHeaders())
                         .GetItem((string)Resources3.StringTable.cvp(26732));

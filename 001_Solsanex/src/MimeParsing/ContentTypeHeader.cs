@@ -11,6 +11,28 @@ namespace MimeParsing
 		string _mainType;
 		string _subType;
 
+		/// <summary>
+		/// With no value given the header stands for text, as a part without a content type is.
+		/// </summary>
+		public ContentTypeHeader()
+			: base(Resources3.StringTable.cvp(26732))
+		{
+			SetMediaType(Solsanex.MMS.MIME.MimeMediaType.Text);
+		}
+
+		public ContentTypeHeader(string value)
+			: base(Resources3.StringTable.cvp(26732))
+		{
+			SetValue(value);
+		}
+
+		public ContentTypeHeader(Solsanex.MMS.MIME.MimeMediaType mediaType, string subtype)
+			: base(Resources3.StringTable.cvp(26732))
+		{
+			SetMediaType(mediaType);
+			SetSubtype(subtype);
+		}
+
 		public Solsanex.MMS.MIME.MimeMediaType GetMediaType()
 		{
 			string t = _mainType.ToLower(new System.Globalization.CultureInfo(Resources3.StringTable.cvp(27254)));
@@ -56,32 +78,32 @@ namespace MimeParsing
 					_mainType = Resources3.StringTable.cvp(27268);
 					// Changing the media type discards all parameters, including the one used by
 					// GetHeaderValue. An enum value not listed here changes nothing.
-					Parameters().Clear();
+					Parameters.Clear();
 					Charset = Resources3.StringTable.cvp(20792);
 					break;
 				case Solsanex.MMS.MIME.MimeMediaType.Image:
 					_mainType = Resources3.StringTable.cvp(27280);
-					Parameters().Clear();
+					Parameters.Clear();
 					break;
 				case Solsanex.MMS.MIME.MimeMediaType.Audio:
 					_mainType = Resources3.StringTable.cvp(27294);
-					Parameters().Clear();
+					Parameters.Clear();
 					break;
 				case Solsanex.MMS.MIME.MimeMediaType.Video:
 					_mainType = Resources3.StringTable.cvp(27308);
-					Parameters().Clear();
+					Parameters.Clear();
 					break;
 				case Solsanex.MMS.MIME.MimeMediaType.Application:
 					_mainType = Resources3.StringTable.cvp(27362);
-					Parameters().Clear();
+					Parameters.Clear();
 					break;
 				case Solsanex.MMS.MIME.MimeMediaType.Multipart:
 					_mainType = Resources3.StringTable.cvp(27322);
-					Parameters().Clear();
+					Parameters.Clear();
 					break;
 				case Solsanex.MMS.MIME.MimeMediaType.Message:
 					_mainType = Resources3.StringTable.cvp(27344);
-					Parameters().Clear();
+					Parameters.Clear();
 					break;
 			}
 		}
@@ -101,7 +123,7 @@ namespace MimeParsing
 			{
 				// Returns null when no charset parameter exists. StringDictionary yields null for
 				// a missing key.
-				return Parameters()[Resources3.StringTable.cvp(900)];
+				return Parameters[Resources3.StringTable.cvp(900)];
 			}
 			set 
 			{
@@ -112,13 +134,13 @@ namespace MimeParsing
 					throw new System.MethodAccessException(string.Format(Resources3.StringTable.cvp(27388), GetMediaType()));
 				}
 
-				if (Parameters().ContainsKey(Resources3.StringTable.cvp(900)))
+				if (Parameters.ContainsKey(Resources3.StringTable.cvp(900)))
 				{
-					Parameters()[Resources3.StringTable.cvp(900)] = value;
+					Parameters[Resources3.StringTable.cvp(900)] = value;
 				}
 				else
 				{
-					Parameters().Add(Resources3.StringTable.cvp(900), value);
+					Parameters.Add(Resources3.StringTable.cvp(900), value);
 				}
 			}
 		}
@@ -127,18 +149,18 @@ namespace MimeParsing
 		{
 			// The header value is stored as an ordinary parameter, so GetValue also writes it out
 			// with the other parameters.
-			return Parameters()[Resources3.StringTable.cvp(27234)];
+			return Parameters[Resources3.StringTable.cvp(27234)];
 		}
 
 		public void SetHeaderValue(string value)
 		{
-			if (Parameters().ContainsKey(Resources3.StringTable.cvp(27234)))
+			if (Parameters.ContainsKey(Resources3.StringTable.cvp(27234)))
 			{
-				Parameters()[Resources3.StringTable.cvp(27234)] = value;
+				Parameters[Resources3.StringTable.cvp(27234)] = value;
 			}
 			else
 			{
-				Parameters().Add(Resources3.StringTable.cvp(27234), value);
+				Parameters.Add(Resources3.StringTable.cvp(27234), value);
 			}
 		}
 
@@ -203,7 +225,7 @@ namespace MimeParsing
 			string key, value;
 
 			try {
-				SetEncodedValue(MimeDecoding.MimeParser.ExtractComment(ref ct));
+				EncodedValue = MimeDecoding.MimeParser.ExtractComment(ref ct);
 
 				ct = (string)MimeDecoding.MimeParser.UnquoteHeaderValue(ct);
 
@@ -215,7 +237,7 @@ namespace MimeParsing
 
 				// Parameters are replaced only after both type parts are read. A value without a
 				// subtype part throws first and keeps the old dictionary.
-				SetParameters(new System.Collections.Specialized.StringDictionary());
+				Parameters = new System.Collections.Specialized.StringDictionary();
 
 				for (int ib = 1; ib < ch.Length; ib++)
 				{
@@ -231,7 +253,7 @@ namespace MimeParsing
 						// StringDictionary lowercases keys and throws on a duplicate. A repeated
 						// parameter therefore ends the loop through the catch, and later
 						// parameters are lost.
-						Parameters().Add(key, value);
+						Parameters.Add(key, value);
 					}
 				}
 			} catch {
@@ -241,7 +263,7 @@ namespace MimeParsing
 		public override string ToString()
 		{
 			System.Text.StringBuilder t = new System.Text.StringBuilder();
-			t.Append(Name());
+			t.Append(Name);
 			t.Append(Mime.MimePart.HeaderSeparator);
 			t.Append(Resources3.StringTable.cvp(1284));
 			t.Append(GetValue());
@@ -256,16 +278,16 @@ namespace MimeParsing
 			t.Append(Resources3.StringTable.cvp(1668));
 			t.Append(_subType);
 
-			if (Parameters() != null && Parameters().Count > 0)
+			if (Parameters != null && Parameters.Count > 0)
 			{
 				// Key order follows StringDictionary enumeration, not insertion order, and keys
 				// come out lowercased.
-				foreach (string key in Parameters().Keys)
+				foreach (string key in Parameters.Keys)
 				{
 					t.Append(Resources3.StringTable.cvp(27142));
 					t.Append(key);
 					t.Append(Resources3.StringTable.cvp(27526));
-					t.Append(Parameters()[key]);
+					t.Append(Parameters[key]);
 					t.Append(Resources3.StringTable.cvp(2094));
 				}
 			}

@@ -18,6 +18,12 @@ namespace MmsCodec
 {
     internal class MimeMessageCodec : MimePart
     {
+        public MimeMessageCodec()
+        {
+            // The part list is tied to this part as its owner.
+            parts = new ElementList(this);
+        }
+
         internal Stream OpenBodyStream()
         {
             Stream stream = null;
@@ -95,7 +101,7 @@ namespace MmsCodec
         {
             // If the header is missing, the same default is returned that SelectTransferEncoding
             // uses for non-image, non-audio and non-video types.
-            MimeHeader header = (MimeHeader)headers.GetItem(StringTable.cvp(408));
+            MimeHeader header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
             string value;
             if (header == null)
             {
@@ -103,7 +109,7 @@ namespace MmsCodec
             }
             else
             {
-                value = header.Value();
+                value = header.Value;
             }
             return value;
         }
@@ -113,7 +119,7 @@ namespace MmsCodec
             // The entry is created under one name but stored under another key. ReadCharset looks
             // it up by that key.
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
-            headers.SetItem(StringTable.cvp(408), entry);
+            ((ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
         }
 
         public override string ToString()
@@ -316,7 +322,7 @@ namespace MmsCodec
 
             if (node.GetHeaders().GetItem(StringTable.cvp(552)) != null)
             {
-                part.Parameters[StringTable.cvp(552)] = ((MimeHeader)node.GetHeaders().GetItem(StringTable.cvp(552))).Value();
+                part.Parameters[StringTable.cvp(552)] = ((MimeHeader)node.GetHeaders().GetItem(StringTable.cvp(552))).Value;
             }
 
             Stream content = node.GetContentStream();
@@ -369,7 +375,7 @@ namespace MmsCodec
             }
 
             // Parameters missing from the header come back as null rather than throwing.
-            StringDictionary parameters = header.Parameters();
+            StringDictionary parameters = header.Parameters;
             contentType.Type2 = parameters[StringTable.cvp(862)];
             contentType.Start = parameters[StringTable.cvp(874)];
             contentType.Name = parameters[StringTable.cvp(888)];
@@ -390,13 +396,13 @@ namespace MmsCodec
             envelope.SetContentHeader(new ContentTypeHeader(StringTable.cvp(966)));
             // The envelope's value is copied from the start parameter instead of being repeated as
             // a literal. That keeps the two identical if the parameter changes.
-            envelope.SetValue(contentHeader.Parameters()[StringTable.cvp(874)]);
+            envelope.SetValue(contentHeader.Parameters[StringTable.cvp(874)]);
 
             MemoryStream stream = new MemoryStream();
             // The writer is given the request's own MM7 version, so the envelope matches the
             // version of the request it carries. The request must be a GenericRequest, or the cast
             // throws.
-            MM7XmlWriter writer = new MM7XmlWriter(stream, ((GenericMessage)request).MM7Version);
+            MM7XmlWriter writer = new MM7XmlWriter(new StreamWriting.GuardedStreamWriter(stream, new UTF8Encoding(false)), ((GenericMessage)request).MM7Version);
             writer.WriteRequest((GenericRequest)request);
             envelope.LoadContent(stream);
             codec.GetPartList().AppendElement(envelope);
@@ -462,12 +468,12 @@ namespace MmsCodec
 
             if (!string.IsNullOrEmpty(part.ContentType.Name))
             {
-                node.GetContentHeader().Parameters().Add(StringTable.cvp(1148), part.ContentType.Name);
+                node.GetContentHeader().Parameters.Add(StringTable.cvp(1148), part.ContentType.Name);
             }
 
             if (!string.IsNullOrEmpty(part.ContentType.Charset))
             {
-                node.GetContentHeader().Parameters().Add(StringTable.cvp(1160), part.ContentType.Charset);
+                node.GetContentHeader().Parameters.Add(StringTable.cvp(1160), part.ContentType.Charset);
             }
 
             // A value set explicitly on the part wins. Otherwise the value is chosen from the

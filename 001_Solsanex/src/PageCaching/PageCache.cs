@@ -20,6 +20,18 @@ namespace PageCaching {
         /// This is the only instance of the class
         /// </summary>
         static object singleton;
+
+        /// <summary>
+        /// Fills the registry with the three transforms once. They go straight into entries, as
+        /// Store would create the singleton again while this one is still being built.
+        /// </summary>
+        private PageCache() {
+          CultureInfo culture = new CultureInfo(StringTable.cvp(26660));
+          entries = new Dictionary<string, IByteTransform>();
+          foreach (IByteTransform item in new IByteTransform[] { new App.Encoding.Base64Codec(), new Codecs.TextCodec(), new App.PassThrough.IdentityCodec() }) {
+            entries[item.Label().ToLower(culture)] = item;
+          }
+        }
         
         /// <summary>
         /// Member returning the only instance of the class

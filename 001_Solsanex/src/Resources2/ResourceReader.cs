@@ -39,11 +39,11 @@ namespace Resources2
         public override string ReadCharset()
         {
             // When no charset header is present, a fixed default is returned instead of null.
-            MimeHeader header = (MimeHeader)headers.GetItem(StringTable.cvp(408));
+            MimeHeader header = ((Cache.ConfigCache)headers).GetItem(StringTable.cvp(408));
             if (header == null)
                 return StringTable.cvp(462);
 
-            return header.Value();
+            return header.Value;
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Resources2
         {
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
             // Setting replaces any existing charset header under the same key.
-            headers.SetItem(StringTable.cvp(408), entry);
+            ((Cache.ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
         }
         #endregion
 

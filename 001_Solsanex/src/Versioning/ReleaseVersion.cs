@@ -16,6 +16,11 @@ namespace Versioning
 		private int _major;
 		private int _minor;
 
+		public ReleaseVersion()
+			: base(StringTable.cvp(27760))
+		{
+		}
+
 		// Properties
 		public int Major
 		{
@@ -56,7 +61,7 @@ namespace Versioning
 			{
 				string text = (string)MimeParser.UnquoteHeaderValue(value);
 				// The comment is removed from text first, leaving only the version to split.
-				this.SetEncodedValue(MimeParser.ExtractComment(ref text));
+				this.EncodedValue = MimeParser.ExtractComment(ref text);
 				string[] strArray = text.Trim().Split(StringTable.cvp(24400).ToCharArray());
 				// Other part counts keep the old numbers; parse errors are swallowed, so a bad
 				// minor after a good major updates the major alone.

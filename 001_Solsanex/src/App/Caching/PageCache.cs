@@ -52,16 +52,11 @@ namespace App.Caching {
             entries = new Dictionary<string, ai.ActivatorSpec>();
             lock (entries)
             {
-                entries.Add(ResolveString(27760) as string, new ai.ActivatorSpec(ToType(ResolveTypeHandle(33554556))));
-                entries.Add(ResolveString(26732) as string, new ai.ActivatorSpec(ToType(ResolveTypeHandle(33554551))));
-                entries.Add(ResolveString(26996) as string, new ai.ActivatorSpec(ToType(ResolveTypeHandle(33554549))));
-                entries.Add(ResolveString(26846) as string, new ai.ActivatorSpec(ToType(be.TokenResolver.cyt(33554550))));
+                entries.Add(ResolveString(27760) as string, new ai.ActivatorSpec(typeof(Versioning.ReleaseVersion)));
+                entries.Add(ResolveString(26732) as string, new ai.ActivatorSpec(typeof(MimeParsing.ContentTypeHeader)));
+                entries.Add(ResolveString(26996) as string, new ai.ActivatorSpec(typeof(Configuration.SettingsStore)));
+                entries.Add(ResolveString(26846) as string, new ai.ActivatorSpec(typeof(Captions.CaptionedItem)));
             }
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static System.RuntimeTypeHandle ResolveTypeHandle(int token){
-            return be.TokenResolver.cyt(token);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

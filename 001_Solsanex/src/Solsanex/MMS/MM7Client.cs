@@ -461,7 +461,7 @@ namespace Solsanex.MMS
         {
             var request = GetWebRequest(url);
             request.Content = new StreamContent(message.GetEncodedStream());
-            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(message.GetContentHeader().Value());
+            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(message.GetContentHeader().Value);
 
             HttpTraceWriter.LogOutgoingRequest(Logger, request, message.ToString());
 

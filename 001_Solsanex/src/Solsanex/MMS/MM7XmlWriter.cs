@@ -19,7 +19,12 @@ namespace Solsanex.MMS
         /// Shared by every instance in the process. Entries added through AddNamespace are seen by
         /// all writers, including ones created before the call.
         /// </summary>
-        static readonly Dictionary<string, string> _namespaces = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> _namespaces = new Dictionary<string, string>
+        {
+            // The 3GPP TS 23.140 MM7 schema namespaces of the versions the library writes by default.
+            { "5.3.0", "http://www.3gpp.org/ftp/Specs/archive/23_series/23.140/schema/REL-5-MM7-1-0" },
+            { "6.8.0", "http://www.3gpp.org/ftp/Specs/archive/23_series/23.140/schema/REL-6-MM7-1-4" }
+        };
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MM7XmlWriter(System.IO.TextWriter writer, string version)
@@ -365,7 +370,7 @@ namespace Solsanex.MMS
             WriteEndElement();
 
             // The Null member of the enum means "not set" and leaves the element out.
-            if (request.MMStatusExtension != MMStatusExtensionType.Null)
+            if (request.MMStatusExtension != MMStatusExtensionType.None)
             {
                 WriteStartElement(LookupString(2664));
                 WriteValue(request.MMStatusExtension.ToString());
@@ -711,7 +716,7 @@ namespace Solsanex.MMS
             }
 
             // Unlike the deliver request, priority is omitted when it is the Null member.
-            if (request.Priority != Priorities.Null)
+            if (request.Priority != Priorities.None)
             {
                 WriteStartElement(LookupString(2750));
                 WriteValue(request.Priority.ToString());
@@ -725,7 +730,7 @@ namespace Solsanex.MMS
                 WriteEndElement();
             }
 
-            if (request.ChargedParty != ChargedParty.Null)
+            if (request.ChargedParty != ChargedParty.Empty)
             {
                 WriteStartElement(LookupString(6250));
                 WriteValue(request.ChargedParty.ToString());
@@ -783,7 +788,7 @@ namespace Solsanex.MMS
                 WriteEndElement();
             }
 
-            if (request.ContentClass != ContentClass.Null)
+            if (request.ContentClass != ContentClass.None)
             {
                 WriteStartElement(LookupString(2968));
                 // The content class goes through the XmlEnum mapping rather than ToString, so the

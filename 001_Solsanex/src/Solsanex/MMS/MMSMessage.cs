@@ -12,6 +12,12 @@ namespace Solsanex.MMS
 
 		private List<MMSPart> parts;
 
+		public MMSMessage()
+		{
+			header = new MMSHeader();
+			parts = new List<MMSPart>();
+		}
+
 		public MMSHeader Header
 		{
 			get
@@ -130,7 +136,7 @@ namespace Solsanex.MMS
 						Header.ContentType = ReadContentType(stream);
 						break;
 					case n.HeaderField.Date:
-						Header.Date = new DateTime(ReadLongIntegerValue(stream));
+						Header.Date = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(ReadLongIntegerValue(stream));
 						break;
 					case n.HeaderField.DeliveryReport:
 						Header.DeliveryReport = ReadYesNoValue(stream);

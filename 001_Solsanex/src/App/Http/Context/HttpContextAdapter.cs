@@ -21,6 +21,20 @@ namespace App.Http.Context
 
 		private object user;
 
+		/// <summary>
+		/// Wraps the listener's request and response, and names the server in the response's
+		/// Server header.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public HttpContextAdapter(MM7Server server, HttpListenerContext context)
+		{
+			EnsureLoaded();
+			listenerContext = context;
+			request = new App.Http.Request.RequestAdapter((HttpListenerRequest)GetListenerRequest(context));
+			response = new ResponseAdapter((HttpListenerResponse)GetListenerResponse(context));
+			SetHeaderValue(GetResponseHeaders(response), "Server", GetServerName(server));
+		}
+
 		public IHttpResponse Response
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

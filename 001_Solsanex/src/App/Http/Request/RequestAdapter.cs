@@ -14,6 +14,13 @@ namespace App.Http.Request
 	{
 		private readonly object request;
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public RequestAdapter(HttpListenerRequest request)
+		{
+			EnsureLoaded();
+			this.request = request;
+		}
+
 		public Uri Url
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

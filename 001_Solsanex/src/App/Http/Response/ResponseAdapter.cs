@@ -164,13 +164,13 @@ namespace App.Http.Response
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetDefaultEncoding()
 		{
-			return Encoding.UTF8;
+			return System.Text.Encoding.UTF8;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object EncodeText(object encoding, object text)
 		{
-			return ((Encoding)encoding).GetBytes((string)text);
+			return ((System.Text.Encoding)encoding).GetBytes((string)text);
 		}
 	}
 }

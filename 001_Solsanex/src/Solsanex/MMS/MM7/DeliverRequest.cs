@@ -5,12 +5,13 @@ namespace Solsanex.MMS.MM7
 {
 	/// <summary>
 	/// A delivered message as received over the link; every member is a plain field with no
-	/// validation, so any of them may be null or default.
+	/// validation, so any of them but Recipients may be null or default.
 	/// </summary>
 	public class DeliverRequest : RSGenericRequest
 	{
 		public DeliverRequest()
 		{
+			this.recipients = new Recipients();
 		}
 
 		public string LinkedID

@@ -14,6 +14,13 @@ namespace Solsanex.MMS.MM7
 
         private DeliveryReportRequest _request;
 
+        public DeliveryReportRequestEventArgs(MM7Server server, IHttpContext context, DeliveryReportRequest request = null)
+        {
+            _server = server;
+            _context = context;
+            _request = request;
+        }
+
         public MM7Server Server { get { return _server; } }
 
         public IHttpContext Context { get { return _context; } }

@@ -8,14 +8,20 @@ namespace Solsanex.MMS.MM7
     /// </summary>
     public class ReadReplyReportRequestEventArgs : EventArgs
     {
+        public ReadReplyReportRequestEventArgs(MM7Server server, IHttpContext context, ReadReplyReportRequest request = null)
+        {
+            _Server = server;
+            _Context = context;
+            _Request = request;
+        }
+
         /// <summary>
         /// Gets the MM7 server, raised this event.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly MM7Server _Server;
         /// <summary>
-        /// Server and Context are read-only, and no constructor here assigns them, so both read as
-        /// null unless set elsewhere.
+        /// Server and Context are read-only, fixed by the constructor.
         /// </summary>
         public MM7Server Server => _Server;
 

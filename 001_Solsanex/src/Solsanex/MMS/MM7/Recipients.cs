@@ -3,8 +3,7 @@ using System.Diagnostics;
 namespace Solsanex.MMS.MM7
 {
     /// <summary>
-    /// Groups the To, Cc and Bcc address lists. Each list starts as null rather than empty, so
-    /// callers must check for null before counting or iterating.
+    /// Groups the To, Cc and Bcc address lists. Each list starts empty.
     /// </summary>
     public class Recipients
     {
@@ -12,7 +11,7 @@ namespace Solsanex.MMS.MM7
         /// Gets or sets desination addresses
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private AddressCollection _To;
+        private AddressCollection _To = new AddressCollection();
         public AddressCollection To
         {
             get => this._To;
@@ -26,7 +25,7 @@ namespace Solsanex.MMS.MM7
         /// Gets or sets Cc addresses
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private AddressCollection _Cc;
+        private AddressCollection _Cc = new AddressCollection();
         public AddressCollection Cc
         {
             get => this._Cc;
@@ -40,7 +39,7 @@ namespace Solsanex.MMS.MM7
         /// Gets or sets Bcc addresses
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private AddressCollection _Bcc;
+        private AddressCollection _Bcc = new AddressCollection();
         public AddressCollection Bcc
         {
             get => this._Bcc;

@@ -1,0 +1,39 @@
+using System.IO;
+using System.Text;
+using Solsanex.MMS;
+using Solsanex.MMS.MM7;
+using Xunit;
+
+namespace Solsanex.Tests.MMS
+{
+    public class MM7XmlTests
+    {
+        private static GenericMessage RoundTrip(GenericResponse response)
+        {
+            var body = new MemoryStream();
+            var writer = new MM7XmlWriter(new StreamWriter(body, new UTF8Encoding(false)), "6.8.0");
+            writer.WriteResponse(response);
+            writer.Flush();
+            using (var reader = new MM7XmlReader(new MemoryStream(body.ToArray())))
+                return reader.ReadMessage();
+        }
+
+        [Fact]
+        public void SubmitResponseIsReadBackWithItsIdAndStatus()
+        {
+            var read = Assert.IsType<SubmitResponse>(RoundTrip(new SubmitResponse { TransactionID = "t-1", MessageID = "m-42" }));
+            Assert.Equal("t-1", read.TransactionID);
+            Assert.Equal("m-42", read.MessageID);
+            Assert.Equal(1000, read.Status.StatusCode);
+        }
+
+        [Fact]
+        public void RSErrorIsReadBackFromTheSoapFault()
+        {
+            var read = Assert.IsType<RSErrorResponse>(RoundTrip(new RSErrorResponse("6.8.0", "t-2", 4003, "no such operation")));
+            Assert.Equal("t-2", read.TransactionID);
+            Assert.Equal(4003, read.Status.StatusCode);
+            Assert.Equal("no such operation", read.Status.Details);
+        }
+    }
+}
