@@ -19,7 +19,7 @@ namespace Licensing
         private static readonly DateTime _today = DateTime.Now;
         private static object _data = null;
         private static bool _isFullVersion = false;
-        internal static object Provider = null;
+        internal static Throttling2.RateLimiter Provider = new Throttling2.RateLimiter();
 
         private static DateTime CurrentTime
         {

@@ -15,7 +15,7 @@ namespace av
 
         public LicenseInfo(string version, string buildDate)
         {
-            string notEncodedKey = version + "##" + buildDate;
+            string notEncodedKey = version + ":" + buildDate;
             key = Convert.ToBase64String(Encoding.ASCII.GetBytes(notEncodedKey));
         }
 

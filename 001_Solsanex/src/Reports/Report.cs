@@ -1,0 +1,77 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using au;
+using Tickets;
+
+namespace Reports
+{
+    /// <summary>
+    /// Digest credentials (RFC 7616, MD5) answering a challenge. Normalize runs before each request
+    /// and counts the use, so every request carries the next nonce count.
+    /// </summary>
+    internal class Report : LicenseBase
+    {
+        readonly Ticket ticket;
+        readonly string uri;
+        readonly string user;
+        readonly string secret;
+        readonly string cnonce;
+        int nc;
+
+        public Report(Ticket ticket, Uri requestUri, string user, string secret)
+            : this(ticket, requestUri, user, secret, Guid.NewGuid().ToString("N"))
+        {
+        }
+
+        internal Report(Ticket ticket, Uri requestUri, string user, string secret, string cnonce)
+        {
+            this.ticket = ticket;
+            uri = requestUri.PathAndQuery;
+            this.user = user;
+            this.secret = secret;
+            this.cnonce = cnonce;
+        }
+
+        public override string GetProductName()
+        {
+            return ticket.GetProductName();
+        }
+
+        public override string GetEncodedValue()
+        {
+            string ha1 = Md5(user + ":" + ticket.Realm + ":" + secret);
+            string ha2 = Md5(ticket.Method + ":" + uri);
+            string count = nc.ToString("x8");
+            var sb = new StringBuilder();
+            sb.AppendFormat("username=\"{0}\", realm=\"{1}\", nonce=\"{2}\", uri=\"{3}\"", user, ticket.Realm, ticket.Nonce, uri);
+
+            // Without qop the challenge is of RFC 2069, which has no nonce count and no cnonce.
+            if (string.IsNullOrEmpty(ticket.Qop))
+                sb.AppendFormat(", response=\"{0}\"", Md5(ha1 + ":" + ticket.Nonce + ":" + ha2));
+            else
+                sb.AppendFormat(", response=\"{0}\", qop={1}, nc={2}, cnonce=\"{3}\"",
+                    Md5(ha1 + ":" + ticket.Nonce + ":" + count + ":" + cnonce + ":auth:" + ha2), "auth", count, cnonce);
+
+            sb.Append(", algorithm=MD5");
+            if (!string.IsNullOrEmpty(ticket.Opaque))
+                sb.AppendFormat(", opaque=\"{0}\"", ticket.Opaque);
+            return sb.ToString();
+        }
+
+        public override LicenseBase Normalize()
+        {
+            nc++;
+            return this;
+        }
+
+        static string Md5(string text)
+        {
+            using (var md5 = MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(text));
+                return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
+            }
+        }
+    }
+}

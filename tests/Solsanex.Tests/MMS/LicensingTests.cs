@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Text;
+using LicenseReading;
+using Reports;
+using Solsanex.MMS;
+using Tickets;
+using Xunit;
+
+namespace Solsanex.Tests.MMS
+{
+    public class LicensingTests
+    {
+        // 'w', a zero date, one body (version 1, data "Licensee = A", a 2-byte signature), in base32.
+        private const string WellFormedKey = "O4AAAAAAAAAAAAABAMBACQICAAAA====";
+
+        [Fact]
+        public void WithoutLicenceTheStatusIsTrialAndAnUnsignedLicenceIsRefused()
+        {
+            Assert.EndsWith("Trial version.", LicenseManager.Status);
+
+            Assert.Single(new LicenseReader().ReadEnvelopeFromBase32(WellFormedKey).Body);
+            Assert.False(LicenseManager.SetLicense(WellFormedKey));
+            Assert.False(LicenseManager.SetLicense(new MemoryStream(Encoding.UTF8.GetBytes(WellFormedKey))));
+            Assert.False(LicenseManager.SetLicense(new MemoryStream(Encoding.UTF8.GetBytes("not a licence"))));
+            Assert.EndsWith("Trial version.", LicenseManager.Status);
+        }
+
+        private class ChallengeTicket : Ticket
+        {
+            // RFC 2617 §3.5: realm, nonce, opaque and qop of the example challenge.
+            public ChallengeTicket() : base("GET")
+            {
+                SetKey("testrealm@host.com");
+                SetSection("dcd98b7102dd2f0e8b11d0f600bfb0c093");
+                SetPath("5ccc069c403ebaf9f0171e9517f40e41");
+                SetComment("auth");
+            }
+        }
+
+        [Fact]
+        public void DigestAnswersTheRfcExampleAndCountsEachUse()
+        {
+            var report = new Report(new ChallengeTicket(), new Uri("http://www.nowhere.org/dir/index.html"),
+                "Mufasa", "Circle Of Life", "0a4f113b");
+
+            string first = report.Normalize().GetEncodedValue();
+            Assert.Contains("response=\"6629fae49393a05397450978507c4ef1\"", first);
+            Assert.Contains("nc=00000001", first);
+            Assert.Contains("uri=\"/dir/index.html\"", first);
+
+            string second = report.Normalize().GetEncodedValue();
+            Assert.Contains("nc=00000002", second);
+            Assert.DoesNotContain("6629fae49393a05397450978507c4ef1", second);
+        }
+    }
+}
