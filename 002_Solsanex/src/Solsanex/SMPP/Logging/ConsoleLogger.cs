@@ -9,6 +9,11 @@ namespace Solsanex.SMPP.Logging
     {
         private readonly LogLevel _minLevel;
 
+        public ConsoleLogFactory(LogLevel minLevel)
+        {
+            _minLevel = minLevel;
+        }
+
         public ILog GetLogger(string loggerName)
         {
             return new ConsoleLogger(loggerName, _minLevel);

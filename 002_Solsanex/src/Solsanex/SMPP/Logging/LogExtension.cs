@@ -2,6 +2,7 @@ namespace Solsanex.SMPP.Logging
 {
 	using System;
 	using System.Runtime.CompilerServices;
+	using Solsanex.SMPP.Common;
 
 	/// <summary>
 	/// Each level maps to one ILog.Write call, passing null when no exception is given; message and
