@@ -5,11 +5,11 @@ namespace SegmentLists
     using System.Collections.Generic;
 
     /// <summary>
-    /// Nothing in this class assigns the list, so GetSegments returns null.
+    /// The list stays empty: a message with neither text nor data has no segments.
     /// </summary>
     internal class ReadOnlySegmentList : ISegmentSource
     {
-        private readonly List<ArraySegment<byte>> _segments;
+        private readonly List<ArraySegment<byte>> _segments = new List<ArraySegment<byte>>();
 
         public IReadOnlyList<ArraySegment<byte>> GetSegments()
         {

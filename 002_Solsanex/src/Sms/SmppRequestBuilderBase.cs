@@ -266,9 +266,9 @@ namespace Sms
                     if (ShortMessage.Length > segmentSize)
                     {
                         // Five bytes are held back for the concatenation header added later to
-                        // each part. This only happens when the data will not fit in one part, so
-                        // a short message keeps the full room.
-                        segmentSize -= 5;
+                        // each part, six when it also needs the UDHL byte. This only happens when
+                        // the data will not fit in one part, so a short message keeps the full room.
+                        segmentSize -= headersLength == 0 ? 6 : 5;
                     }
                 }
                 source = new ByteArraySegmenter(ShortMessage, segmentSize);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using EncodingModels;
+using StatusFlags;
 using Solsanex.SMPP.Encodings;
 using SegmentContracts;
 
@@ -30,6 +32,34 @@ namespace App.Messaging2
         /// the cursor fields only move forward.
         /// </summary>
         private List<ArraySegment<byte>> segments;
+
+        /// <summary>
+        /// options: bool flag = user data headers travel in each part (no SAR), byte value = their
+        /// length with the UDHL octet, short value = octets of one message. When the text must be
+        /// split with headers in each part, the concatenation element (5 octets, and the UDHL
+        /// octet when there is no other header) comes off each part as well.
+        /// </summary>
+        public MessageSegmenter(string text, EncodingPair encodingPair, StatusFlagHolder options)
+        {
+            this.encodingPair = encodingPair;
+            chars = text.ToCharArray();
+            boundaries = StringInfo.ParseCombiningCharacters(text);
+
+            int headersLength = options.GetBoolFlag() ? options.GetByteValue() : 0;
+            int maxBytes = options.GetShortValue() - headersLength;
+            int totalBytes = encodingPair.PackedEncoding.GetByteCount(chars);
+            if (options.GetBoolFlag() && totalBytes > maxBytes)
+            {
+                maxBytes -= headersLength == 0 ? 6 : 5;
+                headersLength += headersLength == 0 ? 6 : 5;
+            }
+            maxSegmentBytes = (ushort)maxBytes;
+            maxSegmentChars = totalBytes == 0 ? maxBytes : maxBytes * (double)chars.Length / totalBytes;
+
+            // Fill bits put the first septet after the header on a septet boundary.
+            paddingBits = (byte)(headersLength == 0 ? 0 : (7 - headersLength * 8 % 7) % 7);
+            buffer = encodingPair.PrimaryEncoding.GetBytes(chars);
+        }
 
         /// <summary>
         /// Returns all segments of the message.
@@ -111,8 +141,7 @@ namespace App.Messaging2
             else if (byteCount < maxSegmentBytes)
             {
                 // Adds whole elements while the packed size is under the limit. The element that
-                // crosses the limit stays in, so this branch can end one element over
-                // maxSegmentBytes.
+                // crosses the limit is taken out again.
                 while (byteCount < maxSegmentBytes)
                 {
                     index++;
@@ -127,6 +156,12 @@ namespace App.Messaging2
 
                     charCount += elementLength;
                     byteCount = packedEncoding.GetByteCount(chars, start, charCount);
+                }
+
+                if (byteCount > maxSegmentBytes)
+                {
+                    charCount -= elementLength;
+                    index--;
                 }
             }
 
