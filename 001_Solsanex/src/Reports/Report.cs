@@ -65,7 +65,7 @@ namespace Reports
             return this;
         }
 
-        static string Md5(string text)
+        internal static string Md5(string text)
         {
             using (var md5 = MD5.Create())
             {

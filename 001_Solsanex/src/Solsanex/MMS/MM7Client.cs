@@ -124,7 +124,7 @@ namespace Solsanex.MMS
 
             req.ChargedParty = chargedParty;
 
-            req.ContentHref = "cid:smil.smil";
+            req.ContentHref = "smil.smil";
 
             req.TransactionID = message.Header.TransactionId;
 
@@ -154,8 +154,9 @@ namespace Solsanex.MMS
         }
 
         /// <summary>
-        /// Builds a multipart/related message from a SMIL file. Each smil/body/par node's value is
-        /// resolved relative to the SMIL file's directory. A missing SMIL or media file throws
+        /// Builds a multipart/related message from a SMIL file, with the SMIL part as its start. The
+        /// src of each media element in smil/body/par is resolved relative to the SMIL file's
+        /// directory. A missing SMIL or media file throws
         /// ArgumentException before anything is sent.
         /// </summary>
         public async Task<SubmitResponse> Submit(string smilFilePath, SubmitRequest req, CancellationToken token = default(CancellationToken))
@@ -167,7 +168,7 @@ namespace Solsanex.MMS
 
             message.Header.ContentType = MMSContentType.MultipartRelated;
 
-            message.Header.ContentType.Start = "UTF-8";
+            message.Header.ContentType.Start = "<smil.smil>";
 
             message.Header.ContentType.Type2 = "application/smil";
 
@@ -180,27 +181,30 @@ namespace Solsanex.MMS
             // SMIL part
             var smilPart = new MMSPart();
 
-            smilPart.Parameters["charset"] = "UTF-8";
+            smilPart.Parameters[Resources3.StringTable.cvp(528)] = "<smil.smil>";
 
-            // This name must match the "cid:smil.smil" reference used as ContentHref by the other
+            // This name must match the "smil.smil" reference used as ContentHref by the other
             // Submit overloads.
-            smilPart.Parameters["content-location"] = "smil.smil";
+            smilPart.Parameters[Resources3.StringTable.cvp(552)] = "smil.smil";
 
             smilPart.ContentType = MMSContentType.Smil;
 
-            smilPart.ContentType.Name = smilPart.Parameters["content-location"];
+            smilPart.ContentType.Charset = "UTF-8";
+
+            smilPart.ContentType.Name = smilPart.Parameters[Resources3.StringTable.cvp(552)];
 
             smilPart.Data = File.ReadAllBytes(smilFilePath);
 
             message.Parts.Add(smilPart);
 
-            var partNodes = smilXml.SelectNodes("smil/body/par");
+            // Matched by local name, so a SMIL default namespace does not hide the elements.
+            var partNodes = smilXml.SelectNodes("/*[local-name()='smil']/*[local-name()='body']/*[local-name()='par']/*[@src]");
 
             if (partNodes != null && partNodes.Count > 0)
             {
                 foreach (XmlNode node in partNodes)
                 {
-                    var src = node.Value;
+                    var src = node.Attributes["src"].Value;
 
                     var partPath = Path.Combine(smilDir, src);
 
@@ -212,13 +216,13 @@ namespace Solsanex.MMS
 
                     // Only the file name is kept, so two media files with the same name in
                     // different folders get the same Content-Location.
-                    part.Parameters["Content-Location"] = Path.GetFileName(partPath);
+                    part.Parameters[Resources3.StringTable.cvp(552)] = Path.GetFileName(partPath);
 
-                    part.Parameters["charset"] = "<" + part.Parameters["Content-Location"] + ">";
+                    part.Parameters[Resources3.StringTable.cvp(528)] = "<" + part.Parameters[Resources3.StringTable.cvp(552)] + ">";
 
                     part.ContentType = MMSContentType.CreateFromFile(partPath);
 
-                    part.ContentType.Name = part.Parameters["Content-Location"];
+                    part.ContentType.Name = part.Parameters[Resources3.StringTable.cvp(552)];
 
                     part.Data = File.ReadAllBytes(partPath);
 
@@ -285,7 +289,7 @@ namespace Solsanex.MMS
             req.Subject = message.Header.Subject;
             req.Priority = message.Header.Priority;
 
-            req.ContentHref = "cid:smil.smil";
+            req.ContentHref = "smil.smil";
 
             req.TransactionID = message.Header.TransactionId;
 

@@ -337,6 +337,14 @@ namespace Solsanex.MMS
                 {
                     request.Sender = ReadAddress();
                 }
+                else if (name == LookupString(5966))
+                {
+                    request.LinkedID = ReadString();
+                }
+                else if (name == LookupString(5986))
+                {
+                    request.ReplyChargingID = ReadString();
+                }
                 else if (name == LookupString(2812))
                 {
                     // The href is taken from an attribute; any text inside the content element is
@@ -458,9 +466,39 @@ namespace Solsanex.MMS
                 {
                     request.DRMContent = Indicator.Parse(ReadString());
                 }
+                else if (name == LookupString(3378))
+                {
+                    request.ServiceCode = ReadString();
+                }
+                else if (name == LookupString(5966))
+                {
+                    request.LinkedID = ReadString();
+                }
+                else if (name == LookupString(6160))
+                {
+                    request.ExpiryDate = ReadDateTime();
+                }
+                else if (name == LookupString(6184))
+                {
+                    request.EarliestDeliveryTime = ReadDateTime();
+                }
+                else if (name == LookupString(6228))
+                {
+                    request.ReadReply = Indicator.Parse(ReadString());
+                }
+                else if (name == LookupString(6250))
+                {
+                    request.ChargedParty = (ChargedParty)Enum.Parse(typeof(ChargedParty), ReadString());
+                }
+                else if (name == LookupString(6278))
+                {
+                    request.ChargedPartyID = ReadString();
+                }
                 else if (name == LookupString(2812))
                 {
-                    request.ContentHref = GetAttribute(LookupString(2830));
+                    // The writer puts the prefix in front of the href, so it is taken off here as
+                    // for the deliver request.
+                    request.ContentHref = GetAttribute(LookupString(2830))?.Replace(LookupString(396), "");
                     // Adaptations keeps its default unless the attribute is present.
                     // Indicator.Parse decides which spellings count as true.
                     string adaptations = GetAttribute(LookupString(3134));
@@ -606,6 +644,11 @@ namespace Solsanex.MMS
                 if (NodeType == XmlNodeType.Element)
                 {
                     string name = LocalName;
+                    string displayOnly = GetAttribute(LookupString(6310));
+                    if (displayOnly != null)
+                    {
+                        address.DisplayOnly = bool.Parse(displayOnly);
+                    }
                     if (name == LookupString(3308))
                     {
                         address.Number = ReadString();

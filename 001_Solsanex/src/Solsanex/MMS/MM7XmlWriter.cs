@@ -19,7 +19,7 @@ namespace Solsanex.MMS
         /// Shared by every instance in the process. Entries added through AddNamespace are seen by
         /// all writers, including ones created before the call.
         /// </summary>
-        static readonly Dictionary<string, string> _namespaces = new Dictionary<string, string>
+        internal static readonly Dictionary<string, string> _namespaces = new Dictionary<string, string>
         {
             // The 3GPP TS 23.140 MM7 schema namespaces of the versions the library writes by default.
             { "5.3.0", "http://www.3gpp.org/ftp/Specs/archive/23_series/23.140/schema/REL-5-MM7-1-0" },
@@ -219,7 +219,7 @@ namespace Solsanex.MMS
             WriteEndElement();
 
             WriteStartElement(LookupString(2750));
-            // Priority is always written here as the enum's name, even when it is the Null member.
+            // Priority is always written here as the enum's name, even when it is the None member.
             // The submit request skips that member.
             WriteValue(request.Priority.ToString());
             WriteEndElement();
@@ -369,7 +369,7 @@ namespace Solsanex.MMS
             WriteValue(request.MMStatus.ToString());
             WriteEndElement();
 
-            // The Null member of the enum means "not set" and leaves the element out.
+            // The None member of the enum means "not set" and leaves the element out.
             if (request.MMStatusExtension != MMStatusExtensionType.None)
             {
                 WriteStartElement(LookupString(2664));
@@ -715,7 +715,7 @@ namespace Solsanex.MMS
                 WriteEndElement();
             }
 
-            // Unlike the deliver request, priority is omitted when it is the Null member.
+            // Unlike the deliver request, priority is omitted when it is the None member.
             if (request.Priority != Priorities.None)
             {
                 WriteStartElement(LookupString(2750));

@@ -9,10 +9,9 @@ namespace Solsanex.MMS.MM7
         public string MM7Version { get; set; }
 
         /// <summary>
-        /// Shared by every message and filled only through AddNamespace; lookups for unregistered
-        /// versions fail.
+        /// The writer's table, shared by every message; lookups for unregistered versions fail.
         /// </summary>
-        static readonly Dictionary<string, string> _namespaces;
+        static readonly Dictionary<string, string> _namespaces = MM7XmlWriter._namespaces;
 
         /// <summary>
         /// Registering a version again replaces its namespace instead of throwing on the duplicate
