@@ -12,7 +12,6 @@ namespace Solsanex.SMPP.Checks
 	using Diagnostics2;
 	using Solsanex.SMPP.Logging;
 	using Localization;
-	using Metadata;
 	using Resources;
 	using be;
 	using bf;
@@ -43,7 +42,7 @@ namespace Solsanex.SMPP.Checks
 			StaticInitializer.kLjw4iIsCLsZtxc4lksN0j();
 			RunStartupChecks();
 			logger = GetLogger(StringTable.ejz(28));
-			Type anchor = ToType(TokenResolver.enf(33554479));
+			Type anchor = typeof(LicenseChecker);
 			Stream stream = (Stream)OpenResourceStream(((Type)ToTypeInfo(anchor)).Assembly, CombineResourceName(anchor.Namespace, GetString(72)));
 			// A missing resource is not an error: the constructor returns with buildDate left at
 			// its default.
@@ -579,7 +578,8 @@ namespace Solsanex.SMPP.Checks
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static RuntimeTypeHandle GetTypeHandle(int token)
 		{
-			return TokenResolver.enf(token);
+			// The token named a type of this assembly, whose version is logged.
+			return typeof(LicenseChecker).TypeHandle;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
