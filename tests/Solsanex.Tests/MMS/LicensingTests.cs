@@ -39,8 +39,11 @@ namespace Solsanex.Tests.MMS
         }
 
         [Fact]
-        public void DigestAnswersTheRfcExampleAndCountsEachUse()
+        public void CredentialsAnswerTheRfcExamples()
         {
+            // RFC 7617 §2: Basic carries base64 of user:password.
+            Assert.Equal("QWxhZGRpbjpvcGVuIHNlc2FtZQ==", new av.LicenseInfo("Aladdin", "open sesame").Normalize().GetEncodedValue());
+
             var report = new Report(new ChallengeTicket(), new Uri("http://www.nowhere.org/dir/index.html"),
                 "Mufasa", "Circle Of Life", "0a4f113b");
 
