@@ -156,8 +156,8 @@ namespace Solsanex.MMS
         /// <summary>
         /// Builds a multipart/related message from a SMIL file, with the SMIL part as its start. The
         /// src of each media element in smil/body/par is resolved relative to the SMIL file's
-        /// directory. A missing SMIL or media file throws
-        /// ArgumentException before anything is sent.
+        /// directory. A missing SMIL or media file throws ArgumentException before anything is
+        /// sent.
         /// </summary>
         public async Task<SubmitResponse> Submit(string smilFilePath, SubmitRequest req, CancellationToken token = default(CancellationToken))
         {

@@ -84,13 +84,12 @@ namespace Solsanex.MMS
                 {
                     listenerContext = await _listener.GetContextAsync().ConfigureAwait(false);
                 }
-                catch (Exception) when (!_listener.IsListening)
+                catch (Exception)
                 {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
+                    // Stop and Dispose end the wait with an exception; anything else waits again.
+                    if (!_listener.IsListening)
+                        return;
+                    continue;
                 }
 
                 var ignored = Task.Run(() => ProcessRequest(listenerContext));
