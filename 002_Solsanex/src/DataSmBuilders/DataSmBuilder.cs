@@ -27,6 +27,13 @@ namespace DataSmBuilders
         private byte _deliveryReceipt;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSmBuilder()
+        {
+            // data_sm has no short_message field, so the message travels in message_payload.
+            MessageInPayload();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public IDataSmBuilder DeliveryReceipt(SMSCDeliveryReceipt o)
         {
             // Convert.ToByte throws if the enum value is outside 0 to 255.

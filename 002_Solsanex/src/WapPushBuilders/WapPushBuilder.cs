@@ -3,10 +3,12 @@ namespace WapPushBuilders
     using Solsanex.SMPP.Buffers;
     using Solsanex.SMPP.Builders;
     using Solsanex.SMPP.Common;
+    using Solsanex.SMPP.Headers;
     using Solsanex.SMPP.PDU;
     using Sms;
     using System;
     using System.Text;
+    using System.Text.RegularExpressions;
 
     /// <summary>
     /// Builds a submit_sm for a WAP push; setters return this so calls chain, and unset optional
@@ -23,9 +25,98 @@ namespace WapPushBuilders
         private object _url = null;
         private object _title = null;
 
+        public WapPushBuilder()
+        {
+            // 8-bit class 1 data to the WAP push port 2948 from the WSP port 9200, in every part.
+            DataCoding = DataCodings.Class1ME8Bit;
+            AddUserDataHeader(new ApplicationPortAddressingScheme16bit(0x0B84, 0x23F0));
+        }
+
         /// <summary>
-        /// Transaction id, link and title are stored but not copied onto the PDU here.
+        /// The push body is made anew on every Create; the base splits it with 8-bit
+        /// concatenation when it does not fit one message.
         /// </summary>
+        protected override SubmitSm[] EncodeSegments(EncodingMapper mapper)
+        {
+            ShortMessage = CreateBody();
+            return base.EncodeSegments(mapper);
+        }
+
+        /// <summary>
+        /// WSP push of a Service Indication (WBXML, SI 1.0): href from the URL, the title as the
+        /// indication text. The URL is required: a null URL throws at the first StartsWith check.
+        /// </summary>
+        private byte[] CreateBody()
+        {
+            using (var writer = new PduWriter())
+            {
+                string url = (string)_url;
+
+                // WSP: transaction id, PDU type Push, headers length 1, content type
+                // application/vnd.wap.sic (well-known 0x2E)
+                writer.WriteByte2(_transactionId);
+                writer.WriteByte2(0x06);
+                writer.WriteByte2(0x01);
+                writer.WriteByte2(0xAE);
+
+                // WBXML 1.2, public id SI 1.0, charset UTF-8, no string table; <si>, <indication
+                // with attributes and content
+                writer.WriteBytes(new byte[] { 0x02, 0x05, 0x6A, 0x00, 0x45, 0xC6 });
+
+                // href attribute start tokens carry the URL prefix
+                if (url.StartsWith("http://www."))
+                {
+                    writer.WriteByte2(0x0D);
+                    url = url.Remove(0, "http://www.".Length);
+                }
+                else if (url.StartsWith("http://"))
+                {
+                    writer.WriteByte2(0x0C);
+                    url = url.Remove(0, "http://".Length);
+                }
+                else if (url.StartsWith("https://www."))
+                {
+                    writer.WriteByte2(0x0F);
+                    url = url.Remove(0, "https://www.".Length);
+                }
+                else if (url.StartsWith("https://"))
+                {
+                    writer.WriteByte2(0x0E);
+                    url = url.Remove(0, "https://".Length);
+                }
+                else
+                {
+                    writer.WriteByte2(0x0B);
+                }
+
+                // The capturing group keeps each matched suffix as its own element, so suffixes are
+                // encoded as single tokens and the text between them as inline strings.
+                foreach (string part in Regex.Split(url, "(\\.com/|\\.org/|\\.edu/|\\.net/)"))
+                {
+                    if (part == ".com/")
+                        writer.WriteByte2(0x85);
+                    else if (part == ".edu/")
+                        writer.WriteByte2(0x86);
+                    else if (part == ".net/")
+                        writer.WriteByte2(0x87);
+                    else if (part == ".org/")
+                        writer.WriteByte2(0x88);
+                    else
+                        WriteMessage(writer, part);
+                }
+
+                // action="signal-medium", end of attributes, the title as content, then the ends
+                // of <indication> and <si>
+                writer.WriteByte2(0x07);
+                writer.WriteByte2(0x01);
+                WriteMessage(writer, (string)_title);
+                writer.WriteByte2(0x01);
+                writer.WriteByte2(0x01);
+
+                return writer.ToByteArray();
+            }
+        }
+
         protected override SubmitSm CreatePdu()
         {
             var submitSm = new SubmitSm();
@@ -43,15 +134,15 @@ namespace WapPushBuilders
         }
 
         /// <summary>
-        /// Writes the value as UTF-8 bytes between a leading 3 and a trailing 0, each written as a
-        /// 32-bit integer.
+        /// WBXML inline string: the byte 0x03, the UTF-8 bytes, then a zero terminator. A null
+        /// value (no title) throws.
         /// </summary>
         internal static void WriteMessage(PduWriter writer, string value)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(value);
-            writer.WriteInt32(3);
+            writer.WriteByte2(3);
             writer.WriteBytes(bytes);
-            writer.WriteInt32(0);
+            writer.WriteByte2(0);
         }
 
         IWapPushBuilder IWapPushBuilder.TransactionId(byte o)

@@ -49,11 +49,11 @@ namespace Solsanex.SMPP
         }
 
         /// <summary>
-        /// Gets the builder for wap push data_sm command
+        /// Gets the builder for wap push submit_sm command
         /// </summary>
         public static IWapPushBuilder ForWapPush()
         {
-            // WAP push goes out as a data_sm command but has a builder type of its own.
+            // WAP push goes out as a submit_sm command but has a builder type of its own.
             return new WapPushBuilder();
         }
     }
