@@ -97,7 +97,7 @@ namespace DataSmBuilders
             // its encoding.
             if (_receipt != null)
             {
-                ShortMessage = ((Receipt)_receipt).cjr(o.GetMappedEncoding(DataCoding));
+                ShortMessage = ((Receipt)_receipt).GetBytes(o.GetMappedEncoding(DataCoding));
                 // Convert.ToUInt16 throws OverflowException if the encoded receipt exceeds 65535
                 // bytes.
                 MessagePayloadLength = System.Convert.ToUInt16(ShortMessage.Length);

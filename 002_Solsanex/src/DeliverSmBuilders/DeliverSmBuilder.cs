@@ -64,7 +64,7 @@ namespace DeliverSmBuilders
             // its encoding.
             if (_receipt != null)
             {
-                ShortMessage = _receipt.cjr(o.GetMappedEncoding(DataCoding));
+                ShortMessage = _receipt.GetBytes(o.GetMappedEncoding(DataCoding));
                 // Convert.ToUInt16 throws OverflowException if the encoded receipt exceeds 65535
                 // bytes.
                 MessagePayloadLength = System.Convert.ToUInt16(ShortMessage.Length);

@@ -6,7 +6,7 @@ namespace EncodingModels
     /// </summary>
     internal class EncodingPair
     {
-        public object PrimaryEncoding;
-        public object PackedEncoding;
+        public System.Text.Encoding PrimaryEncoding;
+        public System.Text.Encoding PackedEncoding;
     }
 }

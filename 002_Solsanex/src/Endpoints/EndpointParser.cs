@@ -20,7 +20,7 @@ namespace Endpoints
         {
             // Fewer than 8 available bytes is treated as no header, so null is returned and
             // nothing is thrown.
-            if (reader.Start() < 8)
+            if (reader.Start < 8)
             {
                 return null;
             }
@@ -136,7 +136,7 @@ namespace Endpoints
         {
             // Both the length check and the signature check return null, so a missing header is
             // never an error.
-            if (reader.Start() < 16 || !reader.MatchesBufferAtPosition(Resources2.BinaryBlobs.BinaryData))
+            if (reader.Start < 16 || !reader.MatchesBufferAtPosition(Resources2.BinaryBlobs.BinaryData))
             {
                 return null;
             }
@@ -201,7 +201,7 @@ namespace Endpoints
                 if (family == 1 && transport == 1)
                 {
                     // two 4 byte addresses and two 2 byte port numbers
-                    if (reader.Remaining() < 12)
+                    if (reader.Remaining < 12)
                     {
                         throw new InvalidDataException(LookupString(9230));
                     }
@@ -218,7 +218,7 @@ namespace Endpoints
                 else if (family == 2 && transport == 1)
                 {
                     // two 16 byte addresses and two 2 byte port numbers
-                    if (reader.Remaining() < 36)
+                    if (reader.Remaining < 36)
                     {
                         throw new InvalidDataException(LookupString(9364));
                     }

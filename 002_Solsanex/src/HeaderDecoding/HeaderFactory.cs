@@ -40,7 +40,7 @@ namespace HeaderDecoding
                     header = new NationalLanguageLockingShift();
                     break;
                 default:
-                    header = new UserDataHeader(iei, (byte[])value);
+                    header = new UserDataHeader((InformationElementIdentifiers)iei, (byte[])value);
                     break;
             }
 

@@ -49,6 +49,8 @@ namespace PduExtensions
                 response = new DeliverSmResp(o as DeliverSm);
             else if (o is DataSm)
                 response = new DataSmResp(o as DataSm);
+            else if (o is ReplaceSm)
+                response = new ReplaceSmResp(o as ReplaceSm);
 
             // The new response takes the request's connection so it goes back over the same link.
             // This only happens when a response was built.
@@ -82,6 +84,8 @@ namespace PduExtensions
                 (o as DeliverSmResp).Request = request as DeliverSm;
             if (request is DataSm && o is DataSmResp)
                 (o as DataSmResp).Request = request as DataSm;
+            if (request is ReplaceSm && o is ReplaceSmResp)
+                (o as ReplaceSmResp).Request = request as ReplaceSm;
         }
 
         /// <summary>

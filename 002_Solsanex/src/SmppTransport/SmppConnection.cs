@@ -10,7 +10,6 @@ namespace SmppTransport
     using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
-    using am;
     using App.Timeouts;
     using Endpoints;
     using Solsanex.SMPP.Checks;
@@ -707,14 +706,14 @@ namespace SmppTransport
                 if (count >= 16 && reader.MatchesBufferAtPosition((byte[])EndpointParser.Resources2.BinaryBlobs.BinaryData))
                 {
                     endpointInfo = (EndpointParser.EndpointInfo)EndpointParser.ParseEndpointInfo(reader);
-                    bufferOffset = reader.Position();
+                    bufferOffset = reader.Position;
                     return true;
                 }
 
                 if (count >= 8 && reader.MatchesBufferAtPosition((byte[])EndpointParser.Resources2.AsciiStrings.AsciiBytes))
                 {
                     endpointInfo = (EndpointParser.EndpointInfo)EndpointParser.ParseEndpointLine(reader);
-                    bufferOffset = reader.Position();
+                    bufferOffset = reader.Position;
                     return true;
                 }
             }

@@ -36,7 +36,7 @@ if (identified != null)
 {
 // TaskId() is used directly as the stripe index, so it must lie in 0..stripeCount-1 or the
 // indexing throws.
-queues[identified.TaskId()].Enqueue(item);
+queues[identified.TaskId].Enqueue(item);
 }
 else
 {

@@ -48,7 +48,7 @@ namespace Solsanex.SMPP
 				{
 					// Add handler for 'response'
 					if (!pendingRequests.TryAdd(request.Header.Sequence, handle))
-						throw new SmppException(string.Format(Resources.Error_SequenceAlreadyInUse, request.Header.Sequence));
+						throw new SmppException(string.Format(Strings.Error_SequenceAlreadyInUse, request.Header.Sequence));
 
 					// execute pdu sending
 					if (isDispatching.Value)

@@ -92,7 +92,7 @@ namespace Solsanex.SMPP
 						.RunContinuationsAsynchronously);
 				// With no receipt requested the task would otherwise wait out the whole delivery
 				// timeout, so it fails at once instead.
-				if (o.SMSCReceipt == DeliveryReceipt.No) // SMSC receipt not expected, return immediately
+				if (o.SMSCReceipt == SMSCDeliveryReceipt.NotRequested) // SMSC receipt not expected, return immediately
 				{
 					tcs.SetException(new SmppException($"SMSC delivery receipt was not requested on {o}"));
 					return await tcs.Task;

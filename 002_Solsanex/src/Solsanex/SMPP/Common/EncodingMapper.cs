@@ -30,14 +30,19 @@ namespace Solsanex.SMPP.Common
 		/// <summary>
 		/// Returned for any coding with no mapping.
 		/// </summary>
-		internal static readonly System.Text.Encoding FallbackEncoding;
+		internal static readonly System.Text.Encoding FallbackEncoding = System.Text.Encoding.GetEncoding(28591);
 
 		#endregion Private members
 
 		/// <summary>
 		/// Default encoding mapper
 		/// </summary>
-		public static EncodingMapper Default;
+		public static EncodingMapper Default = new EncodingMapper();
+
+		/// <summary>
+		/// Text that the writer appends to unsplit messages in trial mode (no licence).
+		/// </summary>
+		internal const string TrialSuffix = " [trial]";
 
 		/// <summary>
 		/// Initializes new instance
@@ -198,6 +203,16 @@ namespace Solsanex.SMPP.Common
 			}
 
 			return result;
+		}
+
+
+		/// <summary>
+		/// The trial suffix in the encoding mapped to the data coding.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+        internal byte[] GetBytes(DataCodings dataCoding)
+		{
+			return GetMappedEncoding(dataCoding).GetBytes(TrialSuffix);
 		}
 
 

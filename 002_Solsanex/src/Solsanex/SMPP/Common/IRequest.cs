@@ -10,3 +10,14 @@ namespace Solsanex.SMPP.Common
         new T Response { get; set; }
     }
 }
+
+namespace Solsanex.SMPP.Common
+{
+    /// <summary>
+    /// A request and the response paired with it.
+    /// </summary>
+    public interface IRequest
+    {
+        object Response { get; set; }
+    }
+}

@@ -53,6 +53,17 @@ namespace Solsanex.SMPP.Common
             this.TON = ton;
             this.NPI = npi;
         }
+
+        /// <summary>
+        /// Creates Smpp Originator / Recipient Address with TON / NPI defined from the address value
+        /// </summary>
+        /// <param name="address">Address</param>
+        public SmeAddress(string address)
+        {
+            this.Address = address;
+            this.TON = GetTon(address);
+            this.NPI = GetNpi(address);
+        }
         #endregion
 
         #region Private Methods

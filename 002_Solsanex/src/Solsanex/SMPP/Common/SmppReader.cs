@@ -131,7 +131,7 @@ namespace Solsanex.SMPP.Common
             // Records where this PDU starts in the buffer so the body end can be computed relative
             // to it; ReadTLVCollection depends on this state, so the header must be read before
             // any body.
-            _pduStart = buff.Position();
+            _pduStart = buff.Position;
             var commandLength = buff.ReadUInt32();
 
             // Every PDU carries a 16-byte header (four 32-bit fields), so any smaller
@@ -280,7 +280,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new DeliverSmResp(header);
 
-            bool optionalExists = buff.Position() < buff.Start();
+            bool optionalExists = buff.Position < buff.Start;
 
             if (optionalExists)
             {
@@ -316,7 +316,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new DataSmResp(header);
 
-            bool optionalExists = buff.Position() < buff.Start();
+            bool optionalExists = buff.Position < buff.Start;
             if (optionalExists)
             {
                 pdu.MessageId = buff.ReadString();
@@ -357,7 +357,7 @@ namespace Solsanex.SMPP.Common
         {
             var submitSmResp = new SubmitSmResp(header);
 
-            bool optionalExists = buff.Start() > 16;
+            bool optionalExists = buff.Start > 16;
 
             // Body is present only if PDU length is greater than 16
             if (optionalExists)
@@ -452,7 +452,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new SubmitMultiResp(header);
 
-            bool optionalExists = buff.Start() > 16;
+            bool optionalExists = buff.Start > 16;
             
             // Body is present only if PDU length is greater than 16
             if (optionalExists)
@@ -483,7 +483,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new QuerySmResp(header);
 
-            bool optionalExists = buff.Position() < buff.Start();
+            bool optionalExists = buff.Position < buff.Start;
             if (optionalExists)
             {
                 pdu.MessageId = buff.ReadString();
@@ -581,7 +581,7 @@ namespace Solsanex.SMPP.Common
                 // Whatever follows the user data header (or the whole buffer when there is no
                 // UDHI) is the message text. Example: a 10-byte buffer with a 6-byte header block
                 // leaves 4 bytes of text.
-                int remaining = buffer.Length - buff.Position();
+                int remaining = buffer.Length - buff.Position;
 
                 if (remaining > 0)
                 {
@@ -608,11 +608,11 @@ namespace Solsanex.SMPP.Common
             UserDataHeaderCollection headers = new UserDataHeaderCollection();
 
             byte udhlength = ms.ReadByte();
-            int mark = ms.Position();
+            int mark = ms.Position;
             int consumed = 0;
             // Reads information elements until udhlength bytes after the length byte are used.
             // Each element costs its length plus 2 bytes for the IEI and length bytes.
-            while (mark + udhlength > ms.Position())
+            while (mark + udhlength > ms.Position)
             {
                 byte iei = ms.ReadByte();
                 byte len = ms.ReadByte();
@@ -727,7 +727,7 @@ namespace Solsanex.SMPP.Common
             // TLVs have no count; they run until the end of the body as computed from
             // command_length in ReadHeader. Each entry is a 2-byte tag, a 2-byte length and that
             // many value bytes.
-            while (buffer.Position() < _bodyEnd)
+            while (buffer.Position < _bodyEnd)
             {
                 ushort tag = buffer.ReadUInt16();
                 ushort length = buffer.ReadUInt16();

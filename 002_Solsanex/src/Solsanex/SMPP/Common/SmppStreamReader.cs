@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Endpoints;
-using Solsanex.SMPP.Communication;
 using Solsanex.SMPP.PDU;
 using Serialization;
 
@@ -166,14 +165,14 @@ namespace Solsanex.SMPP.Common
             {
                 endpoint = EndpointParser.ParseEndpointInfo(headerReader);
                 // Skip past the parsed header so the next PDU read starts at the first SMPP byte.
-                offset = headerReader.Position();
+                offset = headerReader.Position;
                 return true;
             }
 
             if (headerReader.MatchesBufferAtPosition(EndpointParser.Resources2.AsciiStrings.AsciiBytes))
             {
                 endpoint = EndpointParser.ParseEndpointLine(headerReader);
-                offset = headerReader.Position();
+                offset = headerReader.Position;
                 return true;
             }
 

@@ -240,7 +240,7 @@ namespace Solsanex.SMPP.Common
                         pdu.UserData.Headers = new UserDataHeaderCollection();
                     }
 
-                    pdu.UserData.ShortMessage = pdu.Receipt.cjr(_mapper.GetMappedEncoding(pdu.DataCoding));
+                    pdu.UserData.ShortMessage = pdu.Receipt.GetBytes(_mapper.GetMappedEncoding(pdu.DataCoding));
 
                     // The receipt tags are added only when absent, so values the caller supplied
                     // take precedence over those taken from the receipt.

@@ -1,5 +1,4 @@
 using System.Net.Sockets;
-using Solsanex.SMPP.Exceptions;
 using Solsanex.SMPP.PDU;
 using System.Collections.Concurrent;
 

@@ -7,9 +7,17 @@ namespace Solsanex.SMPP.Headers
     //TP-User-Data-Header-length (UDHL) = 06,  IEI = 05, IEI-length = 04
     public partial class ApplicationPortAddressingScheme16bit : UserDataHeader
     {
+        public ApplicationPortAddressingScheme16bit()
+        {
+            IEI = InformationElementIdentifiers.ApplicationPortAddressingScheme16bit;
+            // Two 16-bit ports fill four bytes: the destination port at offset 0 and the
+            // originator port at offset 2.
+            Data = new byte[4];
+        }
+
         /// <summary>
-        /// Chains to the parameterless constructor in the other part of this partial class, which
-        /// must allocate Data before the port setters write into it.
+        /// Chains to the parameterless constructor, which must allocate Data before the port
+        /// setters write into it.
         /// </summary>
         public ApplicationPortAddressingScheme16bit(ushort destPort, ushort origPort) : this()
         {

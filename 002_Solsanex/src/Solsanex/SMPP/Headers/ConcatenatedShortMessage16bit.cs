@@ -38,5 +38,13 @@ namespace Solsanex.SMPP.Headers
             IEI = InformationElementIdentifiers.ConcatenatedShortMessage16bit;
             Data = new Byte[4];
         }
+
+        public ConcatenatedShortMessage16bit(ushort referenceNumber, byte total, byte sequence)
+            : this()
+        {
+            ReferenceNumber = referenceNumber;
+            Total = total;
+            SequenceNumber = sequence;
+        }
     }
 }

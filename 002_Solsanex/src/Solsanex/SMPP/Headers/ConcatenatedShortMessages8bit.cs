@@ -34,5 +34,13 @@ namespace Solsanex.SMPP.Headers
             IEI = InformationElementIdentifiers.ConcatenatedShortMessages8bit;
             Data = new Byte[3];
         }
+
+        public ConcatenatedShortMessages8bit(byte referenceNumber, byte total, byte sequence)
+            : this()
+        {
+            ReferenceNumber = referenceNumber;
+            Total = total;
+            SequenceNumber = sequence;
+        }
     }
 }

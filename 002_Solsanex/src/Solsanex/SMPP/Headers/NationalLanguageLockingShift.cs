@@ -4,13 +4,17 @@ namespace Solsanex.SMPP.Headers
 {
     public class NationalLanguageLockingShift : UserDataHeader
     {
-        /// <summary>
-        /// Data is allocated before Language is set because the setter writes into Data[0].
-        /// </summary>
-        public NationalLanguageLockingShift(NationalLanguage language)
+        public NationalLanguageLockingShift()
         {
             IEI = InformationElementIdentifiers.NationalLanguageLockingShift;
             Data = new byte[1];
+        }
+
+        /// <summary>
+        /// Data is allocated before Language is set because the setter writes into Data[0].
+        /// </summary>
+        public NationalLanguageLockingShift(NationalLanguage language) : this()
+        {
             Language = language;
         }
 

@@ -1,6 +1,7 @@
 namespace Solsanex.SMPP.Logging
 {
 	using System;
+	using Solsanex.SMPP.Common;
 	using System.Runtime.CompilerServices;
 
 	/// <summary>

@@ -13,5 +13,10 @@ namespace Solsanex.SMPP.PDU
         /// body fields.
         /// </summary>
         public CancelSmResp(SmppHeader header) : base(header) { }
+
+        public CancelSmResp(CancelSm request) : this(new SmppHeader(request.Header))
+        {
+            Request = request;
+        }
     }
 }

@@ -9,5 +9,10 @@ namespace Solsanex.SMPP.PDU
         public EnquireLinkResp(SmppHeader header) : base(header)
         {
         }
+
+        public EnquireLinkResp(EnquireLink request) : this(new SmppHeader(request.Header))
+        {
+            Request = request;
+        }
     }
 }

@@ -9,5 +9,9 @@ namespace Solsanex.SMPP.PDU
         public GenericNack(SmppHeader header) : base(header)
         {
         }
+
+        public GenericNack() : this(new SmppHeader(CommandSet.GenericNack, CommandStatus.ESME_ROK, 0))
+        {
+        }
     }
 }

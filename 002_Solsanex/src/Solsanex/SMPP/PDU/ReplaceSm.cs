@@ -90,6 +90,13 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
         this.UserData = new UserData();
     }
 
+    /// <summary>
+    /// Initializes a new replace_sm request.
+    /// </summary>
+    public ReplaceSm() : this(new SmppHeader(CommandSet.ReplaceSm, CommandStatus.ESME_ROK, 0))
+    {
+    }
+
     #region Properties
     /// <summary>
     /// Gets or sets the message_id.

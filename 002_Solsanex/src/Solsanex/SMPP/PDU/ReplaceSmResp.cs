@@ -15,6 +15,11 @@ namespace Solsanex.SMPP.PDU
         public ReplaceSmResp(SmppHeader header)
             : base( header )
         { }
+
+        public ReplaceSmResp(ReplaceSm request) : this(new SmppHeader(request.Header))
+        {
+            Request = request;
+        }
         #endregion
     }
 }

@@ -115,8 +115,13 @@ namespace Solsanex.SMPP.PDU
 				case CommandSet.DataSmResp:
 				return new DataSmResp(header);
 
-				// A command code without a PDU class here, such as ReplaceSm, throws instead of
-				// returning null.
+				case CommandSet.ReplaceSm:
+				return new ReplaceSm(header);
+
+				case CommandSet.ReplaceSmResp:
+				return new ReplaceSmResp(header);
+
+				// A command code without a PDU class here throws instead of returning null.
 				default:
 				throw new ArgumentOutOfRangeException();
 			}

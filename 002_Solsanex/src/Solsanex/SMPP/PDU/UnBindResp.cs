@@ -12,5 +12,10 @@ namespace Solsanex.SMPP.PDU
         {
 
         }
+
+        public UnBindResp(UnBind request) : this(new SmppHeader(request.Header))
+        {
+            Request = request;
+        }
     }
 }

@@ -5,11 +5,15 @@ using Serialization;
 namespace Solsanex.SMPP.Parameters
 {
     /// <summary>
-    /// Built only when parsing received data.
+    /// The message_state option of receipts.
     /// </summary>
     public class MessageStateParameter : TLV
     {
         public MessageState State { get; }
+
+        public MessageStateParameter(MessageState state) : this(new[] { (byte)state })
+        {
+        }
 
         internal MessageStateParameter(byte[] data)
         {

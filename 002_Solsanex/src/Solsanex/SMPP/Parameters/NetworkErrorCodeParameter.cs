@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Solsanex.SMPP.Buffers;
+using Serialization;
 
 namespace Solsanex.SMPP.Parameters
 {
@@ -42,6 +43,14 @@ namespace Solsanex.SMPP.Parameters
                 ushort.TryParse(errorCode, out code);
             }
             PduWriter.PutUInt16(code, Value, 1);
+        }
+
+        internal NetworkErrorCodeParameter(byte[] data)
+        {
+            TagValue = OptionalTags.NetworkErrorCode;
+            Value = data;
+            NetworkType = data.Length > 0 ? data[0] : (byte)0;
+            ErrorCode = data.Length > 2 ? BinaryBufferReader.ReadUInt16At(data, 1).ToString() : null;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
 using Solsanex.SMPP.Buffers;
+using Serialization;
 
 namespace Solsanex.SMPP.Parameters
 {
@@ -17,6 +18,13 @@ namespace Solsanex.SMPP.Parameters
             TagValue = OptionalTags.ReceiptedMessageId;
             // Written as a null-terminated ASCII string.
             Value = PduWriter.EncodeCString(messageId, Encoding.ASCII);
+        }
+
+        internal ReceiptedMessageIdParameter(byte[] data)
+        {
+            TagValue = OptionalTags.ReceiptedMessageId;
+            Value = data;
+            MessageId = BinaryBufferReader.DecodeStringWithEncoding(data, Encoding.ASCII);
         }
     }
 }

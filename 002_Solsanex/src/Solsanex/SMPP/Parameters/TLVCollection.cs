@@ -68,7 +68,7 @@ namespace Solsanex.SMPP.Parameters
             RegisterParameter<MoreMessagesToSendParameter>(OptionalTags.MoreMessagesToSend);
             RegisterParameter<MessageStateParameter>(OptionalTags.MessageState);
             RegisterParameter<ReceiptedMessageIdParameter>(OptionalTags.ReceiptedMessageId);
-            RegisterParameter<DPFParameter>(OptionalTags.DPF);
+            RegisterParameter<DPFParameter>(OptionalTags.SetDpf);
             RegisterParameter<NetworkErrorCodeParameter>(OptionalTags.NetworkErrorCode);
         }
 
