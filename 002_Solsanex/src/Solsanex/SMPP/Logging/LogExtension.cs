@@ -1,8 +1,8 @@
 namespace Solsanex.SMPP.Logging
 {
 	using System;
-	using Solsanex.SMPP.Common;
 	using System.Runtime.CompilerServices;
+	using Solsanex.SMPP.Common;
 
 	/// <summary>
 	/// Each level maps to one ILog.Write call, passing null when no exception is given; message and
