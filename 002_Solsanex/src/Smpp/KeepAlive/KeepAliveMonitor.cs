@@ -20,6 +20,12 @@ namespace Smpp.KeepAlive
 		private readonly SmppClientBase _client;
 		private readonly AsyncLock _timerEnquireLinkToken;
 
+		internal KeepAliveMonitor(SmppClientBase client)
+		{
+			_client = client;
+			_timerEnquireLinkToken = new AsyncLock();
+		}
+
 		#region Methods
 
 		internal void RunMonitor(CancellationToken cancelToken)

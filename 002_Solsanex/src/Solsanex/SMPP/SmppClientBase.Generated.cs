@@ -14,7 +14,7 @@ namespace Solsanex.SMPP
 		#region ExecuteAsync
 		/// <summary>
 		/// Sends a request on the session and awaits the reply with the same sequence number.
-		/// Closed, unbound (except for BindPDU), cancelled or timed-out calls come back as an error
+		/// Closed, unbound (except for Bind), cancelled or timed-out calls come back as an error
 		/// response with a client status, not as an exception.
 		/// </summary>
 		public async Task<TResponse> ExecuteAsync<TRequest, TResponse>(TRequest request)
@@ -40,7 +40,7 @@ namespace Solsanex.SMPP
 					return PduHelpers.CastResponseWithStatus<TResponse>(request, CommandStatus.SMPPCLIENT_NOCONN);
 
 				// check if bind required
-				if (request.GetType() != typeof(BindPDU) && Status != ConnectionStatus.Bound)
+				if (request.GetType() != typeof(Bind) && Status != ConnectionStatus.Bound)
 					return PduHelpers.CastResponseWithStatus<TResponse>(request, CommandStatus.SMPPCLIENT_UNBOUND);
 
 				// complete with an error response when the connection is cancelled

@@ -119,14 +119,14 @@ namespace Solsanex.SMPP
         /// <summary>
         /// Remote IP end point.
         /// </summary>
-        public EndPoint RemoteEndPoint => GetSession() != null ? (EndPoint)GetConnectionStatus(GetSession()) : null;
+        public EndPoint RemoteEndPoint => GetSession() != null ? (EndPoint)GetSession().GetRemoteEndPoint() : null;
 
         /// <summary>
         /// Local IP end point.
         /// </summary>
         public IPEndPoint LocalEndPoint
         {
-            get => GetSession() != null ? (IPEndPoint)GetRemoteAddress(GetSession()) : null;
+            get => GetSession() != null ? (IPEndPoint)GetSession().GetLocalEndPoint() : null;
             set
             {
                 // With no session, the assignment is ignored.
@@ -152,8 +152,8 @@ namespace Solsanex.SMPP
         /// </summary>
         public int SendBufferSize
         {
-            get => GetTimeout(GetSession());
-            set => SetTimeout(GetSession(), value);
+            get => GetSession().GetSendBufferSize();
+            set => GetSession().SetSendBufferSize(value);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace Solsanex.SMPP
                 // connect builds its receive queue with this value.
                 if (receiveQueue != null)
                 {
-                    SetTimerInterval(receiveQueue, value);
+                    receiveQueue.AdjustWorkerCount(value);
                 }
 
                 workerThreads = value;

@@ -24,6 +24,26 @@ namespace Solsanex.SMPP
         private readonly SmppServer server;
         private readonly RateMeter receiveRate;
 
+        /// <summary>
+        /// Creates the session of a client accepted by the server and registers the request handlers.
+        /// </summary>
+        internal SmppServerClient(SmppServer server)
+        {
+            this.server = server;
+            receiveRate = new RateMeter();
+
+            RegisterHandler(CommandSet.BindTransmitter, PerformBindRequest);
+            RegisterHandler(CommandSet.BindReceiver, PerformBindResponse);
+            RegisterHandler(CommandSet.BindTransceiver, PerformBind);
+            RegisterHandler(CommandSet.Outbind, PerformOutBind);
+            RegisterHandler(CommandSet.SubmitSm, PerformSubmitSmRequest);
+            RegisterHandler(CommandSet.SubmitMulti, PerformSubmitMulti);
+            RegisterHandler(CommandSet.DataSm, PerformDataRequest);
+            RegisterHandler(CommandSet.QuerySm, PerformQuerySm);
+            RegisterHandler(CommandSet.CancelSm, PerformCancelSm);
+            RegisterHandler(CommandSet.ReplaceSm, PerformReplaceSm);
+        }
+
         private BindEventHandler bindHandler;
         private OutBindEventHandler outBindHandler;
         private SubmitSmEventHandler submitSmHandler;

@@ -9,6 +9,17 @@ namespace Solsanex.SMPP.Common
     /// </summary>
     public class QueueState
     {
+        /// <summary>
+        /// Creates the state from the send queue size, the receive queue size, the receive workers and the
+        /// requests waiting for a response.
+        /// </summary>
+        public QueueState(int send, int receive, int receiveWorkers, int incomplete)
+        {
+            SendCount = send;
+            ReceiveCount = receive;
+            ReceiveWorkersCount = receiveWorkers;
+            IncompleteRequests = incomplete;
+        }
 
         #region Fields
 

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Solsanex.SMPP.Builders;
+using Solsanex.SMPP.Common;
+using Solsanex.SMPP.PDU;
+
+namespace Solsanex.SMPP
+{
+    /// <summary>
+    /// SMPP client (ESME side): connects to an SMSC, binds, submits messages and receives deliver_sm.
+    /// </summary>
+    public class SmppClient : SmppClientBase
+    {
+        private EndPoint lastEndPoint;
+        private Bind lastBind;
+        private volatile bool disconnectRequested;
+
+        public SmppClient()
+        {
+            ConnectionRecoveryDelay = TimeSpan.FromSeconds(2);
+
+            RegisterHandler(CommandSet.DeliverSm, HandleDeliverSmRequest);
+            RegisterHandler(CommandSet.DataSm, HandleDataSmRequest);
+        }
+
+        /// <summary>
+        /// Raised for each deliver_sm; the response is sent after the handlers ran, with the status they left in it.
+        /// </summary>
+        public event DeliverSmEventHandler evDeliverSm;
+
+        /// <summary>
+        /// Raised when the connection was recovered and bound again.
+        /// </summary>
+        public event BindRespEventHandler evRecoverySucceeded;
+
+        /// <summary>
+        /// Reconnect and bind again when the connection is lost (not after Disconnect()).
+        /// </summary>
+        public bool ConnectionRecovery { get; set; }
+
+        /// <summary>
+        /// Pause between two recovery attempts.
+        /// </summary>
+        public TimeSpan ConnectionRecoveryDelay { get; set; }
+
+        /// <summary>
+        /// Connects to the SMSC; true when connected.
+        /// </summary>
+        public Task<bool> ConnectAsync(EndPoint endPoint)
+        {
+            lastEndPoint = endPoint;
+            disconnectRequested = false;
+            return ProbeEndPoint(endPoint);
+        }
+
+        /// <summary>
+        /// Binds as transmitter, receiver or transceiver.
+        /// </summary>
+        public async Task<BindResp> BindAsync(string systemId, string password, ConnectionMode mode = ConnectionMode.Transceiver, string systemType = "")
+        {
+            var bind = new Bind(mode)
+            {
+                SystemId = systemId,
+                Password = password,
+                SystemType = systemType,
+                EsmeAddress = EsmeAddress
+            };
+
+            var resp = await ExecuteAsync<Bind, BindResp>(bind).ConfigureAwait(false);
+
+            if (resp.Header.Status == CommandStatus.ESME_ROK)
+            {
+                lastBind = bind;
+                SystemID = resp.SystemId;
+                Status = ConnectionStatus.Bound;
+                RunSendLoop();
+            }
+
+            return resp;
+        }
+
+        public Task<SubmitSmResp> SubmitAsync(SubmitSm submit)
+        {
+            return ExecuteAsync<SubmitSm, SubmitSmResp>(submit);
+        }
+
+        public Task<SubmitSmResp[]> SubmitAsync(IEnumerable<SubmitSm> submits)
+        {
+            return Task.WhenAll(submits.Select(SubmitAsync));
+        }
+
+        /// <summary>
+        /// Submits every segment the builder creates.
+        /// </summary>
+        public Task<SubmitSmResp[]> SubmitAsync(IBuilder<SubmitSm> builder)
+        {
+            return SubmitAsync(builder.Create(this));
+        }
+
+        public Task<SubmitMultiResp> SubmitAsync(SubmitMulti submit)
+        {
+            return ExecuteAsync<SubmitMulti, SubmitMultiResp>(submit);
+        }
+
+        public Task<SubmitMultiResp[]> SubmitAsync(IBuilder<SubmitMulti> builder)
+        {
+            return Task.WhenAll(builder.Create(this).Select(SubmitAsync));
+        }
+
+        public Task<QuerySmResp> QueryAsync(QuerySm query)
+        {
+            return ExecuteAsync<QuerySm, QuerySmResp>(query);
+        }
+
+        public Task<CancelSmResp> CancelAsync(CancelSm cancel)
+        {
+            return ExecuteAsync<CancelSm, CancelSmResp>(cancel);
+        }
+
+        public Task<ReplaceSmResp> ReplaceAsync(ReplaceSm replace)
+        {
+            return ExecuteAsync<ReplaceSm, ReplaceSmResp>(replace);
+        }
+
+        public override Task Disconnect()
+        {
+            disconnectRequested = true;
+            return base.Disconnect();
+        }
+
+        internal override async Task RaiseDisconnectedAsync()
+        {
+            await base.RaiseDisconnectedAsync().ConfigureAwait(false);
+
+            if (ConnectionRecovery && !disconnectRequested && lastEndPoint != null)
+            {
+                var task = RecoverAsync();
+            }
+        }
+
+        private async Task RecoverAsync()
+        {
+            while (ConnectionRecovery && !disconnectRequested)
+            {
+                await Task.Delay(ConnectionRecoveryDelay).ConfigureAwait(false);
+
+                if (disconnectRequested || !await ProbeEndPoint(lastEndPoint).ConfigureAwait(false))
+                    continue;
+
+                if (lastBind == null) return;
+
+                var resp = await BindAsync(lastBind.SystemId, lastBind.Password, GetMode(lastBind.Header.Command), lastBind.SystemType).ConfigureAwait(false);
+                if (resp.Header.Status == CommandStatus.ESME_ROK)
+                {
+                    try
+                    {
+                        evRecoverySucceeded?.Invoke(this, resp);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex, Event.CallbackFailure);
+                    }
+                    return;
+                }
+
+                await base.Disconnect().ConfigureAwait(false);
+                return;
+            }
+        }
+
+        private static ConnectionMode GetMode(CommandSet command)
+        {
+            switch (command)
+            {
+                case CommandSet.BindTransmitter: return ConnectionMode.Transmitter;
+                case CommandSet.BindReceiver: return ConnectionMode.Receiver;
+                default: return ConnectionMode.Transceiver;
+            }
+        }
+
+        private void HandleDeliverSmRequest(SmppRequest request, SmppResponse response)
+        {
+            var deliver = (DeliverSm)request;
+            deliver.Response = (DeliverSmResp)response;
+
+            evDeliverSm?.Invoke(this, deliver);
+        }
+
+        private void HandleDataSmRequest(SmppRequest request, SmppResponse response)
+        {
+            var data = (DataSm)request;
+            data.Response = (DataSmResp)response;
+
+            HandleDataSm(data);
+        }
+    }
+}
