@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Solsanex.SMPP.Builders;
 using Solsanex.SMPP.Common;
+using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
 
 namespace Solsanex.SMPP

@@ -25,6 +25,13 @@ namespace Solsanex.SMPP.Common
         /// </summary>
         public byte SequenceNumber { get; }
 
+        internal Concatenation(ushort referenceNumber, byte total, byte sequenceNumber)
+        {
+            ReferenceNumber = referenceNumber;
+            Total = total;
+            SequenceNumber = sequenceNumber;
+        }
+
         /// <inheritdoc/>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString()

@@ -11,6 +11,12 @@ namespace Solsanex.SMPP.Common
         private readonly EndPoint _source;
         private readonly EndPoint _destination;
 
+        public ProxyEndpoint(EndPoint source, EndPoint destination)
+        {
+            _source = source;
+            _destination = destination;
+        }
+
         public EndPoint Source
         {
             get

@@ -18,7 +18,7 @@ namespace Solsanex.SMPP.Common
             SendCount = send;
             ReceiveCount = receive;
             ReceiveWorkersCount = receiveWorkers;
-            IncompleteRequests = incomplete;
+            incompleteRequests = incomplete;
         }
 
         #region Fields

@@ -51,6 +51,16 @@ namespace Solsanex.SMPP.Common
         public SmppReaderException(UInt32 sequence, CommandStatus status) : this(sequence, status, (Exception)null)
         { }
 
+        /// <summary>
+        /// This is an exception class used by SMPP Reader
+        /// </summary>
+        /// <param name="sequence">Command sequence</param>
+        /// <param name="status">Status</param>
+        /// <param name="innerException">Inner exception</param>
+        public SmppReaderException(UInt32 sequence, CommandStatus status, Exception innerException)
+            : this(string.Format("PDU read error {0}, sequence {1}", status, sequence), sequence, status, innerException)
+        { }
+
 
         /// <summary>
         /// This is an exception class used by SMPP Reader

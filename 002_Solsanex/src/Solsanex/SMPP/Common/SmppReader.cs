@@ -498,6 +498,7 @@ namespace Solsanex.SMPP.Common
         private CancelSm ReadCancelSm(BinaryBufferReader buff, SmppHeader header)
         {
             var pdu = new CancelSm(header);
+            pdu.ServiceType = buff.ReadString();
             pdu.MessageId = buff.ReadString();
             pdu.SourceAddress = ReadSmeAddress(buff);
             pdu.DestinationAddress = ReadSmeAddress(buff);

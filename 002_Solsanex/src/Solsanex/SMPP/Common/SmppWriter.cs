@@ -743,6 +743,7 @@ namespace Solsanex.SMPP.Common
             {
                 Write(b, pdu.Header);
                 b.WriteAscii(pdu.ServiceType);
+                b.WriteAscii(pdu.MessageId);
                 Write(b, pdu.SourceAddress);
                 Write(b, pdu.DestinationAddress);
                 
