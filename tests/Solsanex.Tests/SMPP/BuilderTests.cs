@@ -110,7 +110,7 @@ namespace Solsanex.Tests.SMPP
         public void MmsNotificationAndDeliveryBodiesDecodeToTheirFields()
         {
             var notification = new MMSNotification { TransactionId = "T1", From = "+100/TYPE=PLMN", Subject = "Hello", MessageSize = 30000, MessageClass = MMSMessageClass.Personal, Expiry = TimeSpan.FromDays(2), ContentLocation = "http://mmsc/m1" };
-            SubmitSm pdu = MMS.Notification(notification).From("100").To("200").TransactionId(3).Create(Mapper).Single();
+            SubmitSm pdu = Solsanex.SMPP.MMS.Notification(notification).From("100").To("200").TransactionId(3).Create(Mapper).Single();
             byte[] body = pdu.UserData.ShortMessage;
             Assert.Equal(new byte[] { 3, 0x06, 0x03, 0xBE, 0xAF, 0x84 }, body.Take(6));
             Dictionary<byte, byte[]> fields = MmsFields(body.Skip(6).ToArray());
@@ -124,7 +124,7 @@ namespace Solsanex.Tests.SMPP
             Assert.Equal("http://mmsc/m1\0", Encoding.ASCII.GetString(fields[0x83]));
 
             var delivery = new MMSDelivery { MessageId = "m1", To = "+200/TYPE=PLMN", Date = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), Status = MMSStatus.Retrieved };
-            body = MMS.Delivery(delivery).To("200").Create(Mapper).Single().UserData.ShortMessage;
+            body = Solsanex.SMPP.MMS.Delivery(delivery).To("200").Create(Mapper).Single().UserData.ShortMessage;
             fields = MmsFields(body.Skip(6).ToArray());
             Assert.Equal(new byte[] { 0x86 }, fields[0x8C]);
             Assert.Equal("m1\0", Encoding.ASCII.GetString(fields[0x8B]));

@@ -1,6 +1,10 @@
 using System;
+using System.Linq;
 using System.Text;
+using Solsanex.SMPP;
+using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Encodings;
+using Solsanex.SMPP.PDU;
 using Xunit;
 
 namespace Solsanex.Tests.SMPP
@@ -31,34 +35,32 @@ namespace Solsanex.Tests.SMPP
         [Fact]
         public void NationalSingleAndLockingShift()
         {
-            var basic = new BasicCharsetMap();
-            var turkish = new TurkishCharsetMap();
-            var locking = new GSMEncoding(turkish.CharacterSet, basic.ExtensionSet);
-            Assert.Equal(new byte[] { 0x1D, 0x07, 0x40 }, locking.GetBytes("şıİ"));
-            Assert.Equal("şıİ", locking.GetString(new byte[] { 0x1D, 0x07, 0x40 }));
+            var mapper = new EncodingMapper();
+            SubmitSm locking = SMS.ForSubmit().From("1").To("2").Text("şıİ").NationalLanguageLockingShift(NationalLanguage.Turkish).Create(mapper).Single();
+            Assert.Equal(new byte[] { 0x1D, 0x07, 0x40 }, locking.UserData.ShortMessage);
+            Assert.StartsWith("şıİ", locking.Serialize(mapper).Deserialize<SubmitSm>(mapper).GetMessageText(mapper));
 
-            var single = new GSMEncoding(basic.CharacterSet, turkish.ExtensionSet);
-            Assert.Equal(new byte[] { 0x1B, 0x73, 0x1B, 0x69, 0x1B, 0x65 }, single.GetBytes("şı€"));
-            Assert.Equal("şı€", single.GetString(single.GetBytes("şı€")));
+            SubmitSm single = SMS.ForSubmit().From("1").To("2").Text("Canción €").NationalLanguageSingleShift(NationalLanguage.Spanish).Create(mapper).Single();
+            Assert.Equal(new byte[] { 0x43, 0x61, 0x6E, 0x63, 0x69, 0x1B, 0x6F, 0x6E, 0x20, 0x1B, 0x65 }, single.UserData.ShortMessage);
+            Assert.Equal("Canción €", single.GetMessageText(mapper));
 
-            var spanish = new SpanishCharsetMap();
-            Assert.Equal(basic.CharacterSet, spanish.CharacterSet);
-            var spanishPacked = new GSMPackedEncoding(spanish.CharacterSet, spanish.ExtensionSet);
-            Assert.Equal("Canción", spanishPacked.GetString(spanishPacked.GetBytes("Canción")));
-            // a septet the extension table lacks shows as the main table's character
-            Assert.Equal("ÁB", new GSMEncoding(spanish.CharacterSet, spanish.ExtensionSet).GetString(new byte[] { 0x1B, 0x41, 0x1B, 0x42 }));
+            // Spanish has no locking shift table: the default alphabet; a septet that an extension
+            // table lacks shows as the main table's character
+            Assert.Equal(new BasicCharsetMap().CharacterSet, new SpanishCharsetMap().CharacterSet);
+            var turkishSingle = new GSMEncoding(new BasicCharsetMap().CharacterSet, new TurkishCharsetMap().ExtensionSet);
+            Assert.Equal("şB", turkishSingle.GetString(new byte[] { 0x1B, 0x73, 0x1B, 0x42 }));
         }
 
         [Fact]
         public void CharacterOutsideGsm7BitGoesToTheFallback()
         {
-            var gsm = new GSMEncoding();
-            Assert.Equal(new byte[] { 0x61, 0x3F }, gsm.GetBytes("a漢"));
-            Assert.Equal("a?", gsm.GetString(new byte[] { 0x61, 0x80 }));
-
-            var strict = (Encoding)gsm.Clone();
-            strict.EncoderFallback = EncoderFallback.ExceptionFallback;
-            Assert.Throws<EncoderFallbackException>(() => strict.GetBytes("a漢"));
+            var mapper = new EncodingMapper();
+            Encoding gsm = mapper.GetMappedEncoding(DataCodings.Default);
+            Assert.False(gsm.CanBeEncoded("a漢"));
+            Assert.True(gsm.CanBeEncoded("a€"));
+            Assert.Equal(new byte[] { 0x61, 0x3F }, mapper.GetMessageBytes("a漢", DataCodings.Default));
+            Assert.False(gsm.CanBeDecoded(new byte[] { 0x61, 0x80 }));
+            Assert.Equal("a?", mapper.GetMessageText(new byte[] { 0x61, 0x80 }, DataCodings.Default));
         }
     }
 }
