@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using App.Timeouts;
 using Solsanex.SMPP.Builders;
 using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Logging;
@@ -138,7 +139,7 @@ namespace Solsanex.SMPP
 
             if (ConnectionRecovery && !disconnectRequested && lastEndPoint != null)
             {
-                var task = RecoverAsync();
+                RecoverAsync().ObserveFaults();
             }
         }
 

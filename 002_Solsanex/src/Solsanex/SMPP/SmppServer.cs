@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Authentication;
 using System.Threading.Tasks;
+using App.Timeouts;
 using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
@@ -119,15 +120,20 @@ namespace Solsanex.SMPP
 
                 RaiseClient(evClientConnected, client);
 
-                try
-                {
-                    await client.AuthenticateAsync(accepted, null, SslProtocols.None, null).ConfigureAwait(false);
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(ex, "Connection from {0} failed.", accepted.RemoteEndPoint);
-                    await client.Disconnect().ConfigureAwait(false);
-                }
+                StartSessionAsync(client, accepted).ObserveFaults();
+            }
+        }
+
+        private async Task StartSessionAsync(SmppServerClient client, Socket accepted)
+        {
+            try
+            {
+                await client.AuthenticateAsync(accepted, null, SslProtocols.None, null).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "Connection from {0} failed.", accepted.RemoteEndPoint);
+                await client.Disconnect().ConfigureAwait(false);
             }
         }
 
