@@ -182,6 +182,20 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
+        public async Task SendSpeedLimitSpacesTheRequests()
+        {
+            server.evClientSubmitSm += Submitted;
+            await ConnectAndBind();
+            client.SendSpeedLimit = 10; // one PDU per 100 ms
+
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            var resps = await client.SubmitAsync(Enumerable.Range(0, 4).Select(i => new SubmitSm()));
+
+            Assert.All(resps, r => Assert.Equal(CommandStatus.ESME_ROK, r.Header.Status));
+            Assert.True(watch.ElapsedMilliseconds >= 300, watch.ElapsedMilliseconds + " ms");
+        }
+
+        [Fact]
         public async Task GenericNack()
         {
             // A peer that answers the bind and then every request with generic_nack.
