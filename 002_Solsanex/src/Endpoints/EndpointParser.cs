@@ -266,12 +266,14 @@ namespace Endpoints
         {
             public abstract class AsciiStrings
             {
-                public static byte[] AsciiBytes;
+                // The PROXY protocol v1 prefix "PROXY ".
+                public static byte[] AsciiBytes = { 0x50, 0x52, 0x4F, 0x58, 0x59, 0x20 };
             }
 
             public abstract class BinaryBlobs
             {
-                public static byte[] BinaryData;
+                // The PROXY protocol v2 signature.
+                public static byte[] BinaryData = { 0x0D, 0x0A, 0x0D, 0x0A, 0x00, 0x0D, 0x0A, 0x51, 0x55, 0x49, 0x54, 0x0A };
             }
         }
     }

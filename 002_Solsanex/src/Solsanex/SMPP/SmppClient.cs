@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using App.Timeouts;
 using Solsanex.SMPP.Builders;
@@ -47,6 +49,44 @@ namespace Solsanex.SMPP
         /// Pause between two recovery attempts.
         /// </summary>
         public TimeSpan ConnectionRecoveryDelay { get; set; }
+
+        /// <summary>
+        /// TLS protocols of the connection; with None (the default) the connection is plain TCP.
+        /// </summary>
+        public SslProtocols SslProtocols
+        {
+            get => GetSession().GetSslProtocols();
+            set => GetSession().SetSslProtocols(value);
+        }
+
+        /// <summary>
+        /// Certificates offered to the server when it asks for one in the TLS handshake.
+        /// </summary>
+        public X509CertificateCollection ClientCertificates
+        {
+            get => GetSession().GetClientCertificates();
+            set => GetSession().SetClientCertificates(value);
+        }
+
+        /// <summary>
+        /// Raised to validate the server certificate of a TLS connection; the Accepted flag the handlers leave
+        /// decides. With no handler only a certificate without policy errors is accepted.
+        /// </summary>
+        public event EventHandler<CertificateValidationEventArgs> CertificateValidation
+        {
+            add => GetSession().AddCertificateValidation(value);
+            remove => GetSession().RemoveCertificateValidation(value);
+        }
+
+        /// <summary>
+        /// Connects to the options' RemoteEndPoint with their TLS settings and client certificates.
+        /// </summary>
+        public Task<bool> ConnectAsync(SmppClientConnectionOptions options)
+        {
+            SslProtocols = options.Ssl?.EnabledSslProtocols ?? SslProtocols.None;
+            ClientCertificates = options.ClientCertificates;
+            return ConnectAsync(options.RemoteEndPoint);
+        }
 
         /// <summary>
         /// Connects to the SMSC; true when connected.

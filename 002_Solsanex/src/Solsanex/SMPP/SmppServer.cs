@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
-using System.Security.Authentication;
 using System.Threading.Tasks;
 using App.Timeouts;
 using Solsanex.SMPP.Common;
@@ -33,10 +33,22 @@ namespace Solsanex.SMPP
         /// Creates a server that listens on the end point given once started.
         /// </summary>
         public SmppServer(EndPoint endPoint)
+            : this(endPoint, new SmppServerConnectionOptions())
+        {
+        }
+
+        /// <summary>
+        /// Creates a server whose connections use the options' TLS settings: with a ServerCertificate each
+        /// accepted connection is authenticated as TLS server.
+        /// </summary>
+        public SmppServer(EndPoint endPoint, SmppServerConnectionOptions options)
         {
             this.endPoint = endPoint;
+            Options = options;
             Logger = LogManager.GetLogger(GetType().Name);
         }
+
+        public SmppServerConnectionOptions Options { get; }
 
         public ILog Logger { get; set; }
 
@@ -128,7 +140,15 @@ namespace Solsanex.SMPP
         {
             try
             {
-                await client.AuthenticateAsync(accepted, null, SslProtocols.None, null).ConfigureAwait(false);
+                var ssl = Options.Ssl ?? new SslConnectionOptions();
+                var validate = ssl.ValidateCertificate;
+
+                // The session always asks for a client certificate; without a callback of the user's
+                // a connection without one is refused only when a client certificate is required.
+                if (validate == null && !Options.ClientCertificateRequired)
+                    validate = (sender, certificate, chain, errors) => certificate == null || errors == SslPolicyErrors.None;
+
+                await client.AuthenticateAsync(accepted, Options.ServerCertificate, ssl.EnabledSslProtocols, validate).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
