@@ -9,12 +9,12 @@ namespace Solsanex.Tests.Controls
 {
     public class ControlsTests
     {
-        private static T Field<T>(Control owner, string name) where T : Control
+        internal static T Field<T>(Control owner, string name) where T : Control
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        private static void Click(Control owner, string button)
+        internal static void Click(Control owner, string button)
         {
             typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Field<Button>(owner, button), new object[] { EventArgs.Empty });

@@ -4,28 +4,17 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MM7ClientDemo;
 using MM7ClientDemo.Controls;
+using static Solsanex.Tests.Controls.ControlsTests;
 using Xunit;
 
 namespace Solsanex.Tests.Demo
 {
     public class DemoTests
     {
-        private static T Field<T>(Control owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static void Click(Control owner, string button)
-        {
-            typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Field<Button>(owner, button), new object[] { EventArgs.Empty });
-        }
-
         [Fact]
         public void EachButtonSendsThroughMM7ClientWithThePanelsValues()
         {
