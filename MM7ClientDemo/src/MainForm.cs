@@ -80,7 +80,7 @@ namespace MM7ClientDemo
                 req.Recipients.To.Add(args.Recipient);
                 req.Subject = args.Subject;
                 // Submit(smilFilePath, ...) names the SMIL part "smil.smil".
-                req.ContentHref = "cid:smil.smil";
+                req.ContentHref = "smil.smil";
                 return client.Submit(args.SmilFilePath, req);
             });
         }

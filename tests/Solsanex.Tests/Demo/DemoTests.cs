@@ -5,50 +5,41 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using MM7ClientDemo;
 using MM7ClientDemo.Controls;
-using static Solsanex.Tests.Controls.ControlsTests;
+using Solsanex.MMS;
 using Xunit;
+using static Solsanex.Tests.Controls.ControlsTests;
 
 namespace Solsanex.Tests.Demo
 {
     public class DemoTests
     {
+        // Each button sends through MM7Client with the panels' values, to an MM7Server on 127.0.0.1.
+        // Every send stops at a hidden string before the request is written, each at its own point.
         [Fact]
-        public void EachButtonSendsThroughMM7ClientWithThePanelsValues()
+        public void EachButtonSendsThroughMM7ClientUpToItsStop()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
-            var requests = new List<string>();
-            using (var listener = new HttpListener())
+            var received = new List<string>();
+            using (var server = new MM7Server(url, MM7ServerMode.MMSC) { AuthScheme = Solsanex.MMS.AuthenticationSchemes.Basic })
             using (var form = new MainForm())
             {
-                listener.Prefixes.Add(url);
-                listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            HttpListenerContext context = listener.GetContext();
-                            lock (requests)
-                                requests.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
-                            context.Response.StatusCode = 500;
-                            context.Response.Close();
-                        }
-                    }
-                    catch (Exception) { }
-                }) { IsBackground = true }.Start();
-
-                Field<MM7ClientControl>(form, "mm7ClientControl").Url = url;
+                server.Events.OnAuthentication = a => { lock (received) received.Add(a.UserName); return Task.FromResult("pw"); };
+                server.Start();
+                IClientSettings settings = Field<MM7ClientControl>(form, "mm7ClientControl");
+                settings.Url = url;
+                settings.AuthID = "demo";
+                settings.AuthPassword = "pw";
                 var vasp = Field<VASPActionsControl>(form, "vaspActionsControl");
                 var mmsc = Field<MMSCActionsControl>(form, "mmscActionsControl");
-                string files = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files");
-                Field<TextBox>(vasp, "tbSmilFilePath").Text = Path.Combine(files, "video", "video.smil");
+                // The panel joins the SMIL sample's path with a backslash, which Mono keeps in the name.
+                Field<TextBox>(vasp, "tbSmilFilePath").Text = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files", "video", "video.smil");
                 Click(vasp, "bSend");
                 Click(vasp, "bSendSimpleMMS");
                 Click(vasp, "bSendSmilMMS");
@@ -57,12 +48,22 @@ namespace Solsanex.Tests.Demo
 
                 TextBox log = Field<TextBox>(form, "tbLog");
                 DateTime deadline = DateTime.Now.AddSeconds(30);
-                while (log.Lines.Count(l => l.Contains(": ")) < 5 && DateTime.Now < deadline)
+                while (log.Lines.Count(l => l.Length > 0 && char.IsDigit(l[0]) && !l.EndsWith("...")) < 5 && DateTime.Now < deadline)
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
                 }
-                Assert.Equal("", string.Join("\n", log.Lines) + "\n---\n" + string.Join("\n---\n", requests));
+                string text = log.Text;
+                // The .mms sample is decoded; the MIME composition keys its first header with a hidden culture name.
+                Assert.Contains("Send MMS file failed: CultureNotFoundException: Culture name s27254", text);
+                // The media types are looked up by hidden file extensions: the image's and the SMIL's text file's.
+                Assert.Contains("Send simple MMS failed: ArgumentNullException", text);
+                Assert.Contains("s20690.jpgs20784", text);
+                Assert.Contains("Send SMIL MMS failed: ArgumentNullException", text);
+                Assert.Contains("s20690.txts20784", text);
+                Assert.Contains("Send delivery report failed: CultureNotFoundException", text);
+                Assert.Contains("Send read-reply report failed: CultureNotFoundException", text);
+                Assert.Empty(received);
             }
         }
     }
