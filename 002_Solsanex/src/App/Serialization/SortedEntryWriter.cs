@@ -9,6 +9,8 @@ using Localization;
 
 namespace App.Serialization
 {
+    using Encoding = System.Text.Encoding;
+
     /// <summary>
     /// Writes one entry at a time: the key and a separator in the writer's encoding, then the
     /// formatted value in a caller-chosen encoding.

@@ -109,7 +109,7 @@ namespace Solsanex.SMPP
         /// <summary>
         /// Gets the remote SMPP endpoint
         /// </summary>
-        public EndPoint RemoteEndPoint
+        public new EndPoint RemoteEndPoint
         {
             get
             {
