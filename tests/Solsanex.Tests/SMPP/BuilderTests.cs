@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using Solsanex.SMPP;
 using Solsanex.SMPP.Common;
+using Solsanex.SMPP.Encodings;
 using Solsanex.SMPP.Headers;
 using Solsanex.SMPP.Multimedia;
 using Solsanex.SMPP.Parameters;
@@ -43,20 +44,24 @@ namespace Solsanex.Tests.SMPP
         {
             string gsm = string.Concat(Enumerable.Repeat("Long GSM text with {braces} and € signs. ", 10));
             string ucs2 = string.Concat(Enumerable.Repeat("Длинное сообщение в UCS2. ", 10));
-            yield return new object[] { gsm, DataCodings.Default, false, 3 };
-            yield return new object[] { ucs2, DataCodings.UCS2, true, 4 };
+            yield return new object[] { gsm, DataCodings.Default, false, false, 3, 153 };
+            yield return new object[] { gsm, DataCodings.Default, false, true, 3, 134 };
+            yield return new object[] { ucs2, DataCodings.UCS2, true, false, 4, 140 };
         }
 
         [Theory]
         [MemberData(nameof(LongMessages))]
-        public void LongMessageIsSplitAndJoinedAgain(string text, DataCodings coding, bool sar, int parts)
+        public void LongMessageIsSplitAndJoinedAgain(string text, DataCodings coding, bool sar, bool packed, int parts, int maxLength)
         {
+            var mapper = new EncodingMapper();
+            if (packed)
+                mapper.MapEncoding(DataCodings.Default, new GSMPackedEncoding());
             var builder = SMS.ForSubmit().From("100").To("200").Coding(coding);
             if (sar)
                 builder.ConcatenationInSAR(7);
             else
                 builder.ConcatenationInUDH(7);
-            SubmitSm[] pdus = builder.Text(text).Create(Mapper);
+            SubmitSm[] pdus = builder.Text(text).Create(mapper);
             Assert.Equal(parts, pdus.Length);
 
             var composer = new MessageComposer();
@@ -64,8 +69,8 @@ namespace Solsanex.Tests.SMPP
             composer.evFullMessageReceived += (sender, args) => joined = args.Text;
             foreach (SubmitSm pdu in pdus.Reverse())
             {
-                Assert.True(pdu.UserData.ShortMessage.Length <= (sar ? 140 : 153));
-                composer.AddMessage(pdu.Serialize(Mapper).Deserialize<SubmitSm>(Mapper));
+                Assert.True(pdu.UserData.ShortMessage.Length <= maxLength);
+                composer.AddMessage(pdu.Serialize(mapper).Deserialize<SubmitSm>(mapper));
             }
             Assert.Equal(text, joined);
         }

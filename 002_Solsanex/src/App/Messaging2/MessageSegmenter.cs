@@ -58,7 +58,7 @@ namespace App.Messaging2
 
             // Fill bits put the first septet after the header on a septet boundary.
             paddingBits = (byte)(headersLength == 0 ? 0 : (7 - headersLength * 8 % 7) % 7);
-            buffer = encodingPair.PrimaryEncoding.GetBytes(chars);
+            buffer = new byte[encodingPair.PrimaryEncoding.GetMaxByteCount(chars.Length)];
         }
 
         /// <summary>
@@ -170,7 +170,8 @@ namespace App.Messaging2
             boundaryIndex = index + 1;
             charPosition += charCount;
 
-            int segmentLength = primaryEncoding.GetByteCount(chars, start, charCount);
+            // Each segment is encoded on its own, so a packed segment starts on an octet.
+            int segmentLength = primaryEncoding.GetBytes(chars, start, charCount, buffer, byteOffset);
             ArraySegment<byte> segment = new ArraySegment<byte>(buffer, byteOffset, segmentLength);
 
             // Applies the padding bits to each GSM packed segment on its own.

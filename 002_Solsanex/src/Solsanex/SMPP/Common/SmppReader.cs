@@ -230,6 +230,7 @@ namespace Solsanex.SMPP.Common
         private DeliverSm ReadDeliverSm(BinaryBufferReader buff, SmppHeader header)
         {
             var pdu = new DeliverSm(header);
+            pdu.SetEncodingMapper(_mapper);
             pdu.ServiceType = buff.ReadString();
             pdu.SourceAddress = ReadSmeAddress(buff);
             pdu.DestinationAddress = ReadSmeAddress(buff);
@@ -297,6 +298,7 @@ namespace Solsanex.SMPP.Common
         private DataSm ReadDataSm(BinaryBufferReader buff, SmppHeader header)
         {
             var pdu = new DataSm(header);
+            pdu.SetEncodingMapper(_mapper);
             pdu.ServiceType = buff.ReadString();
 
             pdu.SourceAddress = ReadSmeAddress(buff);
@@ -331,6 +333,7 @@ namespace Solsanex.SMPP.Common
         private SubmitSm ReadSubmitSm(BinaryBufferReader buff, SmppHeader header)
         {
             var pdu = new SubmitSm(header);
+            pdu.SetEncodingMapper(_mapper);
             pdu.ServiceType = buff.ReadString();
             pdu.SourceAddress = ReadSmeAddress(buff);
             pdu.DestinationAddress = ReadSmeAddress(buff);
@@ -371,6 +374,7 @@ namespace Solsanex.SMPP.Common
         private ReplaceSm ReadReplaceSm(BinaryBufferReader buff, SmppHeader header)
         {
             var pdu = new ReplaceSm(header);
+            pdu.SetEncodingMapper(_mapper);
 
             // Mandatory
             pdu.MessageId = buff.ReadString();
@@ -395,6 +399,7 @@ namespace Solsanex.SMPP.Common
         private SubmitMulti ReadSubmitMulti(BinaryBufferReader buff, SmppHeader header)
         {
             var pdu = new SubmitMulti(header);
+            pdu.SetEncodingMapper(_mapper);
 
             // Mandatory
             pdu.ServiceType = buff.ReadString();

@@ -49,7 +49,7 @@ namespace Solsanex.SMPP.PDU
                         var headerLength = SmppWriter.SerializeHeaders( userData.Headers ).Length;
 
                         // размер заполнителя подбирается в зависимости от размера заголовка чтобы осталось нужное количество свободных бит для полей
-                        var paddingLength = Convert.ToByte( 7 - ( headerLength * 8 ) % 7 );
+                        var paddingLength = Convert.ToByte( ( 7 - ( headerLength * 8 ) % 7 ) % 7 );
 
                         msg = GSMPackedEncoding.GetByteArray( paddingLength, msg );
                     }
