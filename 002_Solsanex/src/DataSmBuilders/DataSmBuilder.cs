@@ -27,6 +27,13 @@ namespace DataSmBuilders
         private byte _deliveryReceipt;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public DataSmBuilder()
+        {
+            // data_sm has no short_message field, so the message travels in message_payload.
+            MessageInPayload();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public IDataSmBuilder DeliveryReceipt(SMSCDeliveryReceipt o)
         {
             // Convert.ToByte throws if the enum value is outside 0 to 255.
@@ -97,7 +104,7 @@ namespace DataSmBuilders
             // its encoding.
             if (_receipt != null)
             {
-                ShortMessage = ((Receipt)_receipt).cjr(o.GetMappedEncoding(DataCoding));
+                ShortMessage = ((Receipt)_receipt).GetBytes(o.GetMappedEncoding(DataCoding));
                 // Convert.ToUInt16 throws OverflowException if the encoded receipt exceeds 65535
                 // bytes.
                 MessagePayloadLength = System.Convert.ToUInt16(ShortMessage.Length);
