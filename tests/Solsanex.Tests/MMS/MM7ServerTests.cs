@@ -91,6 +91,7 @@ namespace Solsanex.Tests.MMS
             using (var http = new HttpClient())
             {
                 var request = new HttpRequestMessage(HttpMethod.Post, prefix) { Content = new StringContent("<x/>", Encoding.UTF8, "text/xml") };
+                request.Headers.ConnectionClose = true;
                 if (authorization != null)
                     request.Headers.TryAddWithoutValidation("Authorization", authorization);
                 var response = await http.SendAsync(request);

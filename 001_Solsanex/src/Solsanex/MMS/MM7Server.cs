@@ -86,10 +86,8 @@ namespace Solsanex.MMS
                 }
                 catch (Exception)
                 {
-                    // Stop and Dispose end the wait with an exception; anything else waits again.
-                    if (!_listener.IsListening)
-                        return;
-                    continue;
+                    // Stop and Dispose end the wait with an exception, and with it the loop.
+                    return;
                 }
 
                 var ignored = Task.Run(() => ProcessRequest(listenerContext));
