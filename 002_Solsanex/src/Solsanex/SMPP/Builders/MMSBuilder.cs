@@ -3,7 +3,6 @@ namespace Solsanex.SMPP.Builders
     using Solsanex.SMPP.Buffers;
     using Solsanex.SMPP.Common;
     using Solsanex.SMPP.Headers;
-    using Solsanex.SMPP.Multimedia;
     using Solsanex.SMPP.PDU;
     using Sms;
     using System;
@@ -62,7 +61,7 @@ namespace Solsanex.SMPP.Builders
         /// <summary>
         /// Text-string: a leading byte of 0x80 or more is quoted with 0x7F; zero terminated.
         /// </summary>
-        protected static byte[] Text(string value)
+        protected static byte[] TextString(string value)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
             byte[] quote = bytes.Length > 0 && bytes[0] >= 0x80 ? new byte[] { 0x7F } : new byte[0];
@@ -75,7 +74,7 @@ namespace Solsanex.SMPP.Builders
         /// </summary>
         protected static byte[] EncodedString(string value)
         {
-            byte[] text = Text(value);
+            byte[] text = TextString(value);
             if (value == null || value.All(c => c < 0x80))
                 return text;
 

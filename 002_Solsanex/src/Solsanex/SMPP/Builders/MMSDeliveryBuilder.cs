@@ -20,7 +20,7 @@ namespace Solsanex.SMPP.Builders
         {
             // X-Mms-Message-Type m-delivery-ind, X-Mms-MMS-Version, Message-ID, To
             writer.WriteBytes(new byte[] { 0x8C, 0x86, 0x8D, Version(delivery.Version), 0x8B });
-            writer.WriteBytes(Text(delivery.MessageId));
+            writer.WriteBytes(TextString(delivery.MessageId));
             writer.WriteByte2(0x97);
             writer.WriteBytes(EncodedString(delivery.To));
 

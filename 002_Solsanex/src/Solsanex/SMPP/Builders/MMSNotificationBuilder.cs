@@ -19,7 +19,7 @@ namespace Solsanex.SMPP.Builders
         {
             // X-Mms-Message-Type m-notification-ind, X-Mms-Transaction-ID, X-Mms-MMS-Version
             writer.WriteBytes(new byte[] { 0x8C, 0x82, 0x98 });
-            writer.WriteBytes(Text(notification.TransactionId));
+            writer.WriteBytes(TextString(notification.TransactionId));
             writer.WriteBytes(new byte[] { 0x8D, Version(notification.Version) });
 
             if (notification.From != null)
@@ -58,7 +58,7 @@ namespace Solsanex.SMPP.Builders
 
             // X-Mms-Content-Location
             writer.WriteByte2(0x83);
-            writer.WriteBytes(Text(notification.ContentLocation));
+            writer.WriteBytes(TextString(notification.ContentLocation));
         }
     }
 }
