@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Solsanex.SMPP;
 using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Encodings;
@@ -38,6 +40,43 @@ namespace Solsanex.Tests.SMPP
             SubmitMulti multi = SMS.ForSubmitMulti().From("100").To("200").To("201").ToListName("list").Text("hello").Create(Mapper).Single();
             Assert.Equal(3, multi.DestinationAddresses.Count);
             Assert.Equal("hello", multi.GetMessageText(Mapper));
+        }
+
+        [Fact]
+        public async Task BuilderPdusTravelFromClientToServer()
+        {
+            var server = new SmppServer(new IPEndPoint(IPAddress.Loopback, 0));
+            var client = new SmppClient { ResponseTimeout = TimeSpan.FromSeconds(10) };
+            var received = new List<SmppRequest>();
+            server.evClientSubmitSm += (sender, pdu) => received.Add(pdu);
+            server.evClientDataSm += (sender, pdu) => received.Add(pdu);
+            server.evClientSubmitMulti += (sender, pdu) => received.Add(pdu);
+            try
+            {
+                server.Start();
+                Assert.True(await client.ConnectAsync(server.EndPoint));
+                await client.BindAsync("esme", "secret");
+
+                await client.SubmitAsync(SMS.ForWapPush().From("100").To("200").Url("https://example.org/a").Title("A"));
+                await client.SubmitAsync(Solsanex.SMPP.MMS.Notification(new MMSNotification { TransactionId = "T1", ContentLocation = "http://mmsc/m1" }).To("200"));
+                await client.SubmitData(SMS.ForData().From("100").To("200").Text("data"));
+                await client.SubmitAsync(SMS.ForSubmitMulti().From("100").To("200").To("201").Text("multi"));
+
+                Assert.Equal(4, received.Count);
+                var push = (SubmitSm)received[0];
+                Assert.Equal(0x40, push.EsmClass & 0x40);
+                Assert.Equal(DataCodings.Class1ME8Bit, push.DataCoding);
+                Assert.Equal(2948, push.UserData.Headers.Of<ApplicationPortAddressingScheme16bit>().Single().DestinationPort);
+                Assert.Equal(new byte[] { 0x0E, 0x03, 0x65 }, push.UserData.ShortMessage.Skip(10).Take(3));
+                Assert.Equal(new byte[] { 0xBE, 0xAF, 0x84, 0x8C, 0x82 }, ((SubmitSm)received[1]).UserData.ShortMessage.Skip(3).Take(5));
+                Assert.StartsWith("data", ((DataSm)received[2]).GetMessageText(client.EncodingMapper));
+                Assert.Equal(2, ((SubmitMulti)received[3]).DestinationAddresses.Count);
+            }
+            finally
+            {
+                await client.Disconnect();
+                await server.Stop();
+            }
         }
 
         public static IEnumerable<object[]> LongMessages()
