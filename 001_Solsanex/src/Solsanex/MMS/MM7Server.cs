@@ -84,9 +84,14 @@ namespace Solsanex.MMS
                 {
                     listenerContext = await _listener.GetContextAsync().ConfigureAwait(false);
                 }
+                catch (ObjectDisposedException)
+                {
+                    // Dispose without Stop leaves Mono's listener saying it listens.
+                    return;
+                }
                 catch (Exception)
                 {
-                    // Stop and Dispose end the wait with an exception; anything else waits again.
+                    // Stop ends the wait with an exception; anything else waits again.
                     if (!_listener.IsListening)
                         return;
                     continue;
