@@ -81,7 +81,8 @@ namespace Solsanex.Tests.SMPP
 
         public static IEnumerable<object[]> LongMessages()
         {
-            string gsm = string.Concat(Enumerable.Repeat("Long GSM text with {braces} and € signs. ", 10));
+            // an escape pair falls on the first part's limit
+            string gsm = new string('x', 152) + string.Concat(Enumerable.Repeat("{€} ", 40));
             string ucs2 = string.Concat(Enumerable.Repeat("Длинное сообщение в UCS2. ", 10));
             yield return new object[] { gsm, DataCodings.Default, false, false, 3, 153 };
             yield return new object[] { gsm, DataCodings.Default, false, true, 3, 134 };

@@ -174,9 +174,14 @@ namespace App.Messaging2
             int segmentLength = primaryEncoding.GetBytes(chars, start, charCount, buffer, byteOffset);
             ArraySegment<byte> segment = new ArraySegment<byte>(buffer, byteOffset, segmentLength);
 
-            // Applies the padding bits to each GSM packed segment on its own.
+            // Applies the padding bits to each GSM packed segment on its own; they can take one
+            // octet more than the septets alone.
             if (paddingBits > 0 && encodingPair.PrimaryEncoding is GSMPackedEncoding)
+            {
+                segmentLength = (((GSMPackedEncoding)primaryEncoding).ToSeptets(chars, start, charCount).Count * 7 + paddingBits + 7) / 8;
+                segment = new ArraySegment<byte>(buffer, byteOffset, segmentLength);
                 GSMPackedEncoding.brp(paddingBits, segment);
+            }
 
             // Segments are laid out back to back in the shared buffer.
             byteOffset += segmentLength;

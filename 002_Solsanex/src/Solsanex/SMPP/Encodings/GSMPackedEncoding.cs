@@ -78,7 +78,8 @@ namespace Solsanex.SMPP.Encodings
 
         /// <summary>
         /// Takes the fill bits of a received packed message off again: the result starts with the
-        /// first septet on bit 0.
+        /// first septet on bit 0 and is as long as its septets need, a zero septet that ends on
+        /// the last bit being taken as filling.
         /// </summary>
         public static byte[] GetByteArray(byte padding, byte[] msg)
         {
@@ -93,6 +94,14 @@ namespace Solsanex.SMPP.Encodings
                     value |= msg[i + 1] << (8 - padding);
                 result[i] = (byte)value;
             }
+
+            int bits = msg.Length * 8 - padding;
+            int septets = bits / 7;
+            byte[] unpacked = Unpack(result, 0, result.Length);
+            if (septets > 0 && bits % 7 == 0 && (unpacked.Length < septets || unpacked[septets - 1] == 0))
+                septets--;
+
+            Array.Resize(ref result, (septets * 7 + 7) / 8);
             return result;
         }
 
