@@ -84,10 +84,17 @@ namespace Solsanex.MMS
                 {
                     listenerContext = await _listener.GetContextAsync().ConfigureAwait(false);
                 }
+                catch (ObjectDisposedException)
+                {
+                    // Dispose without Stop leaves Mono's listener saying it listens.
+                    return;
+                }
                 catch (Exception)
                 {
-                    // Stop and Dispose end the wait with an exception, and with it the loop.
-                    return;
+                    // Stop ends the wait with an exception; anything else waits again.
+                    if (!_listener.IsListening)
+                        return;
+                    continue;
                 }
 
                 var ignored = Task.Run(() => ProcessRequest(listenerContext));
