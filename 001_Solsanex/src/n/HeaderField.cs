@@ -15,6 +15,7 @@ namespace n
 		Expiry = 0x08,
 		From = 0x09,
 		MessageClass = 0x0A,
+		MessageID = 0x0B,
 		MessageType = 0x0C,
 		MMSVersion = 0x0D,
 		MessageSize = 0x0E,

@@ -16,6 +16,7 @@ namespace Solsanex.Tests.MMS
         {
             var m = new List<byte> { 0x8C, 0x84 };                         // X-Mms-Message-Type: m-retrieve-conf
             m.Add(0x98); m.AddRange(Text("T1"));                           // X-Mms-Transaction-Id
+            m.Add(0x8B); m.AddRange(Text("id-7"));                         // Message-ID
             m.AddRange(new byte[] { 0x8D, 0x92 });                         // X-Mms-MMS-Version 1.2
             m.AddRange(new byte[] { 0x85, 0x04, 0x65, 0x53, 0xF1, 0x00 }); // Date 1700000000 s
             m.AddRange(new byte[] { 0x89, 0x10, 0x80 }); m.AddRange(Text("+111/TYPE=PLMN")); // From
@@ -32,6 +33,7 @@ namespace Solsanex.Tests.MMS
 
             Assert.Equal(MessageTypes.RetrieveConf, message.Header.MessageType);
             Assert.Equal("T1", message.Header.TransactionId);
+            Assert.Equal("id-7", message.Header.MessageID);
             Assert.Equal(1, message.Header.MMSVersionMajor);
             Assert.Equal(2, message.Header.MMSVersionMinor);
             Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20), message.Header.Date);

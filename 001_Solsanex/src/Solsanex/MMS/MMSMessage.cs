@@ -162,6 +162,9 @@ namespace Solsanex.MMS
 							Header.MessageClass = (MessageClass)Enum.Parse(typeof(MessageClass), ReadStringValue(stream));
 						}
 						break;
+					case n.HeaderField.MessageID:
+						Header.MessageID = ReadStringValue(stream);
+						break;
 					case n.HeaderField.MessageType:
 						Header.MessageType = (MessageTypes)stream.ReadByte();
 						break;
