@@ -19,6 +19,7 @@ namespace Solsanex.Tests.MMS
             m.Add(0x8B); m.AddRange(Text("id-7"));                         // Message-ID
             m.AddRange(new byte[] { 0x8D, 0x92 });                         // X-Mms-MMS-Version 1.2
             m.AddRange(new byte[] { 0x85, 0x04, 0x65, 0x53, 0xF1, 0x00 }); // Date 1700000000 s
+            m.AddRange(new byte[] { 0x87, 0x06, 0x80, 0x04, 0x65, 0x53, 0xF1, 0x3C }); // X-Mms-Delivery-Time, absolute, 60 s later
             m.AddRange(new byte[] { 0x89, 0x10, 0x80 }); m.AddRange(Text("+111/TYPE=PLMN")); // From
             m.Add(0x97); m.AddRange(Text("+222/TYPE=PLMN"));               // To
             m.Add(0x96); m.AddRange(Text("Hi"));                           // Subject
@@ -37,6 +38,7 @@ namespace Solsanex.Tests.MMS
             Assert.Equal(1, message.Header.MMSVersionMajor);
             Assert.Equal(2, message.Header.MMSVersionMinor);
             Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20), message.Header.Date);
+            Assert.Equal(new DateTime(2023, 11, 14, 22, 14, 20), message.Header.DeliveryTime);
             Assert.Equal("+111/TYPE=PLMN", message.Header.From);
             Assert.Equal("+222/TYPE=PLMN", message.Header.To);
             Assert.Equal("Hi", message.Header.Subject);

@@ -142,10 +142,10 @@ namespace Solsanex.MMS
 						Header.DeliveryReport = ReadYesNoValue(stream);
 						break;
 					case n.HeaderField.DeliveryTime:
-						Header.DeliveryTime = new DateTime(ReadLongIntegerValue(stream));
+						Header.DeliveryTime = ReadTimeValue(stream);
 						break;
 					case n.HeaderField.Expiry:
-						Header.Expiry = new DateTime(ReadLongIntegerValue(stream));
+						Header.Expiry = ReadTimeValue(stream);
 						break;
 					case n.HeaderField.From:
 						Header.From = ReadTextField(stream);
@@ -333,6 +333,20 @@ namespace Solsanex.MMS
 				stream.Seek(-1L, SeekOrigin.Current);
 			}
 			return value;
+		}
+
+		/// <summary>
+		/// A value length, then the absolute token with a date in seconds since 1970, or the
+		/// relative token with seconds from now.
+		/// </summary>
+		internal static DateTime ReadTimeValue(Stream stream)
+		{
+			ReadLengthValue(stream);
+			bool absolute = stream.ReadByte() == 128;
+			int octet = stream.ReadByte();
+			stream.Seek(-1L, SeekOrigin.Current);
+			int seconds = octet > 127 ? ReadShortIntegerValue(stream) : ReadLongIntegerValue(stream);
+			return absolute ? new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(seconds) : DateTime.Now.AddSeconds(seconds);
 		}
 
 		internal static int ReadShortIntegerValue(Stream stream)
