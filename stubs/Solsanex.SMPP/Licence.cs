@@ -2,8 +2,8 @@
 // App.Signing.SignatureVerifier). No licence is ever accepted: the library runs in its trial mode (the trial suffix on messages).
 // - TpEHTVyq7uLfEQkPkvI: LicenseInfo's calls, passed on to LicenseChecker (status text, parse a licence stream).
 // - SmppLicenseProvider: the System.ComponentModel provider named on LicenseInfo, whose static constructor calls
-//   LicenseManager.Validate. A null licence there would throw and make LicenseInfo unusable even to read the trial status, so it
-//   hands out a licence with no key that grants nothing; the product's own check (LicenseChecker) decides, and it refuses.
+//   LicenseManager.Validate. It refuses (no licence), so that check stays in force: LicenseInfo's type initializer throws a
+//   LicenseException, and its status and SetLicense are reached only behind it (LicenseChecker).
 // - SignatureVerifier.edl(): the public key of the licence signatures. None exists and none is made, so it throws, and
 //   LicenseChecker refuses the licence (its parse catches the error and returns false).
 using System;
@@ -26,14 +26,7 @@ namespace qgxYdkeVJknOJS6nmKT
 {
     internal class SmppLicenseProvider : LicenseProvider
     {
-        public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) => new Unlicensed();
-
-        private class Unlicensed : License
-        {
-            public override string LicenseKey => null;
-
-            public override void Dispose() { }
-        }
+        public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) => null;
     }
 }
 
