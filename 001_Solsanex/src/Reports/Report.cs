@@ -40,18 +40,17 @@ namespace Reports
 
         public override string GetEncodedValue()
         {
-            string ha1 = Md5(user + ":" + ticket.Realm + ":" + secret);
-            string ha2 = Md5(ticket.Method + ":" + uri);
             string count = nc.ToString("x8");
+            string qop = string.IsNullOrEmpty(ticket.Qop) ? null : "auth";
+            string response = Response(user, ticket.Realm, secret, ticket.Method, uri, ticket.Nonce, count, cnonce, qop);
             var sb = new StringBuilder();
             sb.AppendFormat("username=\"{0}\", realm=\"{1}\", nonce=\"{2}\", uri=\"{3}\"", user, ticket.Realm, ticket.Nonce, uri);
 
             // Without qop the challenge is of RFC 2069, which has no nonce count and no cnonce.
-            if (string.IsNullOrEmpty(ticket.Qop))
-                sb.AppendFormat(", response=\"{0}\"", Md5(ha1 + ":" + ticket.Nonce + ":" + ha2));
+            if (qop == null)
+                sb.AppendFormat(", response=\"{0}\"", response);
             else
-                sb.AppendFormat(", response=\"{0}\", qop={1}, nc={2}, cnonce=\"{3}\"",
-                    Md5(ha1 + ":" + ticket.Nonce + ":" + count + ":" + cnonce + ":auth:" + ha2), "auth", count, cnonce);
+                sb.AppendFormat(", response=\"{0}\", qop={1}, nc={2}, cnonce=\"{3}\"", response, qop, count, cnonce);
 
             sb.Append(", algorithm=MD5");
             if (!string.IsNullOrEmpty(ticket.Opaque))
@@ -65,7 +64,21 @@ namespace Reports
             return this;
         }
 
-        internal static string Md5(string text)
+        /// <summary>
+        /// The response of RFC 7616 with MD5, made from the secret, the realm, the nonce and the
+        /// request's method and URI; with a qop also from the nonce count and the cnonce.
+        /// </summary>
+        internal static string Response(string user, string realm, string secret, string method, string uri,
+            string nonce, string nc, string cnonce, string qop)
+        {
+            string ha1 = Md5(user + ":" + realm + ":" + secret);
+            string ha2 = Md5(method + ":" + uri);
+            if (string.IsNullOrEmpty(qop))
+                return Md5(ha1 + ":" + nonce + ":" + ha2);
+            return Md5(ha1 + ":" + nonce + ":" + nc + ":" + cnonce + ":" + qop + ":" + ha2);
+        }
+
+        static string Md5(string text)
         {
             using (var md5 = MD5.Create())
             {

@@ -298,13 +298,7 @@ namespace Solsanex.MMS
             digest.TryGetValue("nc", out nc);
             digest.TryGetValue("cnonce", out cnonce);
 
-            var ha1 = Reports.Report.Md5(digest["username"] + ":" + realm + ":" + secret);
-            var ha2 = Reports.Report.Md5(method + ":" + uri);
-            var expected = string.IsNullOrEmpty(qop)
-                ? Reports.Report.Md5(ha1 + ":" + nonce + ":" + ha2)
-                : Reports.Report.Md5(ha1 + ":" + nonce + ":" + nc + ":" + cnonce + ":" + qop + ":" + ha2);
-
-            return expected == response;
+            return Reports.Report.Response(digest["username"], realm, secret, method, uri, nonce, nc, cnonce, qop) == response;
         }
     }
 }
