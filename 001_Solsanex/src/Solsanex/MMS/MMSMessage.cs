@@ -343,9 +343,8 @@ namespace Solsanex.MMS
 		{
 			ReadLengthValue(stream);
 			bool absolute = stream.ReadByte() == 128;
-			int octet = stream.ReadByte();
-			stream.Seek(-1L, SeekOrigin.Current);
-			int seconds = octet > 127 ? ReadShortIntegerValue(stream) : ReadLongIntegerValue(stream);
+			// A short or long integer, read as a charset code is.
+			int seconds = ReadCharsetCode(stream);
 			return absolute ? new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(seconds) : DateTime.Now.AddSeconds(seconds);
 		}
 
