@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using MM7ClientDemo;
 using MM7ClientDemo.Controls;
 using Solsanex.MMS;
+using Solsanex.Tests.MMS;
 using Xunit;
 using static Solsanex.Tests.Controls.ControlsTests;
 
@@ -22,10 +21,7 @@ namespace Solsanex.Tests.Demo
         [Fact]
         public void EachButtonSendsThroughMM7ClientUpToItsStop()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string url = MM7ServerTests.FreePrefix();
             var received = new List<string>();
             using (var server = new MM7Server(url, MM7ServerMode.MMSC) { AuthScheme = Solsanex.MMS.AuthenticationSchemes.Basic })
             using (var form = new MainForm())

@@ -21,7 +21,7 @@ namespace Solsanex.Tests.MMS
     // (ConfigCache.ToKey: a hidden culture name), so these test the parts before that point.
     public class MM7ServerTests
     {
-        private static string FreePrefix()
+        internal static string FreePrefix()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
