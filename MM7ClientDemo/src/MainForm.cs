@@ -57,15 +57,10 @@ namespace MM7ClientDemo
                 message.Header.Subject = args.Subject;
                 message.Header.ContentType = MMSContentType.MultipartMixed;
 
-                var text = new MMSPart();
-                text.ContentType = MMSContentType.Text;
-                text.Data = Encoding.UTF8.GetBytes(args.MessageText);
-                message.Parts.Add(text);
+                message.Parts.Add(new MMSPart(MMSContentType.Text, null, Encoding.UTF8.GetBytes(args.MessageText)));
 
-                var image = new MMSPart();
-                image.ContentType = MMSContentType.CreateFromFile(args.ImageFilePath);
+                var image = new MMSPart(MMSContentType.CreateFromFile(args.ImageFilePath), null, File.ReadAllBytes(args.ImageFilePath));
                 image.ContentType.Name = Path.GetFileName(args.ImageFilePath);
-                image.Data = File.ReadAllBytes(args.ImageFilePath);
                 message.Parts.Add(image);
 
                 return client.Submit(message);
