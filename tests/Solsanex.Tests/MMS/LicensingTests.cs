@@ -26,14 +26,14 @@ namespace Solsanex.Tests.MMS
             Assert.EndsWith("Trial version.", LicenseManager.Status);
         }
 
-        private class ChallengeTicket : Ticket
+        // A Digest challenge with qop auth, given as the parsed parameters.
+        internal class Challenge : Ticket
         {
-            // RFC 2617 §3.5: realm, nonce, opaque and qop of the example challenge.
-            public ChallengeTicket() : base("GET")
+            public Challenge(string method, string realm, string nonce, string opaque) : base(method)
             {
-                SetKey("testrealm@host.com");
-                SetSection("dcd98b7102dd2f0e8b11d0f600bfb0c093");
-                SetPath("5ccc069c403ebaf9f0171e9517f40e41");
+                SetKey(realm);
+                SetSection(nonce);
+                SetPath(opaque);
                 SetComment("auth");
             }
         }
@@ -44,7 +44,9 @@ namespace Solsanex.Tests.MMS
             // RFC 7617 §2: Basic carries base64 of user:password.
             Assert.Equal("QWxhZGRpbjpvcGVuIHNlc2FtZQ==", new av.LicenseInfo("Aladdin", "open sesame").Normalize().GetEncodedValue());
 
-            var report = new Report(new ChallengeTicket(), new Uri("http://www.nowhere.org/dir/index.html"),
+            // RFC 2617 §3.5: realm, nonce, opaque and qop of the example challenge.
+            var challenge = new Challenge("GET", "testrealm@host.com", "dcd98b7102dd2f0e8b11d0f600bfb0c093", "5ccc069c403ebaf9f0171e9517f40e41");
+            var report = new Report(challenge, new Uri("http://www.nowhere.org/dir/index.html"),
                 "Mufasa", "Circle Of Life", "0a4f113b");
 
             string first = report.Normalize().GetEncodedValue();

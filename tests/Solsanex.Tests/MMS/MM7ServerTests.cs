@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Reports;
 using Solsanex.MMS;
 using Solsanex.MMS.MM7;
-using Tickets;
 using Xunit;
 
 namespace Solsanex.Tests.MMS
@@ -144,16 +143,6 @@ namespace Solsanex.Tests.MMS
             }
         }
 
-        private class Challenge : Ticket
-        {
-            public Challenge(string challenge) : base("POST")
-            {
-                SetKey(Regex.Match(challenge, "realm=\"([^\"]*)\"").Groups[1].Value);
-                SetSection(Regex.Match(challenge, "nonce=\"([^\"]*)\"").Groups[1].Value);
-                SetComment("auth");
-            }
-        }
-
         [Fact]
         public async Task BasicAndDigestLetOnlyTheRightSecretIn()
         {
@@ -174,7 +163,9 @@ namespace Solsanex.Tests.MMS
                 server.AuthScheme = Solsanex.MMS.AuthenticationSchemes.Digest;
                 var challenge = (await Post(prefix, basic("secret"))).Headers.WwwAuthenticate.ToString();
                 Assert.StartsWith("Digest ", challenge);
-                string digest(string secret) => "Digest " + new Report(new Challenge(challenge), new Uri(prefix), "user", secret).Normalize().GetEncodedValue();
+                string param(string name) => Regex.Match(challenge, name + "=\"([^\"]*)\"").Groups[1].Value;
+                var ticket = new LicensingTests.Challenge("POST", param("realm"), param("nonce"), null);
+                string digest(string secret) => "Digest " + new Report(ticket, new Uri(prefix), "user", secret).Normalize().GetEncodedValue();
                 Assert.Equal(HttpStatusCode.Unauthorized, (await Post(prefix, digest("wrong"))).StatusCode);
                 Assert.Equal(HttpStatusCode.InternalServerError, (await Post(prefix, digest("secret"))).StatusCode);
             }
