@@ -38,13 +38,5 @@ namespace Solsanex.SMPP.Headers
             IEI = InformationElementIdentifiers.ConcatenatedShortMessage16bit;
             Data = new Byte[4];
         }
-
-        public ConcatenatedShortMessage16bit(ushort referenceNumber, byte total, byte sequence)
-            : this()
-        {
-            ReferenceNumber = referenceNumber;
-            Total = total;
-            SequenceNumber = sequence;
-        }
     }
 }
