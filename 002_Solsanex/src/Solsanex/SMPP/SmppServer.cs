@@ -65,8 +65,6 @@ namespace Solsanex.SMPP
             get { lock (clients) return clients.ToArray(); }
         }
 
-        public bool IsStarted => listener != null;
-
         public event ClientEventHandler evClientConnected;
         public event ClientEventHandler evClientDisconnected;
         public event BindEventHandler evClientBind;
