@@ -20,6 +20,7 @@ namespace Solsanex.SMPP
     {
         private EndPoint lastEndPoint;
         private Bind lastBind;
+        private ConnectionMode lastMode;
         private volatile bool disconnectRequested;
 
         public SmppClient()
@@ -116,6 +117,7 @@ namespace Solsanex.SMPP
             if (resp.Header.Status == CommandStatus.ESME_ROK)
             {
                 lastBind = bind;
+                lastMode = mode;
                 SystemID = resp.SystemId;
                 Status = ConnectionStatus.Bound;
                 RunSendLoop();
@@ -194,7 +196,7 @@ namespace Solsanex.SMPP
 
                 if (lastBind == null) return;
 
-                var resp = await BindAsync(lastBind.SystemId, lastBind.Password, GetMode(lastBind.Header.Command), lastBind.SystemType).ConfigureAwait(false);
+                var resp = await BindAsync(lastBind.SystemId, lastBind.Password, lastMode, lastBind.SystemType).ConfigureAwait(false);
                 if (resp.Header.Status == CommandStatus.ESME_ROK)
                 {
                     try
@@ -210,16 +212,6 @@ namespace Solsanex.SMPP
 
                 await base.Disconnect().ConfigureAwait(false);
                 return;
-            }
-        }
-
-        private static ConnectionMode GetMode(CommandSet command)
-        {
-            switch (command)
-            {
-                case CommandSet.BindTransmitter: return ConnectionMode.Transmitter;
-                case CommandSet.BindReceiver: return ConnectionMode.Receiver;
-                default: return ConnectionMode.Transceiver;
             }
         }
 
