@@ -141,6 +141,25 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
+        public async Task LostConnectionIsRecoveredAndBoundAgainInItsMode()
+        {
+            var modes = new System.Collections.Generic.List<ConnectionMode>();
+            var recovered = new TaskCompletionSource<BindResp>();
+            server.evClientBind += (sender, data) => modes.Add(((SmppServerClient)sender).BindingMode);
+            client.evRecoverySucceeded += (sender, data) => recovered.TrySetResult(data);
+            client.ConnectionRecovery = true;
+            client.ConnectionRecoveryDelay = TimeSpan.FromMilliseconds(100);
+            server.Start();
+            Assert.True(await client.ConnectAsync(server.EndPoint));
+            await client.BindAsync("esme", "secret", ConnectionMode.Transmitter);
+
+            await server.ConnectedClients.Single().Disconnect();
+
+            Assert.Equal(CommandStatus.ESME_ROK, (await recovered.Task.WithTimeout(Wait)).Header.Status);
+            Assert.Equal(new[] { ConnectionMode.Transmitter, ConnectionMode.Transmitter }, modes.ToArray());
+        }
+
+        [Fact]
         public async Task SubmitBeforeBindAndRefusedBindAreAnsweredWithTheirStatus()
         {
             server.evClientBind += (sender, data) => data.Response.Header.Status = CommandStatus.ESME_RINVPASWD; // refused: the server answers bind_fail
