@@ -157,6 +157,7 @@ namespace Solsanex.Tests.MMS
                 Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
                 Assert.StartsWith("Basic realm=", refused.Headers.WwwAuthenticate.ToString());
                 Assert.Equal(HttpStatusCode.Unauthorized, (await Post(prefix, basic("wrong"))).StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, (await Post(prefix, "Basic !!notbase64")).StatusCode);
                 // Let in, the request goes on to its body and stops there (see above).
                 Assert.Equal(HttpStatusCode.InternalServerError, (await Post(prefix, basic("secret"))).StatusCode);
 

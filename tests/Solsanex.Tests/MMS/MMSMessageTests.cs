@@ -22,7 +22,7 @@ namespace Solsanex.Tests.MMS
             m.AddRange(new byte[] { 0x87, 0x06, 0x80, 0x04, 0x65, 0x53, 0xF1, 0x3C }); // X-Mms-Delivery-Time, absolute, 60 s later
             m.AddRange(new byte[] { 0x89, 0x10, 0x80 }); m.AddRange(Text("+111/TYPE=PLMN")); // From
             m.Add(0x97); m.AddRange(Text("+222/TYPE=PLMN"));               // To
-            m.Add(0x96); m.AddRange(Text("Hi"));                           // Subject
+            m.AddRange(new byte[] { 0x96, 0x04, 0xEA }); m.AddRange(Text("Hi")); // Subject, UTF-8
             m.Add(0x84); m.AddRange(Text("application/vnd.wap.multipart.mixed"));
             var head = new List<byte>(Text("text/plain")) { 0x85 };        // Content-Type; Name=
             head.AddRange(Text("hello.txt"));

@@ -248,7 +248,15 @@ namespace Solsanex.MMS
 
             if (AuthScheme == AuthenticationSchemes.Basic && scheme == "Basic")
             {
-                var credentials = Encoding.UTF8.GetString(Convert.FromBase64String(parameters.Trim()));
+                string credentials;
+                try
+                {
+                    credentials = Encoding.UTF8.GetString(Convert.FromBase64String(parameters.Trim()));
+                }
+                catch (FormatException)
+                {
+                    return false;
+                }
                 var colon = credentials.IndexOf(':');
                 if (colon < 0)
                     return false;

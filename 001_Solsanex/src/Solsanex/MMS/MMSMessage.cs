@@ -384,7 +384,7 @@ namespace Solsanex.MMS
 				{
 					builder.Append((char)stream.ReadByte());
 				}
-				return builder.ToString();
+				return builder.ToString().TrimEnd('\0');
 			}
 			return ReadStringValue(stream);
 		}
