@@ -23,8 +23,11 @@ namespace Solsanex.Tests.SMPP
         [Fact]
         public void EachBuilderMakesItsPdus()
         {
-            SubmitSm submit = SMS.ForSubmit().From("100").To("200").Text("hi {1}").DeliveryReceipt(SMSCDeliveryReceipt.SuccessOrFailure).Create(Mapper).Single();
+            var at = new DateTime(2027, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            SubmitSm submit = SMS.ForSubmit().From("100").To("200").Text("hi {1}").DeliveryReceipt(SMSCDeliveryReceipt.SuccessOrFailure).DeliverAt(at).Create(Mapper).Single();
             Assert.Equal("200", submit.DestinationAddress.Address);
+            Assert.Equal("270102030405000+", submit.ScheduledDeliveryTime);
+            Assert.True(SmppTime.TryParse(submit.ScheduledDeliveryTime, out var parsed) && parsed.UtcDateTime == at);
             Assert.Equal(new byte[] { 0x68, 0x69, 0x20, 0x1B, 0x28, 0x31, 0x1B, 0x29 }, submit.UserData.ShortMessage);
             Assert.Equal(1, submit.RegisteredDelivery);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,11 +8,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Solsanex.SMPP;
 using Solsanex.SMPP.Common;
+using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
 using Xunit;
 
 namespace Solsanex.Tests.SMPP
 {
+    [Collection("LogManager")]
     public class ClientServerTests : IDisposable
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
@@ -50,6 +53,37 @@ namespace Solsanex.Tests.SMPP
             Assert.Equal(ConnectionStatus.Bound, client.Status);
             Assert.Equal("esme", bound.SystemID);
             Assert.Equal(ConnectionMode.Transceiver, bound.BindingMode);
+
+            // A client and a server log the licence status once made.
+            var log = new LogLines();
+            LogManager.SetLoggerFactory(log);
+            try
+            {
+                new SmppServer(new IPEndPoint(IPAddress.Loopback, 0)).Dispose();
+                new SmppClient().Dispose();
+            }
+            finally
+            {
+                LogManager.SetLoggerFactory(null);
+            }
+            Assert.Contains(log.Lines, line => line.StartsWith("SmppServer: ") && line.EndsWith("Trial version."));
+            Assert.Contains(log.Lines, line => line.StartsWith("SmppClient: ") && line.EndsWith("Trial version."));
+        }
+
+        private class LogLines : ILogFactory, ILog
+        {
+            private readonly string name;
+            internal readonly List<string> Lines;
+
+            internal LogLines(string name = "", List<string> lines = null)
+            {
+                this.name = name;
+                Lines = lines ?? new List<string>();
+            }
+
+            public ILog GetLogger(string loggerName) => new LogLines(loggerName, Lines);
+            public bool IsEnabled(LogLevel level) => true;
+            public void Write(LogLevel level, string message, Exception ex, params object[] args) { lock (Lines) Lines.Add(name + ": " + string.Format(message, args)); }
         }
 
         [Fact]
@@ -86,6 +120,11 @@ namespace Solsanex.Tests.SMPP
             Assert.Equal(MessageTypes.SMSCDeliveryReceipt, deliver.MessageType);
             Assert.Equal(submitResp[0].MessageId, deliver.Receipt.MessageId);
             Assert.Equal(MessageState.Delivered, deliver.Receipt.State);
+
+            // An accepted data_sm from the SMSC leaves the client bound.
+            client.evDataSm += (sender, data) => { };
+            Assert.Equal(CommandStatus.ESME_ROK, (await serverClient.SubmitData(new DataSm())).Header.Status);
+            Assert.Equal(CommandStatus.ESME_ROK, (await client.SubmitAsync(new SubmitSm())).Header.Status);
         }
 
         [Fact]
@@ -127,11 +166,17 @@ namespace Solsanex.Tests.SMPP
         {
             var unbound = new TaskCompletionSource<bool>();
             var disconnected = new TaskCompletionSource<bool>();
-            server.evClientUnBind += (sender, data) => unbound.TrySetResult(true);
+            // The first unbind is refused, the second accepted.
+            server.evClientUnBind += (sender, data) => { if (unbound.TrySetResult(true)) data.Response.Header.Status = CommandStatus.ESME_RUNKNOWNERR; };
             server.evClientDisconnected += (sender, c) => disconnected.TrySetResult(true);
             await ConnectAndBind();
+            var serverClient = server.ConnectedClients.Single();
 
+            Assert.Equal(CommandStatus.ESME_RUNKNOWNERR, (await client.UnbindAsync()).Header.Status);
+            Assert.Equal(ConnectionStatus.Bound, serverClient.Status);
             var resp = await client.UnbindAsync();
+            Assert.Equal(ConnectionStatus.Open, serverClient.Status);
+            Assert.NotEqual(CommandStatus.ESME_ROK, (await serverClient.Deliver(new DeliverSm())).Header.Status);
             await client.Disconnect();
 
             Assert.Equal(CommandStatus.ESME_ROK, resp.Header.Status);

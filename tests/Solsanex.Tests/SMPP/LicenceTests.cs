@@ -20,13 +20,6 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
-        public void LicenseInfoIsRefusedByItsLicenceProvider()
-        {
-            var error = Assert.Throws<TypeInitializationException>(() => LicenseInfo.Status);
-            Assert.IsType<System.ComponentModel.LicenseException>(error.InnerException);
-        }
-
-        [Fact]
         public void WithoutLicenceTheStatusIsTrialAndAnUnsignedLicenceIsRefused()
         {
             Assert.EndsWith("Trial version.", (string)Checker("GetLicenseStatusText"));

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Solsanex.Tests.SMPP
 {
+    [Collection("LogManager")]
     public class LoggingTests
     {
         [Fact]

@@ -65,11 +65,20 @@ namespace Solsanex.Tests.SMPP
             var certificate = SelfSignedCertificate();
             var options = new SmppServerConnectionOptions { ServerCertificate = certificate, ClientCertificateRequired = false, Ssl = new SslConnectionOptions { EnabledSslProtocols = SslProtocols.Tls12 } };
             server = new SmppServer(new IPEndPoint(IPAddress.Loopback, 0), options);
+            var failed = new TaskCompletionSource<SmppServerClient>();
+            server.evClientDisconnected += (sender, c) => failed.TrySetResult(c);
             server.Start();
 
-            // with no handler the self-signed certificate is refused
+            // with no handler the self-signed certificate is refused, and the server drops the session
             using (var refused = new SmppClient { SslProtocols = SslProtocols.Tls12 })
                 Assert.False(await refused.ConnectAsync(server.EndPoint));
+            await failed.Task.WithTimeout(Wait);
+            Assert.Empty(server.ConnectedClients);
+
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var local = (IPEndPoint)free.LocalEndpoint;
+            free.Stop();
 
             using (var client = new SmppClient { ResponseTimeout = Wait })
             {
@@ -81,8 +90,10 @@ namespace Solsanex.Tests.SMPP
                     args.Accepted = new X509Certificate2(args.Certificate).Thumbprint == certificate.Thumbprint;
                 };
 
-                Assert.True(await client.ConnectAsync(new SmppClientConnectionOptions { RemoteEndPoint = server.EndPoint, Ssl = options.Ssl }));
+                Assert.True(await client.ConnectAsync(new SmppClientConnectionOptions { RemoteEndPoint = server.EndPoint, LocalEndPoint = local, ConnectionTimeout = Wait, Ssl = options.Ssl }));
                 var resp = await client.BindAsync("esme", "secret");
+                Assert.Equal(local, client.LocalEndPoint);
+                Assert.Equal(Wait, client.ConnectionTimeout);
 
                 Assert.Equal(CommandStatus.ESME_ROK, resp.Header.Status);
                 Assert.NotEqual(SslPolicyErrors.None, errors);

@@ -7,6 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using App.Timeouts;
 using Solsanex.SMPP.Builders;
+using Solsanex.SMPP.Checks;
 using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
@@ -29,6 +30,7 @@ namespace Solsanex.SMPP
 
             RegisterHandler(CommandSet.DeliverSm, HandleDeliverSmRequest);
             RegisterHandler(CommandSet.DataSm, HandleDataSmRequest);
+            LicenseChecker.LogLicenseStatus(Logger, this);
         }
 
         /// <summary>
@@ -80,12 +82,19 @@ namespace Solsanex.SMPP
         }
 
         /// <summary>
-        /// Connects to the options' RemoteEndPoint with their TLS settings and client certificates.
+        /// Connects to the options' RemoteEndPoint with their TLS settings, client certificates, local end point,
+        /// buffer sizes and connection timeout.
         /// </summary>
         public Task<bool> ConnectAsync(SmppClientConnectionOptions options)
         {
             SslProtocols = options.Ssl?.EnabledSslProtocols ?? SslProtocols.None;
             ClientCertificates = options.ClientCertificates;
+            LocalEndPoint = (IPEndPoint)options.LocalEndPoint;
+            if (options.ReceiveBufferSize.HasValue)
+                ReceiveBufferSize = options.ReceiveBufferSize.Value;
+            if (options.SendBufferSize.HasValue)
+                SendBufferSize = options.SendBufferSize.Value;
+            ConnectionTimeout = options.ConnectionTimeout;
             return ConnectAsync(options.RemoteEndPoint);
         }
 

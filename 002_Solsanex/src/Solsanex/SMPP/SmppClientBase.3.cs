@@ -222,7 +222,6 @@ namespace Solsanex.SMPP
             try
             {
                 var handler = dataSmHandler;
-                bool success;
 
                 if (handler == null && !hasParentSubscription)
                 {
@@ -235,12 +234,6 @@ namespace Solsanex.SMPP
                     return;
 
                 handler(this, data);
-                success = data.Response.Header.Status == CommandStatus.ESME_ROK;
-
-                if (success)
-                {
-                    connectionStatus = ConnectionStatus.Open;
-                }
             }
             catch (Exception ex)
             {

@@ -7,6 +7,13 @@ namespace Solsanex.SMPP
 	{
 		private async Task StopWorkersAsync()
 		{
+			// A session that never connected (a failed TLS handshake) has no workers to stop.
+			if (cancellationSource == null)
+			{
+				await RaiseDisconnectedAsync().ConfigureAwait(false);
+				return;
+			}
+
 			// Cancel first so both queue consumers stop waiting for new work and their awaits can
 			// complete.
 			cancellationSource.Cancel();

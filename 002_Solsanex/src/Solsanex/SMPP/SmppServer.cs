@@ -6,6 +6,7 @@ using System.Net.Security;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using App.Timeouts;
+using Solsanex.SMPP.Checks;
 using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
@@ -46,6 +47,7 @@ namespace Solsanex.SMPP
             this.endPoint = endPoint;
             Options = options;
             Logger = LogManager.GetLogger(GetType().Name);
+            LicenseChecker.LogLicenseStatus(Logger, this);
         }
 
         public SmppServerConnectionOptions Options { get; }
@@ -136,6 +138,8 @@ namespace Solsanex.SMPP
 
         private async Task StartSessionAsync(SmppServerClient client, Socket accepted)
         {
+            // Taken first: a failed handshake closes the socket.
+            var remote = accepted.RemoteEndPoint;
             try
             {
                 var ssl = Options.Ssl ?? new SslConnectionOptions();
@@ -150,7 +154,7 @@ namespace Solsanex.SMPP
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, "Connection from {0} failed.", accepted.RemoteEndPoint);
+                Logger.Error(ex, "Connection from {0} failed.", remote);
                 await client.Disconnect().ConfigureAwait(false);
             }
         }

@@ -509,8 +509,11 @@ namespace Solsanex.SMPP
         internal override void HandleUnBind(UnBind data, bool hasSubscription = false)
         {
             // The server's UnBind subscription result is passed to the base handler in place of
-            // the caller's flag. The binding mode is cleared only after the base handling has run.
+            // the caller's flag. The binding mode is cleared only after the base handling has run;
+            // an unbind still answered ESME_ROK moves the connection back to Open.
             base.HandleUnBind(data, Server.SubscribeUnBind(data));
+            if (data.Response.Header.Status == CommandStatus.ESME_ROK)
+                Status = ConnectionStatus.Open;
             BindingMode = ConnectionMode.None;
         }
 

@@ -7,15 +7,12 @@ namespace Solsanex.SMPP.Common
 	{
 		new T Request { get; set; }
 	}
-}
 
-namespace Solsanex.SMPP.Common
-{
-    /// <summary>
-    /// A response and the request it answers.
-    /// </summary>
-    public interface IResponse
-    {
-        object Request { get; set; }
-    }
+	/// <summary>
+	/// A response and the request it answers.
+	/// </summary>
+	public interface IResponse
+	{
+		object Request { get; set; }
+	}
 }

@@ -28,7 +28,7 @@ namespace Solsanex.SMPP.Common
             }
 
             // For example, a +03:00 offset is 12 quarters and ends in "12+".
-            var str = $"{dateTime:yyMMddHHmmss}{quarters:D2}{sign}";
+            var str = $"{dateTime:yyMMddHHmmssf}{quarters:D2}{sign}";
 
             return str;
         }
@@ -49,7 +49,7 @@ namespace Solsanex.SMPP.Common
                 quarters = -quarters;
             }
 
-            var str = $"{dateTime:yyMMddHHmmss}{quarters:D2}{sign}";
+            var str = $"{dateTime:yyMMddHHmmssf}{quarters:D2}{sign}";
 
             return str;
         }
