@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Solsanex.Tests.Controls
 {
+    // Mono's file dialogs share one static folder list: the forms are made one at a time.
+    [Collection("WinForms")]
     public class ControlsTests
     {
         internal static T Field<T>(Control owner, string name) where T : Control

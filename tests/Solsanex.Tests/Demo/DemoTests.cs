@@ -14,6 +14,8 @@ using static Solsanex.Tests.Controls.ControlsTests;
 
 namespace Solsanex.Tests.Demo
 {
+    // Mono's file dialogs share one static folder list: the forms are made one at a time.
+    [Collection("WinForms")]
     public class DemoTests
     {
         // Each button sends through MM7Client with the panels' values, to an MM7Server on 127.0.0.1.
