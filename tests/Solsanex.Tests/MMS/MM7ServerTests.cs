@@ -20,13 +20,18 @@ namespace Solsanex.Tests.MMS
     // (ConfigCache.ToKey: a hidden culture name), so these test the parts before that point.
     public class MM7ServerTests
     {
-        internal static string FreePrefix()
+        internal static IPEndPoint FreeEndPoint()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var endPoint = (IPEndPoint)listener.LocalEndpoint;
             listener.Stop();
-            return "http://127.0.0.1:" + port + "/mm7/";
+            return endPoint;
+        }
+
+        internal static string FreePrefix()
+        {
+            return "http://127.0.0.1:" + FreeEndPoint().Port + "/mm7/";
         }
 
         private static MMSMessage Message()

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Solsanex.SMPP;
@@ -73,10 +72,7 @@ namespace Solsanex.Tests.SMPP
         [Fact]
         public async Task RetryUntilConnected()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var endPoint = (IPEndPoint)probe.LocalEndpoint;
-            probe.Stop();
+            var endPoint = Solsanex.Tests.MMS.MM7ServerTests.FreeEndPoint();
 
             Task retry = client.RetryUntilConnectedAsync(endPoint, TimeSpan.FromMilliseconds(100), 50);
             await Task.Delay(300);

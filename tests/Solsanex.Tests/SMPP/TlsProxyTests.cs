@@ -75,10 +75,7 @@ namespace Solsanex.Tests.SMPP
             await failed.Task.WithTimeout(Wait);
             Assert.Empty(server.ConnectedClients);
 
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var local = (IPEndPoint)free.LocalEndpoint;
-            free.Stop();
+            var local = Solsanex.Tests.MMS.MM7ServerTests.FreeEndPoint();
 
             using (var client = new SmppClient { ResponseTimeout = Wait })
             {
