@@ -35,5 +35,25 @@ namespace Solsanex.Tests.MMS
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void WaitForFinishWaitsForALineStillScheduled()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                var log = new FileLogger(path, LogLevel.Info);
+                for (int i = 0; i < 5; i++)
+                {
+                    log.Info("line {0}", i);
+                    log.WaitForFinish();
+                    Assert.Contains("line " + i, File.ReadAllText(path));
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -170,11 +170,12 @@ namespace Solsanex.SMPP.Logging {
 
     public void WaitForFinish() {
 
-      // Waits only if a batch is running at this moment.
-      bool inProcess = appenderTask.Status == TaskStatus.Running;
+      // Waits while a batch is scheduled or running, and then for the batch it restarts for lines
+      // queued after its loop ended.
+      Task task;
 
-      if (inProcess)
-        appenderTask.Wait();
+      while ((task = appenderTask).Status == TaskStatus.WaitingToRun || task.Status == TaskStatus.Running)
+        task.Wait();
     }
   }
 }
