@@ -90,6 +90,14 @@ namespace Solsanex.Tests.MMS
             Directory.Delete(dir, true);
         }
 
+        [Fact]
+        public void QueryParameterReadsANameWithoutAValue()
+        {
+            var url = new Uri("http://127.0.0.1/mm7/?debug&id=7");
+            Assert.Equal("", url.QueryParameter("debug"));
+            Assert.Equal("7", url.QueryParameter("id"));
+        }
+
         private static async Task<HttpResponseMessage> Post(string prefix, string authorization = null)
         {
             using (var http = new HttpClient())

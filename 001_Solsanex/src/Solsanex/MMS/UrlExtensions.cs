@@ -26,12 +26,12 @@ namespace Solsanex.MMS
                 {
                     if (string.IsNullOrEmpty(i)) continue;
 
-                    string[] nameVal = i.Split('=');
+                    string[] nameVal = i.Split(new[] { '=' }, 2);
 
                     // Names match ignoring case under the invariant culture. The first matching
-                    // pair wins, and its value is URL-decoded.
+                    // pair wins, and its value is URL-decoded; a name without '=' has an empty value.
                     if (string.Compare(nameVal[0], parameterName, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.CompareOptions.IgnoreCase) == 0)
-                        return HttpUtility.UrlDecode(nameVal[1]);
+                        return nameVal.Length > 1 ? HttpUtility.UrlDecode(nameVal[1]) : string.Empty;
                 }
             }
 
