@@ -130,6 +130,11 @@ namespace Solsanex.Tests.SMPP
             Assert.Equal(MessageState.Delivered, deliver.Parameters.Of<MessageStateParameter>().Single().State);
             var error = deliver.Parameters.Of<NetworkErrorCodeParameter>().Single();
             Assert.Equal(new object[] { (byte)3, "0" }, new object[] { error.NetworkType, error.ErrorCode });
+
+            // User data headers given with a receipt are dropped together with their UDHI bit.
+            var withHeaders = RoundTrip(Seq(new DeliverSm { Receipt = receipt, UserData = new UserData { Headers = new UserDataHeaderCollection { new ConcatenatedShortMessages8bit(1, 2, 1) } } }));
+            Assert.Equal(GSMSpecificFeatures.No, withHeaders.MessageFeature);
+            Assert.StartsWith("id:abc123 sub:001", Text(withHeaders.UserData.ShortMessage));
         }
 
         [Fact]

@@ -202,10 +202,11 @@ namespace Solsanex.SMPP.Common
                     pdu.EsmClass |= 0x40;
                 }
 
-                // The 0x04 bit in esm_class marks this deliver_sm as a delivery receipt.
+                // The 0x04 bit in esm_class marks this deliver_sm as a delivery receipt. The receipt
+                // text replaces any user data headers below, so the UDHI bit is cleared with them.
                 if (pdu.Receipt != null)
                 {
-                    pdu.EsmClass |= 0x04;
+                    pdu.EsmClass = (byte)((pdu.EsmClass | 0x04) & ~0x40);
                 }
 
                 Write(b, pdu.Header);
@@ -227,8 +228,7 @@ namespace Solsanex.SMPP.Common
                 b.WriteByte2(0);
                 
                 // The receipt text replaces the message body, and any user data headers are
-                // discarded. The headers check above runs first, so the UDHI bit may still be set
-                // from the earlier headers.
+                // discarded; their UDHI bit was cleared above.
                 if (pdu.Receipt != null)
                 {
                     if (pdu.UserData == null)
