@@ -155,6 +155,14 @@ namespace Solsanex.Tests.SMPP
             var unknown = data.Parameters[(ushort)0x1401];
             Assert.Equal(typeof(TLV), unknown.GetType());
             Assert.Equal(new byte[] { 9, 8 }, unknown.Value);
+
+            // A PDU's own collection takes text with a data coding, and a null set by tag clears the field.
+            var edited = new DataSm();
+            edited.Parameters[OptionalTags.MessagePayload] = null;
+            edited.Parameters.Add(OptionalTags.ReceiptedMessageId, "r1", DataCodings.Default);
+            Assert.Equal("r1", edited.Parameters.Of<ReceiptedMessageIdParameter>().Single().MessageId);
+            edited.Parameters[OptionalTags.ReceiptedMessageId] = null;
+            Assert.Empty(edited.Parameters);
         }
 
         [Fact]

@@ -19,11 +19,11 @@ namespace Solsanex.SMPP.Parameters
         }
 
         /// <summary>
-        /// Parsing path: the tag is not set here, unlike the public constructor, so TagValue stays
-        /// at its default.
+        /// Parsing path; keeps the received bytes and sets the tag, like the public constructor.
         /// </summary>
         internal DPFParameter(byte[] value)
         {
+            TagValue = OptionalTags.SetDpf;
             Value = value;
             Requested = BinaryBufferReader.ParseBoolean(value);
         }

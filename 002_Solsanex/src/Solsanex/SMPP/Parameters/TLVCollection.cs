@@ -30,6 +30,7 @@ namespace Solsanex.SMPP.Parameters
         /// </summary>
         public TLVCollection()
         {
+            _encodingMapper = EncodingMapper.Default;
         }
 
         /// <summary>
@@ -48,8 +49,8 @@ namespace Solsanex.SMPP.Parameters
         /// <param name="mapper">Параметры кодировок</param>
         public TLVCollection(EncodingMapper mapper)
         {
-            // The mapper is stored as given; the parameterless constructor leaves it null, and
-            // text added with a DataCodings needs it.
+            // The mapper is stored as given; the parameterless constructor uses the default one,
+            // and text added with a DataCodings needs it.
             _encodingMapper = mapper;
         }
 
@@ -113,8 +114,8 @@ namespace Solsanex.SMPP.Parameters
             }
 
             // When a field with this tag exists, only its Value is copied into it, so the existing
-            // object and its position stay and the passed object is not stored. Otherwise the
-            // passed object is appended.
+            // object and its position stay and the passed object is not stored; a null removes it.
+            // Otherwise the passed object is appended, unless it is null.
             set
             {
                 for (int i = 0; i < Count; i++)
@@ -122,13 +123,14 @@ namespace Solsanex.SMPP.Parameters
                     TLV param = this[i];
                     if (param.Tag == tag)
                     {
-                        param.Value = value.Value;
+                        if (value == null) RemoveAt(i);
+                        else param.Value = value.Value;
                         return;
                     }
                 }
 
                 // Иначе - добавляем
-                base.Add(value);
+                if (value != null) base.Add(value);
             }
         }
 
