@@ -187,6 +187,13 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
+        public void RelativeTimeEndingOnAnEarlierDayOfTheSameMonthBorrowsAYear()
+        {
+            // 360 days from 15 Jan 2025 end on 10 Jan 2026: 11 months and 26 days.
+            Assert.Equal("001126000000000R", SmppTime.Format(TimeSpan.FromDays(360), new DateTime(2025, 1, 15)));
+        }
+
+        [Fact]
         public void ShortMalformedOrUnknownPdusAreRefusedWithTheirStatus()
         {
             var reader = new SmppReader();

@@ -123,6 +123,10 @@ namespace Solsanex.SMPP.Common
             var multiplier = int.Parse(suffix.Groups[1].Value);
             var sign = suffix.Groups[2].Value;
 
+            // A zone offset is at most 14 hours, which is 56 quarters.
+            if (multiplier > 56)
+                return false;
+
             if (sign == "+")
             {
                 // The tenths digit must be present, and the offset comes from the suffix, not from
@@ -234,6 +238,14 @@ namespace Solsanex.SMPP.Common
             if (o.Day < s.Day)
             {
                 months--;
+
+                // Borrows a year when no whole month is left. For example, Jan 15 to Jan 10 of
+                // the next year is 11 months.
+                if (months < 0)
+                {
+                    years--;
+                    months = 11;
+                }
 
                 // Borrowed days come from the month before o's month. For example, s = Jan 15 and
                 // o = Mar 10 in a non-leap year give 1 month and 28 - 15 + 10 = 23 days.
