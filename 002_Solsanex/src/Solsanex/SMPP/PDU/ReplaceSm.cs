@@ -232,9 +232,9 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
             return (SMSCDeliveryReceipt)(RegisteredDelivery & Convert.ToByte( 0x03 ));
         }
         set{
-            // The value is OR-ed into RegisteredDelivery, so bits set earlier stay set. Going from
-            // 0x01 to 0x02 leaves 0x03, so clear RegisteredDelivery first to lower a value.
-            RegisteredDelivery |= Convert.ToByte(value);
+            // Bits 0 and 1 are cleared before the value is OR-ed in, so going from 0x01 to 0x02
+            // leaves 0x02 and the other registered_delivery flags stay.
+            RegisteredDelivery = (byte)((RegisteredDelivery & ~0x03) | Convert.ToByte(value));
         }
     }
 
@@ -247,8 +247,8 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
         // Bits 2 and 3 are masked in place without shifting, so the enum values must already be
         // 0x04, 0x08 or 0x0C.
         get { return (SMEAcknowledgement)(RegisteredDelivery & Convert.ToByte( 0x0C )); }
-        // Like SMSCReceipt, this only adds bits and never clears the earlier acknowledgement bits.
-        set { RegisteredDelivery |= Convert.ToByte(value); }
+        // Like SMSCReceipt, the earlier acknowledgement bits are cleared before the value is set.
+        set { RegisteredDelivery = (byte)((RegisteredDelivery & ~0x0C) | Convert.ToByte(value)); }
     }
 
     /// <summary>
@@ -259,8 +259,8 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
     {
         // Only bit 4 is tested, and the result is either 0 or 0x10.
         get { return (IntermediateNotification)(RegisteredDelivery & Convert.ToByte( 0x10 )); }
-        // Assigning a cleared notification leaves bit 4 set if it was already set.
-        set { RegisteredDelivery |= Convert.ToByte(value); }
+        // Assigning a cleared notification clears bit 4.
+        set { RegisteredDelivery = (byte)((RegisteredDelivery & ~0x10) | Convert.ToByte(value)); }
     }
     #endregion
 

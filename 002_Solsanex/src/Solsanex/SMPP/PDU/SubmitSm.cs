@@ -61,12 +61,12 @@ namespace Solsanex.SMPP.PDU
         }
 
         /// <summary>
-        /// The SMSC delivery receipt requested: bits 0 and 1 of registered_delivery. Setting ORs the bits in.
+        /// The SMSC delivery receipt requested: bits 0 and 1 of registered_delivery. Setting replaces those bits.
         /// </summary>
         public SMSCDeliveryReceipt SMSCReceipt
         {
             get { return (SMSCDeliveryReceipt)(RegisteredDelivery & 0x03); }
-            set { RegisteredDelivery |= Convert.ToByte(value); }
+            set { RegisteredDelivery = (byte)((RegisteredDelivery & ~0x03) | Convert.ToByte(value)); }
         }
 
         /// <summary>
