@@ -176,7 +176,7 @@ namespace Serialization
             try
             {
                 // Поиск конца строки - нулевого байта.
-                end = System.Array.IndexOf((byte[]) buffer, (byte) 0, position);
+                end = System.Array.IndexOf((byte[]) buffer, (byte) 0, position, smppLength - position);
 
                 found = end > Position;
 
@@ -361,8 +361,8 @@ namespace Serialization
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public string ReadLine()
         {
-            int posCR = System.Array.IndexOf((byte[]) buffer, (byte) 0x0d, position);
-            int posLF = System.Array.IndexOf((byte[]) buffer, (byte) 0x0a, position);
+            int posCR = System.Array.IndexOf((byte[]) buffer, (byte) 0x0d, position, smppLength - position);
+            int posLF = System.Array.IndexOf((byte[]) buffer, (byte) 0x0a, position, smppLength - position);
 
             // Строка должна завершаться парой \r\n.
             if (posCR < 0 || posLF < 0 || posLF - 1 != posCR)
