@@ -539,8 +539,8 @@ namespace Solsanex.SMPP.Common
             }
             catch
             {
-                // On a decode failure offset moves only one byte, not len.
-                offset++;
+                // On a decode failure offset still moves past the len bytes of the field.
+                offset += len;
                 return string.Empty;
             }
         }
