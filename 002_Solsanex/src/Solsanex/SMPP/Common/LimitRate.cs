@@ -97,9 +97,9 @@ namespace Solsanex.SMPP.Common
             TimeUnit = timeUnit;
             // For example, 10 occurrences per 1 second gives 1000 / 10 = 100 ms between events.
             minInterval = timeUnit.TotalMilliseconds / occurrences;
-            // Convert.ToInt32 throws OverflowException when the unit exceeds int.MaxValue
-            // milliseconds, even though the earlier check lets it through.
-            SetTimeUnitMilliseconds(Convert.ToInt32(timeUnit.TotalMilliseconds));
+            // A unit above int.MaxValue milliseconds, which the earlier check lets through, is held
+            // as int.MaxValue milliseconds, so Convert.ToInt32 does not overflow.
+            SetTimeUnitMilliseconds(Convert.ToInt32(Math.Min(timeUnit.TotalMilliseconds, int.MaxValue)));
         }
 
         /// <summary>
@@ -185,9 +185,8 @@ namespace Solsanex.SMPP.Common
         /// <returns></returns>
         public static implicit operator double(LimitRate rate)
         {
-            // Converts to the minimum interval in milliseconds, not back to events per second, so
-            // the two conversions are not inverses.
-            return rate.minInterval;
+            // Converts the minimum interval in milliseconds back to events per second.
+            return 1000.0 / rate.minInterval;
         }
 
         /// <summary>
