@@ -130,6 +130,11 @@ namespace Solsanex.Tests.SMPP
             Assert.Equal(MessageState.Delivered, deliver.Parameters.Of<MessageStateParameter>().Single().State);
             var error = deliver.Parameters.Of<NetworkErrorCodeParameter>().Single();
             Assert.Equal(new object[] { (byte)3, "0" }, new object[] { error.NetworkType, error.ErrorCode });
+
+            // User data headers given with a receipt are dropped together with their UDHI bit.
+            var withHeaders = RoundTrip(Seq(new DeliverSm { Receipt = receipt, UserData = new UserData { Headers = new UserDataHeaderCollection { new ConcatenatedShortMessages8bit(1, 2, 1) } } }));
+            Assert.Equal(GSMSpecificFeatures.No, withHeaders.MessageFeature);
+            Assert.StartsWith("id:abc123 sub:001", Text(withHeaders.UserData.ShortMessage));
         }
 
         [Fact]
@@ -150,6 +155,14 @@ namespace Solsanex.Tests.SMPP
             var unknown = data.Parameters[(ushort)0x1401];
             Assert.Equal(typeof(TLV), unknown.GetType());
             Assert.Equal(new byte[] { 9, 8 }, unknown.Value);
+
+            // A PDU's own collection takes text with a data coding, and a null set by tag clears the field.
+            var edited = new DataSm();
+            edited.Parameters[OptionalTags.MessagePayload] = null;
+            edited.Parameters.Add(OptionalTags.ReceiptedMessageId, "r1", DataCodings.Default);
+            Assert.Equal("r1", edited.Parameters.Of<ReceiptedMessageIdParameter>().Single().MessageId);
+            edited.Parameters[OptionalTags.ReceiptedMessageId] = null;
+            Assert.Empty(edited.Parameters);
         }
 
         [Fact]
@@ -171,6 +184,13 @@ namespace Solsanex.Tests.SMPP
             Assert.Equal(0x0B84, submit.UserData.Headers.Of<ApplicationPortAddressingScheme16bit>().Single().DestinationPort);
             Assert.Equal("ref.0042 total.3 seq.1", submit.Concatenation.ToString());
             Assert.Equal("Part", Text(submit.UserData.ShortMessage));
+        }
+
+        [Fact]
+        public void RelativeTimeEndingOnAnEarlierDayOfTheSameMonthBorrowsAYear()
+        {
+            // 360 days from 15 Jan 2025 end on 10 Jan 2026: 11 months and 26 days.
+            Assert.Equal("001126000000000R", SmppTime.Format(TimeSpan.FromDays(360), new DateTime(2025, 1, 15)));
         }
 
         [Fact]
