@@ -38,9 +38,15 @@ namespace Locking
                     return (Task<T>)(this.lastTask);
 
                 // Awaiting inside the semaphore makes every later caller queue behind this wait;
-                // if the previous job faulted or was canceled, this throws and the new job never
-                // starts.
-                await ((Task)(this.lastTask)).ConfigureAwait(false);
+                // a previous job that faulted or was canceled has already reported that to its own
+                // caller, so it does not keep the new job from starting.
+                try
+                {
+                    await ((Task)(this.lastTask)).ConfigureAwait(false);
+                }
+                catch
+                {
+                }
 
                 var result = Task.Run(taskFunction);
 
@@ -71,7 +77,13 @@ namespace Locking
                 if (!((Task)(this.lastTask)).IsCompleted && (this.lastName as string) == name)
                     return (Task)(this.lastTask);
 
-                await ((Task)(this.lastTask)).ConfigureAwait(false);
+                try
+                {
+                    await ((Task)(this.lastTask)).ConfigureAwait(false);
+                }
+                catch
+                {
+                }
 
                 this.lastTask = Task.Run(taskFunction);
                 this.lastName = name;

@@ -1,0 +1,40 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Solsanex.SMPP;
+using Solsanex.SMPP.Common;
+using Xunit;
+
+namespace Solsanex.Tests.SMPP
+{
+    public class SchedulingTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        private static Type Internal(string name)
+        {
+            return typeof(SmppClient).Assembly.GetType(name);
+        }
+
+        [Fact]
+        public async Task ExclusiveJobsRunAfterAFaultedOne()
+        {
+            Type type = Internal("Locking.KeyedAsyncLock");
+            object gate = Activator.CreateInstance(type);
+            MethodInfo run = type.GetMethod("RunExclusiveAsync").MakeGenericMethod(typeof(int));
+            MethodInfo run2 = type.GetMethod("RunExclusiveAsync2");
+
+            Func<Task<int>> fail = () => { throw new InvalidOperationException("first"); };
+            await Assert.ThrowsAsync<InvalidOperationException>(() => (Task<int>)run.Invoke(gate, new object[] { "connect", fail }));
+            Func<Task<int>> two = () => Task.FromResult(2);
+            Assert.Equal(2, await (Task<int>)run.Invoke(gate, new object[] { "connect", two }));
+
+            Func<Task> cancel = () => { throw new OperationCanceledException(); };
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => (Task)run2.Invoke(gate, new object[] { "disconnect", cancel }));
+            Func<Task> done = () => Task.FromResult(0);
+            await (Task)run2.Invoke(gate, new object[] { "disconnect", done });
+        }
+    }
+}
