@@ -36,5 +36,38 @@ namespace Solsanex.Tests.SMPP
             Func<Task> done = () => Task.FromResult(0);
             await (Task)run2.Invoke(gate, new object[] { "disconnect", done });
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void FaultObserved(Exception error)
+        {
+            var source = new TaskCompletionSource<int>();
+            Internal("App.Timeouts.TimeoutExtensions").GetMethod("ObserveFaults", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { source.Task });
+            source.SetException(error);
+        }
+
+        [Fact]
+        public void ObservedFaultsDoNotReachTheUnobservedEvent()
+        {
+            var error = new InvalidOperationException("observed");
+            bool reported = false;
+            EventHandler<UnobservedTaskExceptionEventArgs> handler = (sender, e) => reported |= e.Exception.InnerException == error;
+            TaskScheduler.UnobservedTaskException += handler;
+            try
+            {
+                FaultObserved(error);
+                for (int i = 0; i < 10 && !reported; i++)
+                {
+                    Thread.Sleep(50);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+                Assert.False(reported);
+            }
+            finally
+            {
+                TaskScheduler.UnobservedTaskException -= handler;
+            }
+        }
     }
 }

@@ -67,10 +67,10 @@ namespace App.Timeouts
 
         internal static void ObserveFaults(this Task task)
         {
-            // Reading the exception is not needed; attaching any continuation to faulted tasks
-            // marks them observed.
+            // Reading the exception marks a faulted task observed; a continuation alone does not.
             task.ContinueWith((t) =>
             {
+                var ignored = t.Exception;
             }, TaskContinuationOptions.OnlyOnFaulted);
         }
     }
