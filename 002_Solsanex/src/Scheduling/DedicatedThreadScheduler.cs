@@ -37,6 +37,7 @@ namespace Scheduling
                     // the list is cleared so later calls return at once.
                     pending = workers.Where((worker) => worker.Id != Task.CurrentId).ToArray();
                     workers.Clear();
+                    retiring = 0;
                 }
                 // Awaiting from a worker thread could block on sibling workers that need this
                 // thread's queue progress, so only outside threads wait.
@@ -100,9 +101,11 @@ namespace Scheduling
                 throw new ArgumentException(StringTable.ejz(10138), StringTable.ejz(10232));
             lock (workers)
             {
-                if (count > workers.Count)
+                // Workers already sent a sentinel are leaving, so only the others count.
+                int live = workers.Count - retiring;
+                if (count > live)
                 {
-                    for (int current = workers.Count; current < count; current++)
+                    for (int current = live; current < count; current++)
                     {
                         var worker = new Task(WorkerLoop, TaskCreationOptions.LongRunning);
                         // Each worker removes itself from the list when it ends, so the list
@@ -112,12 +115,13 @@ namespace Scheduling
                         worker.Start();
                     }
                 }
-                else if (count < workers.Count)
+                else if (count < live)
                 {
                     // Shrinking queues one completed task per surplus worker, for example 5
                     // workers down to 3 queues 2; each worker that takes one exits, so the count
                     // drops only as sentinels are consumed behind any queued work.
-                    int excess = workers.Count - count;
+                    int excess = live - count;
+                    retiring += excess;
                     for (int i = 0; i < excess; i++)
                         QueueTask((Task)Task.FromResult(0));
                 }
@@ -125,8 +129,10 @@ namespace Scheduling
         }
         private void RemoveWorker(Task worker)
         {
+            // Until the token is cancelled or adding completes, a worker ends only on a sentinel.
             lock (workers)
-                workers.Remove(worker);
+                if (workers.Remove(worker) && retiring > 0)
+                    retiring--;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override IEnumerable<Task> GetScheduledTasks()
@@ -177,6 +183,7 @@ namespace Scheduling
         private readonly ThreadLocal<bool> isWorkerThread;
         private readonly BlockingCollection<Task> taskQueue;
         private readonly List<Task> workers;
+        private int retiring;
         private bool disposed;
     }
 }

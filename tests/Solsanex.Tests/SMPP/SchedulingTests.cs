@@ -69,5 +69,31 @@ namespace Solsanex.Tests.SMPP
                 TaskScheduler.UnobservedTaskException -= handler;
             }
         }
+
+        // Three busy workers lowered to two and then to one before they free up: one must stay to run the next task.
+        private static void ShrinkTwiceLeavesOneWorker(TaskScheduler scheduler, Action<int> setCount)
+        {
+            using (var gate = new ManualResetEventSlim())
+            {
+                for (int i = 0; i < 3; i++)
+                    Task.Factory.StartNew(() => gate.Wait(), CancellationToken.None, TaskCreationOptions.None, scheduler);
+                setCount(2);
+                setCount(1);
+                gate.Set();
+                Assert.True(Task.Factory.StartNew(() => 1, CancellationToken.None, TaskCreationOptions.None, scheduler).Wait(Wait));
+            }
+        }
+
+        [Fact]
+        public void LoweringTheWorkerCountTwiceKeepsTheRestWorking()
+        {
+            using (var workers = new WorkersTaskScheduler(3))
+                ShrinkTwiceLeavesOneWorker(workers, (count) => workers.WorkerCount = count);
+
+            Type type = Internal("Scheduling.DedicatedThreadScheduler");
+            var dedicated = (TaskScheduler)Activator.CreateInstance(type, CancellationToken.None, 3, 0, null);
+            ShrinkTwiceLeavesOneWorker(dedicated, (count) => type.GetMethod("AdjustWorkerCount").Invoke(dedicated, new object[] { count }));
+            ((IDisposable)dedicated).Dispose();
+        }
     }
 }

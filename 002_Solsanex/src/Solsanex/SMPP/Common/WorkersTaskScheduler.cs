@@ -26,6 +26,8 @@ namespace Solsanex.SMPP.Common
 
         private int maxConcurrencyLevel;
 
+        private int stopping;
+
         private bool wasDisposed;
 
         /// <summary>
@@ -121,24 +123,27 @@ namespace Solsanex.SMPP.Common
 
             lock (this.workers)
             {
-                if (count > this.workers.Count)
+                // Workers already sent a stop signal are leaving, so only the others count.
+                var live = this.workers.Count - this.stopping;
+                if (count > live)
                 {
                     // grow
-                    for (var i = this.workers.Count; i < count; i++)
+                    for (var i = live; i < count; i++)
                     {
                         var thread = new Task(this.Work, TaskCreationOptions.LongRunning | TaskCreationOptions.RunContinuationsAsynchronously);
                         // When a worker exits, this continuation drops it from the list, so the
-                        // list count tracks live workers and a later grow starts only the missing
-                        // ones.
+                        // list count less the workers told to stop tracks live workers and a later
+                        // grow starts only the missing ones.
                         thread.ContinueWith(this.OnWorkerExited);
                         this.workers.Add(thread);
                         thread.Start();
                     }
                 }
-                else if (count < this.workers.Count)
+                else if (count < live)
                 {
                     // shrink
-                    var diff = this.workers.Count - count;
+                    var diff = live - count;
+                    this.stopping += diff;
                     for (var i = 0; i < diff; i++)
                     {
                         // Shrinking queues one completed task per surplus worker; whichever worker
@@ -210,6 +215,7 @@ namespace Solsanex.SMPP.Common
                 // the worker running on the current thread is not waited for
                 toWait = this.workers.Where(x => x.Id != this.threadWorkerIndex.Value).ToArray();
                 this.workers.Clear();
+                this.stopping = 0;
             }
 
             Task.WaitAll(toWait);
@@ -225,7 +231,11 @@ namespace Solsanex.SMPP.Common
         {
             lock (this.workers)
             {
-                this.workers.Remove(task);
+                // Before disposal a worker leaves only on a stop signal.
+                if (this.workers.Remove(task) && this.stopping > 0)
+                {
+                    this.stopping--;
+                }
             }
         }
     }
