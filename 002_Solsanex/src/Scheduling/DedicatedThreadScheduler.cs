@@ -144,12 +144,14 @@ namespace Scheduling
         {
             try
             {
-                // Add blocks while a bounded queue is full; a cancelled token drops the task
-                // silently.
+                // Add blocks while a bounded queue is full; a cancelled token drops only a task that
+                // is already complete, any other ends faulted instead of never running.
                 taskQueue.Add(task, cancellationToken);
             }
             catch (OperationCanceledException)
             {
+                if (!task.IsCompleted)
+                    throw;
             }
         }
         void Dispose(bool disposing)

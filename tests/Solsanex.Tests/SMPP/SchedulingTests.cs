@@ -70,6 +70,19 @@ namespace Solsanex.Tests.SMPP
             }
         }
 
+        [Fact]
+        public void ATaskStartedAfterTheSchedulersCancellationEnds()
+        {
+            var source = new CancellationTokenSource();
+            using (var scheduler = new WorkersTaskScheduler(1, null, source.Token))
+            {
+                source.Cancel();
+                var late = new Task(() => { });
+                Assert.Throws<TaskSchedulerException>(() => late.Start(scheduler));
+                Assert.True(late.IsFaulted);
+            }
+        }
+
         // Three busy workers lowered to two and then to one before they free up: one must stay to run the next task.
         private static void ShrinkTwiceLeavesOneWorker(TaskScheduler scheduler, Action<int> setCount)
         {

@@ -77,12 +77,13 @@ namespace App.Scheduling
         protected override IEnumerable<Task> GetScheduledTasks() { return _Collection.ToArray(); }
 
         // Attempt to add the task to the underlying collection.  If cancellation
-        // has been requested, eat the exception.
+        // has been requested, eat the exception for a completed task.
         protected override void QueueTask(Task task)
         {
-            // Once the token is cancelled, a task added here is dropped silently and never runs.
+            // Once the token is cancelled, a task added here is never queued: one that is already
+            // complete is dropped silently, any other ends faulted instead of never running.
             try { _Collection.Add(task, _Token); }
-            catch (OperationCanceledException) { /* eat it */ }
+            catch (OperationCanceledException) { if (!task.IsCompleted) throw; }
         }
 
         /// <summary>

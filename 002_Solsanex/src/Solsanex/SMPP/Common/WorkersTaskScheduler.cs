@@ -173,12 +173,15 @@ namespace Solsanex.SMPP.Common
 
             try
             {
-                // Adding is cancelled through the constructor token; a cancelled add is swallowed,
-                // so the task is silently not queued.
+                // Adding is cancelled through the constructor token; a cancelled add is swallowed
+                // only for a task that is already complete, otherwise the task ends faulted instead
+                // of never running.
                 this.work.Add(task, this.cancel);
             }
             catch (OperationCanceledException)
             {
+                if (!task.IsCompleted)
+                    throw;
             }
         }
 
