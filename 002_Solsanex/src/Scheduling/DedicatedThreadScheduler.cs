@@ -42,7 +42,7 @@ namespace Scheduling
                 // Awaiting from a worker thread could block on sibling workers that need this
                 // thread's queue progress, so only outside threads wait.
                 if (!isWorkerThread.Value)
-                    await Task.WhenAll(pending);
+                    await Task.WhenAll(pending).ConfigureAwait(false);
             }
             catch (AggregateException n)
             {
