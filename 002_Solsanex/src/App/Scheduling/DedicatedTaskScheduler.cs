@@ -97,8 +97,11 @@ namespace App.Scheduling
             if (disposing && !_Disposed)
             {
                 // Marking the queue complete first lets a waiting consumer finish instead of
-                // blocking for ever.
+                // blocking for ever; the queue is disposed only once the consumer has run what is
+                // left, unless it is the consumer itself that disposes.
                 _Collection.CompleteAdding();
+                if (!_InIt.Value)
+                    _Task.Wait();
                 _Collection.Dispose();
                 _Disposed = true;
             }
