@@ -32,6 +32,9 @@ queues[i] = new ConcurrentQueue<Task>();
 public bool TryAdd(Task item)
 {
 IdentifiedTask identified = (object)item as IdentifiedTask;
+// Adds take the same lock as takes and ToArray, so the count always matches the queued items.
+lock (queues)
+{
 if (identified != null)
 {
 // TaskId() is used directly as the stripe index, so it must lie in 0..stripeCount-1 or the
@@ -43,8 +46,8 @@ else
 // Tasks without an identifier always go to stripe zero, which is taken last.
 queues[0].Enqueue(item);
 }
-// Counted after the enqueue, so count can briefly trail the queued items.
 Interlocked.Increment(ref count);
+}
 return true;
 }
 [MethodImpl(MethodImplOptions.NoInlining)]
@@ -55,8 +58,8 @@ for (int i = queues.Length - 1; i >= 0; i--)
 bool lockTaken = false;
 try
 {
-// The shared lock on the queue array keeps takes from running alongside ToArray's copy, so the
-// snapshot and count agree with each other.
+// The shared lock on the queue array keeps takes and adds from running alongside ToArray's copy,
+// so the snapshot and count agree with each other.
 Monitor.Enter(queues, ref lockTaken);
 if (queues[i].TryDequeue(out item))
 {
@@ -108,7 +111,7 @@ bool lockTaken = false;
 try
 {
 Monitor.Enter(queues, ref lockTaken);
-// Sized from count, which TryAdd raises outside the lock.
+// Sized from count, which adds and takes change only under this lock.
 result = new Task[count];
 int offset = 0;
 for (int i = 0; i < queues.Length; i++)
