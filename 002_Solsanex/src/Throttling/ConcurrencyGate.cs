@@ -153,11 +153,12 @@ namespace Throttling
         #endregion Description
         public bool TryAcquireImmediately()
         {
-            // Returns false without waiting when no slot is free at the moment of the call.
+            // Returns false without waiting when no slot is free at the moment of the call, even if
+            // another thread takes the last one after this check.
             if (semaphore.CurrentCount == 0)
                 return false;
 
-            return TryAcquire(-1);
+            return TryAcquire(0);
         }
 
         #region Description
