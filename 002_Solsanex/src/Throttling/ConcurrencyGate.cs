@@ -80,33 +80,41 @@ namespace Throttling
 
         private void onTimerCallback(object state)
         {
-            int tick;
-
-            // Comparing by subtraction keeps working when Environment.TickCount wraps past
-            // int.MaxValue, because the difference stays small and keeps its sign. Entries are due
-            // in the order they were queued, so the loop stops at the first one that is not yet
-            // due.
-            while (tickEntries.TryPeek(out tick) && tick - Environment.TickCount <= 0)
+            // Dispose takes the same lock, so a callback already running finishes first and a
+            // later one finds the semaphore and timer disposed and does nothing.
+            lock (semaphore)
             {
-                semaphore.Release();
-                tickEntries.TryDequeue(out tick);
+                if (disposed)
+                    return;
+
+                int tick;
+
+                // Comparing by subtraction keeps working when Environment.TickCount wraps past
+                // int.MaxValue, because the difference stays small and keeps its sign. Entries are due
+                // in the order they were queued, so the loop stops at the first one that is not yet
+                // due.
+                while (tickEntries.TryPeek(out tick) && tick - Environment.TickCount <= 0)
+                {
+                    semaphore.Release();
+                    tickEntries.TryDequeue(out tick);
+                }
+
+                int waitInMiliseconds;
+
+                // Re-arm for the earliest remaining due time; with an empty queue, wait one full
+                // GetCurrentOccurrences interval instead.
+                if (tickEntries.TryPeek(out tick))
+                    waitInMiliseconds = tick - Environment.TickCount;
+                else
+                    waitInMiliseconds = Limit.GetCurrentOccurrences();
+
+                // Change rejects negative values other than -1, and an overdue entry could produce
+                // one; 0 makes the timer fire right away.
+                if (waitInMiliseconds < 0)
+                    waitInMiliseconds = 0;
+
+                timer.Change(waitInMiliseconds, Timeout.Infinite);
             }
-
-            int waitInMiliseconds;
-
-            // Re-arm for the earliest remaining due time; with an empty queue, wait one full
-            // GetCurrentOccurrences interval instead.
-            if (tickEntries.TryPeek(out tick))
-                waitInMiliseconds = tick - Environment.TickCount;
-            else
-                waitInMiliseconds = Limit.GetCurrentOccurrences();
-
-            // Change rejects negative values other than -1, and an overdue entry could produce
-            // one; 0 makes the timer fire right away.
-            if (waitInMiliseconds < 0)
-                waitInMiliseconds = 0;
-
-            timer.Change(waitInMiliseconds, Timeout.Infinite);
         }
 
         #region Description
@@ -227,9 +235,12 @@ namespace Throttling
             // Dispose(false).
             if (disposing)
             {
-                semaphore.Dispose();
-                timer.Dispose();
-                disposed = true;
+                lock (semaphore)
+                {
+                    semaphore.Dispose();
+                    timer.Dispose();
+                    disposed = true;
+                }
             }
         }
 
