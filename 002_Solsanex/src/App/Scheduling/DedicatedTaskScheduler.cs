@@ -77,12 +77,13 @@ namespace App.Scheduling
         protected override IEnumerable<Task> GetScheduledTasks() { return _Collection.ToArray(); }
 
         // Attempt to add the task to the underlying collection.  If cancellation
-        // has been requested, eat the exception.
+        // has been requested, eat the exception for a completed task.
         protected override void QueueTask(Task task)
         {
-            // Once the token is cancelled, a task added here is dropped silently and never runs.
+            // Once the token is cancelled, a task added here is never queued: one that is already
+            // complete is dropped silently, any other ends faulted instead of never running.
             try { _Collection.Add(task, _Token); }
-            catch (OperationCanceledException) { /* eat it */ }
+            catch (OperationCanceledException) { if (!task.IsCompleted) throw; }
         }
 
         /// <summary>
@@ -96,8 +97,11 @@ namespace App.Scheduling
             if (disposing && !_Disposed)
             {
                 // Marking the queue complete first lets a waiting consumer finish instead of
-                // blocking for ever.
+                // blocking for ever; the queue is disposed only once the consumer has run what is
+                // left, unless it is the consumer itself that disposes.
                 _Collection.CompleteAdding();
+                if (!_InIt.Value)
+                    _Task.Wait();
                 _Collection.Dispose();
                 _Disposed = true;
             }
