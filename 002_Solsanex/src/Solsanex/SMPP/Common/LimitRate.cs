@@ -185,7 +185,12 @@ namespace Solsanex.SMPP.Common
         /// <returns></returns>
         public static implicit operator double(LimitRate rate)
         {
-            // Converts the minimum interval in milliseconds back to events per second.
+            // Converts the minimum interval in milliseconds back to events per second; no limit
+            // converts back to zero, as zero converts to no limit.
+            if (ReferenceEquals(rate, NoLimit))
+            {
+                return 0.0;
+            }
             return 1000.0 / rate.minInterval;
         }
 
