@@ -71,12 +71,12 @@ namespace Resources
             {
                 CreateStatusTable();
             }
-            // Codes outside 1 to 7 throw before any lookup.
+            // Codes outside 1 to 7 throw before any lookup; code 1 is key 0.
             if (code < 1 || code > 7)
             {
                 throw new ArgumentOutOfRangeException();
             }
-            return (string)statusTable[code];
+            return (string)statusTable[code - 1];
         }
 
         public static string GetStatusPrefix(int code)
@@ -122,7 +122,7 @@ namespace Resources
             {
                 if ((string)errorTable[i] == (string)text)
                 {
-                    return i + 1;
+                    return i;
                 }
             }
             return 0;
@@ -130,9 +130,9 @@ namespace Resources
 
         public static int FindStatusCode(object text)
         {
-            if (errorTable == null)
+            if (statusTable == null)
             {
-                CreateErrorTable();
+                CreateStatusTable();
             }
             // Input longer than three characters is rejected, since only the three-letter prefix
             // is matched.
@@ -140,12 +140,12 @@ namespace Resources
             {
                 throw new ArgumentException(GetString(0x67DE));
             }
-            for (int i = 1; i <= errorTable.Count; i++)
+            for (int i = 1; i <= statusTable.Count; i++)
             {
                 // Prefix and input are both lowered, so the match ignores case; for example "ABC"
                 // matches "abc".
-                string s = ((string)errorTable[i]).Substring(0, 3).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
-                if (s == ((string)text).ToLower())
+                string s = ((string)statusTable[i - 1]).Substring(0, 3).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
+                if (s == ((string)text).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824))))
                 {
                     return i;
                 }
