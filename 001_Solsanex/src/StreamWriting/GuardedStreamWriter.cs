@@ -5,18 +5,18 @@ namespace StreamWriting
 {
 	internal class GuardedStreamWriter : StreamWriter
 	{
-		public GuardedStreamWriter(Stream stream, Encoding encoding) : base(stream, encoding)
+		public GuardedStreamWriter(Stream stream, Encoding encoding) : base(stream, encoding, 1024, true)
 		{
 		}
 
 
 		/// <summary>
-		/// Disposing passes false to the base, so the managed cleanup path that would close the
-		/// underlying stream is skipped and the caller keeps ownership of it.
+		/// The base is made to leave the underlying stream open, so disposing flushes the text
+		/// but does not close the stream, and the caller keeps ownership of it.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			base.Dispose(false);
+			base.Dispose(disposing);
 		}
 	}
 }
