@@ -33,12 +33,12 @@ namespace App.Caching {
         public static PageCache GetInstance()
         {
             PageCache result;
-            // The null check and creation are not under any lock, so two threads calling this
-            // together can each build a separate instance.
+            // Two threads calling this together may each build an instance, but only the first one
+            // stored is kept and returned to both.
             bool flag = instance == null;
             if (flag)
             {
-                instance = new PageCache();
+                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
             result = (PageCache)instance;
             return result;
@@ -88,10 +88,9 @@ namespace App.Caching {
             ai.ActivatorSpec dc = null;
             lock (entries)
             {
-                // The lookup uses the name exactly as given, while AddEntry stores lower-cased
-                // keys, so a name registered through AddEntry is only found when the caller passes
-                // it in lower case.
-                bool flag = entries.TryGetValue(b, out dc);
+                // The name is lower-cased with the same culture as AddEntry, so any casing of a
+                // registered name is found.
+                bool flag = entries.TryGetValue((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), out dc);
                 if (!flag)
                 {
                     // Unknown names never fail; they fall back to a generic header carrying the
@@ -110,7 +109,7 @@ namespace App.Caching {
             bool flag = instance == null;
             if (flag)
             {
-                instance = new PageCache();
+                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
             ai.ActivatorSpec dc =
                 new ai.ActivatorSpec(i, (object[])o);
@@ -127,10 +126,10 @@ namespace App.Caching {
             bool flag = instance == null;
             if (flag)
             {
-                instance = new PageCache();
+                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
-            // The lower-cased copy is used only for the protection check, and Remove below uses
-            // the name as passed, so a mixed-case name passes the check yet removes nothing.
+            // The lower-cased copy is used for the protection check and for Remove below, so any
+            // casing of a registered name removes it.
             string obj = ((string)b).ToLower(new CultureInfo((string)ResolveString(27254)));
             if (obj != null)
             {
@@ -148,7 +147,7 @@ namespace App.Caching {
             Dictionary<string, ai.ActivatorSpec> expr_93 = ((PageCache)instance).entries;
             lock (expr_93)
             {
-                ((PageCache)instance).entries.Remove((string)b);
+                ((PageCache)instance).entries.Remove(obj);
             }
         }
 
