@@ -38,12 +38,12 @@ namespace PageCaching {
         /// </summary>
         /// <returns>The only instance of the class</returns>
         public static PageCache GetInstance() {
-          // The instance is created lazily on the first call; nothing here guards against two
-          // threads both seeing null and each creating one.
+          // The instance is created lazily on the first call; two threads both seeing null may
+          // each create one, but only the first one stored is kept and returned to both.
           bool isMissing = singleton == null;
           
           if (isMissing) {
-            singleton = new PageCache();
+            System.Threading.Interlocked.CompareExchange(ref singleton, new PageCache(), null);
           }
 
           return (PageCache)singleton;
@@ -113,14 +113,16 @@ namespace PageCaching {
         /// <returns>The item found. Or null if no item found.</returns>
         public IByteTransform Lookup(string name) {
           IByteTransform result;
+          CultureInfo culture;
           
           bool found;
 
-          // Unlike Store and Remove, this lowers with the current culture, so the key can differ
-          // from the stored one when those cultures lower letters differently.
-          found = entries.ContainsKey(name.ToLower());
+          // Like Store and Remove, this lowers with the key culture, so the key matches the
+          // stored one whatever the current culture.
+          culture = new CultureInfo(StringTable.cvp(26660));
+          found = entries.ContainsKey(name.ToLower(culture));
           if (found) {
-            result = entries[name.ToLower()];
+            result = entries[name.ToLower(culture)];
           } else {
             // A missing name yields null; callers must check before use.
             result = null;
