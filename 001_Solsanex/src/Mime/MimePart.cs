@@ -170,14 +170,6 @@ namespace Mime {
     protected internal Stream BuildEncodedStream(bool includeHeaders) {
       MemoryStream memoryStream = new MemoryStream();
       byte[] bytes;
-      if (includeHeaders) {
-        // The header block is written as ASCII, so characters outside ASCII in header values are
-        // not kept as they are.
-        bytes = Encoding.ASCII.GetBytes(headers.ToString());
-        memoryStream.Write(bytes, 0, bytes.Length);
-        memoryStream.WriteByte((byte)'\r');
-        memoryStream.WriteByte((byte)'\n');
-      }
       string boundary = null;
       bool multipart = false;
       // Only multipart content gets boundary lines; for any other media type the child parts are
@@ -187,11 +179,19 @@ namespace Mime {
         boundary = GetContentHeader().GetHeaderValue();
         if (boundary == null) {
           // When a multipart part has no boundary yet, one is made from the current tick count in
-          // hexadecimal and stored back on the content header, so later writes of the same part
-          // reuse it instead of making a new one.
+          // hexadecimal and stored back on the content header before the headers are written, so
+          // they declare it and later writes of the same part reuse it.
           boundary = Resources3.StringTable.cvp(26760) + Convert.ToString(DateTime.Now.Ticks, 16);
           GetContentHeader().SetHeaderValue(boundary);
         }
+      }
+      if (includeHeaders) {
+        // The header block is written as ASCII, so characters outside ASCII in header values are
+        // not kept as they are.
+        bytes = Encoding.ASCII.GetBytes(headers.ToString());
+        memoryStream.Write(bytes, 0, bytes.Length);
+        memoryStream.WriteByte((byte)'\r');
+        memoryStream.WriteByte((byte)'\n');
       }
       if (rawData != null) {
         bytes = EncodeBytes(ReadCharset(), rawData);
@@ -205,6 +205,12 @@ namespace Mime {
       }
       for (int num = 0; num < ((ElementList)parts).ElementCount(); num++) {
         MimePart part = (MimePart)((ElementList)parts).ElementAt(num);
+        // A child with parts of its own is written through its own BuildEncodedStream without
+        // headers, since its headers are written here. It runs first, so a multipart child has its
+        // boundary before its headers are written, and its stream holds the child's own content,
+        // which is then not written again here. The nested stream comes back positioned at 0, so
+        // the single Read takes its whole length.
+        Stream nested = part.GetPartList().ElementCount() > 0 ? part.BuildEncodedStream(false) : null;
         if (multipart) {
           memoryStream.WriteByte((byte)'-');
           memoryStream.WriteByte((byte)'-');
@@ -217,7 +223,7 @@ namespace Mime {
         memoryStream.Write(bytes, 0, bytes.Length);
         memoryStream.WriteByte((byte)'\r');
         memoryStream.WriteByte((byte)'\n');
-        if (part.rawData != null) {
+        if (part.rawData != null && nested == null) {
           bytes = EncodeBytes(part.ReadCharset(), part.rawData);
           if (bytes != null) {
             memoryStream.Write(bytes, 0, bytes.Length);
@@ -225,11 +231,7 @@ namespace Mime {
           memoryStream.WriteByte((byte)'\r');
           memoryStream.WriteByte((byte)'\n');
         }
-        // Child parts are written through their own BuildEncodedStream without headers, since
-        // their headers were already written just above; the nested stream comes back positioned
-        // at 0, so the single Read takes its whole length.
-        if (part.GetPartList().ElementCount() > 0) {
-          Stream nested = part.BuildEncodedStream(false);
+        if (nested != null) {
           bytes = new byte[nested.Length];
           nested.Read(bytes, 0, bytes.Length);
           memoryStream.Write(bytes, 0, bytes.Length);
