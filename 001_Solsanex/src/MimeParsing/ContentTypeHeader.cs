@@ -210,7 +210,7 @@ namespace MimeParsing
 		public virtual void ApplyEncoding(Encoding value)
 		{
 			// This goes through the Charset setter, so it throws for non-text content.
-			Charset = value.EncodingName;
+			Charset = value.WebName;
 		}
 
 		/// <summary>
@@ -250,10 +250,9 @@ namespace MimeParsing
 
 						value = ch[ib].Substring(split + 1).Trim();
 
-						// StringDictionary lowercases keys and throws on a duplicate. A repeated
-						// parameter therefore ends the loop through the catch, and later
-						// parameters are lost.
-						Parameters.Add(key, value);
+						// StringDictionary lowercases keys. A repeated parameter keeps its last
+						// value, and the parameters after it are still read.
+						Parameters[key] = value;
 					}
 				}
 			} catch {
