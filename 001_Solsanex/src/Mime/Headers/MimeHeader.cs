@@ -127,9 +127,9 @@ namespace Mime.Headers
 			else
 				return text;
 
-			// The payload is turned into bytes with the chosen charset before decoding, and the
-			// decoded bytes are read back with that same charset.
-			decbytes = codec.Decode(enc.GetBytes(parts[3]));
+			// The payload is ASCII text, so it is turned into bytes as ASCII before decoding, and
+			// the decoded bytes are read back with the chosen charset.
+			decbytes = codec.Decode(Encoding.ASCII.GetBytes(parts[3]));
 			return enc.GetString(decbytes);
 		}
 
