@@ -19,6 +19,10 @@ namespace Metadata
             // the attribute.
             FieldInfo fi = newValObj.GetType().GetField(newValObj.ToString());
 
+            // A combined flags value or an undefined number has no field; its name is returned.
+            if (fi == null)
+                return newValObj.ToString();
+
             // Get the description attributes
             DescriptionAttribute[] attribs = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
@@ -37,6 +41,10 @@ namespace Metadata
                 return "";
 
             FieldInfo fi = val.GetType().GetField(val.ToString());
+
+            // A combined flags value or an undefined number has no field; its name is returned.
+            if (fi == null)
+                return val.ToString();
 
             // Get the xml enum attributes
             XmlEnumAttribute[] attribs = (XmlEnumAttribute[])fi.GetCustomAttributes(typeof(XmlEnumAttribute), false);
