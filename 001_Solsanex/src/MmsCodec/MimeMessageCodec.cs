@@ -155,8 +155,15 @@ namespace MmsCodec
 
             Stream stream = codec.OpenBodyStream();
             MM7XmlReader reader = new MM7XmlReader(stream);
-            GenericMessage request = (GenericMessage)reader.ReadMessage();
-            reader.Close();
+            GenericMessage request;
+            try
+            {
+                request = (GenericMessage)reader.ReadMessage();
+            }
+            finally
+            {
+                reader.Close();
+            }
 
             if (request is SubmitRequest)
             {
