@@ -71,7 +71,7 @@ namespace App.Caching {
             bool result;
             lock (obj)
             {
-                result = entries.ContainsKey(b);
+                result = entries.ContainsKey((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))));
             }
             return result;
         }
