@@ -254,8 +254,8 @@ namespace Sms
             if (ShortMessage != null)
             {
                 int headersLength = SmppWriter.GetLength(userDataHeaders);
-                // With SAR or payload mode, the whole MessagePayloadLength is used per segment,
-                // because concatenation goes into TLVs rather than the user data.
+                // With SAR or payload mode, concatenation goes into TLVs rather than the user
+                // data, so no concatenation header comes off MessagePayloadLength.
                 int segmentSize = MessagePayloadLength;
                 if (!UseSar)
                 {
@@ -271,17 +271,22 @@ namespace Sms
                         segmentSize -= headersLength == 0 ? 6 : 5;
                     }
                 }
+                else if (!MessageInPayloadEnabled)
+                {
+                    // With SAR the caller-supplied headers still travel in every part's user data.
+                    segmentSize -= headersLength;
+                }
                 source = new ByteArraySegmenter(ShortMessage, segmentSize);
             }
             else if (MessageText != null)
             {
                 EncodingResolver resolver = new EncodingResolver(mapper);
                 StatusFlagHolder options = new StatusFlagHolder();
-                // The segmenter gets the same inputs as the binary branch: whether headers eat
-                // into the part size, the header length, and the size limit. Convert.ToByte throws
-                // if the headers exceed 255 bytes.
+                // The segmenter gets the same inputs as the binary branch: whether the
+                // concatenation header eats into the part size, the length of the headers in each
+                // part, and the size limit. Convert.ToByte throws if the headers exceed 255 bytes.
                 options.SetBoolFlag(!UseSar);
-                options.SetByteValue(Convert.ToByte(SmppWriter.GetLength(userDataHeaders)));
+                options.SetByteValue(Convert.ToByte(UseSar && MessageInPayloadEnabled ? 0 : SmppWriter.GetLength(userDataHeaders)));
                 options.SetShortValue(MessagePayloadLength);
                 source = new MessageSegmenter(MessageText, resolver.ResolveEncoding(DataCoding, userDataHeaders), options);
             }

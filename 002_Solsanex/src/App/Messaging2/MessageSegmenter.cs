@@ -34,10 +34,10 @@ namespace App.Messaging2
         private List<ArraySegment<byte>> segments;
 
         /// <summary>
-        /// options: bool flag = user data headers travel in each part (no SAR), byte value = their
-        /// length with the UDHL octet, short value = octets of one message. When the text must be
-        /// split with headers in each part, the concatenation element (5 octets, and the UDHL
-        /// octet when there is no other header) comes off each part as well.
+        /// options: bool flag = concatenation in the user data header (no SAR), byte value = length
+        /// of the headers that travel in each part, with the UDHL octet, short value = octets of
+        /// one message. When the text must be split without SAR, the concatenation element (5
+        /// octets, and the UDHL octet when there is no other header) comes off each part as well.
         /// </summary>
         public MessageSegmenter(string text, EncodingPair encodingPair, StatusFlagHolder options)
         {
@@ -45,7 +45,7 @@ namespace App.Messaging2
             chars = text.ToCharArray();
             boundaries = StringInfo.ParseCombiningCharacters(text);
 
-            int headersLength = options.GetBoolFlag() ? options.GetByteValue() : 0;
+            int headersLength = options.GetByteValue();
             int maxBytes = options.GetShortValue() - headersLength;
             int totalBytes = encodingPair.PackedEncoding.GetByteCount(chars);
             if (options.GetBoolFlag() && totalBytes > maxBytes)
