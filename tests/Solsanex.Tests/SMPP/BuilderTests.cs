@@ -119,6 +119,16 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
+        public void SarPartsLeaveRoomForTheUserDataHeaders()
+        {
+            var port = new ApplicationPortAddressingScheme16bit(0x0B84, 0x23F0);
+            SubmitSm[] data = SMS.ForSubmit().From("100").To("200").ConcatenationInSAR(7).AddUserDataHeader(port).Data(new byte[300]).Create(Mapper);
+            SubmitSm[] text = SMS.ForSubmit().From("100").To("200").ConcatenationInSAR(7).AddUserDataHeader(port).Coding(DataCodings.UCS2).Text(new string('ж', 150)).Create(Mapper);
+            Assert.Equal(6, data.Length + text.Length);
+            Assert.All(data.Concat(text), pdu => Assert.True(SmppWriter.GetLength(pdu.UserData.Headers) + pdu.UserData.ShortMessage.Length <= 140));
+        }
+
+        [Fact]
         public void MissingSegmentEndsInTheTimeoutEvent()
         {
             SubmitSm[] pdus = SMS.ForSubmit().From("100").To("200").Text(new string('x', 400)).Create(Mapper);
@@ -132,6 +142,13 @@ namespace Solsanex.Tests.SMPP
             Assert.True(timedOut.Wait(5000));
             Assert.Null(result.Parts[1]);
             Assert.StartsWith(new string('x', 153), result.Text);
+
+            // without subscribers the timed-out parts go as well; a single message is its own last segment
+            var quiet = new MessageComposer { Timeout = TimeSpan.FromMilliseconds(100) };
+            quiet.AddMessage(pdus[0]);
+            Assert.False(quiet.IsLastSegment(pdus[0]));
+            Assert.True(SpinWait.SpinUntil(() => !quiet.Items.Any(), 5000));
+            Assert.True(quiet.IsLastSegment(SMS.ForSubmit().From("100").To("200").Text("x").Create(Mapper).Single()));
         }
 
         [Fact]

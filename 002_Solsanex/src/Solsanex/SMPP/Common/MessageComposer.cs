@@ -168,6 +168,9 @@ namespace Solsanex.SMPP.Common
         {
             var key = getPartKey(message);
 
+            if (key == null)
+                return true;
+
             lock (parts)
             {
                 ComposerItem item;
@@ -271,13 +274,11 @@ namespace Solsanex.SMPP.Common
             {
                 var m = evFullMessageTimeout;
 
-                if (m != null)
+                if (DeleteItem(key, out var item))
                 {
-                    if (DeleteItem(key, out var item))
-                    {
+                    if (m != null)
                         m(this, new MessageEventHandlerArgs(item.GetFullMessage(), item.Parts));
-                        item.Dispose();
-                    }
+                    item.Dispose();
                 }
 
             }
