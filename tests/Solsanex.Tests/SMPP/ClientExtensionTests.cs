@@ -50,6 +50,31 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
+        public async Task ReceiptAfterItsBatchTimeoutReachesTheOtherHandlers()
+        {
+            server.evClientSubmitSm += (sender, data) =>
+            {
+                int n = Interlocked.Increment(ref submits);
+                if (n == 2)
+                    Thread.Sleep(2000);
+                string id = data.Response.MessageId = "id" + n;
+                var receipt = new Receipt { MessageId = id, State = MessageState.Delivered, SubmitDate = DateTime.Now, DoneDate = DateTime.Now };
+                Task.Delay(n == 1 ? 1500 : 300).ContinueWith(t => ((SmppServerClient)sender).Deliver(SMS.ForDeliver().From("200").To("100").Receipt(receipt)));
+            };
+            await ConnectAndBind();
+
+            var batch = Enumerable.Range(0, 2).SelectMany(i => SMS.ForSubmit().From("100").To("200").Text("m" + i).DeliveryReceipt().Create(client));
+            var waiting = client.SubmitBatchAndWaitForDeliveryAsync(batch, TimeSpan.FromSeconds(1));
+            bool lateSeen = false;
+            client.evDeliverSm += (sender, data) => lateSeen |= data.Receipt.MessageId == "id1";
+            var results = (await waiting).ToList();
+
+            Assert.Null(results.Single(r => r.Item1.MessageId == "id1").Item2);
+            Assert.Equal("id2", results.Single(r => r.Item1.MessageId == "id2").Item2.Receipt.MessageId);
+            Assert.True(lateSeen);
+        }
+
+        [Fact]
         public async Task SubmitWithRepeatResendsAThrottledMessage()
         {
             server.evClientSubmitSm += (sender, data) =>

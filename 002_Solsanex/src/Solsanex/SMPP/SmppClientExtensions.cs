@@ -140,9 +140,11 @@ namespace Solsanex.SMPP
 						return result;
 					}
 
-					// On timeout the result carries a null receipt; the entry stays in
-					// submitResponses until the finally block clears it.
-					tcs.SetResult(Tuple.Create(resp, null as DeliverSm));
+					// On timeout the result carries a null receipt; the entry is taken out of
+					// submitResponses first, so a late receipt finds nothing to complete. When the
+					// handler took it first, its result is awaited instead.
+					if (submitResponses.TryRemove(resp.MessageId, out _))
+						tcs.SetResult(Tuple.Create(resp, null as DeliverSm));
 					var result2 = await tcs.Task;
 					return result2;
 				}
