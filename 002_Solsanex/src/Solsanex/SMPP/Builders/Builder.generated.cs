@@ -370,8 +370,8 @@ namespace Solsanex.SMPP.Builders
                     )
                 {
                     int countBytes = 0;
-                    // A two-septet character can take a part one septet over maxLength, because
-                    // the check happens before the increment.
+                    // A two-septet character that would take a part over maxLength is left for the
+                    // next part.
                     for (int j = 0; countBytes < maxLength && j < messageBytes.Length - i; j++)
                     {
                         // if _ESC, count all as 1
@@ -405,6 +405,9 @@ namespace Solsanex.SMPP.Builders
                             countBytes++;
                         }
 
+                        if (countBytes > maxLength)
+                            break;
+
                         countChars++;
                     }
                 }
@@ -435,9 +438,9 @@ namespace Solsanex.SMPP.Builders
             if (minutes < 0)
                 sign = "-";
 
-            // Digits alone give the absolute value; "f" adds tenths of a second, for 16 characters
-            // in all.
-            return string.Format("{0:yyMMddHHmmssf}{1:00}{2}", dateTime, minutes, sign);
+            // The quarter hours are written without their sign; "f" adds tenths of a second, for
+            // 16 characters in all.
+            return string.Format("{0:yyMMddHHmmssf}{1:00}{2}", dateTime, Math.Abs(minutes), sign);
         }
 
         protected string FormatTimeSpan(TimeSpan timeSpan)
