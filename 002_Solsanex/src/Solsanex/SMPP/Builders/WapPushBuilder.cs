@@ -50,7 +50,7 @@ namespace Solsanex.SMPP.Builders
 			return base.To(destAddr, ton, npi);
 		}
 
-		IWapPushBuilder IWapPushBuilder.To(string destAddr, byte ton, byte npi)
+		public override IWapPushBuilder To(string destAddr, byte ton, byte npi)
 		{
 			return base.To(destAddr, ton, npi);
 		}
@@ -247,9 +247,10 @@ namespace Solsanex.SMPP.Builders
 			sb += SmppBuffer.FromByte(0x01);
 			sb += SmppBuffer.FromByte(0x01);
 
-			// A single part can hold up to 247 payload bytes; splitting uses 243 bytes per part,
-			// which leaves room for the extra concatenation header.
-			if (sb.Buffer.Length < 248)
+			// Beside the port header (7 octets with the UDHL) a single part can hold up to 133
+			// payload bytes; splitting uses 128 bytes per part, which leaves room for the extra
+			// concatenation header.
+			if (sb.Buffer.Length < 134)
 			{
 				SubmitSm ssm = CreateMessage();
 				ssm.EsmClass = 64;
@@ -263,9 +264,9 @@ namespace Solsanex.SMPP.Builders
 			}
 			else
 			{
-				// Example: a 500-byte payload gives ceil(500 / 243) = 3 parts of 243, 243 and 14
-				// bytes.
-				Int32 totalPartsCount = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(sb.Buffer.Length) / Convert.ToDouble(243)));
+				// Example: a 500-byte payload gives ceil(500 / 128) = 4 parts of 128, 128, 128 and
+				// 116 bytes.
+				Int32 totalPartsCount = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(sb.Buffer.Length) / Convert.ToDouble(128)));
 				// One reference number is shared by all parts so the handset can join them; it
 				// comes from the client, so a client is required only on this path.
 				Byte refNumber = client.SequenceGenerator.NextReferenceNumber();
@@ -281,7 +282,7 @@ namespace Solsanex.SMPP.Builders
 					// must stay at or below 255 parts.
 					ssm.UserDataPdu.Headers.Add(new ConcatenatedShortMessages8bit(refNumber, Convert.ToByte(totalPartsCount), Convert.ToByte(curPart + 1)));
 					ssm.UserDataPdu.Headers.Add(InformationElementIdentifiers.ApplicationPortAddressing, new byte[] { 0x0B, 0x84, 0x23, 0xF0 });
-					Int32 copyLength = 243;
+					Int32 copyLength = 128;
 					// The last part takes only the bytes that remain.
 					if (ost + copyLength > sb.Buffer.Length)
 						copyLength = sb.Buffer.Length - ost;
