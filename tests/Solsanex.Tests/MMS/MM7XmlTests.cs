@@ -18,6 +18,12 @@ namespace Solsanex.Tests.MMS
                 return reader.ReadMessage();
         }
 
+        private static GenericMessage Read(string body)
+        {
+            using (var reader = new MM7XmlReader(new MemoryStream(Encoding.UTF8.GetBytes("<e><s2144>" + body + "</s2144></e>"))))
+                return reader.ReadMessage();
+        }
+
         [Fact]
         public void SubmitResponseIsReadBackWithItsIdAndStatus()
         {
@@ -34,6 +40,16 @@ namespace Solsanex.Tests.MMS
             Assert.Equal("t-2", read.TransactionID);
             Assert.Equal(4003, read.Status.StatusCode);
             Assert.Equal("no such operation", read.Status.Details);
+        }
+
+        [Fact]
+        public void SelfClosingElementsKeepTheFieldAfterThem()
+        {
+            var deliver = Assert.IsType<DeliverRequest>(Read("<s2214><s2506/><s2750>High</s2750></s2214>"));
+            Assert.Equal(Priorities.High, deliver.Priority);
+            var submit = Assert.IsType<SubmitRequest>(Read("<s2192><s3042><s3170/><s3170>2</s3170></s3042><s2770>Hi</s2770></s2192>"));
+            Assert.Equal(new[] { 2 }, submit.DeliveryCondition);
+            Assert.Equal("Hi", submit.Subject);
         }
     }
 }

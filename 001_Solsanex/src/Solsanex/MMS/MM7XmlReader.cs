@@ -263,11 +263,6 @@ namespace Solsanex.MMS
                     return new DateTime?(this.ReadContentAsDateTime());
                 }
             }
-            else
-            {
-                // Steps off the empty element so the caller's loop does not see it again.
-                this.Read();
-            }
 
             return default(DateTime?);
         }
@@ -535,10 +530,6 @@ namespace Solsanex.MMS
                     {
                         values.Add(ReadContentAsInt());
                     }
-                }
-                else
-                {
-                    Read();
                 }
             }
 
