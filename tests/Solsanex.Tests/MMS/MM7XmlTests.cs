@@ -51,5 +51,15 @@ namespace Solsanex.Tests.MMS
             Assert.Equal(new[] { 2 }, submit.DeliveryCondition);
             Assert.Equal("Hi", submit.Subject);
         }
+
+        [Fact]
+        public void DisplayOnlyIsWrittenAsXmlBoolean()
+        {
+            var request = new SubmitRequest();
+            request.Recipients.To.Add(new Address { Number = "111", DisplayOnly = true });
+            var body = new MemoryStream();
+            new MM7XmlWriter(new StreamWriter(body, new UTF8Encoding(false)), "6.8.0").WriteRequest(request);
+            Assert.Contains("s6310=\"true\"", Encoding.UTF8.GetString(body.ToArray()));
+        }
     }
 }

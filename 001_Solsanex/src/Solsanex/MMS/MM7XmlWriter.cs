@@ -862,9 +862,9 @@ namespace Solsanex.MMS
             {
                 WriteStartElement(LookupString(3308));
                 // The display-only attribute appears only when the flag is true. It is written
-                // through bool.ToString, which gives "True" with a capital letter.
+                // through bool.ToString in lower case, as the xs:boolean "true".
                 if (address.DisplayOnly.GetValueOrDefault(false))
-                    WriteAttributeString(LookupString(6310), address.DisplayOnly.ToString());
+                    WriteAttributeString(LookupString(6310), address.DisplayOnly.ToString().ToLower());
                 WriteValue(address.Number);
                 WriteEndElement();
             }
@@ -872,7 +872,7 @@ namespace Solsanex.MMS
             {
                 WriteStartElement(LookupString(3324));
                 if (address.DisplayOnly.GetValueOrDefault(false))
-                    WriteAttributeString(LookupString(6310), address.DisplayOnly.ToString());
+                    WriteAttributeString(LookupString(6310), address.DisplayOnly.ToString().ToLower());
                 WriteValue(address.RFC2822Address);
                 WriteEndElement();
             }
@@ -880,7 +880,7 @@ namespace Solsanex.MMS
             {
                 WriteStartElement(LookupString(3356));
                 if (address.DisplayOnly.GetValueOrDefault(false))
-                    WriteAttributeString(LookupString(6310), address.DisplayOnly.ToString());
+                    WriteAttributeString(LookupString(6310), address.DisplayOnly.ToString().ToLower());
                 WriteValue(address.ShortCode);
                 WriteEndElement();
             }
