@@ -252,6 +252,7 @@ namespace Solsanex.MMS
 						stream.Seek(-1L, SeekOrigin.Current);
 						if (octet == 128)
 						{
+							stream.ReadByte();
 							contentType.Charset = GetParameterName(24394);
 						}
 						else
