@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using Solsanex.MMS;
 using Solsanex.MMS.MM7;
@@ -50,6 +51,11 @@ namespace Solsanex.Tests.MMS
             var submit = Assert.IsType<SubmitRequest>(Read("<s2192><s3042><s3170/><s3170>2</s3170></s3042><s2770>Hi</s2770></s2192>"));
             Assert.Equal(new[] { 2 }, submit.DeliveryCondition);
             Assert.Equal("Hi", submit.Subject);
+            submit = Assert.IsType<SubmitRequest>(Read("<s2192><s3204/><s2788><s3178><s3308>111</s3308></s3178></s2788><s3042/><s2770>Hi</s2770></s2192>"));
+            Assert.Equal("111", Assert.Single(submit.Recipients.To.Cast<Address>()).Number);
+            Assert.Equal("Hi", submit.Subject);
+            var report = Assert.IsType<DeliveryReportRequest>(Read("<s2262><s2468/><s2490><s3308>111</s3308></s2490></s2262>"));
+            Assert.Equal("111", report.Sender?.Number);
         }
 
         [Fact]

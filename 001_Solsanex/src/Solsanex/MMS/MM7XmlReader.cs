@@ -515,6 +515,11 @@ namespace Solsanex.MMS
         private int[] ReadDeliveryCondition()
         {
             List<int> values = new List<int>();
+            if (IsEmptyElement)
+            {
+                return values.ToArray();
+            }
+
             int depth = Depth;
             while (Read() && Depth > depth)
             {
@@ -596,6 +601,11 @@ namespace Solsanex.MMS
         private SenderID ReadSenderIdentification()
         {
             SenderID sender = new SenderID();
+            if (IsEmptyElement)
+            {
+                return sender;
+            }
+
             int depth = Depth;
             while (Read() && Depth > depth)
             {
@@ -629,6 +639,11 @@ namespace Solsanex.MMS
         private Address ReadAddress()
         {
             Address address = new Address();
+            if (IsEmptyElement)
+            {
+                return address;
+            }
+
             int depth = Depth;
             while (Read() && Depth > depth)
             {
