@@ -263,11 +263,6 @@ namespace Solsanex.MMS
                     return new DateTime?(this.ReadContentAsDateTime());
                 }
             }
-            else
-            {
-                // Steps off the empty element so the caller's loop does not see it again.
-                this.Read();
-            }
 
             return default(DateTime?);
         }
@@ -520,6 +515,11 @@ namespace Solsanex.MMS
         private int[] ReadDeliveryCondition()
         {
             List<int> values = new List<int>();
+            if (IsEmptyElement)
+            {
+                return values.ToArray();
+            }
+
             int depth = Depth;
             while (Read() && Depth > depth)
             {
@@ -535,10 +535,6 @@ namespace Solsanex.MMS
                     {
                         values.Add(ReadContentAsInt());
                     }
-                }
-                else
-                {
-                    Read();
                 }
             }
 
@@ -605,6 +601,11 @@ namespace Solsanex.MMS
         private SenderID ReadSenderIdentification()
         {
             SenderID sender = new SenderID();
+            if (IsEmptyElement)
+            {
+                return sender;
+            }
+
             int depth = Depth;
             while (Read() && Depth > depth)
             {
@@ -638,6 +639,11 @@ namespace Solsanex.MMS
         private Address ReadAddress()
         {
             Address address = new Address();
+            if (IsEmptyElement)
+            {
+                return address;
+            }
+
             int depth = Depth;
             while (Read() && Depth > depth)
             {
