@@ -539,6 +539,9 @@ namespace SmppTransport
                 readerStopped.Reset();
                 writerStopped.Reset();
 
+                bufferOffset = 0;
+                bufferCount = 0;
+
                 readerTask = StartReader();
             }
             catch (Exception ex)
@@ -580,8 +583,10 @@ namespace SmppTransport
             try
             {
                 // The flag is set before shutdown so the reader loop's IsConnected check stops it
-                // after its current read.
-                Interlocked.Exchange(ref disconnected, 1L);
+                // after its current read; once a disconnect has closed the connection, a later one
+                // (the reader's or the caller's) returns at once, so the close handler runs once.
+                if (Interlocked.Exchange(ref disconnected, 1L) == 1L && socket == null)
+                    return;
 
                 if (Log.IsEnabled(LogLevel.Debug))
                     LogExtension.Debug(Log, string.Format(StringTable.ejz(16036), GetLocalEndPoint(), GetRemoteEndPoint()));

@@ -205,6 +205,33 @@ namespace Solsanex.Tests.SMPP
         }
 
         [Fact]
+        public async Task ConnectionEndedByABadLengthIsClosedOnceAndLeavesNoBytesForTheNext()
+        {
+            var closed = new TaskCompletionSource<bool>();
+            client.evDisconnected += sender => closed.TrySetResult(true);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Assert.True(await client.ConnectAsync(listener.LocalEndpoint));
+
+            // The peer sends a length too short for a PDU header, and more bytes after it.
+            using (var socket = listener.AcceptTcpClient())
+            {
+                socket.GetStream().Write(new byte[] { 0, 0, 0, 8, 1, 2, 3, 4, 5, 6, 7, 8 }, 0, 12);
+                await closed.Task.WithTimeout(Wait);
+            }
+            listener.Stop();
+
+            // Disconnecting the ended connection does not close it down a second time.
+            await client.Disconnect();
+            var log = new LogLines();
+            client.Logger = log;
+            await client.Disconnect();
+            Assert.Empty(log.Lines);
+
+            Assert.Equal(CommandStatus.ESME_ROK, (await ConnectAndBind()).Header.Status);
+        }
+
+        [Fact]
         public async Task SubmitBeforeBindAndRefusedBindAreAnsweredWithTheirStatus()
         {
             server.evClientBind += (sender, data) => data.Response.Header.Status = CommandStatus.ESME_RINVPASWD; // refused: the server answers bind_fail
