@@ -188,8 +188,10 @@ namespace Endpoints
                 throw new NotSupportedException(LookupString(9086));
             }
 
-            // The two-byte field is read only to move past it, and its value is not used.
-            reader.ReadUInt16();
+            // The two-byte field is the length of the rest of the header; what the addresses
+            // below leave of it (further parameters, or all of it) is skipped at the end.
+            int length = reader.ReadUInt16();
+            int end = reader.Position + length;
 
             EndPoint localEndPoint = null;
             EndPoint remoteEndPoint = null;
@@ -232,6 +234,8 @@ namespace Endpoints
                     remoteEndPoint = new IPEndPoint(remoteAddress, remotePort);
                 }
             }
+
+            reader.Skip(end - reader.Position);
 
             EndpointInfo info = new EndpointInfo();
             info.Version = version;

@@ -110,12 +110,16 @@ namespace Solsanex.Tests.SMPP
             // signature, version 2 PROXY, TCP over IPv4, 12 address bytes: 192.0.2.7:40000 -> 127.0.0.1:2775
             var header = new byte[] { 0x0D, 0x0A, 0x0D, 0x0A, 0x00, 0x0D, 0x0A, 0x51, 0x55, 0x49, 0x54, 0x0A, 0x21, 0x11, 0x00, 0x0C,
                 192, 0, 2, 7, 127, 0, 0, 1, 0x9C, 0x40, 0x0A, 0xD7 };
+            // the same with 15 bytes: a 3-byte no-op parameter record after the addresses
+            var withRecord = header.Take(15).Concat(new byte[] { 0x0F }).Concat(header.Skip(16)).Concat(new byte[] { 0x04, 0x00, 0x00 }).ToArray();
             var bind = new Bind(ConnectionMode.Transceiver) { SystemId = "esme", Password = "secret" }.Serialize(EncodingMapper.Default);
 
+            foreach (var sent in new[] { header, withRecord })
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
             {
+                bound = new TaskCompletionSource<EndPoint>();
                 socket.Connect(server.EndPoint);
-                socket.Send(header.Concat(bind).ToArray());
+                socket.Send(sent.Concat(bind).ToArray());
 
                 Assert.Equal(new IPEndPoint(IPAddress.Parse("192.0.2.7"), 40000), await bound.Task.WithTimeout(Wait));
             }
