@@ -24,8 +24,12 @@ namespace Solsanex.SMPP
                     {
                         // Writer and session are freed only after the disconnect task ends, so the
                         // disconnect can still use them; when the session is not connected,
-                        // neither is disposed here.
+                        // they are freed at once.
                         Disconnect().ContinueWith(DisposeWriterAsync);
+                    }
+                    else
+                    {
+                        DisposeWriterAsync(null);
                     }
                 }
 
