@@ -146,6 +146,7 @@ namespace Solsanex.SMPP.Common
                 // the dictionaries.
                 if (_responseEvents.ContainsKey(sequence))
                 {
+                    _responseEvents[sequence].Dispose();
                     _responseEvents.Remove(sequence);
                 }
                 if (_responsePackets.ContainsKey(sequence))
