@@ -35,6 +35,8 @@ namespace SmppTransport
 
         private long disconnected = 1L;
 
+        private bool closeHandled;
+
         private readonly ManualResetEventSlim readerStopped = new ManualResetEventSlim(true);
         private readonly ManualResetEventSlim writerStopped = new ManualResetEventSlim(true);
 
@@ -226,6 +228,7 @@ namespace SmppTransport
                     LogExtension.Debug(Log, string.Format(StringTable.ejz(15802), GetRemoteEndPoint()));
 
                 socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                closeHandled = false;
 
                 if (GetLocalEndPoint() != null)
                 {
@@ -417,6 +420,7 @@ namespace SmppTransport
         internal async Task AuthenticateServerAsync(Socket socket, X509Certificate serverCertificate, SslProtocols enabledSslProtocols, RemoteCertificateValidationCallback onClientCertificateValidation)
         {
             this.socket = socket;
+            closeHandled = false;
 
             SetRemoteEndPoint(socket.RemoteEndPoint);
             SetLocalEndPoint((IPEndPoint)socket.LocalEndPoint);
@@ -583,9 +587,9 @@ namespace SmppTransport
             try
             {
                 // The flag is set before shutdown so the reader loop's IsConnected check stops it
-                // after its current read; once a disconnect has closed the connection, a later one
-                // (the reader's or the caller's) returns at once, so the close handler runs once.
-                if (Interlocked.Exchange(ref disconnected, 1L) == 1L && socket == null)
+                // after its current read; once a disconnect has run the close handler for this socket,
+                // a later one (the reader's or the caller's) returns at once, so it runs once.
+                if (Interlocked.Exchange(ref disconnected, 1L) == 1L && closeHandled)
                     return;
 
                 if (Log.IsEnabled(LogLevel.Debug))
@@ -599,6 +603,7 @@ namespace SmppTransport
                     LogExtension.Debug(Log, string.Format(StringTable.ejz(16102), GetLocalEndPoint(), GetRemoteEndPoint()));
 
                 await RunCloseHandlerAsync();
+                closeHandled = true;
 
                 // A local endpoint chosen by the caller is kept for the next connect; one taken
                 // from the socket is cleared.
