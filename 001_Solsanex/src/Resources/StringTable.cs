@@ -140,12 +140,13 @@ namespace Resources
             {
                 throw new ArgumentException(GetString(0x67DE));
             }
+            // Prefix and input are both lowered, so the match ignores case; for example "ABC"
+            // matches "abc". The input is lowered once, with the same culture as the prefixes.
+            string lowered = ((string)text).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
             for (int i = 1; i <= statusTable.Count; i++)
             {
-                // Prefix and input are both lowered, so the match ignores case; for example "ABC"
-                // matches "abc".
                 string s = ((string)statusTable[i - 1]).Substring(0, 3).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
-                if (s == ((string)text).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824))))
+                if (s == lowered)
                 {
                     return i;
                 }
