@@ -118,7 +118,7 @@ namespace Solsanex.MMS
 
             req.ServiceCode = ServiceCode;
             req.MessageClass = message.Header.MessageClass;
-            req.DeliveryReport = (Indicator) message.Header.DeliveryReport;
+            req.DeliveryReport = message.Header.DeliveryReport;
             req.Subject = message.Header.Subject;
             req.Priority = message.Header.Priority;
 
@@ -148,9 +148,7 @@ namespace Solsanex.MMS
         {
             var genericMessage = MimeMessageCodec.ComposeMm7Message(message, req);
 
-            var response = (SubmitResponse) await SendRequest(genericMessage, token).ConfigureAwait(false);
-
-            return response;
+            return (SubmitResponse) await SendRequest(genericMessage, token).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -232,9 +230,7 @@ namespace Solsanex.MMS
 
             var genericMessage = MimeMessageCodec.ComposeMm7Message(message, req);
 
-            var response = (SubmitResponse) await SendRequest(genericMessage, token);
-
-            return response;
+            return (SubmitResponse) await SendRequest(genericMessage, token);
         }
 
         public DeliverRequest CreateDeliverRequest()
@@ -243,7 +239,7 @@ namespace Solsanex.MMS
 
             req.MM7Version = MM7Version;
 
-            req.MMSRelayServerID = HostNameOrder();
+            req.MMSRelayServerID = GetLocalHostAddress();
 
             return req;
         }
@@ -252,9 +248,7 @@ namespace Solsanex.MMS
         {
             var genericMessage = MimeMessageCodec.ComposeMm7Message(message, req);
 
-            var response = (DeliverResponse)await SendRequest(genericMessage, token).ConfigureAwait(false);
-
-            return response;
+            return (DeliverResponse)await SendRequest(genericMessage, token).ConfigureAwait(false);
         }
         
         /// <summary>
@@ -266,7 +260,7 @@ namespace Solsanex.MMS
             {
                 MM7Version = MM7Version,
 
-                MMSRelayServerID = HostNameOrder(),
+                MMSRelayServerID = GetLocalHostAddress(),
 
             };
 
@@ -301,7 +295,7 @@ namespace Solsanex.MMS
         /// Uses the first address the local host resolves to, which may be IPv4 or IPv6 depending
         /// on resolver order. An empty address list throws IndexOutOfRangeException.
         /// </summary>
-        private string HostNameOrder()
+        private string GetLocalHostAddress()
         {
             var hostName = Dns.GetHostName();
             var ips = Dns.GetHostEntry(hostName).AddressList;
@@ -314,7 +308,7 @@ namespace Solsanex.MMS
 
             req.MM7Version = MM7Version;
 
-            req.MMSRelayServerID = HostNameOrder();
+            req.MMSRelayServerID = GetLocalHostAddress();
 
             return req;
         }
@@ -324,9 +318,7 @@ namespace Solsanex.MMS
             // Reports carry no content, so no message is passed to the codec.
             var genericMessage = MimeMessageCodec.ComposeMm7Message(null, req);
 
-            var response = (DeliveryReportResponse)await SendRequest(genericMessage, token).ConfigureAwait(false);
-
-            return response;
+            return (DeliveryReportResponse)await SendRequest(genericMessage, token).ConfigureAwait(false);
         }
 
         
@@ -336,7 +328,7 @@ namespace Solsanex.MMS
 
             req.MM7Version = MM7Version;
 
-            req.MMSRelayServerID = HostNameOrder();
+            req.MMSRelayServerID = GetLocalHostAddress();
 
             return req;
         }
@@ -346,9 +338,7 @@ namespace Solsanex.MMS
 
             var genericMessage = MimeMessageCodec.ComposeMm7Message(null, req);
 
-            var response = (ReadReplyReportResponse) await SendRequest(genericMessage, token).ConfigureAwait(false);
-
-            return response;
+            return (ReadReplyReportResponse) await SendRequest(genericMessage, token).ConfigureAwait(false);
         }
 
 
@@ -532,16 +522,12 @@ namespace Solsanex.MMS
                 responseMessage = (GenericResponse)rdr.ReadMessage();
             }
 
-            var isError = responseMessage is GenericErrorResponse;
-
-            if (isError)
+            if (responseMessage is GenericErrorResponse)
             {
                 throw new MM7Exception(((GenericErrorResponse)responseMessage).Status);
             }
 
-            var wrongResponse = responseMessage == null;
-
-            if (wrongResponse)
+            if (responseMessage == null)
                 throw new MM7Exception(3999, "Invalid response from MMSC.");
 
             return responseMessage;
@@ -574,7 +560,7 @@ namespace Solsanex.MMS
         /// <summary>
         /// Copies in 4096-byte blocks until Read returns 0. Neither stream is closed or rewound.
         /// </summary>
-        void CopyStreamSpecial(Stream iStream, Stream oStream)
+        void CopyStream(Stream iStream, Stream oStream)
         {
             var buffer = new byte[4096];
 
