@@ -14,19 +14,19 @@ namespace Solsanex.MMS
         public static string QueryParameter(this Uri url, string parameterName)
         {
             // Try to obtain value from the query part.
-            var q = url.Query;
+            var query = url.Query;
 
-            if (!string.IsNullOrEmpty(q))
+            if (!string.IsNullOrEmpty(query))
             {
                 // Uri.Query keeps the leading '?'. Empty segments, such as those from "&&", are
                 // skipped below.
-                string[] pairs = q.TrimStart('?').Split('&');
+                string[] pairs = query.TrimStart('?').Split('&');
 
-                foreach (var i in pairs)
+                foreach (var pair in pairs)
                 {
-                    if (string.IsNullOrEmpty(i)) continue;
+                    if (string.IsNullOrEmpty(pair)) continue;
 
-                    string[] nameVal = i.Split(new[] { '=' }, 2);
+                    string[] nameVal = pair.Split(new[] { '=' }, 2);
 
                     // Names match ignoring case under the invariant culture. The first matching
                     // pair wins, and its value is URL-decoded; a name without '=' has an empty value.
