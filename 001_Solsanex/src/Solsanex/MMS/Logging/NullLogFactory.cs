@@ -8,9 +8,7 @@ namespace Solsanex.MMS.Logging
         public ILog GetLogger(string loggerName)
         {
             // A new instance per call; the name is ignored.
-            ILog log = new NullLogger();
-
-            return log;
+            return new NullLogger();
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Solsanex.MMS.MM7
 			}
 			set 
 			{
-                this.List[index] = (Address)value;
+                this.List[index] = value;
 			}
 		}
 
@@ -84,13 +84,9 @@ namespace Solsanex.MMS.MM7
 		/// </summary>
 		public bool Contains(Address address)
 		{
-			bool retVal;
-
             // Matching uses Address equality, which is not overridden, so only the same instance
             // counts as contained.
-            retVal = this.List.Contains(address);
-
-			return retVal;
+            return this.List.Contains(address);
 		}
 	}
 }

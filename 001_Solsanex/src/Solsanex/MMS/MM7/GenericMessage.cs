@@ -19,8 +19,7 @@ namespace Solsanex.MMS.MM7
         /// </summary>
         public static void AddNamespace(string version, string ns)
         {
-            var contains = _namespaces.ContainsKey(version);
-            if (contains)
+            if (_namespaces.ContainsKey(version))
                 _namespaces[version] = ns;
             else
                 _namespaces.Add(version, ns);
