@@ -84,12 +84,12 @@ namespace Solsanex.MMS
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void WriteRequest(GenericRequest request)
         {
-            // The header call leaves Envelope and Body open. WriteSoapEnvelope closes exactly
+            // The start call leaves Envelope and Body open. WriteSoapEnvelopeEnd closes exactly
             // those two elements, so the MM7 element written between them must be fully closed on
             // its own.
-            WriteSoapHeader(request.TransactionID);
+            WriteSoapEnvelopeStart(request.TransactionID);
             WriteMM7Request(request);
-            WriteSoapEnvelope();
+            WriteSoapEnvelopeEnd();
             // Only the request path flushes here. After WriteResponse the caller must flush or
             // close the writer before the output is complete.
             Flush();
@@ -98,8 +98,8 @@ namespace Solsanex.MMS
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteMM7Request(GenericRequest request)
         {
-            // This check runs after WriteSoapHeader has already read the transaction ID from the
-            // request.
+            // This check runs after WriteSoapEnvelopeStart has already read the transaction ID
+            // from the request.
             if (request == null)
                 throw new ArgumentNullException(LookupString(5858));
 
@@ -136,7 +136,7 @@ namespace Solsanex.MMS
                 throw new ArgumentNullException(LookupString(5946));
 
             // A null transaction ID drops the whole SOAP Header element, not just the ID.
-            WriteSoapHeader(response.TransactionID);
+            WriteSoapEnvelopeStart(response.TransactionID);
 
             // Error responses are tested first and wrapped in a SOAP Fault. The MM7 error element
             // sits inside the fault's open detail element. Start and end calls must stay paired,
@@ -174,7 +174,7 @@ namespace Solsanex.MMS
                 throw new NotSupportedException(LookupString(5876) + response.GetType().FullName);
             }
 
-            WriteSoapEnvelope();
+            WriteSoapEnvelopeEnd();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -287,9 +287,9 @@ namespace Solsanex.MMS
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void WriteTimeStampToStream(DateTime Time)
+        void WriteTimeStampToStream(DateTime time)
         {
-            WriteValue(Time.ToString(LookupString(6020)));
+            WriteValue(time.ToString(LookupString(6020)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -540,7 +540,7 @@ namespace Solsanex.MMS
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void WriteSoapHeader(string transactionId)
+        void WriteSoapEnvelopeStart(string transactionId)
         {
             WriteStartDocument();
             WriteStartElement(LookupString(5724), LookupString(6140), LookupString(5766));
@@ -554,12 +554,12 @@ namespace Solsanex.MMS
                 WriteEndElement();
             }
 
-            // Body is left open for the message writer and is closed by WriteSoapEnvelope.
+            // Body is left open for the message writer and is closed by WriteSoapEnvelopeEnd.
             WriteStartElement(LookupString(2144), LookupString(5766));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void WriteSoapEnvelope()
+        void WriteSoapEnvelopeEnd()
         {
             WriteEndElement();
             WriteEndElement();
