@@ -740,17 +740,17 @@ namespace Solsanex.MMS
             }
             // A fresh instance on every call, so a caller changing the returned object never
             // changes the table or another caller's part.
-            MMSContentType mMSContentType = new MMSContentType();
-            mMSContentType.MediaType = value;
+            MMSContentType contentType = new MMSContentType();
+            contentType.MediaType = value;
             // Only the media type stored under string 7028 gets a charset, and the comparison is
             // ordinal and case-sensitive. 7028 is the same string the Text property uses, so a
             // file mapped to it and a Text part look the same apart from the charset. Any other
             // media type leaves Charset null.
-            if (AreEqual(GetMediaType(mMSContentType), LookupString(7028)))
+            if (AreEqual(GetMediaType(contentType), LookupString(7028)))
             {
-                SetCharset(mMSContentType, LookupString(20792));
+                SetCharset(contentType, LookupString(20792));
             }
-            return mMSContentType;
+            return contentType;
         }
 
         public static MMSContentType MultipartRelated
@@ -758,9 +758,9 @@ namespace Solsanex.MMS
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MMSContentType mMSContentType = new MMSContentType();
-                SetMediaType(mMSContentType, LookupString(606));
-                return mMSContentType;
+                MMSContentType contentType = new MMSContentType();
+                SetMediaType(contentType, LookupString(606));
+                return contentType;
             }
         }
 
@@ -769,9 +769,9 @@ namespace Solsanex.MMS
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MMSContentType mMSContentType = new MMSContentType();
-                SetMediaType(mMSContentType, LookupString(698));
-                return mMSContentType;
+                MMSContentType contentType = new MMSContentType();
+                SetMediaType(contentType, LookupString(698));
+                return contentType;
             }
         }
 
@@ -780,9 +780,9 @@ namespace Solsanex.MMS
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MMSContentType mMSContentType = new MMSContentType();
-                mMSContentType.MediaType = Resources3.StringTable.cvp(7028);
-                return mMSContentType;
+                MMSContentType contentType = new MMSContentType();
+                contentType.MediaType = Resources3.StringTable.cvp(7028);
+                return contentType;
             }
         }
 
