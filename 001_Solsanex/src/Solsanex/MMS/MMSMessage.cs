@@ -230,7 +230,7 @@ namespace Solsanex.MMS
 				}
 				else
 				{
-					contentType.MediaType = (string)MMSHeader.GetFieldName(ReadCharsetCode(stream));
+					contentType.MediaType = MMSHeader.GetFieldName(ReadCharsetCode(stream));
 				}
 			}
 			else if (octet < 128)
@@ -239,7 +239,7 @@ namespace Solsanex.MMS
 			}
 			else
 			{
-				contentType.MediaType = (string)MMSHeader.GetFieldName(ReadShortIntegerValue(stream));
+				contentType.MediaType = MMSHeader.GetFieldName(ReadShortIntegerValue(stream));
 			}
 			bool done = false;
 			while (!done)
@@ -257,7 +257,7 @@ namespace Solsanex.MMS
 						}
 						else
 						{
-							contentType.Charset = (string)MMSHeader.GetValueName(ReadCharsetCode(stream));
+							contentType.Charset = MMSHeader.GetValueName(ReadCharsetCode(stream));
 						}
 						break;
 					case m.ContentParameter.Name:
