@@ -416,18 +416,18 @@ namespace Solsanex.MMS
         /// </summary>
         LicenseBase ParseAuthenticationHeaderValue(HttpResponseMessage resp)
         {
-            IEnumerable<string> authStr;
+            IEnumerable<string> challenges;
 
-            if (!resp.Headers.TryGetValues("WWW-Authenticate", out authStr))
+            if (!resp.Headers.TryGetValues("WWW-Authenticate", out challenges))
                 return null;
 
-            var str = authStr.First();
+            var challenge = challenges.First();
 
-            var pos = str.IndexOf(" ", StringComparison.Ordinal);
+            var pos = challenge.IndexOf(" ", StringComparison.Ordinal);
 
-            var scheme = str.Substring(0, pos);
+            var scheme = challenge.Substring(0, pos);
 
-            var parameters = str.Substring(pos);
+            var parameters = challenge.Substring(pos);
 
             if (scheme == "Basic")
             {
