@@ -206,7 +206,7 @@ namespace Solsanex.MMS
             var data = body.ToArray();
 
             // The client reads the fault of an error from a 500 reply.
-            context.Response.StatusCode = resp is GenericErrorResponse ? 500 : 200;
+            context.Response.StatusCode = resp is GenericErrorResponse ? (int)HttpStatusCode.InternalServerError : (int)HttpStatusCode.OK;
             context.Response.ContentType = "text/xml; charset=utf-8";
             context.Response.ContentLength = data.Length;
             await context.Response.OutputStream.WriteAsync(data, 0, data.Length).ConfigureAwait(false);
