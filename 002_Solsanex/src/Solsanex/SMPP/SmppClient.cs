@@ -129,7 +129,7 @@ namespace Solsanex.SMPP
                 lastMode = mode;
                 SystemID = resp.SystemId;
                 Status = ConnectionStatus.Bound;
-                RunSendLoop();
+                StartKeepAlive();
             }
 
             return resp;

@@ -31,16 +31,16 @@ namespace Solsanex.SMPP
             isDispatching = new ThreadLocal<bool>();
 
             var connection = new SmppConnection();
-            connection.dataHandler = ProcessReceivedBytes2;
+            connection.dataHandler = QueueReceivedBytes;
             connection.errorHandler = HandleReaderException;
             connection.closeHandler = StopWorkersAsync;
             connection.connectedHandler = new ConnectedEventHandler(InitializeConnection);
-            connection.connectionLostCallback = new ConnectionLostCallback(OnIdle);
+            connection.connectionLostCallback = new ConnectionLostCallback(OnConnectionLost);
             SetSession(connection);
 
             encodingMapper = EncodingMapper.Default;
-            writer = new SmppWriter(ProcessIncomingBytes, encodingMapper);
-            connectionLock = new KeepAliveMonitor(this);
+            writer = new SmppWriter(SendBytes, encodingMapper);
+            keepAliveMonitor = new KeepAliveMonitor(this);
             sequenceGenerator = new SequenceGenerator();
             sendSpeedLimit = LimitRate.NoLimit;
             workerThreads = 1;
@@ -48,8 +48,8 @@ namespace Solsanex.SMPP
             enquireLinkInterval = TimeSpan.FromSeconds(60);
             Name = GetType().Name;
 
-            RegisterHandler(CommandSet.EnquireLink, HandleEnquireLinkResponse);
-            RegisterHandler(CommandSet.Unbind, HandleUnBindResponse);
+            RegisterHandler(CommandSet.EnquireLink, HandleEnquireLinkRequest);
+            RegisterHandler(CommandSet.Unbind, HandleUnBindRequest);
         }
 
         /// <summary>
@@ -87,13 +87,13 @@ namespace Solsanex.SMPP
 
         private static object GetResourceString(int id) => StringTable.ejz(id);
 
-        private static void CancelWorker(KeepAliveMonitor monitor, CancellationToken token) => monitor.RunMonitor(token);
+        private static void RunKeepAliveMonitor(KeepAliveMonitor monitor, CancellationToken token) => monitor.RunMonitor(token);
 
-        private static void ReleaseWorker(KeepAliveMonitor monitor) => monitor.Stop();
+        private static void SignalKeepAliveActivity(KeepAliveMonitor monitor) => monitor.Stop();
 
-        private static uint NextSequenceNumber2(ISequenceGenerator generator) => generator.NextSequenceNumber();
+        private static uint NextSequenceNumber(ISequenceGenerator generator) => generator.NextSequenceNumber();
 
-        private static object ReadPdu(SmppReader reader, byte[] data) => reader.ReadPDU(data);
+        private static SmppPDU ReadPdu(SmppReader reader, byte[] data) => reader.ReadPDU(data);
 
         private static void ApplyPduToClient(SmppPDU pdu, SmppClientBase client) => pdu.SetClient(client);
 
@@ -101,7 +101,7 @@ namespace Solsanex.SMPP
 
         private static void SetHeaderStatus(SmppHeader header, CommandStatus status) => header.Status = status;
 
-        private static object GetSerializedObject(SmppRequest request) => PduHelpers.CreateResponse(request);
+        private static SmppResponse CreateResponse(SmppRequest request) => PduHelpers.CreateResponse(request);
 
         private static CommandSet GetHeaderCommand(SmppHeader header) => header.Command;
 
@@ -111,7 +111,7 @@ namespace Solsanex.SMPP
 
         private static void DisposeClient(SmppClientBase client, bool disposing) => client.Dispose(disposing);
 
-        private static object GetLogger(string name) => LogManager.GetLogger(name);
+        private static ILog GetLogger(string name) => LogManager.GetLogger(name);
 
         private static void SetConnectionName(SmppConnection connection, string name) => connection.SetLoggerName(name);
 
@@ -168,19 +168,19 @@ namespace Solsanex.SMPP
         /// <summary>
         /// Hands the bytes of one received PDU to ProcessReceivedBytes, from the task it runs in.
         /// </summary>
-        private class ByteSender
+        private class ReceivedBytesProcessor
         {
             internal SmppClientBase client;
-            internal byte[] data2;
+            internal byte[] data;
 
-            internal void SendLoop()
+            internal void ProcessResponse()
             {
-                client.ProcessReceivedBytes(data2);
+                client.ProcessReceivedBytes(data);
             }
 
-            internal void SendOnce()
+            internal void ProcessRequest()
             {
-                client.ProcessReceivedBytes(data2);
+                client.ProcessReceivedBytes(data);
             }
         }
 

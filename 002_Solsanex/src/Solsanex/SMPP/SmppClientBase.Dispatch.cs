@@ -27,15 +27,14 @@ namespace Solsanex.SMPP
 
 		#endregion PDU events
 
-		internal         void RunSendLoop()
+		internal         void StartKeepAlive()
 		{
-			CancelWorker(this.connectionLock, this.cancellationSource.Token);
+			RunKeepAliveMonitor(this.keepAliveMonitor, this.cancellationSource.Token);
 		}
 		private          void ThrottleSending()
 		{
 			// Without a configured limit, sending is never delayed.
-			var isZero = this.SendSpeedLimit == LimitRate.NoLimit;
-			if (isZero) return;
+			if (this.SendSpeedLimit == LimitRate.NoLimit) return;
 
 			double pingTime = this.stopwatch.ElapsedMilliseconds - 20L;
 			this.SendSpeedLimit.Throttle(this.cancellationSource.Token, pingTime);
@@ -49,7 +48,7 @@ namespace Solsanex.SMPP
 			if (sender.Request == null)
 				throw new ArgumentNullException((string) GetResourceString(808));
 
-			return Task.Factory.StartNew(sender.Send, this.cancellationSource.Token, TaskCreationOptions.None, (TaskScheduler) this.sendQueue);
+			return Task.Factory.StartNew(sender.Send, this.cancellationSource.Token, TaskCreationOptions.None, this.sendQueue);
 		}
 		private          Task DispatchResponseAsync (SmppResponse  pdu)
 		{
@@ -68,7 +67,7 @@ namespace Solsanex.SMPP
 			// at a time in queue order.
 			var task = new IdentifiedTask(1, sender.Send, this.cancellationSource.Token, TaskCreationOptions.None);
 
-			task.Start((TaskScheduler) this.sendQueue);
+			task.Start(this.sendQueue);
 
 			return task;
 		}
@@ -78,7 +77,7 @@ namespace Solsanex.SMPP
 			if (header.Sequence == 0)
 			{
 				if (this.SequenceGenerator == null) throw new SmppException((string) GetResourceString(878));
-				header.Sequence = NextSequenceNumber2(this.SequenceGenerator);
+				header.Sequence = NextSequenceNumber(this.SequenceGenerator);
 			}
 		}
 		private          void ProcessReceivedBytes(Byte[] data)
@@ -92,7 +91,7 @@ namespace Solsanex.SMPP
 
 				var reader = new SmppReader(this.EncodingMapper);
 
-				pdu = (SmppPDU) ReadPdu(reader, data);
+				pdu = ReadPdu(reader, data);
 
 				ApplyPduToClient(pdu, this);
 				Logger.Debug(string.Format((string) GetResourceString(1196), pdu));
@@ -112,19 +111,19 @@ namespace Solsanex.SMPP
 			// reaches dispatch.
 			this.DispatchPdu(pdu);
 		}
-		private          void DispatchPdu(SmppPDU o)
+		private          void DispatchPdu(SmppPDU pdu)
 		{
 			try
 			{
-				if (this.connectionLock != null) ReleaseWorker(this.connectionLock);
+				if (this.keepAliveMonitor != null) SignalKeepAliveActivity(this.keepAliveMonitor);
 
-				if (o is SmppRequest request)
+				if (pdu is SmppRequest request)
 				{
-					var response = (SmppResponse) GetSerializedObject(request);
+					var response = CreateResponse(request);
 
 					if (response != null) ApplyPduToClient(response, this);
 
-					var exists = this.commandHandlers.TryGetValue(GetHeaderCommand(request.Header), out var evnt);
+					var exists = this.commandHandlers.TryGetValue(GetHeaderCommand(request.Header), out var handler);
 					if (exists)
 					{
 						try
@@ -134,7 +133,7 @@ namespace Solsanex.SMPP
 							this.isDispatching.Value = true;
 							// Handler failures are logged and swallowed so the response below is
 							// still sent.
-							try { evnt(request, response); } catch (Exception ex) { this.Logger.Error(ex, (string) GetResourceString(1270)); }
+							try { handler(request, response); } catch (Exception ex) { this.Logger.Error(ex, (string) GetResourceString(1270)); }
 						}
 						finally
 						{
@@ -152,7 +151,7 @@ namespace Solsanex.SMPP
 					// returned.
 					this.ProcessQueuedRequests();
 				}
-				else if (o is GenericNack nack)
+				else if (pdu is GenericNack nack)
 				{
 					this.Logger.Error((string) GetResourceString(1402) + GetHeaderStatus(nack.Header));
 
@@ -166,7 +165,7 @@ namespace Solsanex.SMPP
 							this.Logger.Warn((string) GetResourceString(1468), nack);
 					}
 				}
-				else if (o is SmppResponse resp)
+				else if (pdu is SmppResponse resp)
 				{
 					// Removing the entry before completing it means a repeated response with the
 					// same sequence finds nothing and is only logged.

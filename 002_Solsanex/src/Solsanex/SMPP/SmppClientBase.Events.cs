@@ -286,28 +286,28 @@ namespace Solsanex.SMPP
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ProcessReceivedBytes2(byte[] buffer)
+        private void QueueReceivedBytes(byte[] buffer)
         {
-            var sender = new ByteSender();
-            sender.client = this;
-            sender.data2 = buffer;
+            var processor = new ReceivedBytesProcessor();
+            processor.client = this;
+            processor.data = buffer;
 
             // Byte 4 is the first byte of the big-endian command id, so 0x80 there marks a
             // response PDU. The buffer must hold at least five bytes, otherwise the index throws.
-            var isResponse = sender.data2[4] == 0x80;
+            var isResponse = processor.data[4] == 0x80;
 
             if (isResponse)
             {
                 // Responses bypass the receive queue and run on the default scheduler, so a reply
                 // is never stuck behind requests that are waiting for it.
-                new IdentifiedTask(1, new Action(sender.SendLoop), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(TaskScheduler.Default);
+                new IdentifiedTask(1, new Action(processor.ProcessResponse), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(TaskScheduler.Default);
                 return;
             }
 
             // Requests go through receiveQueue, so their handling follows whatever ordering that
             // scheduler enforces. The task is started with the client's cancellation token, so
             // once the token is cancelled a queued request is never run.
-            new Task(new Action(sender.SendOnce), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(receiveQueue);
+            new Task(new Action(processor.ProcessRequest), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(receiveQueue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -326,7 +326,7 @@ namespace Solsanex.SMPP
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnIdle()
+        private void OnConnectionLost()
         {
         }
 

@@ -25,11 +25,11 @@ namespace Solsanex.SMPP
                         // Writer and session are freed only after the disconnect task ends, so the
                         // disconnect can still use them; when the session is not connected,
                         // they are freed at once.
-                        Disconnect().ContinueWith(DisposeWriterAsync);
+                        Disconnect().ContinueWith(DisposeWriterAndSession);
                     }
                     else
                     {
-                        DisposeWriterAsync(null);
+                        DisposeWriterAndSession(null);
                     }
                 }
 
@@ -116,7 +116,7 @@ namespace Solsanex.SMPP
 
         internal Task<bool> ProbeEndPoint(EndPoint endPoint) => GetSession().ConnectAsync(endPoint);
 
-        private void HandleEnquireLinkResponse(SmppRequest request, SmppResponse response)
+        private void HandleEnquireLinkRequest(SmppRequest request, SmppResponse response)
         {
             // A direct cast, so a request of another type throws here, while the unbind handler
             // below uses 'as'.
@@ -126,7 +126,7 @@ namespace Solsanex.SMPP
             HandleEnquireLink(enquireLink);
         }
 
-        private void HandleUnBindResponse(SmppRequest request, SmppResponse response)
+        private void HandleUnBindRequest(SmppRequest request, SmppResponse response)
         {
             var unbind = request as UnBind;
             // If the request is not an UnBind, 'unbind' is null and this line throws.
@@ -135,7 +135,7 @@ namespace Solsanex.SMPP
             HandleUnBind(unbind, false);
         }
 
-        private void ProcessIncomingBytes(byte[] packet)
+        private void SendBytes(byte[] packet)
         {
             // Throttling runs before the bytes go out, and the stopwatch restarts only after the
             // send attempt.
@@ -146,7 +146,7 @@ namespace Solsanex.SMPP
 
         private Task ContinueDisconnect(Task task) => GetSession().Disconnect();
 
-        private void DisposeWriterAsync(Task obj)
+        private void DisposeWriterAndSession(Task task)
         {
             if (writer != null) writer.Dispose();
 

@@ -34,7 +34,7 @@ namespace Solsanex.SMPP
         private readonly ConcurrentDictionary<uint, PendingRequest> pendingRequests;
         private readonly ConcurrentDictionary<CommandSet, Action<SmppRequest, SmppResponse>> commandHandlers;
         private readonly ThreadLocal<ConcurrentQueue<TaskCompletionSource<bool>>> completionQueues;
-        private readonly KeepAliveMonitor connectionLock;
+        private readonly KeepAliveMonitor keepAliveMonitor;
         private string systemId;
         private string systemType;
         private SmeAddress esmeAddress;
@@ -100,7 +100,7 @@ namespace Solsanex.SMPP
                 name = value;
                 // Assigning Name replaces Logger through its setter, so the session logger is
                 // updated too.
-                Logger = (ILog)GetLogger(name);
+                Logger = GetLogger(name);
                 // The session connection name is derived from the new client name plus a fixed
                 // suffix.
                 SetConnectionName(GetSession(), ConcatStrings(name, GetResourceString(718)));
@@ -249,12 +249,12 @@ namespace Solsanex.SMPP
 
         #region Public Methods
 
-        private void InitializeConnection(object sender, bool sync)
+        private void InitializeConnection(object sender, bool success)
         {
-            // Queues and a new cancellation source are built only when sync is true; when it is
+            // Queues and a new cancellation source are built only when success is true; when it is
             // false, handlers are still raised but the queues from the previous connect stay in
             // place.
-            if (sync)
+            if (success)
             {
                 connectionStatus = ConnectionStatus.Open;
 
@@ -272,7 +272,7 @@ namespace Solsanex.SMPP
             }
 
             // Connected handlers are raised whether or not the queues were rebuilt.
-            RaiseConnected(sync);
+            RaiseConnected(success);
         }
 
         #endregion
@@ -350,16 +350,16 @@ namespace Solsanex.SMPP
                 // Status is also downgraded lazily on read: a status other than Closed becomes
                 // Closed once the session no longer reports ready, and the getter stores that
                 // result in the field.
-                var fStatus = connectionStatus == ConnectionStatus.Closed;
+                var isClosed = connectionStatus == ConnectionStatus.Closed;
 
                 if (connectionStatus != ConnectionStatus.Closed)
                 {
                     // The session is checked only while the cached status is not Closed, so a
                     // Closed client stays Closed on read until connectionStatus is set again.
-                    fStatus = !IsConnectionReady(GetSession());
+                    isClosed = !IsConnectionReady(GetSession());
                 }
 
-                if (fStatus)
+                if (isClosed)
                 {
                     // Reading Status can write the field, so the getter changes state; after one
                     // read reports Closed, later reads report Closed without asking the session.

@@ -488,13 +488,13 @@ namespace Solsanex.SMPP
                         h(this, o);
                     }
 
-                    // The connection becomes Bound and starts sending only if the response still
+                    // The connection becomes Bound and starts its keep-alive only if the response still
                     // carries ESME_ROK after validation or the handler. A failed bind leaves
                     // Status unchanged.
                     if (o.Response != null && o.Response.Header.Status == CommandStatus.ESME_ROK)
                     {
                         Status = ConnectionStatus.Bound;
-                        RunSendLoop();
+                        StartKeepAlive();
                     }
                 }
             }
@@ -535,8 +535,8 @@ namespace Solsanex.SMPP
                 var h = outBindHandler;
                 h?.Invoke(this, o);
 
-                // The send loop is only reached when the handler did not throw.
-                RunSendLoop();
+                // The keep-alive is only started when the handler did not throw.
+                StartKeepAlive();
             }
             catch (Exception ex)
             {
