@@ -32,9 +32,9 @@ namespace Solsanex.SMPP
             this.server = server;
             receiveRate = new RateMeter();
 
-            RegisterHandler(CommandSet.BindTransmitter, PerformBindRequest);
-            RegisterHandler(CommandSet.BindReceiver, PerformBindResponse);
-            RegisterHandler(CommandSet.BindTransceiver, PerformBind);
+            RegisterHandler(CommandSet.BindTransmitter, PerformBindTransmitter);
+            RegisterHandler(CommandSet.BindReceiver, PerformBindReceiver);
+            RegisterHandler(CommandSet.BindTransceiver, PerformBindTransceiver);
             RegisterHandler(CommandSet.Outbind, PerformOutBind);
             RegisterHandler(CommandSet.SubmitSm, PerformSubmitSmRequest);
             RegisterHandler(CommandSet.SubmitMulti, PerformSubmitMulti);
@@ -190,29 +190,29 @@ namespace Solsanex.SMPP
         {
             add
             {
-                BindEventHandler o1, o2 = bindHandler, o3;
+                BindEventHandler previous, current = bindHandler, updated;
 
                 // Lock-free subscribe: the combined delegate is only stored if the field still
                 // holds the value it was built from. If another thread changed it meanwhile, the
                 // loop retries with the newer value, so concurrent subscriptions are never lost.
                 do
                 {
-                    o1 = o2;
-                    o3 = (BindEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref bindHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (BindEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref bindHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                BindEventHandler o1, o2 = bindHandler, o3;
+                BindEventHandler previous, current = bindHandler, updated;
                 // Same compare-and-swap retry as in add. Removing a handler that is not subscribed
                 // leaves the list unchanged and the loop ends on the first pass.
                 do
                 {
-                    o1 = o2;
-                    o3 = (BindEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref bindHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (BindEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref bindHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -223,24 +223,24 @@ namespace Solsanex.SMPP
         {
             add
             {
-                OutBindEventHandler o1, o2 = outBindHandler, o3;
+                OutBindEventHandler previous, current = outBindHandler, updated;
 
                 do
                 {
-                    o1 = o2;
-                    o3 = (OutBindEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref outBindHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (OutBindEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref outBindHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                OutBindEventHandler o1, o2 = outBindHandler, o3;
+                OutBindEventHandler previous, current = outBindHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (OutBindEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref outBindHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (OutBindEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref outBindHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -251,23 +251,23 @@ namespace Solsanex.SMPP
         {
             add
             {
-                SubmitSmEventHandler o1, o2 = submitSmHandler, o3;
+                SubmitSmEventHandler previous, current = submitSmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (SubmitSmEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref submitSmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (SubmitSmEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref submitSmHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                SubmitSmEventHandler o1, o2 = submitSmHandler, o3;
+                SubmitSmEventHandler previous, current = submitSmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (SubmitSmEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref submitSmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (SubmitSmEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref submitSmHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -278,23 +278,23 @@ namespace Solsanex.SMPP
         {
             add
             {
-                SubmitMultiEventHandler o1, o2 = submitMultiHandler, o3;
+                SubmitMultiEventHandler previous, current = submitMultiHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (SubmitMultiEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref submitMultiHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (SubmitMultiEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref submitMultiHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                SubmitMultiEventHandler o1, o2 = submitMultiHandler, o3;
+                SubmitMultiEventHandler previous, current = submitMultiHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (SubmitMultiEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref submitMultiHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (SubmitMultiEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref submitMultiHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -305,23 +305,23 @@ namespace Solsanex.SMPP
         {
             add
             {
-                QuerySmEventHandler o1, o2 = querySmHandler, o3;
+                QuerySmEventHandler previous, current = querySmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (QuerySmEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref querySmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (QuerySmEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref querySmHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                QuerySmEventHandler o1, o2 = querySmHandler, o3;
+                QuerySmEventHandler previous, current = querySmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (QuerySmEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref querySmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (QuerySmEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref querySmHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -332,23 +332,23 @@ namespace Solsanex.SMPP
         {
             add
             {
-                CancelSmEventHandler o1, o2 = cancelSmHandler, o3;
+                CancelSmEventHandler previous, current = cancelSmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (CancelSmEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref cancelSmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (CancelSmEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref cancelSmHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                CancelSmEventHandler o1, o2 = cancelSmHandler, o3;
+                CancelSmEventHandler previous, current = cancelSmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (CancelSmEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref cancelSmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (CancelSmEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref cancelSmHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -359,23 +359,23 @@ namespace Solsanex.SMPP
         {
             add
             {
-                ReplaceSmEventHandler o1, o2 = replaceSmHandler, o3;
+                ReplaceSmEventHandler previous, current = replaceSmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (ReplaceSmEventHandler) Delegate.Combine(o1, value);
-                    o2 = Interlocked.CompareExchange(ref replaceSmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (ReplaceSmEventHandler) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref replaceSmHandler, updated, previous);
+                } while (current != previous);
             }
             remove
             {
-                ReplaceSmEventHandler o1, o2 = replaceSmHandler, o3;
+                ReplaceSmEventHandler previous, current = replaceSmHandler, updated;
                 do
                 {
-                    o1 = o2;
-                    o3 = (ReplaceSmEventHandler) Delegate.Remove(o1, value);
-                    o2 = Interlocked.CompareExchange(ref replaceSmHandler, o3, o1);
-                } while (o2 != o1);
+                    previous = current;
+                    updated = (ReplaceSmEventHandler) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref replaceSmHandler, updated, previous);
+                } while (current != previous);
             }
         }
 
@@ -439,20 +439,20 @@ namespace Solsanex.SMPP
 
         #region Event Methods
 
-        internal void HandleBind(Bind o)
+        internal void HandleBind(Bind bind)
         {
             try
             {
-                if (o != null)
+                if (bind != null)
                 {
-                    SystemID = o.SystemId;
-                    SystemType = o.SystemType;
-                    EsmeAddress = o.EsmeAddress;
-                    InterfaceVersion = o.InterfaceVersion;
+                    SystemID = bind.SystemId;
+                    SystemType = bind.SystemType;
+                    EsmeAddress = bind.EsmeAddress;
+                    InterfaceVersion = bind.InterfaceVersion;
 
                     // identify binding method
 
-                    switch (o.Header.Command)
+                    switch (bind.Header.Command)
                     {
                         case CommandSet.BindReceiver:
                             BindingMode = ConnectionMode.Receiver;
@@ -473,25 +473,25 @@ namespace Solsanex.SMPP
 
                     // The handler is read once into a local so the check and the call below see
                     // the same subscriber list, even if it changes on another thread.
-                    var h = bindHandler;
+                    var handler = bindHandler;
                     // The server's own validation decides the bind only when no external
                     // subscriber is attached. When one is attached, that subscriber is responsible
                     // for setting the response status.
-                    if (!DelegateInspector.HasExternalInvocationTarget(h) && !Server.Validate(o))
+                    if (!DelegateInspector.HasExternalInvocationTarget(handler) && !Server.Validate(bind))
                     {
-                        o.Response.Header.Status = CommandStatus.ESME_RBINDFAIL;
+                        bind.Response.Header.Status = CommandStatus.ESME_RBINDFAIL;
 
-                        Logger.Warn(Event.IncorrectCommand, o);
+                        Logger.Warn(Event.IncorrectCommand, bind);
                     }
-                    else if (h != null)
+                    else if (handler != null)
                     {
-                        h(this, o);
+                        handler(this, bind);
                     }
 
                     // The connection becomes Bound and starts its keep-alive only if the response still
                     // carries ESME_ROK after validation or the handler. A failed bind leaves
                     // Status unchanged.
-                    if (o.Response != null && o.Response.Header.Status == CommandStatus.ESME_ROK)
+                    if (bind.Response != null && bind.Response.Header.Status == CommandStatus.ESME_ROK)
                     {
                         Status = ConnectionStatus.Bound;
                         StartKeepAlive();
@@ -517,13 +517,13 @@ namespace Solsanex.SMPP
             BindingMode = ConnectionMode.None;
         }
 
-        internal void HandleOutBind(OutBind o)
+        internal void HandleOutBind(OutBind outBind)
         {
-            if (o != null)
+            if (outBind != null)
             {
                 // SystemID is taken before the try block, so it is recorded even if the outbind
                 // handler throws.
-                SystemID = o.SystemId;
+                SystemID = outBind.SystemId;
             }
 
             try
@@ -532,8 +532,8 @@ namespace Solsanex.SMPP
                 // the new state.
                 Status = ConnectionStatus.Outbound;
 
-                var h = outBindHandler;
-                h?.Invoke(this, o);
+                var handler = outBindHandler;
+                handler?.Invoke(this, outBind);
 
                 // The keep-alive is only started when the handler did not throw.
                 StartKeepAlive();
@@ -551,22 +551,22 @@ namespace Solsanex.SMPP
             base.HandleDataSm(data, Server.SubscribeDataSm(data));
         }
 
-        internal void HandleSubmitSm(SubmitSm o)
+        internal void HandleSubmitSm(SubmitSm submitSm)
         {
             try
             {
-                var h = submitSmHandler;
+                var handler = submitSmHandler;
                 // As with bind, the server subscription is asked only when no external handler is
                 // attached. If the server also declines, the submit is refused with
                 // ESME_RSUBMITFAIL.
-                if (!DelegateInspector.HasExternalInvocationTarget(h) && !Server.SubscribeSubmitSm(o))
+                if (!DelegateInspector.HasExternalInvocationTarget(handler) && !Server.SubscribeSubmitSm(submitSm))
                 {
-                    o.Response.Header.Status = CommandStatus.ESME_RSUBMITFAIL;
-                    Logger.Warn(Event.IncorrectCommand, o);
+                    submitSm.Response.Header.Status = CommandStatus.ESME_RSUBMITFAIL;
+                    Logger.Warn(Event.IncorrectCommand, submitSm);
                 }
-                else if (h != null)
+                else if (handler != null)
                 {
-                    h(this, o);
+                    handler(this, submitSm);
                 }
             }
             catch (Exception ex)
@@ -574,99 +574,99 @@ namespace Solsanex.SMPP
                 // An exception from a handler or from the server call is reported to the client as
                 // ESME_RSYSERR rather than propagated.
                 Logger.Error(ex, Event.CallbackFailure);
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                submitSm.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 
-        internal void HandleSubmitMulti(SubmitMulti o)
+        internal void HandleSubmitMulti(SubmitMulti submitMulti)
         {
             try
             {
-                var h = submitMultiHandler;
+                var handler = submitMultiHandler;
                 // Same rule as submit_sm: the server decides only when no external handler exists.
-                if (!DelegateInspector.HasExternalInvocationTarget(h) && !Server.SubscribeSubmitMulti(o))
+                if (!DelegateInspector.HasExternalInvocationTarget(handler) && !Server.SubscribeSubmitMulti(submitMulti))
                 {
-                    o.Response.Header.Status = CommandStatus.ESME_RSUBMITFAIL;
-                    Logger.Warn(Event.IncorrectCommand, o);
+                    submitMulti.Response.Header.Status = CommandStatus.ESME_RSUBMITFAIL;
+                    Logger.Warn(Event.IncorrectCommand, submitMulti);
                 }
-                else if (h != null)
+                else if (handler != null)
                 {
-                    h(this, o);
+                    handler(this, submitMulti);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, Event.CallbackFailure);
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                submitMulti.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 
-        internal void HandleQuerySm(QuerySm o)
+        internal void HandleQuerySm(QuerySm querySm)
         {
             try
             {
-                var h = querySmHandler;
+                var handler = querySmHandler;
                 // Same rule as submit_sm, with ESME_RQUERYFAIL as the refusal status.
-                if (!DelegateInspector.HasExternalInvocationTarget(h) && !Server.SubscribeQuerySm(o))
+                if (!DelegateInspector.HasExternalInvocationTarget(handler) && !Server.SubscribeQuerySm(querySm))
                 {
-                    o.Response.Header.Status = CommandStatus.ESME_RQUERYFAIL;
-                    Logger.Warn(Event.IncorrectCommand, o);
+                    querySm.Response.Header.Status = CommandStatus.ESME_RQUERYFAIL;
+                    Logger.Warn(Event.IncorrectCommand, querySm);
                 }
-                else if (h != null)
+                else if (handler != null)
                 {
-                    h(this, o);
+                    handler(this, querySm);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, Event.CallbackFailure);
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                querySm.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 
-        internal void HandleCancelSm(CancelSm o)
+        internal void HandleCancelSm(CancelSm cancelSm)
         {
             try
             {
-                var h = cancelSmHandler;
+                var handler = cancelSmHandler;
                 // Same rule as submit_sm, with ESME_RCANCELFAIL as the refusal status.
-                if (!DelegateInspector.HasExternalInvocationTarget(h) && !Server.SubscribeCancelSm(o))
+                if (!DelegateInspector.HasExternalInvocationTarget(handler) && !Server.SubscribeCancelSm(cancelSm))
                 {
-                    o.Response.Header.Status = CommandStatus.ESME_RCANCELFAIL;
-                    Logger.Warn(Event.IncorrectCommand, o);
+                    cancelSm.Response.Header.Status = CommandStatus.ESME_RCANCELFAIL;
+                    Logger.Warn(Event.IncorrectCommand, cancelSm);
                 }
-                else if (h != null)
+                else if (handler != null)
                 {
-                    h(this, o);
+                    handler(this, cancelSm);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, Event.CallbackFailure);
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                cancelSm.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 
-        internal void HandleReplaceSm(ReplaceSm o)
+        internal void HandleReplaceSm(ReplaceSm replaceSm)
         {
             try
             {
-                var h = replaceSmHandler;
+                var handler = replaceSmHandler;
                 // Same rule as submit_sm, with ESME_RREPLACEFAIL as the refusal status.
-                if (!DelegateInspector.HasExternalInvocationTarget(h) && !Server.SubscribeReplaceSm(o))
+                if (!DelegateInspector.HasExternalInvocationTarget(handler) && !Server.SubscribeReplaceSm(replaceSm))
                 {
-                    o.Response.Header.Status = CommandStatus.ESME_RREPLACEFAIL;
-                    Logger.Warn(Event.IncorrectCommand, o);
+                    replaceSm.Response.Header.Status = CommandStatus.ESME_RREPLACEFAIL;
+                    Logger.Warn(Event.IncorrectCommand, replaceSm);
                 }
-                else if (h != null)
+                else if (handler != null)
                 {
-                    h(this, o);
+                    handler(this, replaceSm);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, Event.CallbackFailure);
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                replaceSm.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 
@@ -679,86 +679,77 @@ namespace Solsanex.SMPP
             return GetSession().AuthenticateServerAsync(socket, certificate, enabledSslProtocols, certificateValidationCallback);
         }
 
-        private void PerformBindRequest(SmppRequest o, SmppResponse s)
+        private void PerformBindTransmitter(SmppRequest request, SmppResponse response)
         {
-            var bind = o as Bind;
+            var bind = request as Bind;
             // The response object is attached to the request before handling, so handlers set the
             // status directly on the response that will be sent.
-            bind.Response = s as BindResp;
+            bind.Response = response as BindResp;
 
             HandleBind(bind);
         }
 
-        private void PerformBindResponse(SmppRequest o, SmppResponse s)
+        private void PerformBindReceiver(SmppRequest request, SmppResponse response)
         {
-            var bind = o as Bind;
-            bind.Response = s as BindResp;
+            var bind = request as Bind;
+            bind.Response = response as BindResp;
 
             HandleBind(bind);
         }
 
-        private void PerformBind(SmppRequest o, SmppResponse s)
+        private void PerformBindTransceiver(SmppRequest request, SmppResponse response)
         {
-            var bind = o as Bind;
-            bind.Response = s as BindResp;
+            var bind = request as Bind;
+            bind.Response = response as BindResp;
 
             HandleBind(bind);
         }
 
-        private void PerformOutBind(SmppRequest o, SmppResponse s)
+        private void PerformOutBind(SmppRequest request, SmppResponse response)
         {
             // The response argument is not used for outbind.
-            HandleOutBind(o as OutBind);
+            HandleOutBind(request as OutBind);
         }
 
-        private void PerformReplaceSm(SmppRequest o, SmppResponse s)
+        private void PerformReplaceSm(SmppRequest request, SmppResponse response)
         {
-            var r = o as ReplaceSm;
-            r.Response = s as ReplaceSmResp;
+            var replaceSm = request as ReplaceSm;
+            replaceSm.Response = response as ReplaceSmResp;
 
-            var status = CommandStatus.ESME_ROK;
             // The throttle check runs before the handler, so a throttled request never reaches
             // subscribers or the server.
-            var throttled = GetCommandStatus(out status);
-
-            if (throttled)
-                r.Response.Header.Status = status;
+            if (GetCommandStatus(out var status))
+                replaceSm.Response.Header.Status = status;
             else
-                HandleReplaceSm(r);
+                HandleReplaceSm(replaceSm);
         }
 
-        private void PerformCancelSm(SmppRequest o, SmppResponse s)
+        private void PerformCancelSm(SmppRequest request, SmppResponse response)
         {
-            var c = o as CancelSm;
-            c.Response = s as CancelSmResp;
+            var cancelSm = request as CancelSm;
+            cancelSm.Response = response as CancelSmResp;
 
-            var status = CommandStatus.ESME_ROK;
-            var throttled = GetCommandStatus(out status);
-
-            if (throttled)
-                c.Response.Header.Status = status;
+            if (GetCommandStatus(out var status))
+                cancelSm.Response.Header.Status = status;
             else
-                HandleCancelSm(c);
+                HandleCancelSm(cancelSm);
         }
 
-        private void PerformQuerySm(SmppRequest o, SmppResponse s)
+        private void PerformQuerySm(SmppRequest request, SmppResponse response)
         {
-            var q = o as QuerySm;
-            q.Response = s as QuerySmResp;
+            var querySm = request as QuerySm;
+            querySm.Response = response as QuerySmResp;
 
-            var status = CommandStatus.ESME_ROK;
-            var throttled = GetCommandStatus(out status);
-
-            if (throttled)
-                q.Response.Header.Status = status;
+            if (GetCommandStatus(out var status))
+                querySm.Response.Header.Status = status;
             else
-                HandleQuerySm(q);
+                HandleQuerySm(querySm);
         }
 
-        private void PerformDataRequest(SmppRequest o, SmppResponse s)
+        private void PerformDataRequest(SmppRequest request, SmppResponse response)
         {
-            var data = o as DataSm;
-            data.Response = s as DataSmResp;
+            var data = request as DataSm;
+            data.Response = response as DataSmResp;
 
             // data_sm is throttled in the same way as the other message requests.
             if (GetCommandStatus(out var status))
@@ -767,17 +758,14 @@ namespace Solsanex.SMPP
                 HandleDataSm(data);
         }
 
-        private void PerformSubmitSmRequest(SmppRequest o, SmppResponse s)
+        private void PerformSubmitSmRequest(SmppRequest request, SmppResponse response)
         {
-            var submit = o as SubmitSm;
+            var submit = request as SubmitSm;
             // A direct cast is used here, so a response of the wrong type throws rather than
             // yielding null.
-            submit.Response = (SubmitSmResp) s;
+            submit.Response = (SubmitSmResp) response;
 
-            var status = CommandStatus.ESME_ROK;
-            var throttled = GetCommandStatus(out status);
-
-            if (throttled)
+            if (GetCommandStatus(out var status))
             {
                 submit.Response.Header.Status = status;
             }
@@ -787,14 +775,13 @@ namespace Solsanex.SMPP
             }
         }
 
-        private void PerformSubmitMulti(SmppRequest o, SmppResponse s)
+        private void PerformSubmitMulti(SmppRequest request, SmppResponse response)
         {
-            var submit = o as SubmitMulti;
-            submit.Response = s as SubmitMultiResp;
-            var status = CommandStatus.ESME_ROK;
+            var submit = request as SubmitMulti;
+            submit.Response = response as SubmitMultiResp;
             // Throttled submit_multi requests get ESME_RTHROTTLED without any handler being
             // called.
-            if (GetCommandStatus(out status))
+            if (GetCommandStatus(out var status))
                 submit.Response.Header.Status = status;
             else
                 HandleSubmitMulti(submit);
