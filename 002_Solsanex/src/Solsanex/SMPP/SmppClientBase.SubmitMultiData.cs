@@ -35,11 +35,9 @@ namespace Solsanex.SMPP
 
             // Each task is a Task<DataSmResp>, so the cast succeeds. Results are read in list
             // order, so reply i matches pduList[i] whatever order the replies arrived in.
-            var result = taskList.Cast<Task<DataSmResp>>()
-                                 .Select(t => t.Result)
-                                 .ToArray();
-
-            return result;
+            return taskList.Cast<Task<DataSmResp>>()
+                           .Select(t => t.Result)
+                           .ToArray();
         }
         #endregion
     }

@@ -65,40 +65,40 @@ namespace Solsanex.SMPP
 			// handler or the submitting lambda resolves; whichever side removes it first completes
 			// it.
 			var submitResponses = new ConcurrentDictionary<string, Tuple<SubmitSmResp, TaskCompletionSource<Tuple<SubmitSmResp, DeliverSm>>>>();
-			DeliverSmEventHandler handler = (o, s) =>
+			DeliverSmEventHandler handler = (sender, deliver) =>
 			{
-				if (s.Receipt == null)
+				if (deliver.Receipt == null)
 				{
 					return;
 				}
 
 				// A receipt can arrive before the submit response has been registered under its
 				// MessageId, so it is parked here for the submitting lambda to pick up.
-				deliveryReceipts.TryAdd(s.Receipt.MessageId, s);
+				deliveryReceipts.TryAdd(deliver.Receipt.MessageId, deliver);
 
 				Tuple<SubmitSmResp, TaskCompletionSource<Tuple<SubmitSmResp, DeliverSm>>> resp;
-				if (submitResponses.TryRemove(s.Receipt.MessageId, out resp))
+				if (submitResponses.TryRemove(deliver.Receipt.MessageId, out resp))
 				{
-					resp.Item2.SetResult(Tuple.Create(resp.Item1, s));
+					resp.Item2.SetResult(Tuple.Create(resp.Item1, deliver));
 					// The parked copy is dropped once the waiting submit has been completed, so
 					// only unmatched receipts remain in the dictionary.
-					deliveryReceipts.TryRemove(s.Receipt.MessageId, out s);
+					deliveryReceipts.TryRemove(deliver.Receipt.MessageId, out deliver);
 				}
 			};
-			Func<SubmitSm, Task<Tuple<SubmitSmResp, DeliverSm>>> sendAndWaitDelivery = async o =>
+			Func<SubmitSm, Task<Tuple<SubmitSmResp, DeliverSm>>> sendAndWaitDelivery = async submit =>
 			{
 				var tcs = new TaskCompletionSource<Tuple<SubmitSmResp, DeliverSm>>(
 					TaskCreationOptions
 						.RunContinuationsAsynchronously);
 				// With no receipt requested the task would otherwise wait out the whole delivery
 				// timeout, so it fails at once instead.
-				if (o.SMSCReceipt == SMSCDeliveryReceipt.NotRequested) // SMSC receipt not expected, return immediately
+				if (submit.SMSCReceipt == SMSCDeliveryReceipt.NotRequested) // SMSC receipt not expected, return immediately
 				{
-					tcs.SetException(new SmppException($"SMSC delivery receipt was not requested on {o}"));
+					tcs.SetException(new SmppException($"SMSC delivery receipt was not requested on {submit}"));
 					return await tcs.Task;
 				}
 
-				var resp = await client.SubmitAsync(o).ConfigureAwait(false);
+				var resp = await client.SubmitAsync(submit).ConfigureAwait(false);
 				if (resp.Header.Status == CommandStatus.ESME_ROK)
 				{
 					if (!submitResponses.TryAdd(resp.MessageId, Tuple.Create(resp, tcs)))
@@ -136,8 +136,7 @@ namespace Solsanex.SMPP
 					if (completedTask == tcs.Task)
 					{
 						cts.Cancel();
-						var result = await tcs.Task;
-						return result;
+						return await tcs.Task;
 					}
 
 					// On timeout the result carries a null receipt; the entry is taken out of
@@ -145,8 +144,7 @@ namespace Solsanex.SMPP
 					// handler took it first, its result is awaited instead.
 					if (submitResponses.TryRemove(resp.MessageId, out _))
 						tcs.SetResult(Tuple.Create(resp, null as DeliverSm));
-					var result2 = await tcs.Task;
-					return result2;
+					return await tcs.Task;
 				}
 			};
 
@@ -155,8 +153,7 @@ namespace Solsanex.SMPP
 				// The handler is attached before any submit, so receipts for early messages are
 				// not missed; it is detached even when a submit throws.
 				client.evDeliverSm += handler;
-				var result = await Task.WhenAll(batch.Select(sendAndWaitDelivery));
-				return result;
+				return await Task.WhenAll(batch.Select(sendAndWaitDelivery));
 			}
 			finally
 			{
@@ -246,11 +243,11 @@ namespace Solsanex.SMPP
 						// cancellation lands in the catch, which returns the failed responses
 						// unchanged.
 						evt.Wait(cancellationToken);
-						currentRequests = toRepeat.Select(o =>
+						currentRequests = toRepeat.Select(resp =>
 						{
 							// The sequence is reset to 0 before the request is sent again.
-							o.Request.Header.Sequence = 0;
-							return o.Request;
+							resp.Request.Header.Sequence = 0;
+							return resp.Request;
 						}).ToList();
 					}
 					catch (OperationCanceledException)

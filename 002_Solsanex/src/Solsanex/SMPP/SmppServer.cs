@@ -200,49 +200,49 @@ namespace Solsanex.SMPP
 
         internal bool SubscribeDataSm(DataSm data)
         {
-            var h = evClientDataSm;
-            if (h == null) return false;
-            h(data.Client, data);
+            var handler = evClientDataSm;
+            if (handler == null) return false;
+            handler(data.Client, data);
             return true;
         }
 
         internal bool SubscribeSubmitSm(SubmitSm data)
         {
-            var h = evClientSubmitSm;
-            if (h == null) return false;
-            h(data.Client, data);
+            var handler = evClientSubmitSm;
+            if (handler == null) return false;
+            handler(data.Client, data);
             return true;
         }
 
         internal bool SubscribeSubmitMulti(SubmitMulti data)
         {
-            var h = evClientSubmitMulti;
-            if (h == null) return false;
-            h(data.Client, data);
+            var handler = evClientSubmitMulti;
+            if (handler == null) return false;
+            handler(data.Client, data);
             return true;
         }
 
         internal bool SubscribeQuerySm(QuerySm data)
         {
-            var h = evClientQuerySm;
-            if (h == null) return false;
-            h(data.Client, data);
+            var handler = evClientQuerySm;
+            if (handler == null) return false;
+            handler(data.Client, data);
             return true;
         }
 
         internal bool SubscribeCancelSm(CancelSm data)
         {
-            var h = evClientCancelSm;
-            if (h == null) return false;
-            h(data.Client, data);
+            var handler = evClientCancelSm;
+            if (handler == null) return false;
+            handler(data.Client, data);
             return true;
         }
 
         internal bool SubscribeReplaceSm(ReplaceSm data)
         {
-            var h = evClientReplaceSm;
-            if (h == null) return false;
-            h(data.Client, data);
+            var handler = evClientReplaceSm;
+            if (handler == null) return false;
+            handler(data.Client, data);
             return true;
         }
     }
