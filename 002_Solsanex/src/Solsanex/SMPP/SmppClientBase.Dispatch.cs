@@ -36,8 +36,8 @@ namespace Solsanex.SMPP
 			// Without a configured limit, sending is never delayed.
 			if (this.SendSpeedLimit == LimitRate.NoLimit) return;
 
-			double pingTime = this.stopwatch.ElapsedMilliseconds - 20L;
-			this.SendSpeedLimit.Throttle(this.cancellationSource.Token, pingTime);
+			double elapsed = this.stopwatch.ElapsedMilliseconds - 20L;
+			this.SendSpeedLimit.Throttle(this.cancellationSource.Token, elapsed);
 		}
 		private          Task StartRequestTask     (SmppRequest   pdu)
 		{
@@ -123,8 +123,7 @@ namespace Solsanex.SMPP
 
 					if (response != null) ApplyPduToClient(response, this);
 
-					var exists = this.commandHandlers.TryGetValue(GetHeaderCommand(request.Header), out var handler);
-					if (exists)
+					if (this.commandHandlers.TryGetValue(GetHeaderCommand(request.Header), out var handler))
 					{
 						try
 						{

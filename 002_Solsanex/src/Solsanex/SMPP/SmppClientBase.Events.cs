@@ -176,8 +176,6 @@ namespace Solsanex.SMPP
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void HandleUnBind(UnBind data, bool hasParentSubscription = false)
         {
-            bool success;
-
             try
             {
                 // The handler is read once into a local, so a concurrent unsubscribe cannot null
@@ -200,9 +198,7 @@ namespace Solsanex.SMPP
                 handler(this, data);
                 // The status is checked after the handler runs, because the handler writes its
                 // verdict into the response header.
-                success = data.Response.Header.Status == CommandStatus.ESME_ROK;
-
-                if (success)
+                if (data.Response.Header.Status == CommandStatus.ESME_ROK)
                 {
                     // Only an ESME_ROK response from the handler moves the connection back to
                     // Open.
@@ -294,9 +290,7 @@ namespace Solsanex.SMPP
 
             // Byte 4 is the first byte of the big-endian command id, so 0x80 there marks a
             // response PDU. The buffer must hold at least five bytes, otherwise the index throws.
-            var isResponse = processor.data[4] == 0x80;
-
-            if (isResponse)
+            if (processor.data[4] == 0x80)
             {
                 // Responses bypass the receive queue and run on the default scheduler, so a reply
                 // is never stuck behind requests that are waiting for it.

@@ -78,8 +78,7 @@ namespace Solsanex.SMPP
         /// </summary>
         public async Task<DataSmResp> SubmitData(DataSm data)
         {
-            var resp = await SendPduAsync(data);
-            return resp?.Response as DataSmResp;
+            return (await SendPduAsync(data))?.Response as DataSmResp;
         }
 
         /// <summary>
