@@ -107,7 +107,7 @@ namespace Solsanex.SMPP
 
         private static CommandStatus GetHeaderStatus(SmppHeader header) => header.Status;
 
-        private static void AddPendingResponse(PendingRequest pending, SmppResponse response) => pending.SetResponse(response);
+        private static void SetPendingResponse(PendingRequest pending, SmppResponse response) => pending.SetResponse(response);
 
         private static void DisposeClient(SmppClientBase client, bool disposing) => client.Dispose(disposing);
 
@@ -121,9 +121,9 @@ namespace Solsanex.SMPP
 
         private static void SetLocalEndPoint(SmppConnection connection, IPEndPoint endPoint) => connection.SetLocalEndPoint(endPoint);
 
-        private static int GetBufferSize(SmppConnection connection) => connection.GetReceiveBufferSize();
+        private static int GetReceiveBufferSize(SmppConnection connection) => connection.GetReceiveBufferSize();
 
-        private static void SetBufferSize(SmppConnection connection, int value) => connection.SetReceiveBufferSize(value);
+        private static void SetReceiveBufferSize(SmppConnection connection, int value) => connection.SetReceiveBufferSize(value);
 
         private static CancellationToken GetCancellationToken(CancellationTokenSource source) => source.Token;
 

@@ -159,7 +159,7 @@ namespace Solsanex.SMPP
 					if (nack.Header.Sequence != 0)
 					{
 						if (this.pendingRequests.TryRemove(nack.Header.Sequence, out var pending))
-							AddPendingResponse(pending, nack);
+							SetPendingResponse(pending, nack);
 						else
 							this.Logger.Warn((string) GetResourceString(1468), nack);
 					}
@@ -169,7 +169,7 @@ namespace Solsanex.SMPP
 					// Removing the entry before completing it means a repeated response with the
 					// same sequence finds nothing and is only logged.
 					if (this.pendingRequests.TryRemove(resp.Header.Sequence, out var pending))
-						AddPendingResponse(pending, resp);
+						SetPendingResponse(pending, resp);
 					else
 						this.Logger.Warn((string) GetResourceString(1468), resp);
 				}

@@ -154,7 +154,7 @@ namespace Solsanex.SMPP
 
         #region Event invokers
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void HandleEnquireLink(EnquireLink o)
+        internal void HandleEnquireLink(EnquireLink enquireLink)
         {
             try
             {
@@ -162,14 +162,14 @@ namespace Solsanex.SMPP
                 if (this.enquireLinkHandler == null)
                     return;
 
-                this.enquireLinkHandler(this, o);
+                this.enquireLinkHandler(this, enquireLink);
             }
             catch (Exception ex)
             {
                 this.Logger.Error(ex, "An error occurred in one of EnquireLink event handlers.");
                 // A failing handler still yields a reply, marked ESME_RSYSERR, so the peer is not
                 // left without an answer.
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                enquireLink.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 

@@ -143,8 +143,8 @@ namespace Solsanex.SMPP
         {
             // These buffer accessors call the session directly with no null check, unlike the
             // endpoint and timeout properties.
-            get => GetBufferSize(GetSession());
-            set => SetBufferSize(GetSession(), value);
+            get => GetReceiveBufferSize(GetSession());
+            set => SetReceiveBufferSize(GetSession(), value);
         }
 
         /// <summary>
