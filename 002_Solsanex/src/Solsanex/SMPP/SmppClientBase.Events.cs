@@ -154,7 +154,7 @@ namespace Solsanex.SMPP
 
         #region Event invokers
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void HandleEnquireLink(EnquireLink o)
+        internal void HandleEnquireLink(EnquireLink enquireLink)
         {
             try
             {
@@ -162,22 +162,20 @@ namespace Solsanex.SMPP
                 if (this.enquireLinkHandler == null)
                     return;
 
-                this.enquireLinkHandler(this, o);
+                this.enquireLinkHandler(this, enquireLink);
             }
             catch (Exception ex)
             {
                 this.Logger.Error(ex, "An error occurred in one of EnquireLink event handlers.");
                 // A failing handler still yields a reply, marked ESME_RSYSERR, so the peer is not
                 // left without an answer.
-                o.Response.Header.Status = CommandStatus.ESME_RSYSERR;
+                enquireLink.Response.Header.Status = CommandStatus.ESME_RSYSERR;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void HandleUnBind(UnBind data, bool hasParentSubscription = false)
         {
-            bool success;
-
             try
             {
                 // The handler is read once into a local, so a concurrent unsubscribe cannot null
@@ -200,9 +198,7 @@ namespace Solsanex.SMPP
                 handler(this, data);
                 // The status is checked after the handler runs, because the handler writes its
                 // verdict into the response header.
-                success = data.Response.Header.Status == CommandStatus.ESME_ROK;
-
-                if (success)
+                if (data.Response.Header.Status == CommandStatus.ESME_ROK)
                 {
                     // Only an ESME_ROK response from the handler moves the connection back to
                     // Open.
@@ -286,28 +282,26 @@ namespace Solsanex.SMPP
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ProcessReceivedBytes2(byte[] buffer)
+        private void QueueReceivedBytes(byte[] buffer)
         {
-            var sender = new ByteSender();
-            sender.client = this;
-            sender.data2 = buffer;
+            var processor = new ReceivedBytesProcessor();
+            processor.client = this;
+            processor.data = buffer;
 
             // Byte 4 is the first byte of the big-endian command id, so 0x80 there marks a
             // response PDU. The buffer must hold at least five bytes, otherwise the index throws.
-            var isResponse = sender.data2[4] == 0x80;
-
-            if (isResponse)
+            if (processor.data[4] == 0x80)
             {
                 // Responses bypass the receive queue and run on the default scheduler, so a reply
                 // is never stuck behind requests that are waiting for it.
-                new IdentifiedTask(1, new Action(sender.SendLoop), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(TaskScheduler.Default);
+                new IdentifiedTask(1, new Action(processor.ProcessResponse), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(TaskScheduler.Default);
                 return;
             }
 
             // Requests go through receiveQueue, so their handling follows whatever ordering that
             // scheduler enforces. The task is started with the client's cancellation token, so
             // once the token is cancelled a queued request is never run.
-            new Task(new Action(sender.SendOnce), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(receiveQueue);
+            new Task(new Action(processor.ProcessRequest), cancellationSource.Token, TaskCreationOptions.HideScheduler).Start(receiveQueue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -326,7 +320,7 @@ namespace Solsanex.SMPP
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnIdle()
+        private void OnConnectionLost()
         {
         }
 
