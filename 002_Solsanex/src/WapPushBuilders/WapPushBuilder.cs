@@ -54,10 +54,10 @@ namespace WapPushBuilders
 
                 // WSP: transaction id, PDU type Push, headers length 1, content type
                 // application/vnd.wap.sic (well-known 0x2E)
-                writer.WriteByte2(_transactionId);
-                writer.WriteByte2(0x06);
-                writer.WriteByte2(0x01);
-                writer.WriteByte2(0xAE);
+                writer.WriteByte(_transactionId);
+                writer.WriteByte(0x06);
+                writer.WriteByte(0x01);
+                writer.WriteByte(0xAE);
 
                 // WBXML 1.2, public id SI 1.0, charset UTF-8, no string table; <si>, <indication
                 // with attributes and content
@@ -66,27 +66,27 @@ namespace WapPushBuilders
                 // href attribute start tokens carry the URL prefix
                 if (url.StartsWith("http://www."))
                 {
-                    writer.WriteByte2(0x0D);
+                    writer.WriteByte(0x0D);
                     url = url.Remove(0, "http://www.".Length);
                 }
                 else if (url.StartsWith("http://"))
                 {
-                    writer.WriteByte2(0x0C);
+                    writer.WriteByte(0x0C);
                     url = url.Remove(0, "http://".Length);
                 }
                 else if (url.StartsWith("https://www."))
                 {
-                    writer.WriteByte2(0x0F);
+                    writer.WriteByte(0x0F);
                     url = url.Remove(0, "https://www.".Length);
                 }
                 else if (url.StartsWith("https://"))
                 {
-                    writer.WriteByte2(0x0E);
+                    writer.WriteByte(0x0E);
                     url = url.Remove(0, "https://".Length);
                 }
                 else
                 {
-                    writer.WriteByte2(0x0B);
+                    writer.WriteByte(0x0B);
                 }
 
                 // The capturing group keeps each matched suffix as its own element, so suffixes are
@@ -94,24 +94,24 @@ namespace WapPushBuilders
                 foreach (string part in Regex.Split(url, "(\\.com/|\\.org/|\\.edu/|\\.net/)"))
                 {
                     if (part == ".com/")
-                        writer.WriteByte2(0x85);
+                        writer.WriteByte(0x85);
                     else if (part == ".edu/")
-                        writer.WriteByte2(0x86);
+                        writer.WriteByte(0x86);
                     else if (part == ".net/")
-                        writer.WriteByte2(0x87);
+                        writer.WriteByte(0x87);
                     else if (part == ".org/")
-                        writer.WriteByte2(0x88);
+                        writer.WriteByte(0x88);
                     else
                         WriteMessage(writer, part);
                 }
 
                 // action="signal-medium", end of attributes, the title as content, then the ends
                 // of <indication> and <si>
-                writer.WriteByte2(0x07);
-                writer.WriteByte2(0x01);
+                writer.WriteByte(0x07);
+                writer.WriteByte(0x01);
                 WriteMessage(writer, (string)_title);
-                writer.WriteByte2(0x01);
-                writer.WriteByte2(0x01);
+                writer.WriteByte(0x01);
+                writer.WriteByte(0x01);
 
                 return writer.ToByteArray();
             }
@@ -140,9 +140,9 @@ namespace WapPushBuilders
         internal static void WriteMessage(PduWriter writer, string value)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(value);
-            writer.WriteByte2(3);
+            writer.WriteByte(3);
             writer.WriteBytes(bytes);
-            writer.WriteByte2(0);
+            writer.WriteByte(0);
         }
 
         IWapPushBuilder IWapPushBuilder.TransactionId(byte o)

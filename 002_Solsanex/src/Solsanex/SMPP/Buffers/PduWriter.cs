@@ -34,7 +34,7 @@ namespace Solsanex.SMPP.Buffers
 			return stream.ToArray();
 		}
 
-		public void WriteByte2(byte value)
+		public void WriteByte(byte value)
 		{
 			stream.WriteByte(value);
 		}
@@ -100,7 +100,7 @@ namespace Solsanex.SMPP.Buffers
 				value = string.Empty;
 			}
 			WriteBytes(encoding.GetBytes(value));
-			WriteByte2(0);
+			WriteByte(0);
 		}
 
 		/// <summary>

@@ -26,15 +26,15 @@ namespace Solsanex.SMPP.Builders
             {
                 // From: value-length, Address-present-token, encoded-string
                 byte[] from = EncodedString(notification.From);
-                writer.WriteByte2(0x89);
+                writer.WriteByte(0x89);
                 writer.WriteBytes(ValueLength(from.Length + 1));
-                writer.WriteByte2(0x80);
+                writer.WriteByte(0x80);
                 writer.WriteBytes(from);
             }
 
             if (notification.Subject != null)
             {
-                writer.WriteByte2(0x96);
+                writer.WriteByte(0x96);
                 writer.WriteBytes(EncodedString(notification.Subject));
             }
 
@@ -51,13 +51,13 @@ namespace Solsanex.SMPP.Builders
 
             // X-Mms-Expiry: value-length, Relative-token, seconds
             byte[] expiry = LongInteger((long)notification.Expiry.TotalSeconds);
-            writer.WriteByte2(0x88);
+            writer.WriteByte(0x88);
             writer.WriteBytes(ValueLength(expiry.Length + 1));
-            writer.WriteByte2(0x81);
+            writer.WriteByte(0x81);
             writer.WriteBytes(expiry);
 
             // X-Mms-Content-Location
-            writer.WriteByte2(0x83);
+            writer.WriteByte(0x83);
             writer.WriteBytes(TextString(notification.ContentLocation));
         }
     }

@@ -105,7 +105,7 @@ namespace Solsanex.SMPP.Common
                 b.WriteAscii(pdu.SystemId);
                 b.WriteAscii(pdu.Password);
                 b.WriteAscii(pdu.SystemType);
-                b.WriteByte2(pdu.InterfaceVersion);
+                b.WriteByte(pdu.InterfaceVersion);
                 Write(b, pdu.EsmeAddress);
 
                 _sendData(b.ToByteArray());
@@ -120,8 +120,8 @@ namespace Solsanex.SMPP.Common
         {
             if (address == null) address = new SmeAddress();
             
-            b.WriteByte2((byte)address.TON);
-            b.WriteByte2((byte)address.NPI);
+            b.WriteByte((byte)address.TON);
+            b.WriteByte((byte)address.NPI);
             b.WriteString(address.Address, _mapper.AddressEncoding);
         }
         
@@ -213,19 +213,19 @@ namespace Solsanex.SMPP.Common
                 b.WriteAscii(pdu.ServiceType);
                 Write(b, pdu.SourceAddress);
                 Write(b, pdu.DestinationAddress);
-                b.WriteByte2(pdu.EsmClass);
-                b.WriteByte2(pdu.ProtocolId);
-                b.WriteByte2(pdu.PriorityFlag);
+                b.WriteByte(pdu.EsmClass);
+                b.WriteByte(pdu.ProtocolId);
+                b.WriteByte(pdu.PriorityFlag);
                 // deliver_sm carries no schedule or validity values. Each of these fields is
                 // written as an empty 17-byte fixed string.
                 b.WriteFixedString("", 17);
                 b.WriteFixedString("", 17);
-                b.WriteByte2(pdu.RegisteredDelivery);
+                b.WriteByte(pdu.RegisteredDelivery);
                 // The zero bytes here and below fill replace_if_present and sm_default_msg_id,
                 // which deliver_sm does not use.
-                b.WriteByte2(0);
-                b.WriteByte2((byte)pdu.DataCoding);
-                b.WriteByte2(0);
+                b.WriteByte(0);
+                b.WriteByte((byte)pdu.DataCoding);
+                b.WriteByte(0);
                 
                 // The receipt text replaces the message body, and any user data headers are
                 // discarded; their UDHI bit was cleared above.
@@ -280,7 +280,7 @@ namespace Solsanex.SMPP.Common
             {
                 Write(b, pdu.Header);
 
-                b.WriteByte2(0);
+                b.WriteByte(0);
                 Write(b, pdu.Parameters);
 
                 _sendData(b.ToByteArray());
@@ -303,15 +303,15 @@ namespace Solsanex.SMPP.Common
                 Write(b, pdu.SourceAddress);
                 Write(b, pdu.DestinationAddress);
 
-                b.WriteByte2(pdu.EsmClass);
-                b.WriteByte2(pdu.ProtocolId);
-                b.WriteByte2(pdu.PriorityFlag);
+                b.WriteByte(pdu.EsmClass);
+                b.WriteByte(pdu.ProtocolId);
+                b.WriteByte(pdu.PriorityFlag);
                 b.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
                 b.WriteFixedString(pdu.ValidityPeriod, 17);
-                b.WriteByte2(pdu.RegisteredDelivery);
-                b.WriteByte2(pdu.ReplaceIfPresent);
-                b.WriteByte2((byte) pdu.DataCoding);
-                b.WriteByte2(pdu.DefaultMessageId);
+                b.WriteByte(pdu.RegisteredDelivery);
+                b.WriteByte(pdu.ReplaceIfPresent);
+                b.WriteByte((byte) pdu.DataCoding);
+                b.WriteByte(pdu.DefaultMessageId);
 
                 if (!LicenseChecker.HasLicense())
                 {
@@ -446,7 +446,7 @@ namespace Solsanex.SMPP.Common
         {
             if (userData == null)
             {
-                b.WriteByte2(0);
+                b.WriteByte(0);
             }
             else
             {
@@ -476,7 +476,7 @@ namespace Solsanex.SMPP.Common
                         message[start] = udhl;
                     }
                     
-                    b.WriteByte2(Convert.ToByte(message.Length));
+                    b.WriteByte(Convert.ToByte(message.Length));
                     b.WriteBytes(message);
                 }
             }
@@ -496,12 +496,12 @@ namespace Solsanex.SMPP.Common
 
             if (headers != null && headers.Count > 0)
             {
-                buf.WriteByte2(0);
+                buf.WriteByte(0);
 
                 foreach (UserDataHeader def in headers)
                 {
-                    buf.WriteByte2(Convert.ToByte(def.IEI));
-                    buf.WriteByte2(def.Length);
+                    buf.WriteByte(Convert.ToByte(def.IEI));
+                    buf.WriteByte(def.Length);
                     buf.WriteBytes(def.Data);
                 }
 
@@ -549,8 +549,8 @@ namespace Solsanex.SMPP.Common
 
             using (var buffer = new PduWriter())
             {
-                buffer.WriteByte2(Convert.ToByte(def.IEI));
-                buffer.WriteByte2(def.Length);
+                buffer.WriteByte(Convert.ToByte(def.IEI));
+                buffer.WriteByte(def.Length);
                 buffer.WriteBytes(def.Data);
 
                 return buffer.ToByteArray();
@@ -587,13 +587,13 @@ namespace Solsanex.SMPP.Common
         /// </summary>
         private void Write(PduWriter b, IList<IAddress> aList)
         {
-            if (aList == null) { b.WriteByte2(0); return; }
-            b.WriteByte2((byte)aList.Count);
+            if (aList == null) { b.WriteByte(0); return; }
+            b.WriteByte((byte)aList.Count);
             
             foreach (IAddress a in aList)
             {
-                if (a is SmeAddress) { b.WriteByte2(1); Write(b, (SmeAddress) a); }
-                else if (a is DistributionList) { b.WriteByte2(2); b.WriteAscii(a.Address); }
+                if (a is SmeAddress) { b.WriteByte(1); Write(b, (SmeAddress) a); }
+                else if (a is DistributionList) { b.WriteByte(2); b.WriteAscii(a.Address); }
                 else throw new NotSupportedException("Address of " + a.GetType().Name  + " is not supported.");
             }
         }
@@ -604,8 +604,8 @@ namespace Solsanex.SMPP.Common
         /// </summary>
         private void Write(PduWriter b, List<UnsuccessfulDelivery> uds)
         {
-            if (uds == null) { b.WriteByte2(0); return; }
-            b.WriteByte2((byte)uds.Count);
+            if (uds == null) { b.WriteByte(0); return; }
+            b.WriteByte((byte)uds.Count);
             
             foreach(var ud in uds)
             {
@@ -642,15 +642,15 @@ namespace Solsanex.SMPP.Common
                 Write(b, pdu.SourceAddress);
                 Write(b, pdu.DestinationAddresses);
                 
-                b.WriteByte2(pdu.EsmClass);
-                b.WriteByte2(pdu.ProtocolId);
-                b.WriteByte2(pdu.PriorityFlag);
+                b.WriteByte(pdu.EsmClass);
+                b.WriteByte(pdu.ProtocolId);
+                b.WriteByte(pdu.PriorityFlag);
                 b.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
                 b.WriteFixedString(pdu.ValidityPeriod, 17);
-                b.WriteByte2(pdu.RegisteredDelivery);
-                b.WriteByte2(pdu.ReplaceIfPresent);
-                b.WriteByte2((byte)pdu.DataCoding);
-                b.WriteByte2(pdu.DefaultMessageId);
+                b.WriteByte(pdu.RegisteredDelivery);
+                b.WriteByte(pdu.ReplaceIfPresent);
+                b.WriteByte((byte)pdu.DataCoding);
+                b.WriteByte(pdu.DefaultMessageId);
 
                 if (!LicenseChecker.HasLicense())
                 {
@@ -689,9 +689,9 @@ namespace Solsanex.SMPP.Common
                 b.WriteAscii(pdu.ServiceType);
                 Write(b, pdu.SourceAddress);
                 Write(b, pdu.DestinationAddress);
-                b.WriteByte2(pdu.EsmClass);
-                b.WriteByte2(pdu.RegisteredDelivery);
-                b.WriteByte2((byte)pdu.DataCoding);
+                b.WriteByte(pdu.EsmClass);
+                b.WriteByte(pdu.RegisteredDelivery);
+                b.WriteByte((byte)pdu.DataCoding);
                 Write(b, pdu.Parameters);
 
                 _sendData(b.ToByteArray());
@@ -730,8 +730,8 @@ namespace Solsanex.SMPP.Common
                 b.WriteAscii(pdu.FinalDateString);
 
                 // Message state and error code are each narrowed to one byte on the wire.
-                b.WriteByte2((byte)pdu.MessageState);
-                b.WriteByte2((byte)pdu.ErrorCode);
+                b.WriteByte((byte)pdu.MessageState);
+                b.WriteByte((byte)pdu.ErrorCode);
 
                 _sendData(b.ToByteArray());
             }
@@ -769,8 +769,8 @@ namespace Solsanex.SMPP.Common
                 Write(b, pdu.SourceAddress);
                 b.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
                 b.WriteFixedString(pdu.ValidityPeriod, 17);
-                b.WriteByte2(pdu.RegisteredDelivery);
-                b.WriteByte2(pdu.DefaultMessageId);
+                b.WriteByte(pdu.RegisteredDelivery);
+                b.WriteByte(pdu.DefaultMessageId);
 
                 Write(b, pdu.UserData);
 
