@@ -69,7 +69,7 @@ namespace Throttling
 
             // One-shot timer with an infinite period. The callback re-arms it through Change, so
             // callbacks run one after another and never overlap.
-            timer = new Timer(onTimerCallback, null, limitRate.GetCurrentOccurrences(), Timeout.Infinite);
+            timer = new Timer(onTimerCallback, null, limitRate.GetTimeUnitMilliseconds(), Timeout.Infinite);
         }
 
         #endregion Constructors
@@ -102,11 +102,11 @@ namespace Throttling
                 int waitInMiliseconds;
 
                 // Re-arm for the earliest remaining due time; with an empty queue, wait one full
-                // GetCurrentOccurrences interval instead.
+                // GetTimeUnitMilliseconds interval instead.
                 if (tickEntries.TryPeek(out tick))
                     waitInMiliseconds = tick - Environment.TickCount;
                 else
-                    waitInMiliseconds = Limit.GetCurrentOccurrences();
+                    waitInMiliseconds = Limit.GetTimeUnitMilliseconds();
 
                 // Change rejects negative values other than -1, and an overdue entry could produce
                 // one; 0 makes the timer fire right away.
@@ -144,7 +144,7 @@ namespace Throttling
                 // A release time is recorded only for a successful entry, so every queued tick
                 // stands for exactly one held slot. Example: TickCount 1000 plus 500 gives a
                 // release at 1500.
-                int ticksTillRelease = Environment.TickCount + Limit.GetCurrentOccurrences();
+                int ticksTillRelease = Environment.TickCount + Limit.GetTimeUnitMilliseconds();
                 tickEntries.Enqueue(ticksTillRelease);
             }
 

@@ -128,7 +128,7 @@ namespace Solsanex.SMPP.Common
         /// <summary>
         /// Gets the time unit in milliseconds.
         /// </summary>
-        internal int GetCurrentOccurrences()
+        internal int GetTimeUnitMilliseconds()
         {
             return timeUnitMilliseconds;
         }
