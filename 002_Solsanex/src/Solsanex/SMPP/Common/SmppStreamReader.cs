@@ -8,11 +8,11 @@ namespace Solsanex.SMPP.Common
 {
     public class SmppStreamReader : IDisposable
     {    
-        private Stream s;
+        private Stream stream;
 
         private int bufferSize;
 
-        private byte[] b = null;
+        private byte[] buffer = null;
 
         private int offset = 0;
 
@@ -22,22 +22,22 @@ namespace Solsanex.SMPP.Common
 
         public SmppStreamReader(Stream stream, int bufferSize = 4096)
         {
-            this.s = stream;
+            this.stream = stream;
             this.bufferSize = bufferSize;
         }
 
         public SmppStreamReader(Stream stream, EncodingMapper mapper, int bufferSize = 4096)
         {
-            this.s = stream;
+            this.stream = stream;
             this.bufferSize = bufferSize;
             this.reader = new SmppReader(mapper);
         }
 
         public void Dispose()
         {
-            if (s != null)
+            if (stream != null)
             {
-                s.Dispose();
+                stream.Dispose();
             }
         }
 
@@ -86,7 +86,7 @@ namespace Solsanex.SMPP.Common
                     // straight into the result to skip a copy; the buffer is then marked empty.
                     if (toRead > bufferSize)
                     {
-                        int read = s.Read(ret, offset, toRead);
+                        int read = stream.Read(ret, offset, toRead);
                         if (read == 0)
                             throw new EndOfStreamException();
 
@@ -102,7 +102,7 @@ namespace Solsanex.SMPP.Common
                 }
 
                 int toCopy = Math.Min(availiable, toRead);
-                Array.Copy(b, this.offset, ret, offset, toCopy);
+                Array.Copy(buffer, this.offset, ret, offset, toCopy);
                 this.offset += toCopy;
                 offset += toCopy;
             }
@@ -122,23 +122,22 @@ namespace Solsanex.SMPP.Common
 
                 // Big-endian: the first octet shifts by 24, the last by 0. For example, 00 00 00
                 // 10 gives 16.
-                result = result | (b[offset++] << 8 * (3 - i));
+                result = result | (buffer[offset++] << 8 * (3 - i));
             }
 
-            int len = result;
-            return len;
+            return result;
         }
 
         internal int FillBuffer()
         {
-            if (b == null)
+            if (buffer == null)
             {
-                b = new byte[bufferSize];
+                buffer = new byte[bufferSize];
             }
 
             // A zero-byte read means the peer closed the stream, reported as end of stream rather
             // than an empty buffer.
-            int read = s.Read(b, 0, bufferSize);
+            int read = stream.Read(buffer, 0, bufferSize);
 
             if (read == 0)
                 throw new EndOfStreamException();
@@ -159,7 +158,7 @@ namespace Solsanex.SMPP.Common
                 return false;
             }
 
-            var headerReader = new BinaryBufferReader(b, offset, available);
+            var headerReader = new BinaryBufferReader(buffer, offset, available);
 
             if (headerReader.MatchesBufferAtPosition(EndpointParser.Resources2.BinaryBlobs.BinaryData))
             {
