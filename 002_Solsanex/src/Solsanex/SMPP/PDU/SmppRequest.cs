@@ -29,19 +29,19 @@ namespace Solsanex.SMPP.PDU
 		/// <summary>
 		/// Builds an empty response PDU matching the request header given.
 		/// </summary>
-		internal static SmppResponse ParseResponse(object o)
+		internal static SmppResponse CreateResponse(object requestHeader)
 		{
-			var h = SmppRequest.ParseHeader(o);
+			var header = SmppRequest.CreateResponseHeader(requestHeader);
 			// The header passed on is always a response command, so the cast holds for every
 			// command that CreatePdu also maps; otherwise CreatePdu throws first.
-			return (SmppResponse)SmppRequest.CreatePdu(h);
+			return (SmppResponse)SmppRequest.CreatePdu(header);
 		}
 
-		internal static SmppPDU CreatePdu(object o)
+		internal static SmppPDU CreatePdu(object pduHeader)
 		{
 			// The argument must be an SmppHeader; any other type throws InvalidCastException
 			// before the switch.
-			SmppHeader header = (SmppHeader)o;
+			SmppHeader header = (SmppHeader)pduHeader;
 
 			switch (header.Command)
 			{
@@ -127,18 +127,18 @@ namespace Solsanex.SMPP.PDU
 			}
 		}
 
-		internal static SmppHeader ParseHeader(object o)
+		internal static SmppHeader CreateResponseHeader(object requestHeader)
 		{
-			SmppHeader header = (SmppHeader)o;
+			SmppHeader header = (SmppHeader)requestHeader;
 			// The response reuses the request's sequence number so the peer can pair it with this
 			// request, and starts with status ESME_ROK.
 			CommandSet command = GetResponseCommand(header.Command);
 			return new SmppHeader(command, CommandStatus.ESME_ROK, header.Sequence);
 		}
 
-		internal static CommandSet GetResponseCommand(CommandSet o)
+		internal static CommandSet GetResponseCommand(CommandSet command)
 		{
-			switch (o)
+			switch (command)
 			{
 				case CommandSet.BindReceiver:
 					return CommandSet.BindReceiverResp;
