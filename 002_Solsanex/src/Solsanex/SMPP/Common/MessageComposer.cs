@@ -135,7 +135,7 @@ namespace Solsanex.SMPP.Common
 
             var q = SmppMessageExtension.CreateEncoding(o);
 
-            var ret = ((Encoding)q.PrimaryEncoding).GetString(buffer);
+            var ret = q.PrimaryEncoding.GetString(buffer);
 
             return ret;
         }

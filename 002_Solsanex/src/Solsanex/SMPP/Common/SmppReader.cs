@@ -653,7 +653,7 @@ namespace Solsanex.SMPP.Common
                 byte len = ms.ReadByte();
                 var data = ms.ReadBytes(len);
 
-                header = (UserDataHeader)HeaderFactory.ParseHeaders(iei, data);
+                header = HeaderFactory.ParseHeaders(iei, data);
             }
             finally
             {
@@ -671,7 +671,7 @@ namespace Solsanex.SMPP.Common
             byte[] receiptData = pdu.UserData.ShortMessage;
             if (receiptData == null)
             {
-                receiptData = (byte[])pdu.Parameters[OptionalTags.MessagePayload];
+                receiptData = pdu.Parameters[OptionalTags.MessagePayload];
             }
 
             if (receiptData != null)

@@ -62,12 +62,12 @@ namespace Solsanex.SMPP.Headers
         //Implicit type conversion to Data Array
         public static implicit operator Byte[](UserDataHeader header)
         {
-            return (Byte[])Common.SmppWriter.SerializeUserDataHeader(header);
+            return Common.SmppWriter.SerializeUserDataHeader(header);
         }
         //Implicit type conversion from Data Array
         public static implicit operator UserDataHeader(Byte[] headerData)
         {
-            return (UserDataHeader)Common.SmppReader.ParseUserDataHeader((object)headerData);
+            return Common.SmppReader.ParseUserDataHeader(headerData);
         }
     }
 }

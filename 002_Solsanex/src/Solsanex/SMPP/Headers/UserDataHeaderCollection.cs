@@ -61,7 +61,7 @@ namespace Solsanex.SMPP.Headers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static implicit operator byte[] (UserDataHeaderCollection headers)
         {
-            return (byte[])Solsanex.SMPP.Common.SmppWriter.SerializeHeaders(headers);
+            return Solsanex.SMPP.Common.SmppWriter.SerializeHeaders(headers);
         }
 
     }

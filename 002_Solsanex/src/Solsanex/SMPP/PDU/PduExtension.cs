@@ -205,7 +205,7 @@ namespace Solsanex.SMPP.PDU
             {
                 // Unlike the array and list overloads, which use EncodingMapper.Default, this one
                 // passes a null mapper to the writer and gives the reader none.
-                using (var writer = new SmppWriter(ms, (EncodingMapper)null))
+                using (var writer = new SmppWriter(ms, null))
                 {
                     writer.WritePDU(pdu);
                     ms.Position = 0;

@@ -229,7 +229,7 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
         get  {
             // Only bits 0 and 1 are read, so the other registered_delivery flags never leak into
             // this value.
-            return (SMSCDeliveryReceipt)(RegisteredDelivery & Convert.ToByte( 0x03 ));
+            return (SMSCDeliveryReceipt)(RegisteredDelivery & 0x03);
         }
         set{
             // Bits 0 and 1 are cleared before the value is OR-ed in, so going from 0x01 to 0x02
@@ -246,7 +246,7 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
     {
         // Bits 2 and 3 are masked in place without shifting, so the enum values must already be
         // 0x04, 0x08 or 0x0C.
-        get { return (SMEAcknowledgement)(RegisteredDelivery & Convert.ToByte( 0x0C )); }
+        get { return (SMEAcknowledgement)(RegisteredDelivery & 0x0C); }
         // Like SMSCReceipt, the earlier acknowledgement bits are cleared before the value is set.
         set { RegisteredDelivery = (byte)((RegisteredDelivery & ~0x0C) | Convert.ToByte(value)); }
     }
@@ -258,7 +258,7 @@ public class ReplaceSm : SmppRequest<ReplaceSmResp>, ISourceAddressHolder, IUser
     public IntermediateNotification Notification
     {
         // Only bit 4 is tested, and the result is either 0 or 0x10.
-        get { return (IntermediateNotification)(RegisteredDelivery & Convert.ToByte( 0x10 )); }
+        get { return (IntermediateNotification)(RegisteredDelivery & 0x10); }
         // Assigning a cleared notification clears bit 4.
         set { RegisteredDelivery = (byte)((RegisteredDelivery & ~0x10) | Convert.ToByte(value)); }
     }

@@ -65,14 +65,14 @@ namespace Solsanex.SMPP.Parameters
         {
             // The enum is boxed and converted to its numeric code, so the stored tag is what is
             // written, and TagValue reads it back.
-            this.Tag = Convert.ToUInt16((Object)tag);
+            this.Tag = Convert.ToUInt16(tag);
             this.Value = val;
         }
 
         /// <summary>
         /// Код параметра
         /// </summary>
-        public OptionalTags TagValue { get { return (OptionalTags)this.Tag; } set { this.Tag = Convert.ToUInt16((Object)value); } }
+        public OptionalTags TagValue { get { return (OptionalTags)this.Tag; } set { this.Tag = Convert.ToUInt16(value); } }
 
         /// <summary>
         /// Возвращает хеш-код объекта
