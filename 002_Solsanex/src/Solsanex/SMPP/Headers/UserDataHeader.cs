@@ -5,7 +5,7 @@ namespace Solsanex.SMPP.Headers
     public class UserDataHeader
     {
         private InformationElementIdentifiers _iei;
-        private byte _iel = byte.MinValue;
+        private byte _ieiValue = byte.MinValue;
         private byte[] _data = null;
 
         //Default constructor is required for GET/SET implementation
@@ -14,9 +14,8 @@ namespace Solsanex.SMPP.Headers
         public UserDataHeader(InformationElementIdentifiers iei, byte[] data)
         {
             _iei = iei;
-            // _iel holds the identifier as a byte, not the element body length; Clone rebuilds the
-            // identifier from it.
-            _iel = (byte)iei;
+            // _ieiValue holds the identifier as a byte; Clone rebuilds the identifier from it.
+            _ieiValue = (byte)iei;
             _data = data;
         }
 
@@ -27,7 +26,7 @@ namespace Solsanex.SMPP.Headers
             set
             {
                 _iei = value;
-                _iel = (byte)value;
+                _ieiValue = (byte)value;
             }
         }
         public byte[] Data
@@ -56,7 +55,7 @@ namespace Solsanex.SMPP.Headers
         {
             // The copy shares the same Data array, so changing a byte in one header changes the
             // other.
-            return new UserDataHeader((InformationElementIdentifiers)_iel, _data);
+            return new UserDataHeader((InformationElementIdentifiers)_ieiValue, _data);
         }
 
         //Implicit type conversion to Data Array
