@@ -17,47 +17,41 @@ namespace Solsanex.SMPP.Common
 
         public Byte NextReferenceNumber()
         {
-            bool noLocked = false;
-            object sync = _RefSync;
-            Byte rv;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(sync, ref noLocked);
+                System.Threading.Monitor.Enter(_RefSync, ref lockTaken);
                 // Wraps after 255 so the value stays within 1..255 and zero is never handed out.
                 if (_refNum == Byte.MaxValue)
                     _refNum = 0;
-                rv = ++_refNum;
-                return rv;
+                return ++_refNum;
             }
             finally
             {
-                if (noLocked)
+                if (lockTaken)
                 {
-                    System.Threading.Monitor.Exit(sync);
+                    System.Threading.Monitor.Exit(_RefSync);
                 }
             }
         }
 
         public UInt32 NextSequenceNumber()
         {
-            bool noLocked = false;
-            object sync = _SeqSync;
-            UInt32 rv;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(sync, ref noLocked);
+                System.Threading.Monitor.Enter(_SeqSync, ref lockTaken);
                 // Wraps at Int32.MaxValue rather than UInt32.MaxValue, so values stay within
                 // 1..2147483647 and zero is never returned.
                 if (_seqNum == (UInt32)Int32.MaxValue)
                     _seqNum = 0;
-                rv = ++_seqNum;
-                return rv;
+                return ++_seqNum;
             }
             finally
             {
-                if (noLocked)
+                if (lockTaken)
                 {
-                    System.Threading.Monitor.Exit(sync);
+                    System.Threading.Monitor.Exit(_SeqSync);
                 }
             }
         }
