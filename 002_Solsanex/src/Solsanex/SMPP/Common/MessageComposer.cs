@@ -89,31 +89,31 @@ namespace Solsanex.SMPP.Common
         /// <summary>
         /// Рассчитать ключ
         /// </summary>
-        private string getPartKey<T>(T o) where T: SmppRequest
+        private string getPartKey<T>(T message) where T: SmppRequest
         {
-            var con = (o as IConcatenation)?.Concatenation;
+            var concatenation = (message as IConcatenation)?.Concatenation;
 
-            if (con == null)
+            if (concatenation == null)
                 return null;
 
             var key = new StringBuilder();
 
-            if (o is ISourceAddressHolder)
+            if (message is ISourceAddressHolder)
             {
-                key.Append((o as ISourceAddressHolder).SourceAddress);
+                key.Append((message as ISourceAddressHolder).SourceAddress);
                 key.Append("-");
             }
-            if (o is IDestinationAddressHolder)
+            if (message is IDestinationAddressHolder)
             {
-                key.Append((o as IDestinationAddressHolder).DestinationAddress);
+                key.Append((message as IDestinationAddressHolder).DestinationAddress);
                 key.Append("-");
 
             }
-            if (o is IDestinationAddressesHolder)
+            if (message is IDestinationAddressesHolder)
             {
-                foreach (var x in (o as IDestinationAddressesHolder).DestinationAddresses)
+                foreach (var address in (message as IDestinationAddressesHolder).DestinationAddresses)
                 {
-                    key.Append(x.Address);
+                    key.Append(address.Address);
                     key.Append("|");
                 }
 
@@ -121,7 +121,7 @@ namespace Solsanex.SMPP.Common
                 key.Append("-");
             }
 
-            key.Append(con.ReferenceNumber);
+            key.Append(concatenation.ReferenceNumber);
 
             return key.ToString();
         }
@@ -129,15 +129,13 @@ namespace Solsanex.SMPP.Common
         /// <summary>
         /// Получить текст сообщения в его кодировке
         /// </summary>
-        private string getCopyFull<T>(T o) where T : SmppRequest
+        private string GetMessageText<T>(T message) where T : SmppRequest
         {
-            var buffer = SmppMessageExtension.GetShortMessageBytes(o);
+            var buffer = SmppMessageExtension.GetShortMessageBytes(message);
 
-            var q = SmppMessageExtension.CreateEncoding(o);
+            var encodings = SmppMessageExtension.CreateEncoding(message);
 
-            var ret = q.PrimaryEncoding.GetString(buffer);
-
-            return ret;
+            return encodings.PrimaryEncoding.GetString(buffer);
         }
 
 
@@ -209,7 +207,7 @@ namespace Solsanex.SMPP.Common
                 }
                 else
                 {
-                    return getCopyFull(message);
+                    return GetMessageText(message);
                 }
             }
         }
@@ -221,14 +219,14 @@ namespace Solsanex.SMPP.Common
         {
             try
             {
-                var m = evFullMessageReceived;
+                var handler = evFullMessageReceived;
 
-                if (m != null)
+                if (handler != null)
                 {
-                    var msg = getCopyFull(request);
+                    var msg = GetMessageText(request);
 
                     // Emuate restored message.
-                    m(this, new MessageEventHandlerArgs(msg, new SmppRequest[] { request }));
+                    handler(this, new MessageEventHandlerArgs(msg, new SmppRequest[] { request }));
                 }
 
             }
@@ -244,9 +242,9 @@ namespace Solsanex.SMPP.Common
         {
             try
             {
-                var m = evFullMessageReceived;
+                var handler = evFullMessageReceived;
 
-                if (m != null)
+                if (handler != null)
                 {
                     ComposerItem item;
 
@@ -256,7 +254,7 @@ namespace Solsanex.SMPP.Common
                     {
                         item.CompleteParts();
 
-                        m(this, new MessageEventHandlerArgs(item.GetFullMessage(), item.Parts));
+                        handler(this, new MessageEventHandlerArgs(item.GetFullMessage(), item.Parts));
                         item.Dispose();
                     }
                 }
@@ -272,12 +270,12 @@ namespace Solsanex.SMPP.Common
         {
             try
             {
-                var m = evFullMessageTimeout;
+                var handler = evFullMessageTimeout;
 
                 if (DeleteItem(key, out var item))
                 {
-                    if (m != null)
-                        m(this, new MessageEventHandlerArgs(item.GetFullMessage(), item.Parts));
+                    if (handler != null)
+                        handler(this, new MessageEventHandlerArgs(item.GetFullMessage(), item.Parts));
                     item.Dispose();
                 }
 
