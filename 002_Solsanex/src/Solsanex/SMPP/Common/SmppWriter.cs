@@ -61,9 +61,7 @@ namespace Solsanex.SMPP.Common
         /// </summary>
         public void WritePDU(SmppPDU pdu)
         {
-            CommandSet c = pdu.Header.Command;
-            
-            switch (c)
+            switch (pdu.Header.Command)
             {
                 case CommandSet.BindReceiver:
                 case CommandSet.BindTransmitter:
@@ -98,17 +96,17 @@ namespace Solsanex.SMPP.Common
 
         public void Write(Bind pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
+                Write(writer, pdu.Header);
 
-                b.WriteAscii(pdu.SystemId);
-                b.WriteAscii(pdu.Password);
-                b.WriteAscii(pdu.SystemType);
-                b.WriteByte(pdu.InterfaceVersion);
-                Write(b, pdu.EsmeAddress);
+                writer.WriteAscii(pdu.SystemId);
+                writer.WriteAscii(pdu.Password);
+                writer.WriteAscii(pdu.SystemType);
+                writer.WriteByte(pdu.InterfaceVersion);
+                Write(writer, pdu.EsmeAddress);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
@@ -116,82 +114,82 @@ namespace Solsanex.SMPP.Common
         /// A null address is written as a default SmeAddress, so the TON, NPI and address fields
         /// are always present on the wire.
         /// </summary>
-        void Write(PduWriter b, SmeAddress address)
+        void Write(PduWriter writer, SmeAddress address)
         {
             if (address == null) address = new SmeAddress();
             
-            b.WriteByte((byte)address.TON);
-            b.WriteByte((byte)address.NPI);
-            b.WriteString(address.Address, _mapper.AddressEncoding);
+            writer.WriteByte((byte)address.TON);
+            writer.WriteByte((byte)address.NPI);
+            writer.WriteString(address.Address, _mapper.AddressEncoding);
         }
         
         public void Write(BindResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.SystemId);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.SystemId);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(UnBind pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                _sendData(b.ToByteArray());
+                Write(writer, pdu.Header);
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(UnBindResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
+                Write(writer, pdu.Header);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(OutBind pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
+                Write(writer, pdu.Header);
 
-                b.WriteAscii(pdu.SystemId);
-                b.WriteAscii(pdu.Password);
+                writer.WriteAscii(pdu.SystemId);
+                writer.WriteAscii(pdu.Password);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(EnquireLink pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
+                Write(writer, pdu.Header);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(EnquireLinkResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
+                Write(writer, pdu.Header);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
         
         public void Write(DeliverSm pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
                 // The UDHI bit (0x40) in esm_class must be set before the header and fields are
                 // serialized, because the flag is written before the user data.
@@ -209,23 +207,23 @@ namespace Solsanex.SMPP.Common
                     pdu.EsmClass = (byte)((pdu.EsmClass | 0x04) & ~0x40);
                 }
 
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.ServiceType);
-                Write(b, pdu.SourceAddress);
-                Write(b, pdu.DestinationAddress);
-                b.WriteByte(pdu.EsmClass);
-                b.WriteByte(pdu.ProtocolId);
-                b.WriteByte(pdu.PriorityFlag);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.ServiceType);
+                Write(writer, pdu.SourceAddress);
+                Write(writer, pdu.DestinationAddress);
+                writer.WriteByte(pdu.EsmClass);
+                writer.WriteByte(pdu.ProtocolId);
+                writer.WriteByte(pdu.PriorityFlag);
                 // deliver_sm carries no schedule or validity values. Each of these fields is
                 // written as an empty 17-byte fixed string.
-                b.WriteFixedString("", 17);
-                b.WriteFixedString("", 17);
-                b.WriteByte(pdu.RegisteredDelivery);
+                writer.WriteFixedString("", 17);
+                writer.WriteFixedString("", 17);
+                writer.WriteByte(pdu.RegisteredDelivery);
                 // The zero bytes here and below fill replace_if_present and sm_default_msg_id,
                 // which deliver_sm does not use.
-                b.WriteByte(0);
-                b.WriteByte((byte)pdu.DataCoding);
-                b.WriteByte(0);
+                writer.WriteByte(0);
+                writer.WriteByte((byte)pdu.DataCoding);
+                writer.WriteByte(0);
                 
                 // The receipt text replaces the message body, and any user data headers are
                 // discarded; their UDHI bit was cleared above.
@@ -267,29 +265,29 @@ namespace Solsanex.SMPP.Common
                     AppendUnlicensedSuffix(pdu);
                 }
 
-                Write(b, pdu.UserData);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.UserData);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(DeliverSmResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
+                Write(writer, pdu.Header);
 
-                b.WriteByte(0);
-                Write(b, pdu.Parameters);
+                writer.WriteByte(0);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(SubmitSm pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
                 bool containsHeaders = pdu.UserData != null && pdu.UserData.Headers != null && pdu.UserData.Headers.Count > 0;
 
@@ -298,30 +296,30 @@ namespace Solsanex.SMPP.Common
                     pdu.EsmClass |= 0x40;
                 }
 
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.ServiceType);
-                Write(b, pdu.SourceAddress);
-                Write(b, pdu.DestinationAddress);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.ServiceType);
+                Write(writer, pdu.SourceAddress);
+                Write(writer, pdu.DestinationAddress);
 
-                b.WriteByte(pdu.EsmClass);
-                b.WriteByte(pdu.ProtocolId);
-                b.WriteByte(pdu.PriorityFlag);
-                b.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
-                b.WriteFixedString(pdu.ValidityPeriod, 17);
-                b.WriteByte(pdu.RegisteredDelivery);
-                b.WriteByte(pdu.ReplaceIfPresent);
-                b.WriteByte((byte) pdu.DataCoding);
-                b.WriteByte(pdu.DefaultMessageId);
+                writer.WriteByte(pdu.EsmClass);
+                writer.WriteByte(pdu.ProtocolId);
+                writer.WriteByte(pdu.PriorityFlag);
+                writer.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
+                writer.WriteFixedString(pdu.ValidityPeriod, 17);
+                writer.WriteByte(pdu.RegisteredDelivery);
+                writer.WriteByte(pdu.ReplaceIfPresent);
+                writer.WriteByte((byte) pdu.DataCoding);
+                writer.WriteByte(pdu.DefaultMessageId);
 
                 if (!LicenseChecker.HasLicense())
                 {
                     AppendUnlicensedSuffix(pdu);
                 }
 
-                Write(b, pdu.UserData);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.UserData);
+                Write(writer, pdu.Parameters);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
@@ -422,7 +420,7 @@ namespace Solsanex.SMPP.Common
         /// Each optional parameter is written as a 16-bit tag, a 16-bit length and the value.
         /// Parameters with zero length are skipped entirely rather than written as an empty TLV.
         /// </summary>
-        private void Write(PduWriter b, TLVCollection parameters)
+        private void Write(PduWriter writer, TLVCollection parameters)
         {
             if (parameters == null || parameters.Count == 0) return;
 
@@ -430,9 +428,9 @@ namespace Solsanex.SMPP.Common
             {
                 if (p.Length > 0)
                 {
-                    b.WriteUInt16(p.Tag);
-                    b.WriteUInt16(p.Length);
-                    b.WriteBytes(p.Value);
+                    writer.WriteUInt16(p.Tag);
+                    writer.WriteUInt16(p.Length);
+                    writer.WriteBytes(p.Value);
                 }
             }
         }
@@ -442,11 +440,11 @@ namespace Solsanex.SMPP.Common
         /// UserData writes a single zero length and no body. The header and message together may
         /// not exceed 255 bytes, because the length must fit in one byte.
         /// </summary>
-        private void Write(PduWriter b, UserData userData)
+        private void Write(PduWriter writer, UserData userData)
         {
             if (userData == null)
             {
-                b.WriteByte(0);
+                writer.WriteByte(0);
             }
             else
             {
@@ -476,8 +474,8 @@ namespace Solsanex.SMPP.Common
                         message[start] = udhl;
                     }
                     
-                    b.WriteByte(Convert.ToByte(message.Length));
-                    b.WriteBytes(message);
+                    writer.WriteByte(Convert.ToByte(message.Length));
+                    writer.WriteBytes(message);
                 }
             }
         }
@@ -489,20 +487,20 @@ namespace Solsanex.SMPP.Common
         /// empty headers. The result is only correct when the buffer starts empty, since it is
         /// taken from the stream position.
         /// </summary>
-        internal static byte WriteUserDataHeaders(object u, object h) {
-            var buf = (PduWriter)u;
-            var headers = (List<UserDataHeader>)h;
+        internal static byte WriteUserDataHeaders(object target, object headerList) {
+            var buf = (PduWriter)target;
+            var headers = (List<UserDataHeader>)headerList;
             byte total = 0;
 
             if (headers != null && headers.Count > 0)
             {
                 buf.WriteByte(0);
 
-                foreach (UserDataHeader def in headers)
+                foreach (UserDataHeader header in headers)
                 {
-                    buf.WriteByte(Convert.ToByte(def.IEI));
-                    buf.WriteByte(def.Length);
-                    buf.WriteBytes(def.Data);
+                    buf.WriteByte(Convert.ToByte(header.IEI));
+                    buf.WriteByte(header.Length);
+                    buf.WriteBytes(header.Data);
                 }
 
                 total = (byte)(buf.GetStreamPositionInt32() - 1);
@@ -516,12 +514,12 @@ namespace Solsanex.SMPP.Common
         /// status and sequence follow as big-endian 32-bit words, so the body always starts at
         /// offset 16.
         /// </summary>
-        private void Write(PduWriter b, SmppHeader h)
+        private void Write(PduWriter writer, SmppHeader header)
         {
-            b.WriteInt32(0);
-            b.WriteUInt32((uint)h.Command);
-            b.WriteUInt32((uint)h.Status);
-            b.WriteUInt32(h.Sequence);
+            writer.WriteInt32(0);
+            writer.WriteUInt32((uint)header.Command);
+            writer.WriteUInt32((uint)header.Status);
+            writer.WriteUInt32(header.Sequence);
         }
         
         /// <summary>
@@ -545,13 +543,13 @@ namespace Solsanex.SMPP.Common
         
         internal static byte[] SerializeUserDataHeader(object header)
         {
-            var def = (UserDataHeader)header;
+            var userDataHeader = (UserDataHeader)header;
 
             using (var buffer = new PduWriter())
             {
-                buffer.WriteByte(Convert.ToByte(def.IEI));
-                buffer.WriteByte(def.Length);
-                buffer.WriteBytes(def.Data);
+                buffer.WriteByte(Convert.ToByte(userDataHeader.IEI));
+                buffer.WriteByte(userDataHeader.Length);
+                buffer.WriteBytes(userDataHeader.Data);
 
                 return buffer.ToByteArray();
             }
@@ -564,20 +562,20 @@ namespace Solsanex.SMPP.Common
         /// </summary>
         public static int GetLength(UserDataHeaderCollection headers)
         {
-            int l = 0;
+            int length = 0;
 
             if (headers.Count > 0)
             {
-                l++;
+                length++;
 
-                foreach (UserDataHeader def in headers)
+                foreach (UserDataHeader header in headers)
                 {
-                    l += 2;
-                    l += def.Length;
+                    length += 2;
+                    length += header.Length;
                 }
             }
 
-            return l;
+            return length;
         }
         
         /// <summary>
@@ -585,16 +583,16 @@ namespace Solsanex.SMPP.Common
         /// distribution list name. The count is one byte, so only the low 8 bits of a larger list
         /// count are written.
         /// </summary>
-        private void Write(PduWriter b, IList<IAddress> aList)
+        private void Write(PduWriter writer, IList<IAddress> addresses)
         {
-            if (aList == null) { b.WriteByte(0); return; }
-            b.WriteByte((byte)aList.Count);
+            if (addresses == null) { writer.WriteByte(0); return; }
+            writer.WriteByte((byte)addresses.Count);
             
-            foreach (IAddress a in aList)
+            foreach (IAddress address in addresses)
             {
-                if (a is SmeAddress) { b.WriteByte(1); Write(b, (SmeAddress) a); }
-                else if (a is DistributionList) { b.WriteByte(2); b.WriteAscii(a.Address); }
-                else throw new NotSupportedException("Address of " + a.GetType().Name  + " is not supported.");
+                if (address is SmeAddress) { writer.WriteByte(1); Write(writer, (SmeAddress) address); }
+                else if (address is DistributionList) { writer.WriteByte(2); writer.WriteAscii(address.Address); }
+                else throw new NotSupportedException("Address of " + address.GetType().Name  + " is not supported.");
             }
         }
         
@@ -602,33 +600,33 @@ namespace Solsanex.SMPP.Common
         /// Each failed destination is written as its address followed by a 32-bit error status.
         /// Null writes a zero count.
         /// </summary>
-        private void Write(PduWriter b, List<UnsuccessfulDelivery> uds)
+        private void Write(PduWriter writer, List<UnsuccessfulDelivery> deliveries)
         {
-            if (uds == null) { b.WriteByte(0); return; }
-            b.WriteByte((byte)uds.Count);
+            if (deliveries == null) { writer.WriteByte(0); return; }
+            writer.WriteByte((byte)deliveries.Count);
             
-            foreach(var ud in uds)
+            foreach(var delivery in deliveries)
             {
-                Write(b, ud.DestinationAddress);
-                b.WriteInt32((int) ud.ErrorStatus);
+                Write(writer, delivery.DestinationAddress);
+                writer.WriteInt32((int) delivery.ErrorStatus);
             }
         }
 
         public void Write(SubmitSmResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.MessageId);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.MessageId);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(SubmitMulti pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
                 bool containsHeaders = pdu.UserData != null && pdu.UserData.Headers != null && pdu.UserData.Headers.Count > 0;
 
@@ -637,43 +635,43 @@ namespace Solsanex.SMPP.Common
                     pdu.EsmClass |= 0x40;
                 }
 
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.ServiceType);
-                Write(b, pdu.SourceAddress);
-                Write(b, pdu.DestinationAddresses);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.ServiceType);
+                Write(writer, pdu.SourceAddress);
+                Write(writer, pdu.DestinationAddresses);
                 
-                b.WriteByte(pdu.EsmClass);
-                b.WriteByte(pdu.ProtocolId);
-                b.WriteByte(pdu.PriorityFlag);
-                b.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
-                b.WriteFixedString(pdu.ValidityPeriod, 17);
-                b.WriteByte(pdu.RegisteredDelivery);
-                b.WriteByte(pdu.ReplaceIfPresent);
-                b.WriteByte((byte)pdu.DataCoding);
-                b.WriteByte(pdu.DefaultMessageId);
+                writer.WriteByte(pdu.EsmClass);
+                writer.WriteByte(pdu.ProtocolId);
+                writer.WriteByte(pdu.PriorityFlag);
+                writer.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
+                writer.WriteFixedString(pdu.ValidityPeriod, 17);
+                writer.WriteByte(pdu.RegisteredDelivery);
+                writer.WriteByte(pdu.ReplaceIfPresent);
+                writer.WriteByte((byte)pdu.DataCoding);
+                writer.WriteByte(pdu.DefaultMessageId);
 
                 if (!LicenseChecker.HasLicense())
                 {
                     AppendUnlicensedSuffix(pdu);
                 }
 
-                Write(b, pdu.UserData);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.UserData);
+                Write(writer, pdu.Parameters);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(SubmitMultiResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.MessageId);
-                Write(b, pdu.UnsuccessfulDeliveries);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.MessageId);
+                Write(writer, pdu.UnsuccessfulDeliveries);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
         
@@ -683,128 +681,128 @@ namespace Solsanex.SMPP.Common
         /// </summary>
         public void Write(DataSm pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.ServiceType);
-                Write(b, pdu.SourceAddress);
-                Write(b, pdu.DestinationAddress);
-                b.WriteByte(pdu.EsmClass);
-                b.WriteByte(pdu.RegisteredDelivery);
-                b.WriteByte((byte)pdu.DataCoding);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.ServiceType);
+                Write(writer, pdu.SourceAddress);
+                Write(writer, pdu.DestinationAddress);
+                writer.WriteByte(pdu.EsmClass);
+                writer.WriteByte(pdu.RegisteredDelivery);
+                writer.WriteByte((byte)pdu.DataCoding);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(DataSmResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.MessageId);
-                Write(b, pdu.Parameters);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.MessageId);
+                Write(writer, pdu.Parameters);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(QuerySm pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.MessageId);
-                Write(b, pdu.SourceAddress);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.MessageId);
+                Write(writer, pdu.SourceAddress);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
         public void Write(QuerySmResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.MessageId);
-                b.WriteAscii(pdu.FinalDateString);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.MessageId);
+                writer.WriteAscii(pdu.FinalDateString);
 
                 // Message state and error code are each narrowed to one byte on the wire.
-                b.WriteByte((byte)pdu.MessageState);
-                b.WriteByte((byte)pdu.ErrorCode);
+                writer.WriteByte((byte)pdu.MessageState);
+                writer.WriteByte((byte)pdu.ErrorCode);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(CancelSm pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.ServiceType);
-                b.WriteAscii(pdu.MessageId);
-                Write(b, pdu.SourceAddress);
-                Write(b, pdu.DestinationAddress);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.ServiceType);
+                writer.WriteAscii(pdu.MessageId);
+                Write(writer, pdu.SourceAddress);
+                Write(writer, pdu.DestinationAddress);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(CancelSmResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                _sendData(b.ToByteArray());
+                Write(writer, pdu.Header);
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(ReplaceSm pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                b.WriteAscii(pdu.MessageId);
-                Write(b, pdu.SourceAddress);
-                b.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
-                b.WriteFixedString(pdu.ValidityPeriod, 17);
-                b.WriteByte(pdu.RegisteredDelivery);
-                b.WriteByte(pdu.DefaultMessageId);
+                Write(writer, pdu.Header);
+                writer.WriteAscii(pdu.MessageId);
+                Write(writer, pdu.SourceAddress);
+                writer.WriteFixedString(pdu.ScheduledDeliveryTime, 17);
+                writer.WriteFixedString(pdu.ValidityPeriod, 17);
+                writer.WriteByte(pdu.RegisteredDelivery);
+                writer.WriteByte(pdu.DefaultMessageId);
 
-                Write(b, pdu.UserData);
+                Write(writer, pdu.UserData);
 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(ReplaceSmResp pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                _sendData(b.ToByteArray());
+                Write(writer, pdu.Header);
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(AlertNotification pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                Write(b, pdu.SourceAddress);
-                Write(b, pdu.EsmeAddress);
+                Write(writer, pdu.Header);
+                Write(writer, pdu.SourceAddress);
+                Write(writer, pdu.EsmeAddress);
                 
-                _sendData(b.ToByteArray());
+                _sendData(writer.ToByteArray());
             }
         }
 
         public void Write(GenericNack pdu)
         {
-            using (var b = new PduWriter())
+            using (var writer = new PduWriter())
             {
-                Write(b, pdu.Header);
-                _sendData(b.ToByteArray());
+                Write(writer, pdu.Header);
+                _sendData(writer.ToByteArray());
             }
         }
         
