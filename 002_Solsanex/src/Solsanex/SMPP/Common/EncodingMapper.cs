@@ -81,9 +81,7 @@ namespace Solsanex.SMPP.Common
             get {
 				// With no explicit address encoding, whatever is mapped to Default is used, so
 				// remapping Default also changes address encoding.
-				var result = this.addressEncoding == null ? this.GetMappedEncoding(DataCodings.Default) : this.addressEncoding;
-
-				return result;
+				return this.addressEncoding == null ? this.GetMappedEncoding(DataCodings.Default) : this.addressEncoding;
 			}
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { this.addressEncoding = value; }
@@ -125,10 +123,10 @@ namespace Solsanex.SMPP.Common
 			lock (this.Encodings)
 			{
 				System.Text.Encoding encoding;
-				bool bResult = Encodings.TryGetValue( (byte) dataCoding, out encoding );
+				bool found = Encodings.TryGetValue( (byte) dataCoding, out encoding );
 				
 				// Returning from inside the lock releases it on the way out.
-				return bResult ? encoding : FallbackEncoding; 
+				return found ? encoding : FallbackEncoding; 
 			}
 		}
 
@@ -226,15 +224,15 @@ namespace Solsanex.SMPP.Common
         {
 			// Null or empty text yields null, not an empty array, despite the empty array set just
 			// below.
-			bool bMessageBytesMatchsMessage = !string.IsNullOrEmpty(message);
+			bool hasText = !string.IsNullOrEmpty(message);
 
 			byte[] result = new byte[0];
 
-			if(bMessageBytesMatchsMessage)
+			if(hasText)
 			{
 				// Unmapped codings fall back to FallbackEncoding through the lookup.
-				Encoding em = GetMappedEncoding( dataCoding );
-				result = em.GetBytes( message );
+				Encoding encoding = GetMappedEncoding( dataCoding );
+				result = encoding.GetBytes( message );
 			}
 			else
 			{
