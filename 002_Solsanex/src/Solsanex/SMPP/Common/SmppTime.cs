@@ -28,9 +28,7 @@ namespace Solsanex.SMPP.Common
             }
 
             // For example, a +03:00 offset is 12 quarters and ends in "12+".
-            var str = $"{dateTime:yyMMddHHmmssf}{quarters:D2}{sign}";
-
-            return str;
+            return $"{dateTime:yyMMddHHmmssf}{quarters:D2}{sign}";
         }
 
         public static string Format(DateTimeOffset dateTime)
@@ -49,9 +47,7 @@ namespace Solsanex.SMPP.Common
                 quarters = -quarters;
             }
 
-            var str = $"{dateTime:yyMMddHHmmssf}{quarters:D2}{sign}";
-
-            return str;
+            return $"{dateTime:yyMMddHHmmssf}{quarters:D2}{sign}";
         }
 
         public static string Format(TimeSpan timeSpan, DateTime localTime)
@@ -65,15 +61,13 @@ namespace Solsanex.SMPP.Common
 
             CalculateDifference(dtLocal, localTime.Date, out var years, out var months, out var days);
 
-            var str = $"{years:D2}{months:D2}{days:D2}{timeSpan.Hours:D2}{timeSpan.Minutes:D2}{timeSpan.Seconds:D2}000R";
-            return str;
+            return $"{years:D2}{months:D2}{days:D2}{timeSpan.Hours:D2}{timeSpan.Minutes:D2}{timeSpan.Seconds:D2}000R";
         }
 
         public static string Format(TimeSpan timeSpan)
         {
             // The calendar split is measured from the current UTC date.
-            var result = Format(timeSpan, DateTime.UtcNow);
-            return result;
+            return Format(timeSpan, DateTime.UtcNow);
         }
 
         /// <summary>
@@ -176,39 +170,39 @@ namespace Solsanex.SMPP.Common
                     return false;
 
                 // Relative periods count from the current UTC time.
-                var buf = DateTime.UtcNow;
+                var time = DateTime.UtcNow;
 
                 // Drops the sub-second part of the current time, so a relative result is in whole
                 // seconds.
-                buf = buf.AddTicks(-(buf.Ticks % TimeSpan.TicksPerSecond));
+                time = time.AddTicks(-(time.Ticks % TimeSpan.TicksPerSecond));
 
                 // Parts are added from years down to seconds; month-end clamping in AddMonths
                 // makes this order affect the result.
-                buf = buf.AddYears(
+                time = time.AddYears(
                     int.Parse(
                     match.Groups[1].Value));
 
-                buf = buf.AddMonths(
+                time = time.AddMonths(
                     int.Parse(
                     match.Groups[2].Value));
 
-                buf = buf.AddDays(
+                time = time.AddDays(
                     int.Parse(
                     match.Groups[3].Value));
 
-                buf = buf.AddHours(
+                time = time.AddHours(
                     int.Parse(
                     match.Groups[4].Value));
 
-                buf = buf.AddMinutes(
+                time = time.AddMinutes(
                     int.Parse(
                     match.Groups[5].Value));
 
-                buf = buf.AddSeconds(
+                time = time.AddSeconds(
                     int.Parse(
                     match.Groups[6].Value));
 
-                data = buf;
+                data = time;
 
                 return true;
             }
@@ -217,25 +211,25 @@ namespace Solsanex.SMPP.Common
         }
 
         private static void CalculateDifference(
-            DateTime o,
-            DateTime s,
+            DateTime end,
+            DateTime start,
             out int years,
             out int months,
             out int days)
         {
-            years = o.Year - s.Year;
+            years = end.Year - start.Year;
 
             // Borrows a year when the target month comes earlier. For example, Nov to Feb is 12 -
             // 11 + 2 = 3 months.
-            if (o.Month < s.Month)
+            if (end.Month < start.Month)
             {
                 years--;
-                months = 12 - s.Month + o.Month;
+                months = 12 - start.Month + end.Month;
             }
             else
-                months = o.Month - s.Month;
+                months = end.Month - start.Month;
 
-            if (o.Day < s.Day)
+            if (end.Day < start.Day)
             {
                 months--;
 
@@ -247,15 +241,15 @@ namespace Solsanex.SMPP.Common
                     months = 11;
                 }
 
-                // Borrowed days come from the month before o's month. For example, s = Jan 15 and
-                // o = Mar 10 in a non-leap year give 1 month and 28 - 15 + 10 = 23 days.
-                var last = s.AddYears(years).AddMonths(months);
+                // Borrowed days come from the month before end's month. For example, start = Jan 15
+                // and end = Mar 10 in a non-leap year give 1 month and 28 - 15 + 10 = 23 days.
+                var last = start.AddYears(years).AddMonths(months);
 
-                days = DateTime.DaysInMonth(last.Year, last.Month) - s.Day + o.Day;
+                days = DateTime.DaysInMonth(last.Year, last.Month) - start.Day + end.Day;
             }
             else
             { 
-                days = o.Day - s.Day;
+                days = end.Day - start.Day;
             }
         }
     }
