@@ -42,20 +42,20 @@ namespace Solsanex.SMPP.Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Concatenation FromMessage<T>(T o) where T : class, IUserDataHolder, IParameterHolder
+        internal static Concatenation FromMessage<T>(T holder) where T : class, IUserDataHolder, IParameterHolder
 		{
 			// A null holder yields null rather than an exception, so callers must check the
 			// result.
-			if(o == null) return null;
+			if(holder == null) return null;
 
 			// Use headers first
-			if(o.UserData != null)
+			if(holder.UserData != null)
 			{
 				ushort referenceNumber = 0;
 				byte totalSegments = 0, segmentSequence = 0;
 
 				// check 8-bit headers
-				var headers = o.UserData.Headers.Of<Headers.ConcatenatedShortMessages8bit>();
+				var headers = holder.UserData.Headers.Of<Headers.ConcatenatedShortMessages8bit>();
 				if(headers != null && headers.Count > 0)
 				{
 					// Only the first 8-bit header is read; any further ones are ignored.
@@ -65,7 +65,7 @@ namespace Solsanex.SMPP.Common
 				}
 
 				// check 16-bit headers
-				var headers16 = o.UserData.Headers.Of<Headers.ConcatenatedShortMessage16bit>();
+				var headers16 = holder.UserData.Headers.Of<Headers.ConcatenatedShortMessage16bit>();
 				if(headers16 != null && headers16.Count > 0)
 				{
 					// A 16-bit header, when present, overwrites the 8-bit values, so it wins if
@@ -86,31 +86,31 @@ namespace Solsanex.SMPP.Common
 
             // Reached when there is no user data or no header gave a total above zero, so TLV
             // parameters are the second source.
-            return FromParameters( o );
+            return FromParameters( holder );
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Concatenation FromParameters<T>(T o) where T : class, IParameterHolder
+        internal static Concatenation FromParameters<T>(T holder) where T : class, IParameterHolder
 		{
             // The parameters collection is dereferenced without a null check on the holder itself.
-            if (o.Parameters != null && o.Parameters.Count > 0)
+            if (holder.Parameters != null && holder.Parameters.Count > 0)
             {
                 ushort referenceNumber = 0;
                 byte totalSegments = 0, segmentSequence = 0;
 
-                var parRef = o.Parameters.Of<Parameters.SARReferenceNumberParamter>().FirstOrDefault();
+                var parRef = holder.Parameters.Of<Parameters.SARReferenceNumberParamter>().FirstOrDefault();
                 if(parRef != null)
                 {
                     referenceNumber = parRef.ReferenceNumber;
                 }
 
-                var parTotal = o.Parameters.Of<Parameters.SARTotalSegmentsParameter>().FirstOrDefault();
+                var parTotal = holder.Parameters.Of<Parameters.SARTotalSegmentsParameter>().FirstOrDefault();
                 if(parTotal != null)
                 {
                     totalSegments = parTotal.TotalSegments;
                 }
 
-                var parSequence = o.Parameters.Of<Parameters.SARSequenceNumberParameter>().FirstOrDefault();
+                var parSequence = holder.Parameters.Of<Parameters.SARSequenceNumberParameter>().FirstOrDefault();
                 if(parSequence != null)
                 {
                     segmentSequence = parSequence.SequenceNumber;
