@@ -96,7 +96,7 @@ namespace Solsanex.SMPP
 			}
 			// All requests are started before waiting, so they run concurrently; the loop below
 			// reads each task only after the wait.
-			await TaskEx.IsCompleted(taskList);
+			await TaskEx.WhenAllCompleted(taskList);
 			for (int i = 0; i < pduList.Length; i++)
 			{
 				var pdu = pduList[i];

@@ -11,7 +11,7 @@ namespace Solsanex.SMPP.Common
         /// <summary>
         /// Completes when every task has ended, whatever its outcome; it never throws.
         /// </summary>
-        internal static Task IsCompleted(IList<Task> tasks)
+        internal static Task WhenAllCompleted(IList<Task> tasks)
         {
             return Task.WhenAll(tasks).ContinueWith(t => { }, TaskContinuationOptions.ExecuteSynchronously);
         }
