@@ -21,8 +21,7 @@ namespace Solsanex.SMPP.PDU
                 writer.WritePDU(pdu);
                 // ToArray is taken before the writer is disposed, so it holds what WritePDU has
                 // written to the stream by then.
-                var data = stream.ToArray();
-                return data;
+                return stream.ToArray();
             }
         }
 
@@ -47,10 +46,10 @@ namespace Solsanex.SMPP.PDU
 
             foreach (var request in requests)
             {
-                var deliver = request as IUserDataHolder;
-                if (deliver?.UserData?.Headers != null)
+                var userDataHolder = request as IUserDataHolder;
+                if (userDataHolder?.UserData?.Headers != null)
                 {
-                    var msg8 = deliver.UserData.Headers.Of<ConcatenatedShortMessages8bit>();
+                    var msg8 = userDataHolder.UserData.Headers.Of<ConcatenatedShortMessages8bit>();
                     foreach (var msgHeader in msg8)
                     {
                         // Headers whose reference number is already nonzero keep it; only zero
@@ -72,7 +71,7 @@ namespace Solsanex.SMPP.PDU
                         }
                     }
 
-                    var msg16 = deliver.UserData.Headers.Of<ConcatenatedShortMessage16bit>();
+                    var msg16 = userDataHolder.UserData.Headers.Of<ConcatenatedShortMessage16bit>();
                     foreach (var msgHeader in msg16)
                     {
                         if (msgHeader.ReferenceNumber == 0)
@@ -91,10 +90,10 @@ namespace Solsanex.SMPP.PDU
                     }
                 }
 
-                var submit = request as IParameterHolder;
-                if (submit != null)
+                var parameterHolder = request as IParameterHolder;
+                if (parameterHolder != null)
                 {
-                    foreach (var tlv in submit.Parameters)
+                    foreach (var tlv in parameterHolder.Parameters)
                     {
                         if (tlv.TagValue == OptionalTags.SARReferenceNumber)
                         {
@@ -212,8 +211,7 @@ namespace Solsanex.SMPP.PDU
 
                     using (var reader = new SmppStreamReader(ms, 4096))
                     {
-                        var data = reader.ReadPDU();
-                        return (TPdu)data;
+                        return (TPdu)reader.ReadPDU();
                     }
                 }
             }

@@ -39,11 +39,11 @@ namespace Solsanex.SMPP.PDU
                 // для GSM кодировки необходимо добавлять заполнитель
                 if( userData.Headers.Count > 0 )
                 {
-                    var enc = pdu.CreateEncoding();
+                    var encodings = pdu.CreateEncoding();
 
                     // The fill bits apply only to packed GSM 7-bit text that follows a user data
                     // header, so that the septets start on a septet boundary.
-                    if( enc.PrimaryEncoding is GSMPackedEncoding )
+                    if( encodings.PrimaryEncoding is GSMPackedEncoding )
                     {
                         // The headers are serialized again only to find their length in octets.
                         var headerLength = SmppWriter.SerializeHeaders( userData.Headers ).Length;
@@ -71,16 +71,14 @@ namespace Solsanex.SMPP.PDU
             // The default mapper is used when the PDU carries no encodings of its own.
             var mapper = pdu.GetEncodings() ?? EncodingMapper.Default;
 
-            var m = new EncodingResolver( mapper );
+            var resolver = new EncodingResolver( mapper );
 
             var userHeaders = (pdu as IUserDataHolder)?.UserData?.Headers;
             // A PDU that has no data coding is decoded as DataCodings.Default.
             var dataCoding = (pdu as IDataCodingProvider)?.DataCoding ?? DataCodings.Default;
 
             // The headers are passed along because they can change which encoding is chosen.
-            var encoding = m.ResolveEncoding( dataCoding, userHeaders );
-
-            return encoding;
+            return resolver.ResolveEncoding( dataCoding, userHeaders );
         }
 
         /// <summary>
@@ -92,9 +90,7 @@ namespace Solsanex.SMPP.PDU
         public static string GetMessageText(this SmppPDU pdu, EncodingMapper mapper)
         {
             // The mapper must not be null, since it is dereferenced without a check.
-            var text = mapper.GetMessageText(pdu);
-
-            return text;
+            return mapper.GetMessageText(pdu);
         }
     }
 }
