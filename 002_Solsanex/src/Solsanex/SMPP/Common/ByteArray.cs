@@ -17,12 +17,10 @@ namespace Solsanex.SMPP.Common
 		public static string ToHexString(byte[] buf)
 		{
 			StringBuilder sb = new StringBuilder(2 * buf.Length + 2);
-			string str = "";
 			// Each byte becomes two lowercase digits, so 0x0A gives "0a".
 			for (int i = 0; i < buf.Length; i++)
 				sb.Append(buf[i].ToString("x2"));
-			str = sb.ToString();
-			return str;
+			return sb.ToString();
 		}
 
         /// <summary>

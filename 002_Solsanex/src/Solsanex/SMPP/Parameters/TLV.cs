@@ -81,8 +81,7 @@ namespace Solsanex.SMPP.Parameters
         {
             // The hash depends only on the tag. Parameters with the same tag share a hash even
             // when their data differs.
-            UInt16 val = this.Tag;
-            return val.GetHashCode();
+            return this.Tag.GetHashCode();
         }
 
         /// <summary>

@@ -87,8 +87,7 @@ namespace Solsanex.SMPP.Parameters
         {
             get
             {
-                var parameter = base[index];
-                return parameter;
+                return base[index];
             }
             set { base[index] = value; }
         }
