@@ -609,19 +609,19 @@ namespace Solsanex.SMPP.Common
             return result;
         }
 
-        private static UserDataHeaderCollection ReadUserDataHeaders(BinaryBufferReader ms)
+        private static UserDataHeaderCollection ReadUserDataHeaders(BinaryBufferReader reader)
         {
             UserDataHeaderCollection headers = new UserDataHeaderCollection();
 
-            byte udhlength = ms.ReadByte();
-            int mark = ms.Position;
+            byte udhlength = reader.ReadByte();
+            int mark = reader.Position;
             int consumed = 0;
             // Reads information elements until udhlength bytes after the length byte are used.
             // Each element costs its length plus 2 bytes for the IEI and length bytes.
-            while (mark + udhlength > ms.Position)
+            while (mark + udhlength > reader.Position)
             {
-                byte iei = ms.ReadByte();
-                byte len = ms.ReadByte();
+                byte iei = reader.ReadByte();
+                byte len = reader.ReadByte();
                 consumed += len + 2;
 
                 // An element whose declared length runs past the UDH length makes the header
@@ -631,7 +631,7 @@ namespace Solsanex.SMPP.Common
                 {
                     throw new System.InvalidOperationException("UDH length error");
                 }
-                var data = ms.ReadBytes(len);
+                var data = reader.ReadBytes(len);
 
                 headers.Add(iei, data);
             }
@@ -642,22 +642,22 @@ namespace Solsanex.SMPP.Common
         /// The parsed header is built by HeaderFactory from the IEI and the value; the reader is
         /// disposed even if parsing throws.
         /// </summary>
-        internal static UserDataHeader ParseUserDataHeader(object buff)
+        internal static UserDataHeader ParseUserDataHeader(object headerBytes)
         {
-            var ms = new BinaryBufferReader((byte[])buff);
+            var reader = new BinaryBufferReader((byte[])headerBytes);
             UserDataHeader header = null;
 
             try
             {
-                byte iei = ms.ReadByte();
-                byte len = ms.ReadByte();
-                var data = ms.ReadBytes(len);
+                byte iei = reader.ReadByte();
+                byte len = reader.ReadByte();
+                var data = reader.ReadBytes(len);
 
                 header = HeaderFactory.ParseHeaders(iei, data);
             }
             finally
             {
-                ms?.Dispose();
+                reader?.Dispose();
             }
 
             return header;
