@@ -271,9 +271,9 @@ namespace Solsanex.SMPP.Builders
 				// comes from the client, so a client is required only on this path.
 				Byte refNumber = client.SequenceGenerator.NextReferenceNumber();
 
-				Int32 ost = 0;
+				Int32 offset = 0;
 				Int32 curPart = 0;
-				while (ost < sb.Buffer.Length)
+				while (offset < sb.Buffer.Length)
 				{
 					SubmitSm ssm = CreateMessage();
 					ssm.EsmClass = 64;
@@ -284,18 +284,18 @@ namespace Solsanex.SMPP.Builders
 					ssm.UserDataPdu.Headers.Add(InformationElementIdentifiers.ApplicationPortAddressing, new byte[] { 0x0B, 0x84, 0x23, 0xF0 });
 					Int32 copyLength = 128;
 					// The last part takes only the bytes that remain.
-					if (ost + copyLength > sb.Buffer.Length)
-						copyLength = sb.Buffer.Length - ost;
+					if (offset + copyLength > sb.Buffer.Length)
+						copyLength = sb.Buffer.Length - offset;
 
 					Byte[] temp = new Byte[copyLength];
-					Array.Copy(sb.Buffer, ost, temp, 0, temp.Length);
+					Array.Copy(sb.Buffer, offset, temp, 0, temp.Length);
 					ssm.UserDataPdu.ShortMessage = temp;
 
 					// Custom actions run on every part, not only the first.
 					DoCustomActions(ssm);
 					messages.Add(ssm);
 
-					ost += copyLength;
+					offset += copyLength;
 					curPart++;
 				}
 			}
