@@ -17,7 +17,7 @@ namespace Solsanex.SMPP.Common
 
         private readonly string name;
 
-        private readonly ThreadLocal<int?> threadWorkerIndex =
+        private readonly ThreadLocal<int?> workerTaskId =
             new ThreadLocal<int?>(() => null, trackAllValues: false);
 
         private readonly BlockingCollection<Task> work = new BlockingCollection<Task>();
@@ -89,7 +89,7 @@ namespace Solsanex.SMPP.Common
 
             // Records the worker task's own id so Cleanup can tell whether it is being called from
             // inside a worker.
-            this.threadWorkerIndex.Value = Task.CurrentId;
+            this.workerTaskId.Value = Task.CurrentId;
 
             try
             {
@@ -130,13 +130,13 @@ namespace Solsanex.SMPP.Common
                     // grow
                     for (var i = live; i < count; i++)
                     {
-                        var thread = new Task(this.Work, TaskCreationOptions.LongRunning | TaskCreationOptions.RunContinuationsAsynchronously);
+                        var worker = new Task(this.Work, TaskCreationOptions.LongRunning | TaskCreationOptions.RunContinuationsAsynchronously);
                         // When a worker exits, this continuation drops it from the list, so the
                         // list count less the workers told to stop tracks live workers and a later
                         // grow starts only the missing ones.
-                        thread.ContinueWith(this.OnWorkerExited);
-                        this.workers.Add(thread);
-                        thread.Start();
+                        worker.ContinueWith(this.OnWorkerExited);
+                        this.workers.Add(worker);
+                        worker.Start();
                     }
                 }
                 else if (count < live)
@@ -216,7 +216,7 @@ namespace Solsanex.SMPP.Common
                 }
 
                 // the worker running on the current thread is not waited for
-                toWait = this.workers.Where(x => x.Id != this.threadWorkerIndex.Value).ToArray();
+                toWait = this.workers.Where(x => x.Id != this.workerTaskId.Value).ToArray();
                 this.workers.Clear();
                 this.stopping = 0;
             }
