@@ -3,7 +3,6 @@ using System.Text;
 
 using Mime;
 using Mime.Headers;
-using ah;
 using Captions;
 using MimeParsing;
 using Cache;

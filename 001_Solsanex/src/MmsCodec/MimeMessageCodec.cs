@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;
-using ah;
 using Cache;
 using Documents;
 using ElementCollections;

@@ -4,7 +4,6 @@ namespace Resources2
 
     using System.IO;
     using System.Text;
-    using ah;
     using ElementCollections;
     using Mime;
     using Mime.Headers;

@@ -6,7 +6,7 @@ namespace App.Caching {
 
     [Serializable]
     internal sealed class PageCache {
-        private Dictionary<string, ai.ActivatorSpec> entries;
+        private Dictionary<string, ActivatorSpec> entries;
 
         private static object instance;
 
@@ -49,13 +49,13 @@ namespace App.Caching {
         {
             // The dictionary is created here rather than at declaration, so every lock on entries
             // depends on RegisterDefaults having run first.
-            entries = new Dictionary<string, ai.ActivatorSpec>();
+            entries = new Dictionary<string, ActivatorSpec>();
             lock (entries)
             {
-                entries.Add(ResolveString(27760) as string, new ai.ActivatorSpec(typeof(Versioning.ReleaseVersion)));
-                entries.Add(ResolveString(26732) as string, new ai.ActivatorSpec(typeof(MimeParsing.ContentTypeHeader)));
-                entries.Add(ResolveString(26996) as string, new ai.ActivatorSpec(typeof(Configuration.SettingsStore)));
-                entries.Add(ResolveString(26846) as string, new ai.ActivatorSpec(typeof(Captions.CaptionedItem)));
+                entries.Add(ResolveString(27760) as string, new ActivatorSpec(typeof(Versioning.ReleaseVersion)));
+                entries.Add(ResolveString(26732) as string, new ActivatorSpec(typeof(MimeParsing.ContentTypeHeader)));
+                entries.Add(ResolveString(26996) as string, new ActivatorSpec(typeof(Configuration.SettingsStore)));
+                entries.Add(ResolveString(26846) as string, new ActivatorSpec(typeof(Captions.CaptionedItem)));
             }
         }
 
@@ -67,7 +67,7 @@ namespace App.Caching {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool HasPage(string b)
         {
-            Dictionary<string, ai.ActivatorSpec> obj = entries;
+            Dictionary<string, ActivatorSpec> obj = entries;
             bool result;
             lock (obj)
             {
@@ -85,7 +85,7 @@ namespace App.Caching {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Mime.Headers.MimeHeader CreatePage(string b)
         {
-            ai.ActivatorSpec dc = null;
+            ActivatorSpec dc = null;
             lock (entries)
             {
                 // The name is lower-cased with the same culture as AddEntry, so any casing of a
@@ -95,12 +95,12 @@ namespace App.Caching {
                 {
                     // Unknown names never fail; they fall back to a generic header carrying the
                     // requested name.
-                    return new ah.HeaderEntry(b);
+                    return new Mime.Headers.HeaderEntry(b);
                 }
             }
             // The instance is created outside the lock; the spec is only read here, so a
             // concurrent RemoveEntry cannot affect a header already being built.
-            return (Mime.Headers.MimeHeader)Activator.CreateInstance(dc.byh, (object[])dc.byi, (object[])null);
+            return (Mime.Headers.MimeHeader)Activator.CreateInstance(dc.type, dc.arguments, (object[])null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -111,9 +111,9 @@ namespace App.Caching {
             {
                 System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
-            ai.ActivatorSpec dc =
-                new ai.ActivatorSpec(i, (object[])o);
-            Dictionary<string, ai.ActivatorSpec> expr_22 = ((PageCache)instance).entries;
+            ActivatorSpec dc =
+                new ActivatorSpec(i, (object[])o);
+            Dictionary<string, ActivatorSpec> expr_22 = ((PageCache)instance).entries;
             lock (expr_22)
             {
                 ((PageCache)instance).entries.Add((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), dc);
@@ -144,7 +144,7 @@ namespace App.Caching {
                     throw new ArgumentException((string)ResolveString(27800));
                 }
             }
-            Dictionary<string, ai.ActivatorSpec> expr_93 = ((PageCache)instance).entries;
+            Dictionary<string, ActivatorSpec> expr_93 = ((PageCache)instance).entries;
             lock (expr_93)
             {
                 ((PageCache)instance).entries.Remove(obj);

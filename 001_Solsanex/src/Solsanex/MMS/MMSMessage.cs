@@ -121,36 +121,36 @@ namespace Solsanex.MMS
 			while (reading)
 			{
 				int octet;
-				switch ((n.HeaderField)(stream.ReadByte() ^ 128))
+				switch ((HeaderField)(stream.ReadByte() ^ 128))
 				{
-					case n.HeaderField.Bcc:
+					case HeaderField.Bcc:
 						Header.Bcc = ReadTextValue(stream);
 						break;
-					case n.HeaderField.Cc:
+					case HeaderField.Cc:
 						Header.Cc = ReadTextValue(stream);
 						break;
-					case n.HeaderField.ContentLocation:
+					case HeaderField.ContentLocation:
 						Header.ContentLocation = ReadStringValue(stream);
 						break;
-					case n.HeaderField.ContentType:
+					case HeaderField.ContentType:
 						Header.ContentType = ReadContentType(stream);
 						break;
-					case n.HeaderField.Date:
+					case HeaderField.Date:
 						Header.Date = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(ReadLongIntegerValue(stream));
 						break;
-					case n.HeaderField.DeliveryReport:
+					case HeaderField.DeliveryReport:
 						Header.DeliveryReport = ReadYesNoValue(stream);
 						break;
-					case n.HeaderField.DeliveryTime:
+					case HeaderField.DeliveryTime:
 						Header.DeliveryTime = ReadTimeValue(stream);
 						break;
-					case n.HeaderField.Expiry:
+					case HeaderField.Expiry:
 						Header.Expiry = ReadTimeValue(stream);
 						break;
-					case n.HeaderField.From:
+					case HeaderField.From:
 						Header.From = ReadTextField(stream);
 						break;
-					case n.HeaderField.MessageClass:
+					case HeaderField.MessageClass:
 						octet = stream.ReadByte();
 						if (octet > 127)
 						{
@@ -162,48 +162,48 @@ namespace Solsanex.MMS
 							Header.MessageClass = (MessageClass)Enum.Parse(typeof(MessageClass), ReadStringValue(stream));
 						}
 						break;
-					case n.HeaderField.MessageID:
+					case HeaderField.MessageID:
 						Header.MessageID = ReadStringValue(stream);
 						break;
-					case n.HeaderField.MessageType:
+					case HeaderField.MessageType:
 						Header.MessageType = (MessageTypes)stream.ReadByte();
 						break;
-					case n.HeaderField.MMSVersion:
+					case HeaderField.MMSVersion:
 						octet = stream.ReadByte();
 						Header.MMSVersionMajor = (short)((octet & 112) >> 4);
 						Header.MMSVersionMinor = (short)(octet & 15);
 						break;
-					case n.HeaderField.MessageSize:
+					case HeaderField.MessageSize:
 						Header.MessageSize = ReadLongIntegerValue(stream);
 						break;
-					case n.HeaderField.Priority:
+					case HeaderField.Priority:
 						Header.Priority = (Priorities)stream.ReadByte();
 						break;
-					case n.HeaderField.ReadReply:
+					case HeaderField.ReadReply:
 						Header.ReadReply = ReadYesNoValue(stream);
 						break;
-					case n.HeaderField.ReportAllowed:
+					case HeaderField.ReportAllowed:
 						Header.ReportAllowed = ReadYesNoValue(stream);
 						break;
-					case n.HeaderField.ResponseStatus:
+					case HeaderField.ResponseStatus:
 						Header.ResponseStatus = (ResponseStatuses)stream.ReadByte();
 						break;
-					case n.HeaderField.ResponseText:
+					case HeaderField.ResponseText:
 						Header.ResponseText = ReadTextValue(stream);
 						break;
-					case n.HeaderField.SenderVisibility:
+					case HeaderField.SenderVisibility:
 						Header.SenderVisibility = ReadYesNoValue(stream);
 						break;
-					case n.HeaderField.Status:
+					case HeaderField.Status:
 						Header.Status = (Status)stream.ReadByte();
 						break;
-					case n.HeaderField.Subject:
+					case HeaderField.Subject:
 						Header.Subject = ReadTextValue(stream);
 						break;
-					case n.HeaderField.To:
+					case HeaderField.To:
 						Header.To = ReadTextValue(stream);
 						break;
-					case n.HeaderField.TransactionId:
+					case HeaderField.TransactionId:
 						Header.TransactionId = ReadStringValue(stream);
 						break;
 					default:
@@ -245,9 +245,9 @@ namespace Solsanex.MMS
 			while (!done)
 			{
 				octet = stream.ReadByte();
-				switch ((m.ContentParameter)(octet ^ 128))
+				switch ((ContentParameter)(octet ^ 128))
 				{
-					case m.ContentParameter.Charset:
+					case ContentParameter.Charset:
 						octet = stream.ReadByte();
 						stream.Seek(-1L, SeekOrigin.Current);
 						if (octet == 128)
@@ -260,13 +260,13 @@ namespace Solsanex.MMS
 							contentType.Charset = (string)MMSHeader.GetValueName(ReadCharsetCode(stream));
 						}
 						break;
-					case m.ContentParameter.Name:
+					case ContentParameter.Name:
 						contentType.Name = ReadStringValue(stream);
 						break;
-					case m.ContentParameter.Filename:
+					case ContentParameter.Filename:
 						contentType.Filename = ReadStringValue(stream);
 						break;
-					case m.ContentParameter.Type:
+					case ContentParameter.Type:
 						octet = stream.ReadByte();
 						stream.Seek(-1L, SeekOrigin.Current);
 						if (octet < 128)
@@ -278,19 +278,19 @@ namespace Solsanex.MMS
 							contentType.Type2 = ReadShortIntegerValue(stream).ToString();
 						}
 						break;
-					case m.ContentParameter.Start:
+					case ContentParameter.Start:
 						contentType.Start = ReadStringValue(stream);
 						break;
-					case m.ContentParameter.StartInfo:
+					case ContentParameter.StartInfo:
 						contentType.StartInfo = ReadStringValue(stream);
 						break;
-					case m.ContentParameter.Comment:
+					case ContentParameter.Comment:
 						contentType.Comment = ReadStringValue(stream);
 						break;
-					case m.ContentParameter.Domain:
+					case ContentParameter.Domain:
 						contentType.Domain = ReadStringValue(stream);
 						break;
-					case m.ContentParameter.Path:
+					case ContentParameter.Path:
 						contentType.Path = ReadStringValue(stream);
 						break;
 					default:

@@ -1,6 +1,6 @@
 using System;
 
-namespace ai
+namespace App.Caching
 {
 	/// <summary>
 	/// A type and the constructor arguments to create it with through Activator.CreateInstance.
@@ -8,9 +8,9 @@ namespace ai
 	[Serializable]
 	internal sealed class ActivatorSpec
 	{
-		internal Type byh;
+		internal Type type;
 
-		internal object byi;
+		internal object[] arguments;
 
 		public ActivatorSpec(Type type)
 			: this(type, null)
@@ -19,8 +19,8 @@ namespace ai
 
 		public ActivatorSpec(Type type, object[] args)
 		{
-			byh = type;
-			byi = args;
+			this.type = type;
+			arguments = args;
 		}
 	}
 }

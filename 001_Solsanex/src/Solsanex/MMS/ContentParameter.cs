@@ -1,4 +1,4 @@
-namespace m
+namespace Solsanex.MMS
 {
 	/// <summary>
 	/// The WSP well-known content-type parameter numbers (the octet with its high bit cleared).

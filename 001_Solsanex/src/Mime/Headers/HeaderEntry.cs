@@ -1,6 +1,4 @@
-using Mime.Headers;
-
-namespace ah
+namespace Mime.Headers
 {
 	/// <summary>
 	/// A header of any name whose value is kept as it is, with no parsing.

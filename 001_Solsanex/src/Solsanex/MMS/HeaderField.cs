@@ -1,4 +1,4 @@
-namespace n
+namespace Solsanex.MMS
 {
 	/// <summary>
 	/// The MMS encapsulation header field numbers (the field octet with its high bit cleared).
