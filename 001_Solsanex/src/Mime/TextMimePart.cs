@@ -1,26 +1,25 @@
-namespace Resources2
+namespace Mime
 {
     #region Using Directives
 
     using System.IO;
     using System.Text;
     using ElementCollections;
-    using Mime;
     using Mime.Headers;
     using MimeDecoding;
     using Resources3;
 
     #endregion
 
-    internal class ResourceReader : MimePart
+    internal class TextMimePart : MimePart
     {
         #region Constructors
 
-        #region ResourceReader
+        #region TextMimePart
         /// <summary>
         /// Creates a new instance.
         /// </summary>
-        public ResourceReader()
+        public TextMimePart()
         {
             // The part list is tied to this part as its owner.
             parts = new ElementList(this);
@@ -64,9 +63,9 @@ namespace Resources2
         /// <summary>
         /// Creates a part from its text.
         /// </summary>
-        public static ResourceReader Load(object text)
+        public static TextMimePart Load(object text)
         {
-            ResourceReader part = new ResourceReader();
+            TextMimePart part = new TextMimePart();
             // The text is taken as a string and turned into ASCII bytes, so any non-ASCII
             // character is replaced before parsing.
             byte[] data = Encoding.ASCII.GetBytes((string)text);
