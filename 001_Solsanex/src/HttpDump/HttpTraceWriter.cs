@@ -62,28 +62,28 @@ namespace HttpDump
         {
             using (var stream = new MemoryStream())
             {
-                using (var sw1 = new StreamWriter(stream))
+                using (var sw = new StreamWriter(stream))
                 {
-                    sw1.WriteLine(Concatenate(GetHttpMethod(request), GetText(1284), ((IHttpRequest) request).Url?.ToString()));
+                    sw.WriteLine(Concatenate(GetHttpMethod(request), GetText(1284), ((IHttpRequest) request).Url?.ToString()));
 
-                    var list1 = (string[])GetAllKeys(GetHttpHeaders(request));
-                    foreach (var item1 in list1)
+                    var keys = (string[])GetAllKeys(GetHttpHeaders(request));
+                    foreach (var name in keys)
                     {
                         // For a repeated header, the collection indexer returns all its values
                         // joined by commas, so each name appears once.
-                        sw1.WriteLine(Concatenate(item1, Resources3.StringTable.cvp(28398), GetHeaderValue(((IHttpRequest) request).Headers, item1)));
+                        sw.WriteLine(Concatenate(name, Resources3.StringTable.cvp(28398), GetHeaderValue(((IHttpRequest) request).Headers, name)));
                     }
 
-                    sw1.WriteLine();
+                    sw.WriteLine();
 
                     // Bytes are decoded with the system ANSI code page and written back out
                     // through the writer's UTF-8 encoding. Non-ANSI input can therefore appear
                     // altered in the log.
                     string content = (string)DecodeBytes(System.Text.Encoding.Default, body);
 
-                    sw1.WriteLine(content);
+                    sw.WriteLine(content);
 
-                    sw1.Flush();
+                    sw.Flush();
                 }
                 // Disposing the writer also closes the MemoryStream. ToArray still returns the
                 // contents of a closed MemoryStream, so reading after the using block is valid.
@@ -134,10 +134,10 @@ namespace HttpDump
                 {
                     sw.WriteLine(Concatenate(GetListenerMethod(request), GetText(1284), GetRawUrl(request)));
                     string[] keys = (string[])GetAllKeys(GetListenerHeaders(request));
-                    for (int i3 = 0; i3 < keys.Length; i3++)
+                    for (int i = 0; i < keys.Length; i++)
                     {
-                        string text3 = keys[i3];
-                        sw.WriteLine(Concatenate(text3, Resources3.StringTable.cvp(28398), GetHeaderValue(((System.Net.HttpListenerRequest)request).Headers, text3)));
+                        string name = keys[i];
+                        sw.WriteLine(Concatenate(name, Resources3.StringTable.cvp(28398), GetHeaderValue(((System.Net.HttpListenerRequest)request).Headers, name)));
                     }
                     sw.WriteLine();
                     string content = (string)DecodeBytes(System.Text.Encoding.Default, body);
@@ -155,25 +155,25 @@ namespace HttpDump
         /// </summary>
         internal static void LogListenerResponse(object log, object body, object response, object request)
         {
-            using (var ms2 = new MemoryStream())
+            using (var ms = new MemoryStream())
             {
-                using (var sw2 = new StreamWriter(ms2))
+                using (var sw = new StreamWriter(ms))
                 {
-                    sw2.WriteLine((object)(Resources3.StringTable.cvp(28452) + GetResponseProtocolVersion(response) + Resources3.StringTable.cvp(1284) + GetResponseStatusCode(response) + Resources3.StringTable.cvp(1284) + ((System.Net.HttpListenerResponse)response).StatusDescription));
-                    string[] keys2 = (string[])GetAllKeys(((System.Net.HttpListenerResponse)response).Headers);
-                    for (int j = 0; j < keys2.Length; j++)
+                    sw.WriteLine(Resources3.StringTable.cvp(28452) + GetResponseProtocolVersion(response) + Resources3.StringTable.cvp(1284) + GetResponseStatusCode(response) + Resources3.StringTable.cvp(1284) + ((System.Net.HttpListenerResponse)response).StatusDescription);
+                    string[] keys = (string[])GetAllKeys(((System.Net.HttpListenerResponse)response).Headers);
+                    for (int j = 0; j < keys.Length; j++)
                     {
-                        string text2 = keys2[j];
-                        sw2.WriteLine(Concatenate(text2, Resources3.StringTable.cvp(28398), GetHeaderValue(GetResponseHeaders(response), text2)));
+                        string name = keys[j];
+                        sw.WriteLine(Concatenate(name, Resources3.StringTable.cvp(28398), GetHeaderValue(GetResponseHeaders(response), name)));
                     }
-                    sw2.WriteLine();
+                    sw.WriteLine();
                     // A null body makes GetString throw, unlike the Concat-based dumps, which
                     // tolerate null.
-                    string content2 = ((System.Text.Encoding)GetDefaultEncoding()).GetString((byte[])body);
-                    sw2.WriteLine(content2);
-                    sw2.Flush();
+                    string content = ((System.Text.Encoding)GetDefaultEncoding()).GetString((byte[])body);
+                    sw.WriteLine(content);
+                    sw.Flush();
                 }
-                LogExtension.Trace((ILog)log, (string)ConcatStrings(Resources3.StringTable.cvp(28466), GetRemoteEndPoint(request)?.ToString()), (byte[])ToByteArray(ms2));
+                LogExtension.Trace((ILog)log, (string)ConcatStrings(Resources3.StringTable.cvp(28466), GetRemoteEndPoint(request)?.ToString()), (byte[])ToByteArray(ms));
             }
         }
 
@@ -182,22 +182,22 @@ namespace HttpDump
         /// </summary>
         internal static void LogServerResponse(object log, object body, object context)
         {
-            using (var ms3 = new MemoryStream())
+            using (var ms = new MemoryStream())
             {
-                using (var sw3 = new StreamWriter(ms3))
+                using (var sw = new StreamWriter(ms))
                 {
                     // If the response is not an IHttpResponse, this is null and GetHttpStatusCode
                     // throws on it.
-                    var ihr = GetHttpResponse(context) as Solsanex.MMS.IHttpResponse;
+                    var response = GetHttpResponse(context) as Solsanex.MMS.IHttpResponse;
 
-                    sw3.WriteLine(ConcatStrings(GetText(28508), GetHttpStatusCode(ihr).ToString()));
-                    sw3.WriteLine(ConcatStrings(GetText(28530), GetContentType(ihr)));
-                    sw3.WriteLine();
-                    string content3 = (string)DecodeBytes(System.Text.Encoding.Default, body);
-                    sw3.WriteLine(content3);
-                    sw3.Flush();
+                    sw.WriteLine(ConcatStrings(GetText(28508), GetHttpStatusCode(response).ToString()));
+                    sw.WriteLine(ConcatStrings(GetText(28530), GetContentType(response)));
+                    sw.WriteLine();
+                    string content = (string)DecodeBytes(System.Text.Encoding.Default, body);
+                    sw.WriteLine(content);
+                    sw.Flush();
                 }
-                LogExtension.Trace((ILog)log, (string)ConcatStrings(Resources3.StringTable.cvp(28466), GetUserHostAddress(GetHttpRequest(context))), ms3.ToArray());
+                LogExtension.Trace((ILog)log, (string)ConcatStrings(Resources3.StringTable.cvp(28466), GetUserHostAddress(GetHttpRequest(context))), ms.ToArray());
             }
         }
 
@@ -215,9 +215,9 @@ namespace HttpDump
             {
                 return;
             }
-            using (var ms4 = new MemoryStream())
+            using (var ms = new MemoryStream())
             {
-                using (var writer = new StreamWriter(ms4))
+                using (var writer = new StreamWriter(ms))
                 {
                     // Composite-format WriteLine: the version, the invariant-culture numeric code
                     // and the reason phrase fill the placeholders of the format text.
@@ -240,7 +240,7 @@ namespace HttpDump
                     writer.Flush();
                 }
 
-                TraceBytes(log, GetText(28598), ToByteArray(ms4));
+                TraceBytes(log, GetText(28598), ToByteArray(ms));
             }
         }
     }
