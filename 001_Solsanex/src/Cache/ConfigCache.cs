@@ -61,7 +61,7 @@ namespace Cache
 				if (split <= 0)
 					continue;
 				string name = line.Substring(0, split);
-				MimeHeader header = App.Caching.PageCache.GetInstance().CreatePage(ToKey(name));
+				MimeHeader header = App.Caching.HeaderFactory.GetInstance().CreateHeader(ToKey(name));
 				header.SetValue(line.Substring(split + 1).Trim());
 				SetItem(name, header);
 			}

@@ -5,13 +5,13 @@ namespace App.Caching {
     using System.Globalization;
 
     [Serializable]
-    internal sealed class PageCache {
+    internal sealed class HeaderFactory {
         private Dictionary<string, ActivatorSpec> entries;
 
         private static object instance;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static PageCache() => InitializeRuntime();
+        static HeaderFactory() => InitializeRuntime();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void Initialize() {
@@ -19,29 +19,26 @@ namespace App.Caching {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private PageCache() {
+        private HeaderFactory() {
             Initialize();
             RegisterDefaults();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ResolveString(int b) {
-            return Resources3.StringTable.cvp(b);
+        internal static object ResolveString(int id) {
+            return Resources3.StringTable.cvp(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static PageCache GetInstance()
+        public static HeaderFactory GetInstance()
         {
-            PageCache result;
             // Two threads calling this together may each build an instance, but only the first one
             // stored is kept and returned to both.
-            bool flag = instance == null;
-            if (flag)
+            if (instance == null)
             {
-                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
+                System.Threading.Interlocked.CompareExchange(ref instance, new HeaderFactory(), null);
             }
-            result = (PageCache)instance;
-            return result;
+            return (HeaderFactory)instance;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -60,94 +57,88 @@ namespace App.Caching {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static System.Type ToType(System.RuntimeTypeHandle b){
-            return System.Type.GetTypeFromHandle(b);
+        internal static System.Type ToType(System.RuntimeTypeHandle handle){
+            return System.Type.GetTypeFromHandle(handle);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool HasPage(string b)
+        public bool HasHeader(string name)
         {
-            Dictionary<string, ActivatorSpec> obj = entries;
             bool result;
-            lock (obj)
+            lock (entries)
             {
-                result = entries.ContainsKey((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))));
+                result = entries.ContainsKey((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))));
             }
             return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToLowerWithCulture(object b, object e) => ((string)b).ToLower((CultureInfo)e);
+        internal static object ToLowerWithCulture(object text, object culture) => ((string)text).ToLower((CultureInfo)culture);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool AreEqual(object b, object e)=> (string)b == (string)e;
+        internal static bool AreEqual(object left, object right)=> (string)left == (string)right;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Mime.Headers.MimeHeader CreatePage(string b)
+        public Mime.Headers.MimeHeader CreateHeader(string name)
         {
-            ActivatorSpec dc = null;
+            ActivatorSpec spec = null;
             lock (entries)
             {
                 // The name is lower-cased with the same culture as AddEntry, so any casing of a
                 // registered name is found.
-                bool flag = entries.TryGetValue((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), out dc);
-                if (!flag)
+                if (!entries.TryGetValue((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))), out spec))
                 {
                     // Unknown names never fail; they fall back to a generic header carrying the
                     // requested name.
-                    return new Mime.Headers.HeaderEntry(b);
+                    return new Mime.Headers.HeaderEntry(name);
                 }
             }
             // The instance is created outside the lock; the spec is only read here, so a
             // concurrent RemoveEntry cannot affect a header already being built.
-            return (Mime.Headers.MimeHeader)Activator.CreateInstance(dc.type, dc.arguments, (object[])null);
+            return (Mime.Headers.MimeHeader)Activator.CreateInstance(spec.type, spec.arguments, (object[])null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void AddEntry(object b, object e, Type i, object o)
+        public static void AddEntry(object name, object e, Type type, object arguments)
         {
-            bool flag = instance == null;
-            if (flag)
+            if (instance == null)
             {
-                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
+                System.Threading.Interlocked.CompareExchange(ref instance, new HeaderFactory(), null);
             }
-            ActivatorSpec dc =
-                new ActivatorSpec(i, (object[])o);
-            Dictionary<string, ActivatorSpec> expr_22 = ((PageCache)instance).entries;
-            lock (expr_22)
+            ActivatorSpec spec =
+                new ActivatorSpec(type, (object[])arguments);
+            lock (((HeaderFactory)instance).entries)
             {
-                ((PageCache)instance).entries.Add((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), dc);
+                ((HeaderFactory)instance).entries.Add((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))), spec);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void RemoveEntry(object b)
+        public static void RemoveEntry(object name)
         {
-            bool flag = instance == null;
-            if (flag)
+            if (instance == null)
             {
-                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
+                System.Threading.Interlocked.CompareExchange(ref instance, new HeaderFactory(), null);
             }
             // The lower-cased copy is used for the protection check and for Remove below, so any
             // casing of a registered name removes it.
-            string obj = ((string)b).ToLower(new CultureInfo((string)ResolveString(27254)));
-            if (obj != null)
+            string key = ((string)name).ToLower(new CultureInfo((string)ResolveString(27254)));
+            if (key != null)
             {
                 // Built-in names are refused before the lock is taken, so a protected entry is
                 // never removed even briefly.
-                bool isProtected = AreEqual(obj, ResolveString(26846))
-                    || obj == (string)ResolveString(26732)
-                    || obj == (string)ResolveString(26996)
-                    || AreEqual(obj, ResolveString(27788));
+                bool isProtected = AreEqual(key, ResolveString(26846))
+                    || key == (string)ResolveString(26732)
+                    || key == (string)ResolveString(26996)
+                    || AreEqual(key, ResolveString(27788));
                 if (isProtected)
                 {
                     throw new ArgumentException((string)ResolveString(27800));
                 }
             }
-            Dictionary<string, ActivatorSpec> expr_93 = ((PageCache)instance).entries;
-            lock (expr_93)
+            lock (((HeaderFactory)instance).entries)
             {
-                ((PageCache)instance).entries.Remove(obj);
+                ((HeaderFactory)instance).entries.Remove(key);
             }
         }
 
