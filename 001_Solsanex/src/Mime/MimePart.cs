@@ -3,7 +3,7 @@ using ElementCollections;
 using Solsanex.MMS.Codec;
 using Solsanex.MMS.MIME;
 using MimeParsing;
-using PageCaching;
+using Codecs;
 using System;
 using System.Globalization;
 using System.IO;
@@ -258,7 +258,7 @@ namespace Mime {
       if (charset == null) {
         return (byte[])data;
       }
-      IByteTransform transform = (IByteTransform)PageCache.GetInstance().Lookup(((string)charset).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
+      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)charset).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
       if (transform == null) {
         return (byte[])data;
       }
@@ -270,7 +270,7 @@ namespace Mime {
       if (charset == null) {
         return (byte[])data;
       }
-      IByteTransform transform = (IByteTransform)PageCache.GetInstance().Lookup(((string)charset).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
+      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)charset).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
       if (transform == null) {
         return (byte[])data;
       }

@@ -5,11 +5,11 @@ using System.Globalization;
 using Solsanex.MMS.Codec;
 using Resources3;
 
-namespace PageCaching {
+namespace Codecs {
     /// <summary>
     /// This class is an implementaion of the 'Singleton' pattern.
     /// </summary>
-    sealed class PageCache {
+    sealed class TransformRegistry {
         /// <summary>
         /// Holds the transforms keyed by label lower-cased with the key culture, so labels
         /// differing only in case share one entry.
@@ -25,7 +25,7 @@ namespace PageCaching {
         /// Fills the registry with the three transforms once. They go straight into entries, as
         /// Store would create the singleton again while this one is still being built.
         /// </summary>
-        private PageCache() {
+        private TransformRegistry() {
           CultureInfo culture = new CultureInfo(StringTable.cvp(26660));
           entries = new Dictionary<string, IByteTransform>();
           foreach (IByteTransform item in new IByteTransform[] { new App.Encoding.Base64Codec(), new Codecs.TextCodec(), new App.PassThrough.IdentityCodec() }) {
@@ -37,16 +37,14 @@ namespace PageCaching {
         /// Member returning the only instance of the class
         /// </summary>
         /// <returns>The only instance of the class</returns>
-        public static PageCache GetInstance() {
+        public static TransformRegistry GetInstance() {
           // The instance is created lazily on the first call; two threads both seeing null may
           // each create one, but only the first one stored is kept and returned to both.
-          bool isMissing = singleton == null;
-          
-          if (isMissing) {
-            System.Threading.Interlocked.CompareExchange(ref singleton, new PageCache(), null);
+          if (singleton == null) {
+            System.Threading.Interlocked.CompareExchange(ref singleton, new TransformRegistry(), null);
           }
 
-          return (PageCache)singleton;
+          return (TransformRegistry)singleton;
         }
 
         /// <summary>
@@ -59,7 +57,7 @@ namespace PageCaching {
           // Only the static instance is set up here; items are stored into this object's own
           // entries.
           if (singleton == null) {
-            singleton = new PageCache();
+            singleton = new TransformRegistry();
             
           }
           // the culture used for the keys
@@ -74,8 +72,6 @@ namespace PageCaching {
             // latest item.
             entries[item.Label().ToLower(culture)] = item;
           }
-
-          return;
         }
 
         /// <summary>
@@ -95,7 +91,7 @@ namespace PageCaching {
           }
 
           if (singleton == null) {
-            singleton = new PageCache();
+            singleton = new TransformRegistry();
             
           }
 
