@@ -45,13 +45,13 @@ namespace HttpContextAdapters
             /// Held as object and cast on each access: to MimeMessageCodec for the length, to
             /// MimePart for the body and content type.
             /// </summary>
-            private readonly object _httpContextRef;
+            private readonly object _message;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             private readonly NameValueCollection _headers;
 
             public RequestAdapter(MimeMessageCodec message)
             {
-                _httpContextRef = message;
+                _message = message;
                 _headers = new NameValueCollection();
             }
 
@@ -67,9 +67,7 @@ namespace HttpContextAdapters
                 {
                     // Serializes the whole message on every read and returns its byte count, so
                     // repeated reads repeat the encoding work.
-                    var length = (long)((MimeMessageCodec)_httpContextRef).ToBytes().Length;
-
-                    return length;
+                    return ((MimeMessageCodec)_message).ToBytes().Length;
                 }
             }
 
@@ -79,9 +77,7 @@ namespace HttpContextAdapters
                 {
                     // Each read asks the part for its content stream rather than reusing one kept
                     // here.
-                    var stream = ((MimePart)_httpContextRef).GetContentStream();
-
-                    return stream;
+                    return ((MimePart)_message).GetContentStream();
                 }
             }
 
@@ -91,9 +87,7 @@ namespace HttpContextAdapters
             {
                 get
                 {
-                    var result = ((MimePart)_httpContextRef).GetContentHeader().ToString();
-
-                    return result;
+                    return ((MimePart)_message).GetContentHeader().ToString();
                 }
             }
         }

@@ -23,22 +23,21 @@ namespace App.Encoding {
 
         // Encodes a byte array as Base64 text in the default encoding
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public byte[] Encode(byte[] b) {
-            string i = ToBase64(b) as string;
+        public byte[] Encode(byte[] data) {
+            string text = ToBase64(data) as string;
             // Encoding.Default is the machine's ANSI code page; Base64 output is pure ASCII, so
             // the bytes are the same on any ASCII-compatible code page.
-            byte[] e = (byte[])EncodeText(GetDefaultEncoding(), i);
-            return e;
+            return (byte[])EncodeText(GetDefaultEncoding(), text);
         }
 
         // Decodes Base64 text, skipping characters outside the Base64 alphabet; returns the input on failure
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public byte[] Decode(byte[] b) {
+        public byte[] Decode(byte[] data) {
             byte[] result;
             try {
                 StringBuilder s = new StringBuilder();
-                for (int i = 0; i < b.Length; i++) {
-                    byte c = b[i];
+                for (int i = 0; i < data.Length; i++) {
+                    byte c = data[i];
                     // Accepts '/', digits, letters, '=' and '+'; the range 47–57 starts at '/' so
                     // one span covers both '/' and the digits. Line breaks and spaces are dropped,
                     // so wrapped text decodes.
@@ -54,11 +53,11 @@ namespace App.Encoding {
                 // After filtering, a length that is not a multiple of four or misplaced padding
                 // makes this throw, which the catch below handles.
                 result = (byte[])FromBase64Text(s.ToString());
-            } catch (Exception e2) {
-                Console.WriteLine((string)GetErrorMessage(e2));
+            } catch (Exception ex) {
+                Console.WriteLine((string)GetErrorMessage(ex));
                 // On failure the original bytes are returned, so callers cannot tell an
                 // undecodable input from raw data without checking the result.
-                result = b;
+                result = data;
             }
             return result;
         }
@@ -70,8 +69,8 @@ namespace App.Encoding {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToBase64(object b) {
-            return Convert.ToBase64String((byte[])b);
+        internal static object ToBase64(object data) {
+            return Convert.ToBase64String((byte[])data);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -80,18 +79,18 @@ namespace App.Encoding {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object EncodeText(object b, object e) => ((System.Text.Encoding)b).GetBytes((string)e);
+        internal static object EncodeText(object encoding, object text) => ((System.Text.Encoding)encoding).GetBytes((string)text);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object AppendChar(object b, char e) => ((StringBuilder)b).Append(e);
+        internal static object AppendChar(object builder, char c) => ((StringBuilder)builder).Append(c);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object FromBase64Text(object b) {
-            return Convert.FromBase64String((string)b);
+        internal static object FromBase64Text(object text) {
+            return Convert.FromBase64String((string)text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetErrorMessage(object b) => ((Exception)b).Message;
+        internal static object GetErrorMessage(object exception) => ((Exception)exception).Message;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void PrepareCodec() {

@@ -20,14 +20,14 @@ namespace App.PassThrough {
 
         // Returns the bytes unchanged
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public byte[] Encode(byte[] b) {
-            return b;
+        public byte[] Encode(byte[] data) {
+            return data;
         }
 
         // Returns the bytes unchanged
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public byte[] Decode(byte[] b) {
-            return b;
+        public byte[] Decode(byte[] data) {
+            return data;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

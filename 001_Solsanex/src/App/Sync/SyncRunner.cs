@@ -114,8 +114,7 @@ namespace App.Sync
 				// Set before invoking the callback, matching the order in RunWithCulture.
 				SetCurrentCulture(Thread.CurrentThread, Culture);
 				Thread.CurrentThread.CurrentUICulture = UiCulture;
-				Task result = Callback();
-				return result;
+				return Callback();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

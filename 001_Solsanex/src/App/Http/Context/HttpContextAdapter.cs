@@ -51,8 +51,7 @@ namespace App.Http.Context
 			{
 				// A user assigned through the setter takes precedence over the listener's own
 				// authenticated principal.
-				bool hasUser = user != null;
-				if (hasUser)
+				if (user != null)
 				{
 					return (IPrincipal)user;
 				}
