@@ -5,7 +5,6 @@ using Mime;
 using Mime.Headers;
 using Captions;
 using MimeParsing;
-using Cache;
 using ElementCollections;
 using Resources3;
 
@@ -46,7 +45,7 @@ namespace Documents {
         string result;
       
         // A header present on this part wins over anything set on the parent.
-        header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
+        header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
         if (header != null) {
           result = header.Value;
                   
@@ -67,7 +66,7 @@ namespace Documents {
         HeaderEntry header;
 
         header = new HeaderEntry(StringTable.cvp(474), value);
-        ((ConfigCache)headers).SetItem(StringTable.cvp(408), header);
+        ((HeaderCollection)headers).SetItem(StringTable.cvp(408), header);
       }
 
       /// <summary>
@@ -79,7 +78,7 @@ namespace Documents {
       
         // The stored header is cast to CaptionedItem, so a header of another type under this name
         // throws on read.
-        header = (CaptionedItem)((ConfigCache)headers).GetItem(StringTable.cvp(26846));
+        header = (CaptionedItem)((HeaderCollection)headers).GetItem(StringTable.cvp(26846));
         if (header != null) {
           result = header.Caption;
           
@@ -95,7 +94,7 @@ namespace Documents {
         MimeHeader header;
 
         header = new CaptionedItem(value);
-        ((ConfigCache)headers).SetItem(StringTable.cvp(26846), header);
+        ((HeaderCollection)headers).SetItem(StringTable.cvp(26846), header);
       }
 
       /// <summary>
@@ -105,7 +104,7 @@ namespace Documents {
         MimeHeader header;
         string result;
       
-        header = ((ConfigCache)headers).GetItem(StringTable.cvp(26870));
+        header = ((HeaderCollection)headers).GetItem(StringTable.cvp(26870));
         if (header != null) {
           result = header.Value;
         
@@ -121,7 +120,7 @@ namespace Documents {
       /// here is not what GetData returns.
       /// </summary>
       public void SetAttribute(string value) {
-        ((ConfigCache)headers).SetItem(StringTable.cvp(26912), new HeaderEntry(StringTable.cvp(26954), value));
+        ((HeaderCollection)headers).SetItem(StringTable.cvp(26912), new HeaderEntry(StringTable.cvp(26954), value));
       }
 
       /// <summary>

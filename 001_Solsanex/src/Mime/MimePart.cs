@@ -1,4 +1,4 @@
-using Cache;
+using Mime.Headers;
 using ElementCollections;
 using Solsanex.MMS.Codec;
 using Solsanex.MMS.MIME;
@@ -35,7 +35,7 @@ namespace Mime {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected MimePart() {
-      headers = new ConfigCache();
+      headers = new HeaderCollection();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -124,13 +124,13 @@ namespace Mime {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
     public ContentTypeHeader GetContentHeader() {
-      return (ContentTypeHeader)((ConfigCache)headers).GetItem(Resources3.StringTable.cvp(26732));
+      return (ContentTypeHeader)((HeaderCollection)headers).GetItem(Resources3.StringTable.cvp(26732));
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
     public void SetContentHeader(ContentTypeHeader header) {
-      ((ConfigCache)headers).SetItem(Resources3.StringTable.cvp(26732), header);
+      ((HeaderCollection)headers).SetItem(Resources3.StringTable.cvp(26732), header);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -147,17 +147,17 @@ namespace Mime {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
-    public ConfigCache GetHeaders() {
+    public HeaderCollection GetHeaders() {
       // Headers are recreated on demand because SetHeaders may have set them to null.
       if (headers == null) {
-        headers = new ConfigCache();
+        headers = new HeaderCollection();
       }
-      return (ConfigCache)headers;
+      return (HeaderCollection)headers;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
-    public void SetHeaders(ConfigCache value) {
+    public void SetHeaders(HeaderCollection value) {
       headers = value;
     }
 

@@ -37,7 +37,7 @@ namespace Mime
         public override string ReadCharset()
         {
             // When no charset header is present, a fixed default is returned instead of null.
-            MimeHeader header = ((Cache.ConfigCache)headers).GetItem(StringTable.cvp(408));
+            MimeHeader header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
             if (header == null)
                 return StringTable.cvp(462);
 
@@ -51,7 +51,7 @@ namespace Mime
         {
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
             // Setting replaces any existing charset header under the same key.
-            ((Cache.ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
+            ((HeaderCollection)headers).SetItem(StringTable.cvp(408), entry);
         }
         #endregion
 

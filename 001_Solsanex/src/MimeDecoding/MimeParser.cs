@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Solsanex.MMS.MIME;
-using Cache;
+using Mime.Headers;
 using ElementCollections;
 using Mime;
 using MimeParsing;
@@ -66,7 +66,7 @@ namespace MimeDecoding
         /// <summary>
         /// Чтение блока заголовков части до пустой строки.
         /// </summary>
-        public static ConfigCache ReadPart(object data, ref int from)
+        public static HeaderCollection ReadPart(object data, ref int from)
         {
             byte[] bytes = (byte[])data;
             StringBuilder line = new StringBuilder();
@@ -95,11 +95,11 @@ namespace MimeDecoding
                 from = from + 1;
             }
 
-            ConfigCache value = new ConfigCache();
+            HeaderCollection value = new HeaderCollection();
             // A block of zero or one character is not parsed, and an empty header set is returned.
             if (line.Length > 1)
             {
-                value.cat(line.ToString());
+                value.Parse(line.ToString());
             }
             return value;
         }
@@ -109,7 +109,7 @@ namespace MimeDecoding
         /// </summary>
         public static void WriteContentByType(object mim, object data, ref int n)
         {
-            ContentTypeHeader contentType = (ContentTypeHeader)((ConfigCache)((MimePart)mim).GetHeaders())
+            ContentTypeHeader contentType = (ContentTypeHeader)((HeaderCollection)((MimePart)mim).GetHeaders())
                 .GetItem((string)Resources3.StringTable.cvp(26732));
             if (contentType == null)
             {
@@ -174,9 +174,9 @@ namespace MimeDecoding
                 MimePart sub = (MimePart)((ElementList)((MimePart)mim).GetPartList()).AddNewElement();
                 sub.SetHeaders(ReadPart(data, ref n));
 
-                if (((ConfigCache)sub.GetHeaders()).Count > 0)
+                if (((HeaderCollection)sub.GetHeaders()).Count > 0)
                 {
-                    ContentTypeHeader contentType = (ContentTypeHeader)((ConfigCache)sub.GetHeaders())
+                    ContentTypeHeader contentType = (ContentTypeHeader)((HeaderCollection)sub.GetHeaders())
                         .GetItem((string)Resources3.StringTable.cvp(26732));
                     // Nested multiparts are split recursively from the same buffer, and they
                     // advance n past their own parts.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;
-using Cache;
 using Documents;
 using ElementCollections;
 using Solsanex.MMS;
@@ -100,7 +99,7 @@ namespace MmsCodec
         {
             // If the header is missing, the same default is returned that SelectTransferEncoding
             // uses for non-image, non-audio and non-video types.
-            MimeHeader header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
+            MimeHeader header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
             string value;
             if (header == null)
             {
@@ -118,7 +117,7 @@ namespace MmsCodec
             // The entry is created under one name but stored under another key. ReadCharset looks
             // it up by that key.
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
-            ((ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
+            ((HeaderCollection)headers).SetItem(StringTable.cvp(408), entry);
         }
 
         public override string ToString()

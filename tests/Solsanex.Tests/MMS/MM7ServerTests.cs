@@ -17,7 +17,7 @@ using Xunit;
 namespace Solsanex.Tests.MMS
 {
     // Client and server on 127.0.0.1. Every job stops where the MIME code first keys a header
-    // (ConfigCache.ToKey: a hidden culture name), so these test the parts before that point.
+    // (HeaderCollection.ToKey: a hidden culture name), so these test the parts before that point.
     public class MM7ServerTests
     {
         internal static IPEndPoint FreeEndPoint()

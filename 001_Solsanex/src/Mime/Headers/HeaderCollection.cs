@@ -4,21 +4,20 @@ using System.Globalization;
 using System.Text;
 using System.Runtime.CompilerServices;
 using Mime;
-using Mime.Headers;
 using Resources3;
 
-namespace Cache
+namespace Mime.Headers
 {
 	#pragma warning disable 1591
 	[Serializable]
-	internal class ConfigCache
+	internal class HeaderCollection
 	{
 		// Fields
 		internal static readonly char Separator = ':';
 		private readonly Dictionary<string, MimeHeader> _headers;
 
 		// Methods
-		public ConfigCache()
+		public HeaderCollection()
 		{
 			this._headers = new Dictionary<string, MimeHeader>();
 		}
@@ -45,7 +44,7 @@ namespace Cache
 		/// continues the line before it. Each header is made by the header factory from its name
 		/// and given the text after the first separator as its value.
 		/// </summary>
-		public void cat(string block)
+		public void Parse(string block)
 		{
 			List<string> lines = new List<string>();
 			foreach (string line in block.Split(new string[] { "\r\n" }, StringSplitOptions.None))
