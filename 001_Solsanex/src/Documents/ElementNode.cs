@@ -42,21 +42,16 @@ namespace Documents {
       /// </summary>
       public override string ReadCharset() {
         MimeHeader header;
-        string result;
       
         // A header present on this part wins over anything set on the parent.
         header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
         if (header != null) {
-          result = header.Value;
-                  
-          return result;
+          return header.Value;
         }
 
         // Without a local header the value comes from the parent, so the lookup walks up the tree
         // until some ancestor has one.
-        result = ((MimePart)parent).ReadCharset();
-
-        return result;
+        return ((MimePart)parent).ReadCharset();
       }
       /// <summary>
       /// Writing stores the header on this part only; the parent is left unchanged and siblings
@@ -74,21 +69,16 @@ namespace Documents {
       /// </summary>
       public string GetValue() {
         CaptionedItem header;
-        string result;
       
         // The stored header is cast to CaptionedItem, so a header of another type under this name
         // throws on read.
         header = (CaptionedItem)((HeaderCollection)headers).GetItem(StringTable.cvp(26846));
         if (header != null) {
-          result = header.Caption;
-          
-          return result;
+          return header.Caption;
         }
 
         // A missing header gives null, not an empty string.
-        result = null;
-
-        return result;
+        return null;
       }
       public void SetValue(string value) {
         MimeHeader header;
@@ -102,18 +92,13 @@ namespace Documents {
       /// </summary>
       public string GetData() {
         MimeHeader header;
-        string result;
       
         header = ((HeaderCollection)headers).GetItem(StringTable.cvp(26870));
         if (header != null) {
-          result = header.Value;
-        
-          return result;
+          return header.Value;
         }
 
-        result = null;
-
-        return result;
+        return null;
       }
       /// <summary>
       /// The attribute is written under a different header name than GetData reads, so a value set
@@ -134,21 +119,13 @@ namespace Documents {
       /// Returns the content decoded as text
       /// </summary>
       public override string ToString() {
-        bool hasContentHeader;
-        string result;
-
         // The decoding comes from the content header when there is one; otherwise the raw bytes
         // are read as ASCII, so bytes above 127 become replacement characters.
-        hasContentHeader = GetContentHeader() != null;
-        if (hasContentHeader) {
-          result = ((ContentTypeHeader)GetContentHeader()).ResolveEncoding().GetString((byte[])rawData);
-              
-          return result;
+        if (GetContentHeader() != null) {
+          return GetContentHeader().ResolveEncoding().GetString((byte[])rawData);
         }
 
-        result = Encoding.ASCII.GetString((byte[])rawData);
-        
-        return result;
+        return Encoding.ASCII.GetString((byte[])rawData);
       }
     }
 }

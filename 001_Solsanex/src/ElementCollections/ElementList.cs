@@ -23,15 +23,13 @@ namespace ElementCollections {
       /// </summary>
       /// <returns>The added item</returns>
       public ElementNode AddNewElement() {
-        ElementNode item, result;
+        ElementNode item;
       
         // The new node's parent is the owner of this list, not the list itself.
         item = new ElementNode((MimePart)owner);
         List.Add(item);
-      
-        result = item;
 
-        return result;
+        return item;
       }
 
       /// <summary>
@@ -58,13 +56,9 @@ namespace ElementCollections {
       /// </summary>
       /// <param name="index">The item index</param>
       public ElementNode ElementAt(int index) {
-        ElementNode result;
-        
         // An index outside 0 to ElementCount minus one throws, and a non-ElementNode slipped in
         // through the base list fails the cast.
-        result = (ElementNode)List[index];
-
-        return result;
+        return (ElementNode)List[index];
       }
 
       /// <summary>
@@ -88,11 +82,7 @@ namespace ElementCollections {
       /// </summary>
       /// <returns>The items count in the aggregation</returns>
       public int ElementCount() {
-        int result;
-      
-        result = List.Count;
-
-        return result;
+        return List.Count;
       }
 
       /// <summary>
@@ -101,11 +91,7 @@ namespace ElementCollections {
       /// <param name="item">The item to check</param>
       /// <returns>If the item is in the aggregation - true. Otherwise - false.</returns>
       public bool ContainsElement(ElementNode item) {
-        bool result;
-        
-        result = List.Contains(item);
-
-        return result;
+        return List.Contains(item);
       }
 
       /// <summary>
@@ -114,33 +100,22 @@ namespace ElementCollections {
       /// <param name="name">The item name</param>
       /// <returns>The item found. Otherwise - null if no item found.</returns>
       public ElementNode FindElement(string name) {
-        bool isEmpty;
-        ElementNode result;
         int index;
-        bool found;
 
         // A null or empty name never matches, even a node whose value is null.
-        isEmpty = string.IsNullOrEmpty(name);
-        if (isEmpty == true) {
-          result = null;
-
-          return result;
+        if (string.IsNullOrEmpty(name)) {
+          return null;
         }
 
         // The scan is linear and the first match wins, so duplicates after it are never returned.
         for (index = 0; index < ElementCount(); index++) {
           // Ordinal string equality, so the match is case-sensitive.
-          found = ElementAt(index).GetValue() == name;
-          if (found == true) {
-            result = ElementAt(index);
-                
-            return result;
+          if (ElementAt(index).GetValue() == name) {
+            return ElementAt(index);
           }
         }
 
-        result = null;
-
-        return result;
+        return null;
       }
     }
 }

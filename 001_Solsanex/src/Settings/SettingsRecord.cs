@@ -1,6 +1,6 @@
 namespace Settings {
-    using System               ;
-    using System.Diagnostics   ;
+    using System;
+    using System.Diagnostics;
 
     using au;
     using Resources3;
@@ -82,8 +82,7 @@ namespace Settings {
         }
 
         public override string GetProductName() {
-            string a = (string)LookupString(1304);
-            return a;
+            return (string)LookupString(1304);
         }
 
         /// <summary>
@@ -136,8 +135,7 @@ namespace Settings {
 
         public override string ToString() {
             // The product name and encoded value fill the stored format string in that order.
-            string a = string.Format((string)LookupString(29396), GetProductName(), GetEncodedValue());
-            return a;
+            return string.Format((string)LookupString(29396), GetProductName(), GetEncodedValue());
         }
 
         internal static void InitializeRuntime() {

@@ -62,14 +62,14 @@ namespace Versioning
 				string text = (string)MimeParser.UnquoteHeaderValue(value);
 				// The comment is removed from text first, leaving only the version to split.
 				this.EncodedValue = MimeParser.ExtractComment(ref text);
-				string[] strArray = text.Trim().Split(StringTable.cvp(24400).ToCharArray());
+				string[] parts = text.Trim().Split(StringTable.cvp(24400).ToCharArray());
 				// Other part counts keep the old numbers; parse errors are swallowed, so a bad
 				// minor after a good major updates the major alone.
-				if (strArray.Length == 2)
+				if (parts.Length == 2)
 				{
 					// Direct field writes skip the Major and Minor range checks.
-					this._major = int.Parse(strArray[0]);
-					this._minor = int.Parse(strArray[1]);
+					this._major = int.Parse(parts[0]);
+					this._minor = int.Parse(parts[1]);
 				}
 			}
 			catch
