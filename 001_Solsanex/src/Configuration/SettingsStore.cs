@@ -27,7 +27,7 @@ namespace Configuration
 		public override void OnValueSet(string value)
 		{
 			EncodedValue = MimeParser.ExtractComment(ref value);
-			value = (string)MimeParser.UnquoteHeaderValue(value);
+			value = MimeParser.UnquoteHeaderValue(value);
 
 			//Первая часть - основное значение, остальные - параметры
 			string[] parts = value.Trim().Split(GetResource(27038).ToCharArray());

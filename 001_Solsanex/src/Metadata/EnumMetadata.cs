@@ -9,8 +9,6 @@ namespace Metadata
     {
         internal static string GetDescription(object newValObj)
         {
-            string newVal;
-
             // Null value gives an empty string.
             if (newValObj == null)
                 return "";
@@ -27,15 +25,11 @@ namespace Metadata
             DescriptionAttribute[] attribs = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
             // Return the first if there was a match, otherwise the value's name.
-            newVal = attribs.Length > 0 ? attribs[0].Description : newValObj.ToString(); 
-
-            return newVal;
+            return attribs.Length > 0 ? attribs[0].Description : newValObj.ToString();
         }
 
         internal static string GetXmlEnumValue(object val)
         {
-            string newVal;
-
             // Null value gives an empty string.
             if (val == null)
                 return "";
@@ -50,33 +44,29 @@ namespace Metadata
             XmlEnumAttribute[] attribs = (XmlEnumAttribute[])fi.GetCustomAttributes(typeof(XmlEnumAttribute), false);
 
             // Return the first if there was a match, otherwise the value's name.
-            newVal = attribs.Length > 0 ? attribs[0].Name : val.ToString();
-
-            return newVal;
+            return attribs.Length > 0 ? attribs[0].Name : val.ToString();
         }
 
-        internal static object ParseEnumValue(Type destEn, object val)
+        internal static object ParseEnumValue(Type enumType, object val)
         {
             // The field name is checked before its XmlEnum name, and both comparisons are
             // case-sensitive.
-            FieldInfo[] fi = destEn.GetFields();
+            FieldInfo[] fi = enumType.GetFields();
             foreach (var info in fi)
             {
                 if (string.Compare(info.Name, (string)val, false) == 0)
-                    return Enum.Parse(destEn, info.Name, false);
+                    return Enum.Parse(enumType, info.Name, false);
 
                 var varEnum = (XmlEnumAttribute[])info.GetCustomAttributes(typeof(XmlEnumAttribute), false);
                 if (varEnum.Length == 0) continue;
                 if (string.Compare(varEnum[0].Name, (string)val, false) != 0) continue;
-                return Enum.Parse(destEn, info.Name, false);
+                return Enum.Parse(enumType, info.Name, false);
             }
             // When nothing matches, the exception object is returned rather than thrown, so
             // callers must check the result's type.
-            var exDesActEn =
-                new ArgumentException(string.Format(
+            return new ArgumentException(string.Format(
                     "Value '{0}' is not defined in {1}",
-                    val, destEn.FullName));
-            return exDesActEn;
+                    val, enumType.FullName));
         }
     }
 }

@@ -176,13 +176,13 @@ namespace Mime {
       // written back to back with no delimiter between them.
       if (GetContentHeader() != null && GetContentHeader().GetMediaType() == MimeMediaType.Multipart) {
         multipart = true;
-        boundary = GetContentHeader().GetHeaderValue();
+        boundary = GetContentHeader().GetBoundary();
         if (boundary == null) {
           // When a multipart part has no boundary yet, one is made from the current tick count in
           // hexadecimal and stored back on the content header before the headers are written, so
           // they declare it and later writes of the same part reuse it.
           boundary = Resources3.StringTable.cvp(26760) + Convert.ToString(DateTime.Now.Ticks, 16);
-          GetContentHeader().SetHeaderValue(boundary);
+          GetContentHeader().SetBoundary(boundary);
         }
       }
       if (includeHeaders) {

@@ -29,12 +29,12 @@ namespace MimeDecoding
         /// <summary>
         /// Нормализация значения заголовка.
         /// </summary>
-        public static string NormalizeHeaderValue(object str_tmp)
+        public static string NormalizeHeaderValue(object value)
         {
-            StringBuilder str = new StringBuilder((string)str_tmp);
-            str.Replace("\"", "");
-            str.Replace((string)Resources3.StringTable.cvp(2088), (string)Resources3.StringTable.cvp(2094));
-            return str.ToString();
+            StringBuilder builder = new StringBuilder((string)value);
+            builder.Replace("\"", "");
+            builder.Replace((string)Resources3.StringTable.cvp(2088), (string)Resources3.StringTable.cvp(2094));
+            return builder.ToString();
         }
 
         /// <summary>
@@ -48,11 +48,9 @@ namespace MimeDecoding
             // not handled.
             int ofstart = FullString.IndexOf('(', 0);
             int ofend = FullString.IndexOf(')', 0);
-            bool test = ofstart != -1
+            if (ofstart != -1
                 && ofend != -1
-                && ofend > ofstart;
-
-            if (test)
+                && ofend > ofstart)
             {
                 result = FullString.Substring(ofstart + 1, ofend - ofstart - 1);
                 // The comment is removed along with its parentheses, and the caller's string is
@@ -107,9 +105,9 @@ namespace MimeDecoding
         /// <summary>
         /// Запись содержимого части в зависимости от её типа.
         /// </summary>
-        public static void WriteContentByType(object mim, object data, ref int n)
+        public static void WriteContentByType(object part, object data, ref int n)
         {
-            ContentTypeHeader contentType = (ContentTypeHeader)((HeaderCollection)((MimePart)mim).GetHeaders())
+            ContentTypeHeader contentType = (ContentTypeHeader)((MimePart)part).GetHeaders()
                 .GetItem((string)Resources3.StringTable.cvp(26732));
             if (contentType == null)
             {
@@ -122,44 +120,44 @@ namespace MimeDecoding
                 case MimeMediaType.Image:
                 case MimeMediaType.Audio:
                 case MimeMediaType.Video:
-                    PushData(mim, data, ref n);
+                    PushData(part, data, ref n);
                     break;
 
                 case MimeMediaType.Application:
-                    // An application part that carries a header value is split as a multipart;
+                    // An application part that carries a boundary is split as a multipart;
                     // without one it is loaded whole.
-                    if (contentType.GetHeaderValue() != null)
+                    if (contentType.GetBoundary() != null)
                     {
-                        SplitAddMultipart(mim, data, ref n, contentType.GetHeaderValue());
+                        SplitAddMultipart(part, data, ref n, contentType.GetBoundary());
                     }
                     else
                     {
-                        PushData(mim, data, ref n);
+                        PushData(part, data, ref n);
                     }
                     break;
 
                 case MimeMediaType.Multipart:
                 case MimeMediaType.Message:
-                    SplitAddMultipart(mim, data, ref n, contentType.GetHeaderValue());
+                    SplitAddMultipart(part, data, ref n, contentType.GetBoundary());
                     break;
             }
         }
 
-        private static void PushData(object mim, object data, ref int n)
+        private static void PushData(object part, object data, ref int n)
         {
             byte[] bytes = (byte[])data;
             // An empty buffer loads nothing; otherwise the content runs from n to the end.
             if (bytes.Length != 0)
             {
-                ((MimePart)mim).LoadContent(new MemoryStream(bytes, n, bytes.Length - n));
+                ((MimePart)part).LoadContent(new MemoryStream(bytes, n, bytes.Length - n));
             }
         }
 
-        private static void SplitAddMultipart(object mim, object data, ref int n, object boundary)
+        private static void SplitAddMultipart(object part, object data, ref int n, object boundary)
         {
             byte[] bytes = (byte[])data;
 
-            LineParser multipart = (LineParser)LineParser.Parse(boundary, data, n);
+            LineParser multipart = LineParser.Parse(boundary, data, n);
             while (multipart != null)
             {
                 // Moves past the boundary line just found; the + 1 steps over its last byte.
@@ -171,44 +169,44 @@ namespace MimeDecoding
                     return;
                 }
 
-                MimePart sub = (MimePart)((ElementList)((MimePart)mim).GetPartList()).AddNewElement();
+                MimePart sub = ((MimePart)part).GetPartList().AddNewElement();
                 sub.SetHeaders(ReadPart(data, ref n));
 
-                if (((HeaderCollection)sub.GetHeaders()).Count > 0)
+                if (sub.GetHeaders().Count > 0)
                 {
-                    ContentTypeHeader contentType = (ContentTypeHeader)((HeaderCollection)sub.GetHeaders())
+                    ContentTypeHeader contentType = (ContentTypeHeader)sub.GetHeaders()
                         .GetItem((string)Resources3.StringTable.cvp(26732));
                     // Nested multiparts are split recursively from the same buffer, and they
                     // advance n past their own parts.
                     if (contentType != null && contentType.GetMediaType() == MimeMediaType.Multipart)
                     {
-                        SplitAddMultipart(sub, data, ref n, contentType.GetHeaderValue());
+                        SplitAddMultipart(sub, data, ref n, contentType.GetBoundary());
                     }
                 }
 
                 // The body is taken to start two bytes after n, past the CR LF left by ReadPart.
-                int nst = n + 2;
-                int ind = bytes.Length - 1;
-                multipart = (LineParser)LineParser.Parse(boundary, data, nst);
+                int bodyStart = n + 2;
+                int bodyEnd = bytes.Length - 1;
+                multipart = LineParser.Parse(boundary, data, bodyStart);
                 if (multipart != null)
                 {
                     // The part's body runs up to the byte before the next boundary; with no
                     // further boundary, it runs to the end of the data.
-                    ind = multipart.Index - 1;
+                    bodyEnd = multipart.Index - 1;
                 }
 
-                // With len of zero or less the part gets no content, for instance when the next
+                // With a length of zero or less the part gets no content, for instance when the next
                 // boundary follows right away.
-                int len = ind - nst + 1;
-                if (len > 0)
+                int length = bodyEnd - bodyStart + 1;
+                if (length > 0)
                 {
-                    sub.LoadContent(new MemoryStream(bytes, nst, len));
+                    sub.LoadContent(new MemoryStream(bytes, bodyStart, length));
                 }
 
-                // Searching again from ind finds the same next boundary, which starts the next
+                // Searching again from bodyEnd finds the same next boundary, which starts the next
                 // loop pass.
-                n = ind;
-                multipart = (LineParser)LineParser.Parse(boundary, data, n);
+                n = bodyEnd;
+                multipart = LineParser.Parse(boundary, data, n);
             }
         }
     }

@@ -35,33 +35,33 @@ namespace MimeParsing
 
 		public Solsanex.MMS.MIME.MimeMediaType GetMediaType()
 		{
-			string t = _mainType.ToLower(new System.Globalization.CultureInfo(Resources3.StringTable.cvp(27254)));
+			string mainType = _mainType.ToLower(new System.Globalization.CultureInfo(Resources3.StringTable.cvp(27254)));
 
-			if (t == Resources3.StringTable.cvp(27268))
+			if (mainType == Resources3.StringTable.cvp(27268))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Text;
 			}
-			if (t == Resources3.StringTable.cvp(27280))
+			if (mainType == Resources3.StringTable.cvp(27280))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Image;
 			}
-			if (t == Resources3.StringTable.cvp(27294))
+			if (mainType == Resources3.StringTable.cvp(27294))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Audio;
 			}
-			if (t == Resources3.StringTable.cvp(27308))
+			if (mainType == Resources3.StringTable.cvp(27308))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Video;
 			}
-			if (t == Resources3.StringTable.cvp(27362))
+			if (mainType == Resources3.StringTable.cvp(27362))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Application;
 			}
-			if (t == Resources3.StringTable.cvp(27322))
+			if (mainType == Resources3.StringTable.cvp(27322))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Multipart;
 			}
-			if (t == Resources3.StringTable.cvp(27344))
+			if (mainType == Resources3.StringTable.cvp(27344))
 			{
 				return Solsanex.MMS.MIME.MimeMediaType.Message;
 			}
@@ -77,7 +77,7 @@ namespace MimeParsing
 				case Solsanex.MMS.MIME.MimeMediaType.Text:
 					_mainType = Resources3.StringTable.cvp(27268);
 					// Changing the media type discards all parameters, including the one used by
-					// GetHeaderValue. An enum value not listed here changes nothing.
+					// GetBoundary. An enum value not listed here changes nothing.
 					Parameters.Clear();
 					Charset = Resources3.StringTable.cvp(20792);
 					break;
@@ -145,14 +145,14 @@ namespace MimeParsing
 			}
 		}
 
-		public string GetHeaderValue()
+		public string GetBoundary()
 		{
-			// The header value is stored as an ordinary parameter, so GetValue also writes it out
+			// The boundary is stored as an ordinary parameter, so GetValue also writes it out
 			// with the other parameters.
 			return Parameters[Resources3.StringTable.cvp(27234)];
 		}
 
-		public void SetHeaderValue(string value)
+		public void SetBoundary(string value)
 		{
 			if (Parameters.ContainsKey(Resources3.StringTable.cvp(27234)))
 			{
@@ -170,37 +170,37 @@ namespace MimeParsing
 		/// </summary>
 		public virtual Encoding ResolveEncoding()
 		{
-			string dl = Charset;
-			if (dl == null)
+			string charset = Charset;
+			if (charset == null)
 			{
-				dl = Resources3.StringTable.cvp(20792);
+				charset = Resources3.StringTable.cvp(20792);
 			}
 
 			// A fixed culture keeps the lowercase comparison independent of the thread's current
 			// culture.
-			string u = dl.ToLower(new System.Globalization.CultureInfo(Resources3.StringTable.cvp(27254)));
+			string name = charset.ToLower(new System.Globalization.CultureInfo(Resources3.StringTable.cvp(27254)));
 
-			if (u == Resources3.StringTable.cvp(21126))
+			if (name == Resources3.StringTable.cvp(21126))
 			{
 				return Encoding.ASCII;
 			}
-			if (u == Resources3.StringTable.cvp(20888))
+			if (name == Resources3.StringTable.cvp(20888))
 			{
 				return Encoding.Default;
 			}
-			if (u == Resources3.StringTable.cvp(27470))
+			if (name == Resources3.StringTable.cvp(27470))
 			{
 				return Encoding.BigEndianUnicode;
 			}
-			if (u == Resources3.StringTable.cvp(27496))
+			if (name == Resources3.StringTable.cvp(27496))
 			{
 				return Encoding.Unicode;
 			}
-			if (u == Resources3.StringTable.cvp(27512))
+			if (name == Resources3.StringTable.cvp(27512))
 			{
 				return Encoding.UTF7;
 			}
-			if (u == Resources3.StringTable.cvp(20792))
+			if (name == Resources3.StringTable.cvp(20792))
 			{
 				return Encoding.UTF8;
 			}
@@ -218,37 +218,37 @@ namespace MimeParsing
 		/// before the failure keep their new values, and the rest of the header is dropped without
 		/// error.
 		/// </summary>
-		public override void OnValueSet(string ct)
+		public override void OnValueSet(string text)
 		{
-			string[] ch, ch1;
+			string[] segments, typeParts;
 			int split;
 			string key, value;
 
 			try {
-				EncodedValue = MimeDecoding.MimeParser.ExtractComment(ref ct);
+				EncodedValue = MimeDecoding.MimeParser.ExtractComment(ref text);
 
-				ct = (string)MimeDecoding.MimeParser.UnquoteHeaderValue(ct);
+				text = MimeDecoding.MimeParser.UnquoteHeaderValue(text);
 
-				ch = ct.Trim().Split(Resources3.StringTable.cvp(27038).ToCharArray());
+				segments = text.Trim().Split(Resources3.StringTable.cvp(27038).ToCharArray());
 
-				ch1 = ch[0].Split(Resources3.StringTable.cvp(1668).ToCharArray());
-				_mainType = ch1[0];
-				_subType = ch1[1];
+				typeParts = segments[0].Split(Resources3.StringTable.cvp(1668).ToCharArray());
+				_mainType = typeParts[0];
+				_subType = typeParts[1];
 
 				// Parameters are replaced only after both type parts are read. A value without a
 				// subtype part throws first and keeps the old dictionary.
 				Parameters = new System.Collections.Specialized.StringDictionary();
 
-				for (int ib = 1; ib < ch.Length; ib++)
+				for (int i = 1; i < segments.Length; i++)
 				{
-					split = ch[ib].IndexOf(Resources3.StringTable.cvp(27044));
+					split = segments[i].IndexOf(Resources3.StringTable.cvp(27044));
 
 					// Segments without the key/value separator are skipped.
 					if (split >= 0)
 					{
-						key = ch[ib].Substring(0, split).Trim();
+						key = segments[i].Substring(0, split).Trim();
 
-						value = ch[ib].Substring(split + 1).Trim();
+						value = segments[i].Substring(split + 1).Trim();
 
 						// StringDictionary lowercases keys. A repeated parameter keeps its last
 						// value, and the parameters after it are still read.
@@ -261,21 +261,21 @@ namespace MimeParsing
 
 		public override string ToString()
 		{
-			System.Text.StringBuilder t = new System.Text.StringBuilder();
-			t.Append(Name);
-			t.Append(Mime.MimePart.HeaderSeparator);
-			t.Append(Resources3.StringTable.cvp(1284));
-			t.Append(GetValue());
-			return t.ToString();
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			builder.Append(Name);
+			builder.Append(Mime.MimePart.HeaderSeparator);
+			builder.Append(Resources3.StringTable.cvp(1284));
+			builder.Append(GetValue());
+			return builder.ToString();
 		}
 
 		public override string GetValue()
 		{
-			System.Text.StringBuilder t = new System.Text.StringBuilder();
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
-			t.Append(_mainType);
-			t.Append(Resources3.StringTable.cvp(1668));
-			t.Append(_subType);
+			builder.Append(_mainType);
+			builder.Append(Resources3.StringTable.cvp(1668));
+			builder.Append(_subType);
 
 			if (Parameters != null && Parameters.Count > 0)
 			{
@@ -283,15 +283,15 @@ namespace MimeParsing
 				// come out lowercased.
 				foreach (string key in Parameters.Keys)
 				{
-					t.Append(Resources3.StringTable.cvp(27142));
-					t.Append(key);
-					t.Append(Resources3.StringTable.cvp(27526));
-					t.Append(Parameters[key]);
-					t.Append(Resources3.StringTable.cvp(2094));
+					builder.Append(Resources3.StringTable.cvp(27142));
+					builder.Append(key);
+					builder.Append(Resources3.StringTable.cvp(27526));
+					builder.Append(Parameters[key]);
+					builder.Append(Resources3.StringTable.cvp(2094));
 				}
 			}
 
-			return t.ToString();
+			return builder.ToString();
 		}
 	}
 }

@@ -59,7 +59,7 @@ namespace Versioning
 		{
 			try
 			{
-				string text = (string)MimeParser.UnquoteHeaderValue(value);
+				string text = MimeParser.UnquoteHeaderValue(value);
 				// The comment is removed from text first, leaving only the version to split.
 				this.EncodedValue = MimeParser.ExtractComment(ref text);
 				string[] parts = text.Trim().Split(StringTable.cvp(24400).ToCharArray());

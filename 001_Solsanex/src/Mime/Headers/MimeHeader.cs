@@ -62,8 +62,6 @@ namespace Mime.Headers
 			// The value is stored before the subclass is told, so OnValueSet can already read it
 			// through GetValue.
 			OnValueSet(data);
-
-			return;
 		}
 
 		public virtual string GetValue()
@@ -138,13 +136,9 @@ namespace Mime.Headers
 			StringBuilder sb;
 			IByteTransform codec;
 			Encoding encoding;
-			string res;
-			bool use_default;
 
 			// With no encoding given, the word is encoded as ASCII.
-			use_default = enc == null;
-
-			if (use_default)
+			if (enc == null)
 				enc = Encoding.ASCII;
 
 			encoding = (Encoding)enc;
@@ -172,9 +166,7 @@ namespace Mime.Headers
 
 			sb.Append("?=");
 
-			res = sb.ToString();
-
-			return res;
+			return sb.ToString();
 		}
 
 		public void AddParameter(string key, string val)
@@ -187,8 +179,6 @@ namespace Mime.Headers
 				parameters[key] = val;
 			else
 				parameters.Add(key, val);
-
-			return;
 		}
 
 		public string FormatParameters()
