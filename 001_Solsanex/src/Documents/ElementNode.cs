@@ -21,8 +21,8 @@ namespace Documents {
       /// </summary>
       /// <param name="parentPart">The parent item of the item tree</param>
       public ElementNode(MimePart parentPart) {
-        // The parent is kept as given; the charset getter relies on it being non-null when this
-        // part has no charset header of its own.
+        // The parent is kept as given; the transfer encoding getter relies on it being non-null when this
+        // part has no transfer encoding header of its own.
         parent = parentPart;
         
         {
@@ -40,7 +40,7 @@ namespace Documents {
       /// <summary>
       /// The header value getter, falling back to the parent item
       /// </summary>
-      public override string ReadCharset() {
+      public override string ReadTransferEncoding() {
         MimeHeader header;
       
         // A header present on this part wins over anything set on the parent.
@@ -51,13 +51,13 @@ namespace Documents {
 
         // Without a local header the value comes from the parent, so the lookup walks up the tree
         // until some ancestor has one.
-        return ((MimePart)parent).ReadCharset();
+        return ((MimePart)parent).ReadTransferEncoding();
       }
       /// <summary>
       /// Writing stores the header on this part only; the parent is left unchanged and siblings
       /// keep inheriting from it.
       /// </summary>
-      public override void WriteCharset(string value) {
+      public override void WriteTransferEncoding(string value) {
         HeaderEntry header;
 
         header = new HeaderEntry(StringTable.cvp(474), value);

@@ -39,10 +39,10 @@ namespace Mime {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public abstract string ReadCharset();
+    public abstract string ReadTransferEncoding();
 
     [System.Runtime.CompilerServices.SpecialName]
-    public abstract void WriteCharset(string value);
+    public abstract void WriteTransferEncoding(string value);
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
@@ -52,11 +52,11 @@ namespace Mime {
       if (rawData == null) {
         return new MemoryStream();
       }
-      // A non-null charset value selects a byte transform whose Decode gives the content; with no
+      // A non-null transfer encoding selects a byte transform whose Decode gives the content; with no
       // value the raw bytes are used as they are.
-      string text = ReadCharset();
-      if (text != null) {
-        return new MemoryStream(TransformContent(text, rawData));
+      string encoding = ReadTransferEncoding();
+      if (encoding != null) {
+        return new MemoryStream(TransformContent(encoding, rawData));
       }
       return new MemoryStream((byte[])rawData);
     }
@@ -69,8 +69,8 @@ namespace Mime {
       rawData = new byte[stream.Length];
       stream.Seek(0L, SeekOrigin.Begin);
       stream.Read((byte[])rawData, 0, ((Array)rawData).Length);
-      // The charset value read here is discarded.
-      ReadCharset();
+      // The transfer encoding read here is discarded.
+      ReadTransferEncoding();
       stream.Seek(0L, SeekOrigin.Begin);
     }
 
@@ -89,9 +89,9 @@ namespace Mime {
         if (rawData == null) {
           return null;
         }
-        string text = ReadCharset();
-        if (text != null) {
-          return header.ResolveEncoding().GetString(TransformContent(text, rawData));
+        string encoding = ReadTransferEncoding();
+        if (encoding != null) {
+          return header.ResolveEncoding().GetString(TransformContent(encoding, rawData));
         }
         return header.ResolveEncoding().GetString((byte[])rawData);
       }
@@ -109,7 +109,7 @@ namespace Mime {
         if (header.GetMediaType() != MimeMediaType.Text) {
           throw new MethodAccessException(string.Format(Resources3.StringTable.cvp(26682), header.GetMediaType().ToString()));
         }
-        // The text is stored as bytes in the encoding the content header resolves; the charset
+        // The text is stored as bytes in the encoding the content header resolves; the transfer encoding
         // transform is not applied here, so raw data holds unencoded bytes.
         rawData = header.ResolveEncoding().GetBytes(value);
       }
@@ -194,7 +194,7 @@ namespace Mime {
         memoryStream.WriteByte((byte)'\n');
       }
       if (rawData != null) {
-        bytes = EncodeBytes(ReadCharset(), rawData);
+        bytes = EncodeBytes(ReadTransferEncoding(), rawData);
         if (bytes != null) {
           memoryStream.Write(bytes, 0, bytes.Length);
         }
@@ -224,7 +224,7 @@ namespace Mime {
         memoryStream.WriteByte((byte)'\r');
         memoryStream.WriteByte((byte)'\n');
         if (part.rawData != null && nested == null) {
-          bytes = EncodeBytes(part.ReadCharset(), part.rawData);
+          bytes = EncodeBytes(part.ReadTransferEncoding(), part.rawData);
           if (bytes != null) {
             memoryStream.Write(bytes, 0, bytes.Length);
           }
@@ -254,11 +254,11 @@ namespace Mime {
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public static byte[] EncodeBytes(object charset, object data) {
-      if (charset == null) {
+    public static byte[] EncodeBytes(object encoding, object data) {
+      if (encoding == null) {
         return (byte[])data;
       }
-      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)charset).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
+      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)encoding).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
       if (transform == null) {
         return (byte[])data;
       }
@@ -266,11 +266,11 @@ namespace Mime {
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public static byte[] TransformContent(object charset, object data) {
-      if (charset == null) {
+    public static byte[] TransformContent(object encoding, object data) {
+      if (encoding == null) {
         return (byte[])data;
       }
-      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)charset).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
+      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)encoding).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
       if (transform == null) {
         return (byte[])data;
       }

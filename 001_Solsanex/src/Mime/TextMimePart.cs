@@ -30,13 +30,13 @@ namespace Mime
 
         #region Properties
 
-        #region Charset
+        #region TransferEncoding
         /// <summary>
-        /// Gets the character set from the headers, or the default one when it is not set.
+        /// Gets the transfer encoding from the headers, or the default one when it is not set.
         /// </summary>
-        public override string ReadCharset()
+        public override string ReadTransferEncoding()
         {
-            // When no charset header is present, a fixed default is returned instead of null.
+            // When no transfer encoding header is present, a fixed default is returned instead of null.
             MimeHeader header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
             if (header == null)
                 return StringTable.cvp(462);
@@ -45,12 +45,12 @@ namespace Mime
         }
 
         /// <summary>
-        /// Sets the character set header.
+        /// Sets the transfer encoding header.
         /// </summary>
-        public override void WriteCharset(string value)
+        public override void WriteTransferEncoding(string value)
         {
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
-            // Setting replaces any existing charset header under the same key.
+            // Setting replaces any existing transfer encoding header under the same key.
             ((HeaderCollection)headers).SetItem(StringTable.cvp(408), entry);
         }
         #endregion

@@ -95,7 +95,7 @@ namespace MmsCodec
             return text;
         }
 
-        public override string ReadCharset()
+        public override string ReadTransferEncoding()
         {
             // If the header is missing, the same default is returned that SelectTransferEncoding
             // uses for non-image, non-audio and non-video types.
@@ -112,9 +112,9 @@ namespace MmsCodec
             return value;
         }
 
-        public override void WriteCharset(string value)
+        public override void WriteTransferEncoding(string value)
         {
-            // The entry is created under one name but stored under another key. ReadCharset looks
+            // The entry is created under one name but stored under another key. ReadTransferEncoding looks
             // it up by that key.
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
             ((HeaderCollection)headers).SetItem(StringTable.cvp(408), entry);
@@ -156,7 +156,7 @@ namespace MmsCodec
             GenericMessage request;
             try
             {
-                request = (GenericMessage)reader.ReadMessage();
+                request = reader.ReadMessage();
             }
             finally
             {
@@ -327,7 +327,7 @@ namespace MmsCodec
 
             if (node.GetHeaders().GetItem(StringTable.cvp(552)) != null)
             {
-                part.Parameters[StringTable.cvp(552)] = ((MimeHeader)node.GetHeaders().GetItem(StringTable.cvp(552))).Value;
+                part.Parameters[StringTable.cvp(552)] = node.GetHeaders().GetItem(StringTable.cvp(552)).Value;
             }
 
             Stream content = node.GetContentStream();
@@ -483,7 +483,7 @@ namespace MmsCodec
 
             // A value set explicitly on the part wins. Otherwise the value is chosen from the
             // media type.
-            node.WriteCharset(part.Parameters[StringTable.cvp(474)] ?? SelectTransferEncoding(part.ContentType.MediaType));
+            node.WriteTransferEncoding(part.Parameters[StringTable.cvp(474)] ?? SelectTransferEncoding(part.ContentType.MediaType));
             node.SetValue(part.Parameters[StringTable.cvp(528)]);
 
             if (part.Parameters[StringTable.cvp(552)] != null)
@@ -510,7 +510,7 @@ namespace MmsCodec
 
         /// <summary>
         /// Media types starting with the same prefixes ToContentType uses for image, audio and
-        /// video get the alternate value. All other types keep the default that ReadCharset also
+        /// video get the alternate value. All other types keep the default that ReadTransferEncoding also
         /// returns.
         /// </summary>
         private static string SelectTransferEncoding(string mediaType)
