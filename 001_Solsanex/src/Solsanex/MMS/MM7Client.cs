@@ -18,8 +18,7 @@ using Licensing;
 using MimeDecoding;
 using MimeParsing;
 using MmsCodec;
-using Reports;
-using Tickets;
+using Authentication;
 
 namespace Solsanex.MMS
 {
@@ -448,7 +447,7 @@ namespace Solsanex.MMS
             {
                 // The Digest form is tied to the method and URI of the request that was
                 // challenged.
-                return new Report(Ticket.Create(parameters, resp.RequestMessage.Method.Method),
+                return new DigestCredentials(DigestChallenge.Create(parameters, resp.RequestMessage.Method.Method),
                     resp.RequestMessage.RequestUri, AuthId, AuthSecret);
             }
 

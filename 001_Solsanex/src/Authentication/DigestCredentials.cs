@@ -2,31 +2,30 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using au;
-using Tickets;
 
-namespace Reports
+namespace Authentication
 {
     /// <summary>
     /// Digest credentials (RFC 7616, MD5) answering a challenge. Normalize runs before each request
     /// and counts the use, so every request carries the next nonce count.
     /// </summary>
-    internal class Report : LicenseBase
+    internal class DigestCredentials : LicenseBase
     {
-        readonly Ticket ticket;
+        readonly DigestChallenge challenge;
         readonly string uri;
         readonly string user;
         readonly string secret;
         readonly string cnonce;
         int nc;
 
-        public Report(Ticket ticket, Uri requestUri, string user, string secret)
-            : this(ticket, requestUri, user, secret, Guid.NewGuid().ToString("N"))
+        public DigestCredentials(DigestChallenge challenge, Uri requestUri, string user, string secret)
+            : this(challenge, requestUri, user, secret, Guid.NewGuid().ToString("N"))
         {
         }
 
-        internal Report(Ticket ticket, Uri requestUri, string user, string secret, string cnonce)
+        internal DigestCredentials(DigestChallenge challenge, Uri requestUri, string user, string secret, string cnonce)
         {
-            this.ticket = ticket;
+            this.challenge = challenge;
             uri = requestUri.PathAndQuery;
             this.user = user;
             this.secret = secret;
@@ -35,16 +34,16 @@ namespace Reports
 
         public override string GetProductName()
         {
-            return ticket.GetProductName();
+            return challenge.GetProductName();
         }
 
         public override string GetEncodedValue()
         {
             string count = nc.ToString("x8");
-            string qop = string.IsNullOrEmpty(ticket.Qop) ? null : "auth";
-            string response = Response(user, ticket.Realm, secret, ticket.Method, uri, ticket.Nonce, count, cnonce, qop);
+            string qop = string.IsNullOrEmpty(challenge.Qop) ? null : "auth";
+            string response = Response(user, challenge.Realm, secret, challenge.Method, uri, challenge.Nonce, count, cnonce, qop);
             var sb = new StringBuilder();
-            sb.AppendFormat("username=\"{0}\", realm=\"{1}\", nonce=\"{2}\", uri=\"{3}\"", user, ticket.Realm, ticket.Nonce, uri);
+            sb.AppendFormat("username=\"{0}\", realm=\"{1}\", nonce=\"{2}\", uri=\"{3}\"", user, challenge.Realm, challenge.Nonce, uri);
 
             // Without qop the challenge is of RFC 2069, which has no nonce count and no cnonce.
             if (qop == null)
@@ -53,8 +52,8 @@ namespace Reports
                 sb.AppendFormat(", response=\"{0}\", qop={1}, nc={2}, cnonce=\"{3}\"", response, qop, count, cnonce);
 
             sb.Append(", algorithm=MD5");
-            if (!string.IsNullOrEmpty(ticket.Opaque))
-                sb.AppendFormat(", opaque=\"{0}\"", ticket.Opaque);
+            if (!string.IsNullOrEmpty(challenge.Opaque))
+                sb.AppendFormat(", opaque=\"{0}\"", challenge.Opaque);
             return sb.ToString();
         }
 

@@ -1,16 +1,16 @@
 using Settings;
 
-namespace Tickets
+namespace Authentication
 {
     /// <summary>
     /// A Digest challenge: the parameters of a WWW-Authenticate header, parsed by
     /// SettingsRecord.ParseSettings, and the method of the request that was challenged.
     /// </summary>
-    internal class Ticket : SettingsRecord
+    internal class DigestChallenge : SettingsRecord
     {
         string parameters;
 
-        protected Ticket(string httpMethod)
+        protected DigestChallenge(string httpMethod)
         {
             Method = httpMethod;
         }
@@ -29,12 +29,12 @@ namespace Tickets
 
         public string Qop => Comment;
 
-        public static Ticket Create(string parameters, string httpMethod)
+        public static DigestChallenge Create(string parameters, string httpMethod)
         {
-            var ticket = new Ticket(httpMethod);
-            ticket.parameters = parameters;
-            ticket.ParseSettings(parameters);
-            return ticket;
+            var challenge = new DigestChallenge(httpMethod);
+            challenge.parameters = parameters;
+            challenge.ParseSettings(parameters);
+            return challenge;
         }
 
         public override string GetEncodedValue()
