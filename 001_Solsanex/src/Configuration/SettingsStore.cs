@@ -36,18 +36,18 @@ namespace Configuration
 			currentValue = parts[0];
 			settings = new StringDictionary();
 
-			int ind;
+			int separator;
 			string name, val;
 			// Parts without the name/value separator are skipped; a repeated name makes
 			// StringDictionary.Add throw.
 			for (int i = 1; i < parts.Length; i++)
 			{
 				// Only the first separator splits, so the value may itself contain it.
-				ind = parts[i].IndexOf(GetResource(27044));
-				if (ind > -1)
+				separator = parts[i].IndexOf(GetResource(27044));
+				if (separator > -1)
 				{
-					name = parts[i].Substring(0, ind).Trim();//Имя
-					val = parts[i].Substring(ind + 1).Trim();//Значение
+					name = parts[i].Substring(0, separator).Trim();//Имя
+					val = parts[i].Substring(separator + 1).Trim();//Значение
 					settings.Add(name, val);
 				}
 			}
@@ -112,21 +112,21 @@ namespace Configuration
 		/// <returns>Строковое представление</returns>
 		public override string ToString()
 		{
-			StringBuilder res = new StringBuilder();
-			res.Append(Name);
-			res.Append(GetResource(27134));
-			res.Append(currentValue);
+			StringBuilder builder = new StringBuilder();
+			builder.Append(Name);
+			builder.Append(GetResource(27134));
+			builder.Append(currentValue);
 
 			// Parameters, not the parsed dictionary, decides whether the parameter part is
 			// written.
 			if (Parameters.Count > 0)
 			{
-				res.Append(GetResource(27142));
-				res.Append(GetResource(27150));
-				res.Append(FormatParameters());
+				builder.Append(GetResource(27142));
+				builder.Append(GetResource(27150));
+				builder.Append(FormatParameters());
 			}
 
-			return res.ToString();
+			return builder.ToString();
 		}
 
 		internal static string GetResource(int id)

@@ -145,8 +145,8 @@ namespace Resources
             string lowered = ((string)text).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
             for (int i = 1; i <= statusTable.Count; i++)
             {
-                string s = ((string)statusTable[i - 1]).Substring(0, 3).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
-                if (s == lowered)
+                string prefix = ((string)statusTable[i - 1]).Substring(0, 3).ToLower(new CultureInfo(Resources3.StringTable.GetString(0x6824)));
+                if (prefix == lowered)
                 {
                     return i;
                 }
