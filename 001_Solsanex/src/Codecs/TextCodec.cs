@@ -11,9 +11,9 @@ namespace Codecs
         public byte[] Encode(byte[] src)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            for (int num = 0; num < src.Length; num++)
+            for (int i = 0; i < src.Length; i++)
             {
-                byte value = src[num];
+                byte value = src[i];
                 // Bytes 33-60 and 62-126 pass through as characters; 61 ('=') is excluded so that
                 // it can mark an escape, and space, control bytes and bytes above 126 are escaped
                 // too.

@@ -203,8 +203,8 @@ namespace Mime {
         memoryStream.WriteByte((byte)'\r');
         memoryStream.WriteByte((byte)'\n');
       }
-      for (int num = 0; num < ((ElementList)parts).ElementCount(); num++) {
-        MimePart part = (MimePart)((ElementList)parts).ElementAt(num);
+      for (int i = 0; i < ((ElementList)parts).ElementCount(); i++) {
+        MimePart part = ((ElementList)parts).ElementAt(i);
         // A child with parts of its own is written through its own BuildEncodedStream without
         // headers, since its headers are written here. It runs first, so a multipart child has its
         // boundary before its headers are written, and its stream holds the child's own content,
