@@ -21,8 +21,8 @@ namespace Documents {
       /// </summary>
       /// <param name="parentPart">The parent item of the item tree</param>
       public ElementNode(MimePart parentPart) {
-        // The parent is kept as given; the transfer encoding getter relies on it being non-null when this
-        // part has no transfer encoding header of its own.
+        // The parent is kept as given; the transfer encoding getter relies on it being non-null
+        // when this part has no transfer encoding header of its own.
         parent = parentPart;
         
         {

@@ -109,8 +109,8 @@ namespace Mime {
         if (header.GetMediaType() != MimeMediaType.Text) {
           throw new MethodAccessException(string.Format(Resources3.StringTable.cvp(26682), header.GetMediaType().ToString()));
         }
-        // The text is stored as bytes in the encoding the content header resolves; the transfer encoding
-        // transform is not applied here, so raw data holds unencoded bytes.
+        // The text is stored as bytes in the encoding the content header resolves; the transfer
+        // encoding transform is not applied here, so raw data holds unencoded bytes.
         rawData = header.ResolveEncoding().GetBytes(value);
       }
     }
