@@ -19,7 +19,7 @@ namespace Licensing
         private static readonly DateTime _today = DateTime.Now;
         private static object _data = null;
         private static bool _isFullVersion = false;
-        internal static Throttling.RateLimiter Provider = new Throttling.RateLimiter();
+        internal static Throttling2.RateLimiter Provider = new Throttling2.RateLimiter();
 
         private static DateTime CurrentTime
         {
@@ -28,7 +28,7 @@ namespace Licensing
 
         internal static void StartAsyncCheck()
         {
-            object current = ((Throttling.RateLimiter)Provider).Current;
+            object current = ((Throttling2.RateLimiter)Provider).Current;
             // Throttling starts only when no limiter is set or the current one is the unlimited
             // instance; any other limiter is left as it is and the warning is logged at once.
             bool unthrottled = current == null || current == (object)RateLimiting.RateLimiter.Infinite;
@@ -41,7 +41,7 @@ namespace Licensing
                     await Task.Delay(TimeSpan.FromSeconds(300));
                     ILog logger = (ILog)LogManager.GetLogger(GetLocalizedString(28748));
                     LogExtension.Warn(logger, GetLocalizedString(28790));
-                    ((Throttling.RateLimiter)Provider).Current = new RateLimiting.RateLimiter(1, TimeSpan.FromSeconds(5));
+                    ((Throttling2.RateLimiter)Provider).Current = new RateLimiting.RateLimiter(1, TimeSpan.FromSeconds(5));
                 });
                 return;
             }

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using RateValue = RateLimiting.RateLimiter;
 
-namespace Throttling
+namespace Throttling2
 {
 	internal class RateLimiter
 	{
