@@ -11,7 +11,7 @@ namespace RateLimiting
 
         private int limit;
         private TimeSpan window;
-        private double spacingMilliseconds;
+        private double millisecondsUntilExpiry;
         private int windowMilliseconds;
 
         static RateLimiter()
@@ -36,7 +36,7 @@ namespace RateLimiting
             SetWindow(due);
             // Spacing between requests that fits the limit into the window. For example, 10
             // requests in a 1 s window give 100 ms.
-            spacingMilliseconds = due.TotalMilliseconds / intervalMs;
+            millisecondsUntilExpiry = due.TotalMilliseconds / intervalMs;
             SetAvailable(Convert.ToInt32(due.TotalMilliseconds));
         }
 
@@ -47,9 +47,9 @@ namespace RateLimiting
             return Math.Abs(millisecondsInterval) < .000001 ? Infinite : new RateLimiter(Convert.ToInt32(millisecondsInterval), TimeSpan.FromSeconds(1));
         }
 
-        public static implicit operator double(RateLimiter rate)
+        public static implicit operator double(RateLimiter m)
         {
-            return rate.spacingMilliseconds;
+            return m.millisecondsUntilExpiry;
         }
 
         public int GetLimit()
@@ -74,12 +74,12 @@ namespace RateLimiting
 
         public bool ExceedsMs(long milliseconds)
         {
-            return spacingMilliseconds > milliseconds;
+            return millisecondsUntilExpiry > milliseconds;
         }
 
         public bool IsFasterThan(RateLimiter another)
         {
-            return spacingMilliseconds < another.spacingMilliseconds;
+            return millisecondsUntilExpiry < another.millisecondsUntilExpiry;
         }
 
         internal int GetAvailable()
@@ -98,9 +98,9 @@ namespace RateLimiting
 
             // Waits only for the rest of the spacing. With 200 ms spacing and 50 ms elapsed, it
             // waits 150 ms. Cancelling the token ends the wait early.
-            if (milliseconds < spacingMilliseconds)
+            if (milliseconds < millisecondsUntilExpiry)
             {
-                diff = Convert.ToInt32(spacingMilliseconds - milliseconds);
+                diff = Convert.ToInt32(millisecondsUntilExpiry - milliseconds);
                 token.WaitHandle.WaitOne(diff);
             }
         }
@@ -110,10 +110,10 @@ namespace RateLimiting
         /// </summary>
         internal Task ThrottleAsync(double milliseconds)
         {
-            if (milliseconds >= spacingMilliseconds)
+            if (milliseconds >= millisecondsUntilExpiry)
                 return Task.FromResult(0);
 
-            var delay = Convert.ToInt32(spacingMilliseconds - milliseconds);
+            var delay = Convert.ToInt32(millisecondsUntilExpiry - milliseconds);
             return Task.Delay(delay);
         }
     }
