@@ -5,6 +5,7 @@ using Mime;
 using Mime.Headers;
 using Captions;
 using MimeParsing;
+using Cache;
 using ElementCollections;
 using Resources3;
 
@@ -44,7 +45,7 @@ namespace Documents {
         MimeHeader header;
       
         // A header present on this part wins over anything set on the parent.
-        header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
+        header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
         if (header != null) {
           return header.Value;
         }
@@ -61,7 +62,7 @@ namespace Documents {
         HeaderEntry header;
 
         header = new HeaderEntry(StringTable.cvp(474), value);
-        ((HeaderCollection)headers).SetItem(StringTable.cvp(408), header);
+        ((ConfigCache)headers).SetItem(StringTable.cvp(408), header);
       }
 
       /// <summary>
@@ -72,7 +73,7 @@ namespace Documents {
       
         // The stored header is cast to CaptionedItem, so a header of another type under this name
         // throws on read.
-        header = (CaptionedItem)((HeaderCollection)headers).GetItem(StringTable.cvp(26846));
+        header = (CaptionedItem)((ConfigCache)headers).GetItem(StringTable.cvp(26846));
         if (header != null) {
           return header.Caption;
         }
@@ -84,7 +85,7 @@ namespace Documents {
         MimeHeader header;
 
         header = new CaptionedItem(value);
-        ((HeaderCollection)headers).SetItem(StringTable.cvp(26846), header);
+        ((ConfigCache)headers).SetItem(StringTable.cvp(26846), header);
       }
 
       /// <summary>
@@ -93,7 +94,7 @@ namespace Documents {
       public string GetData() {
         MimeHeader header;
       
-        header = ((HeaderCollection)headers).GetItem(StringTable.cvp(26870));
+        header = ((ConfigCache)headers).GetItem(StringTable.cvp(26870));
         if (header != null) {
           return header.Value;
         }
@@ -105,7 +106,7 @@ namespace Documents {
       /// here is not what GetData returns.
       /// </summary>
       public void SetAttribute(string value) {
-        ((HeaderCollection)headers).SetItem(StringTable.cvp(26912), new HeaderEntry(StringTable.cvp(26954), value));
+        ((ConfigCache)headers).SetItem(StringTable.cvp(26912), new HeaderEntry(StringTable.cvp(26954), value));
       }
 
       /// <summary>

@@ -1,9 +1,9 @@
-using Mime.Headers;
+using Cache;
 using ElementCollections;
 using Solsanex.MMS.Codec;
 using Solsanex.MMS.MIME;
 using MimeParsing;
-using Codecs;
+using PageCaching;
 using System;
 using System.Globalization;
 using System.IO;
@@ -35,7 +35,7 @@ namespace Mime {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected MimePart() {
-      headers = new HeaderCollection();
+      headers = new ConfigCache();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -124,13 +124,13 @@ namespace Mime {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
     public ContentTypeHeader GetContentHeader() {
-      return (ContentTypeHeader)((HeaderCollection)headers).GetItem(Resources3.StringTable.cvp(26732));
+      return (ContentTypeHeader)((ConfigCache)headers).GetItem(Resources3.StringTable.cvp(26732));
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
     public void SetContentHeader(ContentTypeHeader header) {
-      ((HeaderCollection)headers).SetItem(Resources3.StringTable.cvp(26732), header);
+      ((ConfigCache)headers).SetItem(Resources3.StringTable.cvp(26732), header);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -147,17 +147,17 @@ namespace Mime {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
-    public HeaderCollection GetHeaders() {
+    public ConfigCache GetHeaders() {
       // Headers are recreated on demand because SetHeaders may have set them to null.
       if (headers == null) {
-        headers = new HeaderCollection();
+        headers = new ConfigCache();
       }
-      return (HeaderCollection)headers;
+      return (ConfigCache)headers;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
-    public void SetHeaders(HeaderCollection value) {
+    public void SetHeaders(ConfigCache value) {
       headers = value;
     }
 
@@ -258,7 +258,7 @@ namespace Mime {
       if (encoding == null) {
         return (byte[])data;
       }
-      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)encoding).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
+      IByteTransform transform = PageCache.GetInstance().Lookup(((string)encoding).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
       if (transform == null) {
         return (byte[])data;
       }
@@ -270,7 +270,7 @@ namespace Mime {
       if (encoding == null) {
         return (byte[])data;
       }
-      IByteTransform transform = TransformRegistry.GetInstance().Lookup(((string)encoding).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
+      IByteTransform transform = PageCache.GetInstance().Lookup(((string)encoding).ToLower(new CultureInfo(Resources3.StringTable.cvp(26660))));
       if (transform == null) {
         return (byte[])data;
       }

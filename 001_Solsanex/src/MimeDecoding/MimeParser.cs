@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Solsanex.MMS.MIME;
-using Mime.Headers;
+using Cache;
 using ElementCollections;
 using Mime;
 using MimeParsing;
@@ -64,7 +64,7 @@ namespace MimeDecoding
         /// <summary>
         /// Чтение блока заголовков части до пустой строки.
         /// </summary>
-        public static HeaderCollection ReadPart(object data, ref int from)
+        public static ConfigCache ReadPart(object data, ref int from)
         {
             byte[] bytes = (byte[])data;
             StringBuilder line = new StringBuilder();
@@ -93,7 +93,7 @@ namespace MimeDecoding
                 from = from + 1;
             }
 
-            HeaderCollection value = new HeaderCollection();
+            ConfigCache value = new ConfigCache();
             // A block of zero or one character is not parsed, and an empty header set is returned.
             if (line.Length > 1)
             {

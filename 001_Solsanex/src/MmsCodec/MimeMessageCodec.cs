@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;
+using Cache;
 using Documents;
 using ElementCollections;
 using Solsanex.MMS;
@@ -99,7 +100,7 @@ namespace MmsCodec
         {
             // If the header is missing, the same default is returned that SelectTransferEncoding
             // uses for non-image, non-audio and non-video types.
-            MimeHeader header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
+            MimeHeader header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
             string value;
             if (header == null)
             {
@@ -117,7 +118,7 @@ namespace MmsCodec
             // The entry is created under one name but stored under another key. ReadTransferEncoding looks
             // it up by that key.
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
-            ((HeaderCollection)headers).SetItem(StringTable.cvp(408), entry);
+            ((ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
         }
 
         public override string ToString()

@@ -2,8 +2,9 @@ using System;
 using System.IO;
 using System.Text;
 using LicenseReading;
-using Authentication;
+using Reports;
 using Solsanex.MMS;
+using Tickets;
 using Xunit;
 
 namespace Solsanex.Tests.MMS
@@ -26,7 +27,7 @@ namespace Solsanex.Tests.MMS
         }
 
         // A Digest challenge with qop auth, given as the parsed parameters.
-        internal class Challenge : DigestChallenge
+        internal class Challenge : Ticket
         {
             public Challenge(string method, string realm, string nonce, string opaque) : base(method)
             {
@@ -45,7 +46,7 @@ namespace Solsanex.Tests.MMS
 
             // RFC 2617 §3.5: realm, nonce, opaque and qop of the example challenge.
             var challenge = new Challenge("GET", "testrealm@host.com", "dcd98b7102dd2f0e8b11d0f600bfb0c093", "5ccc069c403ebaf9f0171e9517f40e41");
-            var report = new DigestCredentials(challenge, new Uri("http://www.nowhere.org/dir/index.html"),
+            var report = new Report(challenge, new Uri("http://www.nowhere.org/dir/index.html"),
                 "Mufasa", "Circle Of Life", "0a4f113b");
 
             string first = report.Normalize().GetEncodedValue();

@@ -9,7 +9,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Authentication;
+using Reports;
 using Solsanex.MMS;
 using Solsanex.MMS.MM7;
 using Xunit;
@@ -17,7 +17,7 @@ using Xunit;
 namespace Solsanex.Tests.MMS
 {
     // Client and server on 127.0.0.1. Every job stops where the MIME code first keys a header
-    // (HeaderCollection.ToKey: a hidden culture name), so these test the parts before that point.
+    // (ConfigCache.ToKey: a hidden culture name), so these test the parts before that point.
     public class MM7ServerTests
     {
         internal static IPEndPoint FreeEndPoint()
@@ -179,7 +179,7 @@ namespace Solsanex.Tests.MMS
                 Assert.StartsWith("Digest ", challenge);
                 string param(string name) => Regex.Match(challenge, name + "=\"([^\"]*)\"").Groups[1].Value;
                 var ticket = new LicensingTests.Challenge("POST", param("realm"), param("nonce"), null);
-                string digest(string secret) => "Digest " + new DigestCredentials(ticket, new Uri(prefix), "user", secret).Normalize().GetEncodedValue();
+                string digest(string secret) => "Digest " + new Report(ticket, new Uri(prefix), "user", secret).Normalize().GetEncodedValue();
                 Assert.Equal(HttpStatusCode.Unauthorized, (await Post(prefix, digest("wrong"))).StatusCode);
                 Assert.Equal(HttpStatusCode.InternalServerError, (await Post(prefix, digest("secret"))).StatusCode);
             }

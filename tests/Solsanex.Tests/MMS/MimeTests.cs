@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Solsanex.Tests.MMS
 {
-    // MIME coding and parsing stop at the first header key (HeaderCollection.ToKey: a hidden culture name),
+    // MIME coding and parsing stop at the first header key (ConfigCache.ToKey: a hidden culture name),
     // so these test the parts they rest on before that point.
     public class MimeTests
     {

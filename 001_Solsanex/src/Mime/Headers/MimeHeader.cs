@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Collections.Specialized;
 using Solsanex.MMS.MIME;
 using Solsanex.MMS.Codec;
-using Codecs;
+using PageCaching;
 using Resources3;
 
 namespace Mime.Headers
@@ -119,9 +119,9 @@ namespace Mime.Headers
 				return text;
 
 			if (method == LookupString(27594))
-				codec = TransformRegistry.GetInstance().Lookup(LookupString(27600));
+				codec = PageCache.GetInstance().Lookup(LookupString(27600));
 			else if (method == LookupString(178))
-				codec = TransformRegistry.GetInstance().Lookup(LookupString(27636));
+				codec = PageCache.GetInstance().Lookup(LookupString(27636));
 			else
 				return text;
 
@@ -151,12 +151,12 @@ namespace Mime.Headers
 
 			if (full_enc)
 			{
-				codec = TransformRegistry.GetInstance().Lookup(LookupString(27636));
+				codec = PageCache.GetInstance().Lookup(LookupString(27636));
 				sb.Append(LookupString(27652));
 			}
 			else
 			{
-				codec = TransformRegistry.GetInstance().Lookup(LookupString(27600));
+				codec = PageCache.GetInstance().Lookup(LookupString(27600));
 				sb.Append(LookupString(27662));
 			}
 

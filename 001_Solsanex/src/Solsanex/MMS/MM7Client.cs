@@ -18,7 +18,8 @@ using Licensing;
 using MimeDecoding;
 using MimeParsing;
 using MmsCodec;
-using Authentication;
+using Reports;
+using Tickets;
 
 namespace Solsanex.MMS
 {
@@ -447,7 +448,7 @@ namespace Solsanex.MMS
             {
                 // The Digest form is tied to the method and URI of the request that was
                 // challenged.
-                return new DigestCredentials(DigestChallenge.Create(parameters, resp.RequestMessage.Method.Method),
+                return new Report(Ticket.Create(parameters, resp.RequestMessage.Method.Method),
                     resp.RequestMessage.RequestUri, AuthId, AuthSecret);
             }
 

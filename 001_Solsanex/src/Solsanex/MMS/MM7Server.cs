@@ -306,7 +306,7 @@ namespace Solsanex.MMS
             digest.TryGetValue("nc", out nc);
             digest.TryGetValue("cnonce", out cnonce);
 
-            return Authentication.DigestCredentials.Response(digest["username"], realm, secret, method, uri, nonce, nc, cnonce, qop) == response;
+            return Reports.Report.Response(digest["username"], realm, secret, method, uri, nonce, nc, cnonce, qop) == response;
         }
     }
 }

@@ -5,11 +5,11 @@ using System.Globalization;
 using Solsanex.MMS.Codec;
 using Resources3;
 
-namespace Codecs {
+namespace PageCaching {
     /// <summary>
     /// This class is an implementaion of the 'Singleton' pattern.
     /// </summary>
-    sealed class TransformRegistry {
+    sealed class PageCache {
         /// <summary>
         /// Holds the transforms keyed by label lower-cased with the key culture, so labels
         /// differing only in case share one entry.
@@ -25,7 +25,7 @@ namespace Codecs {
         /// Fills the registry with the three transforms once. They go straight into entries, as
         /// Store would create the singleton again while this one is still being built.
         /// </summary>
-        private TransformRegistry() {
+        private PageCache() {
           CultureInfo culture = new CultureInfo(StringTable.cvp(26660));
           entries = new Dictionary<string, IByteTransform>();
           foreach (IByteTransform item in new IByteTransform[] { new App.Encoding.Base64Codec(), new Codecs.TextCodec(), new App.PassThrough.IdentityCodec() }) {
@@ -37,14 +37,14 @@ namespace Codecs {
         /// Member returning the only instance of the class
         /// </summary>
         /// <returns>The only instance of the class</returns>
-        public static TransformRegistry GetInstance() {
+        public static PageCache GetInstance() {
           // The instance is created lazily on the first call; two threads both seeing null may
           // each create one, but only the first one stored is kept and returned to both.
           if (singleton == null) {
-            System.Threading.Interlocked.CompareExchange(ref singleton, new TransformRegistry(), null);
+            System.Threading.Interlocked.CompareExchange(ref singleton, new PageCache(), null);
           }
 
-          return (TransformRegistry)singleton;
+          return (PageCache)singleton;
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Codecs {
           // Only the static instance is set up here; items are stored into this object's own
           // entries.
           if (singleton == null) {
-            singleton = new TransformRegistry();
+            singleton = new PageCache();
             
           }
           // the culture used for the keys
@@ -91,7 +91,7 @@ namespace Codecs {
           }
 
           if (singleton == null) {
-            singleton = new TransformRegistry();
+            singleton = new PageCache();
             
           }
 

@@ -1,16 +1,16 @@
 using Settings;
 
-namespace Authentication
+namespace Tickets
 {
     /// <summary>
     /// A Digest challenge: the parameters of a WWW-Authenticate header, parsed by
     /// SettingsRecord.ParseSettings, and the method of the request that was challenged.
     /// </summary>
-    internal class DigestChallenge : SettingsRecord
+    internal class Ticket : SettingsRecord
     {
         string parameters;
 
-        protected DigestChallenge(string httpMethod)
+        protected Ticket(string httpMethod)
         {
             Method = httpMethod;
         }
@@ -29,9 +29,9 @@ namespace Authentication
 
         public string Qop => Comment;
 
-        public static DigestChallenge Create(string parameters, string httpMethod)
+        public static Ticket Create(string parameters, string httpMethod)
         {
-            var challenge = new DigestChallenge(httpMethod);
+            var challenge = new Ticket(httpMethod);
             challenge.parameters = parameters;
             challenge.ParseSettings(parameters);
             return challenge;

@@ -11,15 +11,15 @@ namespace Mime
 
     #endregion
 
-    internal class TextMimePart : MimePart
+    internal class ResourceReader : MimePart
     {
         #region Constructors
 
-        #region TextMimePart
+        #region ResourceReader
         /// <summary>
         /// Creates a new instance.
         /// </summary>
-        public TextMimePart()
+        public ResourceReader()
         {
             // The part list is tied to this part as its owner.
             parts = new ElementList(this);
@@ -37,7 +37,7 @@ namespace Mime
         public override string ReadTransferEncoding()
         {
             // When no transfer encoding header is present, a fixed default is returned instead of null.
-            MimeHeader header = ((HeaderCollection)headers).GetItem(StringTable.cvp(408));
+            MimeHeader header = ((Cache.ConfigCache)headers).GetItem(StringTable.cvp(408));
             if (header == null)
                 return StringTable.cvp(462);
 
@@ -51,7 +51,7 @@ namespace Mime
         {
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
             // Setting replaces any existing transfer encoding header under the same key.
-            ((HeaderCollection)headers).SetItem(StringTable.cvp(408), entry);
+            ((Cache.ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
         }
         #endregion
 
@@ -63,9 +63,9 @@ namespace Mime
         /// <summary>
         /// Creates a part from its text.
         /// </summary>
-        public static TextMimePart Load(object text)
+        public static ResourceReader Load(object text)
         {
-            TextMimePart part = new TextMimePart();
+            ResourceReader part = new ResourceReader();
             // The text is taken as a string and turned into ASCII bytes, so any non-ASCII
             // character is replaced before parsing.
             byte[] data = Encoding.ASCII.GetBytes((string)text);

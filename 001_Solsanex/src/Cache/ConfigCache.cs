@@ -4,20 +4,21 @@ using System.Globalization;
 using System.Text;
 using System.Runtime.CompilerServices;
 using Mime;
+using Mime.Headers;
 using Resources3;
 
-namespace Mime.Headers
+namespace Cache
 {
 	#pragma warning disable 1591
 	[Serializable]
-	internal class HeaderCollection
+	internal class ConfigCache
 	{
 		// Fields
 		internal static readonly char Separator = ':';
 		private readonly Dictionary<string, MimeHeader> _headers;
 
 		// Methods
-		public HeaderCollection()
+		public ConfigCache()
 		{
 			this._headers = new Dictionary<string, MimeHeader>();
 		}
@@ -60,7 +61,7 @@ namespace Mime.Headers
 				if (split <= 0)
 					continue;
 				string name = line.Substring(0, split);
-				MimeHeader header = App.Caching.HeaderFactory.GetInstance().CreateHeader(ToKey(name));
+				MimeHeader header = App.Caching.PageCache.GetInstance().CreateHeader(ToKey(name));
 				header.SetValue(line.Substring(split + 1).Trim());
 				SetItem(name, header);
 			}

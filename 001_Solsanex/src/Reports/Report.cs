@@ -2,28 +2,29 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using au;
+using Tickets;
 
-namespace Authentication
+namespace Reports
 {
     /// <summary>
     /// Digest credentials (RFC 7616, MD5) answering a challenge. Normalize runs before each request
     /// and counts the use, so every request carries the next nonce count.
     /// </summary>
-    internal class DigestCredentials : LicenseBase
+    internal class Report : LicenseBase
     {
-        readonly DigestChallenge challenge;
+        readonly Ticket challenge;
         readonly string uri;
         readonly string user;
         readonly string secret;
         readonly string cnonce;
         int nc;
 
-        public DigestCredentials(DigestChallenge challenge, Uri requestUri, string user, string secret)
+        public Report(Ticket challenge, Uri requestUri, string user, string secret)
             : this(challenge, requestUri, user, secret, Guid.NewGuid().ToString("N"))
         {
         }
 
-        internal DigestCredentials(DigestChallenge challenge, Uri requestUri, string user, string secret, string cnonce)
+        internal Report(Ticket challenge, Uri requestUri, string user, string secret, string cnonce)
         {
             this.challenge = challenge;
             uri = requestUri.PathAndQuery;

@@ -5,13 +5,13 @@ namespace App.Caching {
     using System.Globalization;
 
     [Serializable]
-    internal sealed class HeaderFactory {
+    internal sealed class PageCache {
         private Dictionary<string, ActivatorSpec> entries;
 
         private static object instance;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static HeaderFactory() => InitializeRuntime();
+        static PageCache() => InitializeRuntime();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void Initialize() {
@@ -19,7 +19,7 @@ namespace App.Caching {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private HeaderFactory() {
+        private PageCache() {
             Initialize();
             RegisterDefaults();
         }
@@ -30,15 +30,15 @@ namespace App.Caching {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static HeaderFactory GetInstance()
+        public static PageCache GetInstance()
         {
             // Two threads calling this together may each build an instance, but only the first one
             // stored is kept and returned to both.
             if (instance == null)
             {
-                System.Threading.Interlocked.CompareExchange(ref instance, new HeaderFactory(), null);
+                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
-            return (HeaderFactory)instance;
+            return (PageCache)instance;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -103,13 +103,13 @@ namespace App.Caching {
         {
             if (instance == null)
             {
-                System.Threading.Interlocked.CompareExchange(ref instance, new HeaderFactory(), null);
+                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
             ActivatorSpec spec =
                 new ActivatorSpec(type, (object[])arguments);
-            lock (((HeaderFactory)instance).entries)
+            lock (((PageCache)instance).entries)
             {
-                ((HeaderFactory)instance).entries.Add((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))), spec);
+                ((PageCache)instance).entries.Add((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))), spec);
             }
         }
 
@@ -118,7 +118,7 @@ namespace App.Caching {
         {
             if (instance == null)
             {
-                System.Threading.Interlocked.CompareExchange(ref instance, new HeaderFactory(), null);
+                System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
             // The lower-cased copy is used for the protection check and for Remove below, so any
             // casing of a registered name removes it.
@@ -136,9 +136,9 @@ namespace App.Caching {
                     throw new ArgumentException((string)ResolveString(27800));
                 }
             }
-            lock (((HeaderFactory)instance).entries)
+            lock (((PageCache)instance).entries)
             {
-                ((HeaderFactory)instance).entries.Remove(key);
+                ((PageCache)instance).entries.Remove(key);
             }
         }
 
