@@ -45,7 +45,7 @@ namespace Cache
 		/// continues the line before it. Each header is made by the header factory from its name
 		/// and given the text after the first separator as its value.
 		/// </summary>
-		public void cat(string block)
+		public void Parse(string block)
 		{
 			List<string> lines = new List<string>();
 			foreach (string line in block.Split(new string[] { "\r\n" }, StringSplitOptions.None))
@@ -61,7 +61,7 @@ namespace Cache
 				if (split <= 0)
 					continue;
 				string name = line.Substring(0, split);
-				MimeHeader header = App.Caching.PageCache.GetInstance().CreatePage(ToKey(name));
+				MimeHeader header = App.Caching.PageCache.GetInstance().CreateHeader(ToKey(name));
 				header.SetValue(line.Substring(split + 1).Trim());
 				SetItem(name, header);
 			}

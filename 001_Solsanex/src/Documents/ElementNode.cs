@@ -3,7 +3,6 @@ using System.Text;
 
 using Mime;
 using Mime.Headers;
-using ah;
 using Captions;
 using MimeParsing;
 using Cache;
@@ -23,8 +22,8 @@ namespace Documents {
       /// </summary>
       /// <param name="parentPart">The parent item of the item tree</param>
       public ElementNode(MimePart parentPart) {
-        // The parent is kept as given; the charset getter relies on it being non-null when this
-        // part has no charset header of its own.
+        // The parent is kept as given; the transfer encoding getter relies on it being non-null
+        // when this part has no transfer encoding header of its own.
         parent = parentPart;
         
         {
@@ -42,29 +41,24 @@ namespace Documents {
       /// <summary>
       /// The header value getter, falling back to the parent item
       /// </summary>
-      public override string ReadCharset() {
+      public override string ReadTransferEncoding() {
         MimeHeader header;
-        string result;
       
         // A header present on this part wins over anything set on the parent.
         header = ((ConfigCache)headers).GetItem(StringTable.cvp(408));
         if (header != null) {
-          result = header.Value;
-                  
-          return result;
+          return header.Value;
         }
 
         // Without a local header the value comes from the parent, so the lookup walks up the tree
         // until some ancestor has one.
-        result = ((MimePart)parent).ReadCharset();
-
-        return result;
+        return ((MimePart)parent).ReadTransferEncoding();
       }
       /// <summary>
       /// Writing stores the header on this part only; the parent is left unchanged and siblings
       /// keep inheriting from it.
       /// </summary>
-      public override void WriteCharset(string value) {
+      public override void WriteTransferEncoding(string value) {
         HeaderEntry header;
 
         header = new HeaderEntry(StringTable.cvp(474), value);
@@ -76,21 +70,16 @@ namespace Documents {
       /// </summary>
       public string GetValue() {
         CaptionedItem header;
-        string result;
       
         // The stored header is cast to CaptionedItem, so a header of another type under this name
         // throws on read.
         header = (CaptionedItem)((ConfigCache)headers).GetItem(StringTable.cvp(26846));
         if (header != null) {
-          result = header.Caption;
-          
-          return result;
+          return header.Caption;
         }
 
         // A missing header gives null, not an empty string.
-        result = null;
-
-        return result;
+        return null;
       }
       public void SetValue(string value) {
         MimeHeader header;
@@ -104,18 +93,13 @@ namespace Documents {
       /// </summary>
       public string GetData() {
         MimeHeader header;
-        string result;
       
         header = ((ConfigCache)headers).GetItem(StringTable.cvp(26870));
         if (header != null) {
-          result = header.Value;
-        
-          return result;
+          return header.Value;
         }
 
-        result = null;
-
-        return result;
+        return null;
       }
       /// <summary>
       /// The attribute is written under a different header name than GetData reads, so a value set
@@ -136,21 +120,13 @@ namespace Documents {
       /// Returns the content decoded as text
       /// </summary>
       public override string ToString() {
-        bool hasContentHeader;
-        string result;
-
         // The decoding comes from the content header when there is one; otherwise the raw bytes
         // are read as ASCII, so bytes above 127 become replacement characters.
-        hasContentHeader = GetContentHeader() != null;
-        if (hasContentHeader) {
-          result = ((ContentTypeHeader)GetContentHeader()).ResolveEncoding().GetString((byte[])rawData);
-              
-          return result;
+        if (GetContentHeader() != null) {
+          return GetContentHeader().ResolveEncoding().GetString((byte[])rawData);
         }
 
-        result = Encoding.ASCII.GetString((byte[])rawData);
-        
-        return result;
+        return Encoding.ASCII.GetString((byte[])rawData);
       }
     }
 }

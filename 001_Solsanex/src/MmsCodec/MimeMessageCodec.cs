@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;
-using ah;
 using Cache;
 using Documents;
 using ElementCollections;
@@ -97,7 +96,7 @@ namespace MmsCodec
             return text;
         }
 
-        public override string ReadCharset()
+        public override string ReadTransferEncoding()
         {
             // If the header is missing, the same default is returned that SelectTransferEncoding
             // uses for non-image, non-audio and non-video types.
@@ -114,9 +113,9 @@ namespace MmsCodec
             return value;
         }
 
-        public override void WriteCharset(string value)
+        public override void WriteTransferEncoding(string value)
         {
-            // The entry is created under one name but stored under another key. ReadCharset looks
+            // The entry is created under one name but stored under another key. ReadTransferEncoding looks
             // it up by that key.
             HeaderEntry entry = new HeaderEntry(StringTable.cvp(474), value);
             ((ConfigCache)headers).SetItem(StringTable.cvp(408), entry);
@@ -158,7 +157,7 @@ namespace MmsCodec
             GenericMessage request;
             try
             {
-                request = (GenericMessage)reader.ReadMessage();
+                request = reader.ReadMessage();
             }
             finally
             {
@@ -329,7 +328,7 @@ namespace MmsCodec
 
             if (node.GetHeaders().GetItem(StringTable.cvp(552)) != null)
             {
-                part.Parameters[StringTable.cvp(552)] = ((MimeHeader)node.GetHeaders().GetItem(StringTable.cvp(552))).Value;
+                part.Parameters[StringTable.cvp(552)] = node.GetHeaders().GetItem(StringTable.cvp(552)).Value;
             }
 
             Stream content = node.GetContentStream();
@@ -485,7 +484,7 @@ namespace MmsCodec
 
             // A value set explicitly on the part wins. Otherwise the value is chosen from the
             // media type.
-            node.WriteCharset(part.Parameters[StringTable.cvp(474)] ?? SelectTransferEncoding(part.ContentType.MediaType));
+            node.WriteTransferEncoding(part.Parameters[StringTable.cvp(474)] ?? SelectTransferEncoding(part.ContentType.MediaType));
             node.SetValue(part.Parameters[StringTable.cvp(528)]);
 
             if (part.Parameters[StringTable.cvp(552)] != null)
@@ -512,7 +511,7 @@ namespace MmsCodec
 
         /// <summary>
         /// Media types starting with the same prefixes ToContentType uses for image, audio and
-        /// video get the alternate value. All other types keep the default that ReadCharset also
+        /// video get the alternate value. All other types keep the default that ReadTransferEncoding also
         /// returns.
         /// </summary>
         private static string SelectTransferEncoding(string mediaType)

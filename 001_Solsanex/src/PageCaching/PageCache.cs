@@ -40,9 +40,7 @@ namespace PageCaching {
         public static PageCache GetInstance() {
           // The instance is created lazily on the first call; two threads both seeing null may
           // each create one, but only the first one stored is kept and returned to both.
-          bool isMissing = singleton == null;
-          
-          if (isMissing) {
+          if (singleton == null) {
             System.Threading.Interlocked.CompareExchange(ref singleton, new PageCache(), null);
           }
 
@@ -74,8 +72,6 @@ namespace PageCaching {
             // latest item.
             entries[item.Label().ToLower(culture)] = item;
           }
-
-          return;
         }
 
         /// <summary>

@@ -31,10 +31,10 @@ namespace Tickets
 
         public static Ticket Create(string parameters, string httpMethod)
         {
-            var ticket = new Ticket(httpMethod);
-            ticket.parameters = parameters;
-            ticket.ParseSettings(parameters);
-            return ticket;
+            var challenge = new Ticket(httpMethod);
+            challenge.parameters = parameters;
+            challenge.ParseSettings(parameters);
+            return challenge;
         }
 
         public override string GetEncodedValue()

@@ -6,7 +6,7 @@ namespace App.Caching {
 
     [Serializable]
     internal sealed class PageCache {
-        private Dictionary<string, ai.ActivatorSpec> entries;
+        private Dictionary<string, ActivatorSpec> entries;
 
         private static object instance;
 
@@ -25,23 +25,20 @@ namespace App.Caching {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ResolveString(int b) {
-            return Resources3.StringTable.cvp(b);
+        internal static object ResolveString(int id) {
+            return Resources3.StringTable.cvp(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static PageCache GetInstance()
         {
-            PageCache result;
             // Two threads calling this together may each build an instance, but only the first one
             // stored is kept and returned to both.
-            bool flag = instance == null;
-            if (flag)
+            if (instance == null)
             {
                 System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
-            result = (PageCache)instance;
-            return result;
+            return (PageCache)instance;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -49,105 +46,99 @@ namespace App.Caching {
         {
             // The dictionary is created here rather than at declaration, so every lock on entries
             // depends on RegisterDefaults having run first.
-            entries = new Dictionary<string, ai.ActivatorSpec>();
+            entries = new Dictionary<string, ActivatorSpec>();
             lock (entries)
             {
-                entries.Add(ResolveString(27760) as string, new ai.ActivatorSpec(typeof(Versioning.ReleaseVersion)));
-                entries.Add(ResolveString(26732) as string, new ai.ActivatorSpec(typeof(MimeParsing.ContentTypeHeader)));
-                entries.Add(ResolveString(26996) as string, new ai.ActivatorSpec(typeof(Configuration.SettingsStore)));
-                entries.Add(ResolveString(26846) as string, new ai.ActivatorSpec(typeof(Captions.CaptionedItem)));
+                entries.Add(ResolveString(27760) as string, new ActivatorSpec(typeof(Versioning.ReleaseVersion)));
+                entries.Add(ResolveString(26732) as string, new ActivatorSpec(typeof(MimeParsing.ContentTypeHeader)));
+                entries.Add(ResolveString(26996) as string, new ActivatorSpec(typeof(Configuration.SettingsStore)));
+                entries.Add(ResolveString(26846) as string, new ActivatorSpec(typeof(Captions.CaptionedItem)));
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static System.Type ToType(System.RuntimeTypeHandle b){
-            return System.Type.GetTypeFromHandle(b);
+        internal static System.Type ToType(System.RuntimeTypeHandle handle){
+            return System.Type.GetTypeFromHandle(handle);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool HasPage(string b)
+        public bool HasHeader(string name)
         {
-            Dictionary<string, ai.ActivatorSpec> obj = entries;
             bool result;
-            lock (obj)
+            lock (entries)
             {
-                result = entries.ContainsKey((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))));
+                result = entries.ContainsKey((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))));
             }
             return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToLowerWithCulture(object b, object e) => ((string)b).ToLower((CultureInfo)e);
+        internal static object ToLowerWithCulture(object text, object culture) => ((string)text).ToLower((CultureInfo)culture);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool AreEqual(object b, object e)=> (string)b == (string)e;
+        internal static bool AreEqual(object left, object right)=> (string)left == (string)right;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Mime.Headers.MimeHeader CreatePage(string b)
+        public Mime.Headers.MimeHeader CreateHeader(string name)
         {
-            ai.ActivatorSpec dc = null;
+            ActivatorSpec spec = null;
             lock (entries)
             {
                 // The name is lower-cased with the same culture as AddEntry, so any casing of a
                 // registered name is found.
-                bool flag = entries.TryGetValue((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), out dc);
-                if (!flag)
+                if (!entries.TryGetValue((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))), out spec))
                 {
                     // Unknown names never fail; they fall back to a generic header carrying the
                     // requested name.
-                    return new ah.HeaderEntry(b);
+                    return new Mime.Headers.HeaderEntry(name);
                 }
             }
             // The instance is created outside the lock; the spec is only read here, so a
             // concurrent RemoveEntry cannot affect a header already being built.
-            return (Mime.Headers.MimeHeader)Activator.CreateInstance(dc.byh, (object[])dc.byi, (object[])null);
+            return (Mime.Headers.MimeHeader)Activator.CreateInstance(spec.type, spec.arguments, (object[])null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void AddEntry(object b, object e, Type i, object o)
+        public static void AddEntry(object name, object e, Type type, object arguments)
         {
-            bool flag = instance == null;
-            if (flag)
+            if (instance == null)
             {
                 System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
-            ai.ActivatorSpec dc =
-                new ai.ActivatorSpec(i, (object[])o);
-            Dictionary<string, ai.ActivatorSpec> expr_22 = ((PageCache)instance).entries;
-            lock (expr_22)
+            ActivatorSpec spec =
+                new ActivatorSpec(type, (object[])arguments);
+            lock (((PageCache)instance).entries)
             {
-                ((PageCache)instance).entries.Add((string)ToLowerWithCulture(b, new CultureInfo((string)ResolveString(27254))), dc);
+                ((PageCache)instance).entries.Add((string)ToLowerWithCulture(name, new CultureInfo((string)ResolveString(27254))), spec);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void RemoveEntry(object b)
+        public static void RemoveEntry(object name)
         {
-            bool flag = instance == null;
-            if (flag)
+            if (instance == null)
             {
                 System.Threading.Interlocked.CompareExchange(ref instance, new PageCache(), null);
             }
             // The lower-cased copy is used for the protection check and for Remove below, so any
             // casing of a registered name removes it.
-            string obj = ((string)b).ToLower(new CultureInfo((string)ResolveString(27254)));
-            if (obj != null)
+            string key = ((string)name).ToLower(new CultureInfo((string)ResolveString(27254)));
+            if (key != null)
             {
                 // Built-in names are refused before the lock is taken, so a protected entry is
                 // never removed even briefly.
-                bool isProtected = AreEqual(obj, ResolveString(26846))
-                    || obj == (string)ResolveString(26732)
-                    || obj == (string)ResolveString(26996)
-                    || AreEqual(obj, ResolveString(27788));
+                bool isProtected = AreEqual(key, ResolveString(26846))
+                    || key == (string)ResolveString(26732)
+                    || key == (string)ResolveString(26996)
+                    || AreEqual(key, ResolveString(27788));
                 if (isProtected)
                 {
                     throw new ArgumentException((string)ResolveString(27800));
                 }
             }
-            Dictionary<string, ai.ActivatorSpec> expr_93 = ((PageCache)instance).entries;
-            lock (expr_93)
+            lock (((PageCache)instance).entries)
             {
-                ((PageCache)instance).entries.Remove(obj);
+                ((PageCache)instance).entries.Remove(key);
             }
         }
 
