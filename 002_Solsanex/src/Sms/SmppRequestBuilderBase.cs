@@ -15,7 +15,7 @@ using SegmentContracts;
 using ByteChunks;
 using SegmentLists;
 using StatusFlags;
-using App.Messaging2;
+using App.Messaging;
 using SmsEncoding;
 using ParameterContracts;
 using UserDataContracts;

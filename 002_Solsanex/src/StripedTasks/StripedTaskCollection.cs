@@ -1,4 +1,4 @@
-using Scheduling2;
+using Scheduling;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

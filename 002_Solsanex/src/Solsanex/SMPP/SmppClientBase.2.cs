@@ -6,7 +6,7 @@ using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
 
-using Scheduling2;
+using Scheduling;
 
 namespace Solsanex.SMPP
 {

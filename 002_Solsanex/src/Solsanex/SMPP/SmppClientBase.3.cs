@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Solsanex.SMPP.Common;
 using Solsanex.SMPP.Logging;
 using Solsanex.SMPP.PDU;
-using Scheduling2;
+using Scheduling;
 
 namespace Solsanex.SMPP
 {

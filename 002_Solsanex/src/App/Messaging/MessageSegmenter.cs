@@ -6,7 +6,7 @@ using StatusFlags;
 using Solsanex.SMPP.Encodings;
 using SegmentContracts;
 
-namespace App.Messaging2
+namespace App.Messaging
 {
     /// <summary>
     /// Splits encoded message text into segments that fit the maximum segment size.

@@ -1,4 +1,4 @@
-namespace Scheduling2
+namespace Scheduling
 {
     using System;
     using System.Threading;
