@@ -14,18 +14,17 @@ namespace App.Scheduling
     class DedicatedTaskScheduler : TaskScheduler, IDisposable
     {
         readonly CancellationToken _Token;
-        readonly object _Sync;
+        readonly string _Name;
         readonly BlockingCollection<Task> _Collection;
-        readonly ThreadLocal<Boolean> _InIt;
+        readonly ThreadLocal<Boolean> _IsWorkerThread;
         readonly Task _Task;
         bool _Disposed;
 
         public DedicatedTaskScheduler(CancellationToken token, int boundedTasksCapacity = 0, string name = null)
         {
-            _InIt = new ThreadLocal<bool>(false);
+            _IsWorkerThread = new ThreadLocal<bool>(false);
             _Token = token;
-            // The name is held in _Sync and read back as a string when the worker thread is named.
-            _Sync = name;
+            _Name = name;
             // A capacity of zero or less means the queue is unbounded; with a bound, QueueTask
             // blocks while the queue is full.
             if (boundedTasksCapacity > 0)
@@ -51,13 +50,13 @@ namespace App.Scheduling
             if (!currentThread.IsThreadPoolThread && String.IsNullOrEmpty(currentThread.Name))
             {
                 String threadName = "#";
-                if (!String.IsNullOrEmpty((String)_Sync))
-                    threadName = (String)_Sync + threadName;
+                if (!String.IsNullOrEmpty(_Name))
+                    threadName = _Name + threadName;
                 Thread.CurrentThread.Name = threadName;
             }
             // Marks the current thread as this scheduler's worker; the flag is per thread and
             // stays false on every other thread.
-            _InIt.Value = true;
+            _IsWorkerThread.Value = true;
 
             try
             {
@@ -100,7 +99,7 @@ namespace App.Scheduling
                 // blocking for ever; the queue is disposed only once the consumer has run what is
                 // left, unless it is the consumer itself that disposes.
                 _Collection.CompleteAdding();
-                if (!_InIt.Value)
+                if (!_IsWorkerThread.Value)
                     _Task.Wait();
                 _Collection.Dispose();
                 _Disposed = true;
