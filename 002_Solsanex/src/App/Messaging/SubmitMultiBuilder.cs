@@ -13,12 +13,8 @@ namespace App.Messaging
 		ISubmitMultiBuilder
     {
 	    private readonly List<IAddress> _destList;
-	    /// <summary>
-	    /// Holds a string or null only, because CreatePdu casts it to string and any other type
-	    /// would throw InvalidCastException.
-	    /// </summary>
-	    private object _scheduleTime;
-		private object _expireTime;
+	    private string _scheduleTime;
+		private string _expireTime;
 	    private byte _registeredDelivery;
 
 		public SubmitMultiBuilder()
@@ -61,9 +57,7 @@ namespace App.Messaging
 	    {
 		    // DateTime.MinValue acts as "no schedule". DeliverAt and DeliverIn share one field, so
 		    // the last call wins.
-		    bool isDefault = dt == DateTime.MinValue;
-
-			if (isDefault)
+		    if (dt == DateTime.MinValue)
 			{
 				_scheduleTime = string.Empty;
 			}
@@ -76,9 +70,7 @@ namespace App.Messaging
 
 	    public ISubmitMultiBuilder DeliverIn(TimeSpan ts)
 	    {
-		    bool isDefault = ts == TimeSpan.Zero;
-
-		    if (isDefault)
+		    if (ts == TimeSpan.Zero)
 		    {
 			    _scheduleTime = string.Empty;
 		    }
@@ -91,9 +83,7 @@ namespace App.Messaging
 
 	    public ISubmitMultiBuilder ExpireAt(DateTime dt)
 	    {
-		    bool isDefault = dt == DateTime.MinValue;
-
-			if (isDefault)
+		    if (dt == DateTime.MinValue)
 			{
 				// Clearing the expiry leaves null, unlike the schedule reset, which uses an empty
 				// string, so ValidityPeriod is passed as null here.
@@ -108,9 +98,7 @@ namespace App.Messaging
 
 	    public ISubmitMultiBuilder ExpireIn(TimeSpan ts)
 	    {
-		    bool isDefault = ts == TimeSpan.Zero;
-
-			if (isDefault)
+		    if (ts == TimeSpan.Zero)
 			{
 				_expireTime = null;
 			}
@@ -179,8 +167,8 @@ namespace App.Messaging
 				SourceAddress = SourceAddress,
 				DestinationAddresses = _destList,
 				DataCoding = DataCoding,
-				ScheduledDeliveryTime = (string) _scheduleTime,
-				ValidityPeriod = (string) _expireTime,
+				ScheduledDeliveryTime = _scheduleTime,
+				ValidityPeriod = _expireTime,
 				RegisteredDelivery = _registeredDelivery
 			};
 
