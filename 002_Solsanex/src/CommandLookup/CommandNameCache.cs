@@ -11,7 +11,7 @@ namespace CommandLookup
     {
         internal static readonly Dictionary<CommandStatus, string> StatusNames;
 
-        internal static readonly object CommandSets;
+        internal static readonly CommandSet[] CommandSets;
 
         internal static readonly Dictionary<CommandSet, string> CommandSetNames;
 
@@ -44,12 +44,11 @@ namespace CommandLookup
             string[] setNames = Enum.GetNames(typeof(CommandSet));
             // GetValues and GetNames return entries in the same order, so index i pairs each value
             // with its name.
-            CommandSet[] sets = (CommandSet[])CommandSets;
-            for (int i = 0; i < sets.Length; i++)
+            for (int i = 0; i < CommandSets.Length; i++)
             {
                 // Add throws on a duplicate key, so two enum names sharing one value would make
                 // the type initializer fail.
-                CommandSetNames.Add(sets[i], setNames[i]);
+                CommandSetNames.Add(CommandSets[i], setNames[i]);
             }
 
             StatusNames = new Dictionary<CommandStatus, string>();
