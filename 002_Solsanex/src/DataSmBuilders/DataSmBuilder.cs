@@ -15,10 +15,7 @@ namespace DataSmBuilders
     /// </summary>
     internal class DataSmBuilder : SmppRequestBuilderBase<IDataSmBuilder, DataSm>, IDataSmBuilder, IBuilder<DataSm>, ISourceAddressBuilder<IDataSmBuilder>, IDestinationAddressBuilder<IDataSmBuilder>, IParametersBuilder<IDataSmBuilder>, IRegisteredDeliveryBuilder<IDataSmBuilder>
     {
-        /// <summary>
-        /// Held as object and cast back to Receipt where used; only Receipt(Receipt) assigns it.
-        /// </summary>
-        private object _receipt;
+        private Receipt _receipt;
 
         /// <summary>
         /// Registered-delivery bit field; each request ORs in its bits, so calls accumulate and can
@@ -34,17 +31,17 @@ namespace DataSmBuilders
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDataSmBuilder DeliveryReceipt(SMSCDeliveryReceipt o)
+        public IDataSmBuilder DeliveryReceipt(SMSCDeliveryReceipt value)
         {
             // Convert.ToByte throws if the enum value is outside 0 to 255.
-            _deliveryReceipt |= System.Convert.ToByte(o);
+            _deliveryReceipt |= System.Convert.ToByte(value);
             return this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDataSmBuilder Acknowledgement(SMEAcknowledgement o)
+        public IDataSmBuilder Acknowledgement(SMEAcknowledgement value)
         {
-            _deliveryReceipt |= System.Convert.ToByte(o);
+            _deliveryReceipt |= System.Convert.ToByte(value);
             return this;
         }
 
@@ -56,7 +53,7 @@ namespace DataSmBuilders
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDataSmBuilder Receipt(Receipt o)
+        public IDataSmBuilder Receipt(Receipt receipt)
         {
             // A receipt becomes the message body, so it cannot be combined with text already set;
             // setting text after the receipt is not checked here.
@@ -65,21 +62,21 @@ namespace DataSmBuilders
                 throw new InvalidOperationException(StringTable.ejz(13558));
             }
 
-            _receipt = o;
+            _receipt = receipt;
             return this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDataSmBuilder NationalLanguageSingleShift(NationalLanguage o)
+        public IDataSmBuilder NationalLanguageSingleShift(NationalLanguage value)
         {
-            AddUserDataHeader(new NationalLanguageSingleShift(o));
+            AddUserDataHeader(new NationalLanguageSingleShift(value));
             return this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDataSmBuilder NationalLanguageLockingShift(NationalLanguage o)
+        public IDataSmBuilder NationalLanguageLockingShift(NationalLanguage value)
         {
-            AddUserDataHeader(new NationalLanguageLockingShift(o));
+            AddUserDataHeader(new NationalLanguageLockingShift(value));
             return this;
         }
 
@@ -98,13 +95,13 @@ namespace DataSmBuilders
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override DataSm[] EncodeSegments(EncodingMapper o)
+        protected override DataSm[] EncodeSegments(EncodingMapper mapper)
         {
             // The receipt is encoded only at segment time, so the data coding chosen last decides
             // its encoding.
             if (_receipt != null)
             {
-                ShortMessage = ((Receipt)_receipt).GetBytes(o.GetMappedEncoding(DataCoding));
+                ShortMessage = _receipt.GetBytes(mapper.GetMappedEncoding(DataCoding));
                 // Convert.ToUInt16 throws OverflowException if the encoded receipt exceeds 65535
                 // bytes.
                 MessagePayloadLength = System.Convert.ToUInt16(ShortMessage.Length);
@@ -113,19 +110,18 @@ namespace DataSmBuilders
                 Set(new Action<DataSm>(ApplyReceipt));
             }
 
-            return base.EncodeSegments(o);
+            return base.EncodeSegments(mapper);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ApplyReceipt(DataSm o)
+        private void ApplyReceipt(DataSm pdu)
         {
-            Receipt receipt = (Receipt)_receipt;
             // Marks the PDU as an SMSC delivery receipt; message id, state and GSM network error
             // code follow as optional parameters.
-            o.MessageType = MessageTypes.SMSCDeliveryReceipt;
-            o.Parameters.Add(new ReceiptedMessageIdParameter(receipt.MessageId));
-            o.Parameters.Add(new MessageStateParameter(receipt.State));
-            o.Parameters.Add(NetworkErrorCodeParameter.GSM(receipt.ErrorCode));
+            pdu.MessageType = MessageTypes.SMSCDeliveryReceipt;
+            pdu.Parameters.Add(new ReceiptedMessageIdParameter(_receipt.MessageId));
+            pdu.Parameters.Add(new MessageStateParameter(_receipt.State));
+            pdu.Parameters.Add(NetworkErrorCodeParameter.GSM(_receipt.ErrorCode));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace DeliverSmBuilders
         private Receipt _receipt;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDeliverSmBuilder Receipt(Receipt o)
+        public IDeliverSmBuilder Receipt(Receipt receipt)
         {
             // A receipt becomes the message body, so it cannot be combined with text already set;
             // setting text after the receipt is not checked here.
@@ -28,21 +28,21 @@ namespace DeliverSmBuilders
                 throw new InvalidOperationException(StringTable.ejz(13558));
             }
 
-            _receipt = o;
+            _receipt = receipt;
             return this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDeliverSmBuilder NationalLanguageSingleShift(NationalLanguage o)
+        public IDeliverSmBuilder NationalLanguageSingleShift(NationalLanguage value)
         {
-            AddUserDataHeader(new NationalLanguageSingleShift(o));
+            AddUserDataHeader(new NationalLanguageSingleShift(value));
             return this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IDeliverSmBuilder NationalLanguageLockingShift(NationalLanguage o)
+        public IDeliverSmBuilder NationalLanguageLockingShift(NationalLanguage value)
         {
-            AddUserDataHeader(new NationalLanguageLockingShift(o));
+            AddUserDataHeader(new NationalLanguageLockingShift(value));
             return this;
         }
 
@@ -58,13 +58,13 @@ namespace DeliverSmBuilders
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override DeliverSm[] EncodeSegments(EncodingMapper o)
+        protected override DeliverSm[] EncodeSegments(EncodingMapper mapper)
         {
             // The receipt is encoded only at segment time, so the data coding chosen last decides
             // its encoding.
             if (_receipt != null)
             {
-                ShortMessage = _receipt.GetBytes(o.GetMappedEncoding(DataCoding));
+                ShortMessage = _receipt.GetBytes(mapper.GetMappedEncoding(DataCoding));
                 // Convert.ToUInt16 throws OverflowException if the encoded receipt exceeds 65535
                 // bytes.
                 MessagePayloadLength = System.Convert.ToUInt16(ShortMessage.Length);
@@ -73,18 +73,18 @@ namespace DeliverSmBuilders
                 Set(new Action<DeliverSm>(ApplyReceipt));
             }
 
-            return base.EncodeSegments(o);
+            return base.EncodeSegments(mapper);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ApplyReceipt(DeliverSm o)
+        private void ApplyReceipt(DeliverSm pdu)
         {
             // Marks the PDU as an SMSC delivery receipt so the receiver treats the body as a
             // receipt, not user text.
-            o.MessageType = MessageTypes.SMSCDeliveryReceipt;
-            o.Parameters.Add(new ReceiptedMessageIdParameter(_receipt.MessageId));
-            o.Parameters.Add(new MessageStateParameter(_receipt.State));
-            o.Parameters.Add(NetworkErrorCodeParameter.GSM(_receipt.ErrorCode));
+            pdu.MessageType = MessageTypes.SMSCDeliveryReceipt;
+            pdu.Parameters.Add(new ReceiptedMessageIdParameter(_receipt.MessageId));
+            pdu.Parameters.Add(new MessageStateParameter(_receipt.State));
+            pdu.Parameters.Add(NetworkErrorCodeParameter.GSM(_receipt.ErrorCode));
         }
     }
 }
