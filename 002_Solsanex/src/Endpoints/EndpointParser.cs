@@ -26,7 +26,7 @@ namespace Endpoints
             }
 
             // A missing signature also returns null, so input without a header is not an error.
-            if (!reader.MatchesBufferAtPosition(Resources2.AsciiStrings.AsciiBytes))
+            if (!reader.MatchesBufferAtPosition(ProxySignatures.TextHeader.Prefix))
             {
                 return null;
             }
@@ -91,9 +91,9 @@ namespace Endpoints
             }
 
             // check for port range
-            if (port < 0 || port > 65535)
+            if (port < IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
             {
-                throw new InvalidDataException(string.Format(LookupString(7760), 0, 65535));
+                throw new InvalidDataException(string.Format(LookupString(7760), IPEndPoint.MinPort, IPEndPoint.MaxPort));
             }
 
             return new IPEndPoint(address, port);
@@ -119,9 +119,9 @@ namespace Endpoints
             }
 
             // check for port range
-            if (port < 0 || port > 65535)
+            if (port < IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
             {
-                throw new InvalidDataException(string.Format(LookupString(7760), 0, 65535));
+                throw new InvalidDataException(string.Format(LookupString(7760), IPEndPoint.MinPort, IPEndPoint.MaxPort));
             }
 
             return new IPEndPoint(address, port);
@@ -136,14 +136,14 @@ namespace Endpoints
         {
             // Both the length check and the signature check return null, so a missing header is
             // never an error.
-            if (reader.Start < 16 || !reader.MatchesBufferAtPosition(Resources2.BinaryBlobs.BinaryData))
+            if (reader.Start < 16 || !reader.MatchesBufferAtPosition(ProxySignatures.BinaryHeader.Signature))
             {
                 return null;
             }
 
             // The signature has to be skipped first, or the version byte would be read from inside
             // it.
-            reader.Skip(Resources2.BinaryBlobs.BinaryData.Length);
+            reader.Skip(ProxySignatures.BinaryHeader.Signature.Length);
 
             // version in the high nibble, command in the low nibble
             byte value = reader.ReadByte();
@@ -266,18 +266,18 @@ namespace Endpoints
             }
         }
 
-        public static class Resources2
+        public static class ProxySignatures
         {
-            public abstract class AsciiStrings
+            public abstract class TextHeader
             {
                 // The PROXY protocol v1 prefix "PROXY ".
-                public static byte[] AsciiBytes = { 0x50, 0x52, 0x4F, 0x58, 0x59, 0x20 };
+                public static byte[] Prefix = { 0x50, 0x52, 0x4F, 0x58, 0x59, 0x20 };
             }
 
-            public abstract class BinaryBlobs
+            public abstract class BinaryHeader
             {
                 // The PROXY protocol v2 signature.
-                public static byte[] BinaryData = { 0x0D, 0x0A, 0x0D, 0x0A, 0x00, 0x0D, 0x0A, 0x51, 0x55, 0x49, 0x54, 0x0A };
+                public static byte[] Signature = { 0x0D, 0x0A, 0x0D, 0x0A, 0x00, 0x0D, 0x0A, 0x51, 0x55, 0x49, 0x54, 0x0A };
             }
         }
     }

@@ -713,14 +713,14 @@ namespace SmppTransport
 
                 // The binary header form is tried before the text-line form; on a match
                 // bufferOffset moves to where the parser stopped.
-                if (count >= 16 && reader.MatchesBufferAtPosition((byte[])EndpointParser.Resources2.BinaryBlobs.BinaryData))
+                if (count >= 16 && reader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.BinaryHeader.Signature))
                 {
                     endpointInfo = (EndpointParser.EndpointInfo)EndpointParser.ParseEndpointInfo(reader);
                     bufferOffset = reader.Position;
                     return true;
                 }
 
-                if (count >= 8 && reader.MatchesBufferAtPosition((byte[])EndpointParser.Resources2.AsciiStrings.AsciiBytes))
+                if (count >= 8 && reader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.TextHeader.Prefix))
                 {
                     endpointInfo = (EndpointParser.EndpointInfo)EndpointParser.ParseEndpointLine(reader);
                     bufferOffset = reader.Position;

@@ -161,7 +161,7 @@ namespace Solsanex.SMPP.Common
 
             var headerReader = new BinaryBufferReader(b, offset, available);
 
-            if (headerReader.MatchesBufferAtPosition(EndpointParser.Resources2.BinaryBlobs.BinaryData))
+            if (headerReader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.BinaryHeader.Signature))
             {
                 endpoint = EndpointParser.ParseEndpointInfo(headerReader);
                 // Skip past the parsed header so the next PDU read starts at the first SMPP byte.
@@ -169,7 +169,7 @@ namespace Solsanex.SMPP.Common
                 return true;
             }
 
-            if (headerReader.MatchesBufferAtPosition(EndpointParser.Resources2.AsciiStrings.AsciiBytes))
+            if (headerReader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.TextHeader.Prefix))
             {
                 endpoint = EndpointParser.ParseEndpointLine(headerReader);
                 offset = headerReader.Position;
