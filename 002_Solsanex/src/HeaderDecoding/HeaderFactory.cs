@@ -13,11 +13,11 @@ namespace HeaderDecoding
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static UserDataHeader CreateHeader(InformationElementIdentifiers iei, object value)
         {
-            return ParseHeaders((byte)iei, value);
+            return CreateHeader((byte)iei, value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static UserDataHeader ParseHeaders(byte iei, object value)
+        public static UserDataHeader CreateHeader(byte iei, object value)
         {
             UserDataHeader header = null;
             // Identifiers 0, 5, 8, 36 and 37 get typed headers; any other byte falls through to

@@ -653,7 +653,7 @@ namespace Solsanex.SMPP.Common
                 byte len = ms.ReadByte();
                 var data = ms.ReadBytes(len);
 
-                header = (UserDataHeader)HeaderFactory.ParseHeaders(iei, data);
+                header = (UserDataHeader)HeaderFactory.CreateHeader(iei, data);
             }
             finally
             {

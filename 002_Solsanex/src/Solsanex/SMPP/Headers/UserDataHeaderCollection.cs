@@ -46,7 +46,7 @@ namespace Solsanex.SMPP.Headers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Add(byte iei, byte[] data)
         {
-            base.Add(HeaderFactory.ParseHeaders(iei, data));
+            base.Add(HeaderFactory.CreateHeader(iei, data));
         }
 
         /// <summary>
