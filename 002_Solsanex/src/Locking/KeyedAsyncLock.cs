@@ -7,8 +7,9 @@ namespace Locking
 {
     class KeyedAsyncLock
     {
-        object lastTask, lastName; // TASK, string
-        readonly object gate; // SemaphoreSlim
+        Task lastTask;
+        string lastName;
+        readonly SemaphoreSlim gate;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public KeyedAsyncLock()
@@ -28,13 +29,13 @@ namespace Locking
         [MethodImpl(MethodImplOptions.NoInlining)]
         async Task<Task<T>> RunExclusiveCoreAsync<T>(string name, Func<Task<T>> taskFunction)
         {
-            await ((SemaphoreSlim)(this.gate)).WaitAsync().ConfigureAwait(false);
+            await this.gate.WaitAsync().ConfigureAwait(false);
 
             try
             {
                 // A job is reused only while unfinished and under an equal name; a different name,
                 // or a finished one, falls through and waits for the previous job.
-                if (!((Task)(this.lastTask)).IsCompleted && (this.lastName as string) == name)
+                if (!this.lastTask.IsCompleted && this.lastName == name)
                     return (Task<T>)(this.lastTask);
 
                 // Awaiting inside the semaphore makes every later caller queue behind this wait;
@@ -42,7 +43,7 @@ namespace Locking
                 // caller, so it does not keep the new job from starting.
                 try
                 {
-                    await ((Task)(this.lastTask)).ConfigureAwait(false);
+                    await this.lastTask.ConfigureAwait(false);
                 }
                 catch
                 {
@@ -57,29 +58,29 @@ namespace Locking
             }
             finally
             {
-                ((SemaphoreSlim)(this.gate)).Release();
+                this.gate.Release();
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Task RunExclusiveAsync2(string name, Func<Task> taskFunction)
+        public Task RunExclusiveNoResultAsync(string name, Func<Task> taskFunction)
         {
-            return RunExclusiveCore2Async(name, taskFunction).Unwrap();
+            return RunExclusiveNoResultCoreAsync(name, taskFunction).Unwrap();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async Task<Task> RunExclusiveCore2Async(string name, Func<Task> taskFunction)
+        async Task<Task> RunExclusiveNoResultCoreAsync(string name, Func<Task> taskFunction)
         {
-            await ((SemaphoreSlim)(this.gate)).WaitAsync().ConfigureAwait(false);
+            await this.gate.WaitAsync().ConfigureAwait(false);
 
             try
             {
-                if (!((Task)(this.lastTask)).IsCompleted && (this.lastName as string) == name)
-                    return (Task)(this.lastTask);
+                if (!this.lastTask.IsCompleted && this.lastName == name)
+                    return this.lastTask;
 
                 try
                 {
-                    await ((Task)(this.lastTask)).ConfigureAwait(false);
+                    await this.lastTask.ConfigureAwait(false);
                 }
                 catch
                 {
@@ -88,11 +89,11 @@ namespace Locking
                 this.lastTask = Task.Run(taskFunction);
                 this.lastName = name;
 
-                return (Task)(this.lastTask);
+                return this.lastTask;
             }
             finally
             {
-                ((SemaphoreSlim)(this.gate)).Release();
+                this.gate.Release();
             }
         }
     }

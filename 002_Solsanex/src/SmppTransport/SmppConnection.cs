@@ -579,7 +579,7 @@ namespace SmppTransport
             if (disposed)
                 return Task.FromResult(true);
 
-            return connectionLock.RunExclusiveAsync2(StringTable.ejz(11456), DisconnectCoreAsync);
+            return connectionLock.RunExclusiveNoResultAsync(StringTable.ejz(11456), DisconnectCoreAsync);
         }
 
         private async Task DisconnectCoreAsync()

@@ -24,7 +24,7 @@ namespace Solsanex.Tests.SMPP
             Type type = Internal("Locking.KeyedAsyncLock");
             object gate = Activator.CreateInstance(type);
             MethodInfo run = type.GetMethod("RunExclusiveAsync").MakeGenericMethod(typeof(int));
-            MethodInfo run2 = type.GetMethod("RunExclusiveAsync2");
+            MethodInfo run2 = type.GetMethod("RunExclusiveNoResultAsync");
 
             Func<Task<int>> fail = () => { throw new InvalidOperationException("first"); };
             await Assert.ThrowsAsync<InvalidOperationException>(() => (Task<int>)run.Invoke(gate, new object[] { "connect", fail }));
