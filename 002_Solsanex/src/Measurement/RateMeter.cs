@@ -15,7 +15,7 @@ namespace Measurement
         #region Fields
 
         /// <summary>
-        /// Guards both value and the stopwatch, so reads, writes and measurements never interleave.
+        /// Guards both limit and the stopwatch, so reads, writes and measurements never interleave.
         /// </summary>
         private readonly object lockObj;
 
@@ -23,7 +23,7 @@ namespace Measurement
         /// Holds the LimitRate as object. The check against LimitRate.NoLimit is therefore a
         /// reference comparison.
         /// </summary>
-        private object value;
+        private object limit;
 
         private readonly Stopwatch timer;
 
@@ -47,7 +47,7 @@ namespace Measurement
                 {
                     Monitor.Enter(lockObj, ref lockWasTaken);
 
-                    limitRate = (LimitRate)value;
+                    limitRate = (LimitRate)limit;
                 }
                 finally
                 {
@@ -66,7 +66,7 @@ namespace Measurement
                 {
                     Monitor.Enter(lockObj, ref lockWasTaken);
 
-                    this.value = value;
+                    this.limit = value;
                 }
                 finally
                 {
@@ -104,16 +104,13 @@ namespace Measurement
         {
             var lockWasTaken = false;
             bool result;
-            object obj = lockObj;
 
             try
             {
-                Monitor.Enter(obj, ref lockWasTaken);
+                Monitor.Enter(lockObj, ref lockWasTaken);
                 // Only the NoLimit instance itself skips measuring; an equal but separate
                 // LimitRate is still measured.
-                var isNoLimit = value == LimitRate.NoLimit;
-
-                if (isNoLimit)
+                if (limit == LimitRate.NoLimit)
                     result = true;
 
                 else
@@ -129,7 +126,7 @@ namespace Measurement
 
                     // The result is false only when the single call in the elapsed interval beats
                     // the allowed rate; true means the call may proceed.
-                    if (ticks > 0 && elapsedRate.IsFasterThan((LimitRate)value))
+                    if (ticks > 0 && elapsedRate.IsFasterThan((LimitRate)limit))
                         result = false;
                     else
                         result = true;
@@ -138,7 +135,7 @@ namespace Measurement
             finally
             {
                 if (lockWasTaken)
-                    Monitor.Exit(obj);
+                    Monitor.Exit(lockObj);
             }
 
             return result;
