@@ -44,12 +44,12 @@ namespace Scheduling
                 if (!isWorkerThread.Value)
                     await Task.WhenAll(pending).ConfigureAwait(false);
             }
-            catch (AggregateException n)
+            catch (AggregateException ex)
             {
-                n.Handle((r) => r is TaskCanceledException);
+                ex.Handle((inner) => inner is TaskCanceledException);
             }
         }
-        public int PendingTaskCount()
+        public int WorkerCount()
         {
             lock (workers)
                 return workers.Count;
@@ -66,12 +66,11 @@ namespace Scheduling
         }
         private void WorkerLoop()
         {
-            bool needsName = !Thread.CurrentThread.IsThreadPoolThread && string.IsNullOrEmpty(Thread.CurrentThread.Name);
-            if (needsName)
+            if (!Thread.CurrentThread.IsThreadPoolThread && string.IsNullOrEmpty(Thread.CurrentThread.Name))
             {
                 string name = StringTable.ejz(10086);
-                if (!string.IsNullOrEmpty((string)namePrefix))
-                    name = (string)namePrefix + name;
+                if (!string.IsNullOrEmpty(namePrefix))
+                    name = namePrefix + name;
                 Thread.CurrentThread.Name = name;
             }
             isWorkerThread.Value = true;
@@ -123,7 +122,7 @@ namespace Scheduling
                     int excess = live - count;
                     retiring += excess;
                     for (int i = 0; i < excess; i++)
-                        QueueTask((Task)Task.FromResult(0));
+                        QueueTask(Task.FromResult(0));
                 }
             }
         }
@@ -181,7 +180,7 @@ namespace Scheduling
         }
 
         private readonly CancellationToken cancellationToken;
-        private readonly object namePrefix;
+        private readonly string namePrefix;
         private readonly ThreadLocal<bool> isWorkerThread;
         private readonly BlockingCollection<Task> taskQueue;
         private readonly List<Task> workers;

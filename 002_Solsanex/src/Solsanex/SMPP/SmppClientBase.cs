@@ -113,7 +113,7 @@ namespace Solsanex.SMPP
         public QueueState Queue => new QueueState(
             sendQueue?.GetPendingCount() ?? 0,
             receiveQueue?.QueuedTaskCount() ?? 0,
-            receiveQueue?.PendingTaskCount() ?? 0,
+            receiveQueue?.WorkerCount() ?? 0,
             GetPendingCount(pendingRequests));
 
         /// <summary>
