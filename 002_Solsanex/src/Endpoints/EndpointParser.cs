@@ -20,7 +20,7 @@ namespace Endpoints
         {
             // Fewer than 8 available bytes is treated as no header, so null is returned and
             // nothing is thrown.
-            if (reader.Start < 8)
+            if (reader.Length < 8)
             {
                 return null;
             }
@@ -136,7 +136,7 @@ namespace Endpoints
         {
             // Both the length check and the signature check return null, so a missing header is
             // never an error.
-            if (reader.Start < 16 || !reader.MatchesBufferAtPosition(ProxySignatures.BinaryHeader.Signature))
+            if (reader.Length < 16 || !reader.MatchesBufferAtPosition(ProxySignatures.BinaryHeader.Signature))
             {
                 return null;
             }

@@ -13,10 +13,10 @@ namespace Serialization
         /// <summary>
         /// Создает новый экземпляр оболочки.
         /// </summary>
-        /// <param name="o">Массив данных, представляющий собой PDU.</param>
+        /// <param name="data">Массив данных, представляющий собой PDU.</param>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public BinaryBufferReader(byte[] o)
-            : this (o, 0)
+        public BinaryBufferReader(byte[] data)
+            : this (data, 0)
         {
             
         }
@@ -24,11 +24,11 @@ namespace Serialization
         /// <summary>
         /// Создает новый экземпляр оболочки.
         /// </summary>
-        /// <param name="o">Массив данных, представляющий собой PDU.</param>
-        /// <param name="s">Начальная позиция чтения.</param>
+        /// <param name="data">Массив данных, представляющий собой PDU.</param>
+        /// <param name="offset">Начальная позиция чтения.</param>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public BinaryBufferReader(byte[] o, int s)
-            : this(o, s, o.Length - s)
+        public BinaryBufferReader(byte[] data, int offset)
+            : this(data, offset, data.Length - offset)
         {
             
         }
@@ -36,20 +36,20 @@ namespace Serialization
         /// <summary>
         /// Создает новый экземпляр оболочки.
         /// </summary>
-        /// <param name="o">Массив данных, представляющий собой PDU.</param>
-        /// <param name="s">Начальная позиция чтения.</param>
-        /// <param name="x">Количество байт, доступных для чтения.</param>
+        /// <param name="data">Массив данных, представляющий собой PDU.</param>
+        /// <param name="offset">Начальная позиция чтения.</param>
+        /// <param name="count">Количество байт, доступных для чтения.</param>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public BinaryBufferReader(byte[] o, int s, int x)
+        public BinaryBufferReader(byte[] data, int offset, int count)
         {
-            if (o.Length < s + x)
+            if (data.Length < offset + count)
                 throw new System.ArgumentException((string) GetResourceString(6140), (string) GetResourceString(6226));
 
             // Записываем в переменные.
-            position = s;
-            start = x;
-            buffer = o;
-            smppLength = s + x;
+            position = offset;
+            length = count;
+            buffer = data;
+            dataEnd = offset + count;
         }
 
         /// <summary>
@@ -73,12 +73,12 @@ namespace Serialization
             }
         }
 
-        public int Start
+        public int Length
         {
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
             get
             {
-                return start;
+                return length;
             }
         }
 
@@ -90,7 +90,7 @@ namespace Serialization
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
             get
             {
-                return smppLength - position;
+                return dataEnd - position;
             }
         }
         
@@ -100,7 +100,7 @@ namespace Serialization
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public byte ReadByte()
         {
-            return ((byte[]) buffer)[position++];
+            return buffer[position++];
         }
         
         /// <summary>
@@ -118,9 +118,9 @@ namespace Serialization
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public uint ReadUInt32()
         {
-            uint s = ReadUInt32At(buffer, position);
+            uint value = ReadUInt32At(buffer, position);
             position += 4;
-            return s;
+            return value;
         }
         
         /// <summary>
@@ -145,11 +145,10 @@ namespace Serialization
         public byte[] ReadBytes(int fixedLength)
         {
             byte[] buff = new byte[fixedLength];
-            byte[] o = buff;
 
             CopyBytes(buffer, position, buff, 0, fixedLength);
             position += fixedLength;
-            return o;
+            return buff;
         }
         
         /// <summary>
@@ -159,7 +158,7 @@ namespace Serialization
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal string ReadString()
         {
-            return ReadEncodedString((Encoding) defaultEncoding);
+            return ReadEncodedString(defaultEncoding);
         }
 
         /// <summary>
@@ -167,32 +166,29 @@ namespace Serialization
         /// и сдвигает текущую позицию буфера.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal string ReadEncodedString(Encoding Encod)
+        internal string ReadEncodedString(Encoding encoding)
         {            
             int end = position;
-            bool found;
-            string s;
+            string text;
             
             try
             {
                 // Поиск конца строки - нулевого байта.
-                end = System.Array.IndexOf((byte[]) buffer, (byte) 0, position, smppLength - position);
-
-                found = end > Position;
+                end = System.Array.IndexOf(buffer, (byte) 0, position, dataEnd - position);
 
                 // Если конец строки не найден или строка пустая, то считать строку пустой.
-                if (!found)
+                if (end <= Position)
                 {
                     position ++;
                     return String.Empty; 
                 }
 
-                s = (string) GetDecodedString(Encod, buffer, position, end - position);
+                text = (string) GetDecodedString(encoding, buffer, position, end - position);
 
                 // Сдвинуть начало буфера в конец текущей строки.
                 position = end + 1;
 
-                return s;
+                return text;
             }
             catch (Exception )
             {
@@ -215,19 +211,19 @@ namespace Serialization
         /// Декодирует строку, завершаемую нулевым байтом, с начала буфера в заданной кодировке.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static string DecodeStringWithEncoding(object buff, object encod)
+        public static string DecodeStringWithEncoding(object buff, object encoding)
         {
             int length = 0;
-            return DecodeStringSpan(encod, buff, ref length);
+            return DecodeStringSpan(encoding, buff, ref length);
         }
 
         /// <summary>
         /// Декодирует строку, завершаемую нулевым байтом, с заданной позиции в кодировке по умолчанию.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static string DecodeStringFrom(object buff, ref int x)
+        public static string DecodeStringFrom(object buff, ref int offset)
         {
-            return DecodeStringSpan(defaultEncoding, buff, ref x);
+            return DecodeStringSpan(defaultEncoding, buff, ref offset);
         }
 
         /// <summary>
@@ -235,34 +231,34 @@ namespace Serialization
         /// и сдвигает позицию за конец строки.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static string DecodeStringSpan(object encod, object buff, ref int x)
+        public static string DecodeStringSpan(object encoding, object buff, ref int offset)
         {
-            int winNow = x;
-            string s;
+            int end = offset;
+            string text;
             
             try
             {
                 // Поиск конца строки - нулевого байта.
-                while (((byte[])buff)[winNow] != 0)
-                    winNow ++;
+                while (((byte[])buff)[end] != 0)
+                    end ++;
 
                 // Если строка пустая, то пропустить нулевой байт.
-                if (winNow > x)
+                if (end > offset)
                 {
-                    s = (string) GetDecodedString(encod, buff, x, winNow - x);
+                    text = (string) GetDecodedString(encoding, buff, offset, end - offset);
 
                     // Сдвинуть начало буфера в конец текущей строки.
-                    x = winNow + 1;
+                    offset = end + 1;
 
-                    return s;
+                    return text;
                 }
 
-                x = x + 1;
+                offset = offset + 1;
                 return String.Empty;
             }
             catch (Exception )
             {
-                x = winNow + 1;
+                offset = end + 1;
                 return String.Empty;
             }
         }
@@ -271,37 +267,37 @@ namespace Serialization
         /// Декодирование 4-х байтного целого из буфера вне класса.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static int ReadInt32At(object buff, int winNow)
+        public static int ReadInt32At(object buff, int offset)
         {
-            return (((byte[])buff)[winNow] << 24) | (((byte[])buff)[winNow + 1] << 16) 
-                | (((byte[])buff)[winNow + 2] << 8) | ((byte[])buff)[winNow + 3];
+            return (((byte[])buff)[offset] << 24) | (((byte[])buff)[offset + 1] << 16) 
+                | (((byte[])buff)[offset + 2] << 8) | ((byte[])buff)[offset + 3];
         }
 
         /// <summary>
         /// Декодирование 4-х байтного целого без знака из буфера вне класса.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static uint ReadUInt32At(object buff, int winNow)
+        public static uint ReadUInt32At(object buff, int offset)
         {
-            return (uint) ReadInt32At(buff, winNow);
+            return (uint) ReadInt32At(buff, offset);
         }
 
         /// <summary>
         /// Декодирование 2-х байтного целого из буфера вне класса.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static ushort ReadUInt16At(object buff, int winNow)
+        public static ushort ReadUInt16At(object buff, int offset)
         {
-            return (ushort) ((((byte[])buff)[winNow] << 8) | ((byte[])buff)[winNow + 1]);
+            return (ushort) ((((byte[])buff)[offset] << 8) | ((byte[])buff)[offset + 1]);
         }
 
         /// <summary>
         /// Декодирование 1-го байта из буфера вне класса.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static byte ReadByteAt(object buff, int winNow)
+        public static byte ReadByteAt(object buff, int offset)
         {
-            return ((byte[])buff)[winNow];
+            return ((byte[])buff)[offset];
         }
 
         /// <summary>
@@ -312,7 +308,7 @@ namespace Serialization
         {
             for (int i = 0; i < buff.Length; i++)
             {
-                if (buff[i] != ((byte[]) buffer)[Position + i])
+                if (buff[i] != buffer[Position + i])
                     return false;
             }
 
@@ -323,18 +319,18 @@ namespace Serialization
         /// Возвращает старший полубайт заранее декодируемого байта.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static byte GetHighNibble(byte t)
+        public static byte GetHighNibble(byte value)
         {
-            return (byte) (t >> 4);
+            return (byte) (value >> 4);
         }
 
         /// <summary>
         /// Возвращает младший полубайт заранее декодируемого байта.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static byte GetLowNibble(byte t)
+        public static byte GetLowNibble(byte value)
         {
-            return (byte) (t & 0x0f);
+            return (byte) (value & 0x0f);
         }
 
         /// <summary>
@@ -361,8 +357,8 @@ namespace Serialization
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public string ReadLine()
         {
-            int posCR = System.Array.IndexOf((byte[]) buffer, (byte) 0x0d, position, smppLength - position);
-            int posLF = System.Array.IndexOf((byte[]) buffer, (byte) 0x0a, position, smppLength - position);
+            int posCR = System.Array.IndexOf(buffer, (byte) 0x0d, position, dataEnd - position);
+            int posLF = System.Array.IndexOf(buffer, (byte) 0x0a, position, dataEnd - position);
 
             // Строка должна завершаться парой \r\n.
             if (posCR < 0 || posLF < 0 || posLF - 1 != posCR)
@@ -377,9 +373,9 @@ namespace Serialization
         /// Сдвигает текущую позицию буфера на заданное число байт.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public void Skip(int dl)
+        public void Skip(int count)
         {
-            position = position + dl;
+            position = position + count;
         }
 
         /// <summary>
@@ -397,11 +393,11 @@ namespace Serialization
         private static readonly System.Text.Encoding defaultEncoding;
         // Текущая позиция в буфере.
         private int position;
-        private readonly int start;
+        private readonly int length;
         // Image pdu.
-        private readonly object buffer;
+        private readonly byte[] buffer;
         // Указатель на конец актуальных данных в буфере при чтении. 
-        private readonly int smppLength;
+        private readonly int dataEnd;
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         static BinaryBufferReader()

@@ -281,7 +281,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new DeliverSmResp(header);
 
-            bool optionalExists = buff.Position < buff.Start;
+            bool optionalExists = buff.Position < buff.Length;
 
             if (optionalExists)
             {
@@ -318,7 +318,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new DataSmResp(header);
 
-            bool optionalExists = buff.Position < buff.Start;
+            bool optionalExists = buff.Position < buff.Length;
             if (optionalExists)
             {
                 pdu.MessageId = buff.ReadString();
@@ -360,7 +360,7 @@ namespace Solsanex.SMPP.Common
         {
             var submitSmResp = new SubmitSmResp(header);
 
-            bool optionalExists = buff.Start > 16;
+            bool optionalExists = buff.Length > 16;
 
             // Body is present only if PDU length is greater than 16
             if (optionalExists)
@@ -457,7 +457,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new SubmitMultiResp(header);
 
-            bool optionalExists = buff.Start > 16;
+            bool optionalExists = buff.Length > 16;
             
             // Body is present only if PDU length is greater than 16
             if (optionalExists)
@@ -488,7 +488,7 @@ namespace Solsanex.SMPP.Common
         {
             var pdu = new QuerySmResp(header);
 
-            bool optionalExists = buff.Position < buff.Start;
+            bool optionalExists = buff.Position < buff.Length;
             if (optionalExists)
             {
                 pdu.MessageId = buff.ReadString();
