@@ -32,15 +32,13 @@ namespace Smpp.KeepAlive
 		{
 			// A zero or negative interval disables enquire-link; only then is the inactivity
 			// timeout used.
-			bool isEnabledEnquireLink = _client.EnquireLinkInterval > TimeSpan.Zero;
-			if (isEnabledEnquireLink)
+			if (_client.EnquireLinkInterval > TimeSpan.Zero)
 			{
 				TimeoutExtensions.ObserveFaults(EnquireLinkTimerAsync(_client.EnquireLinkInterval, cancelToken));
 				return;
 			}
 
-			bool isEnabledInactivityTimeout = _client.InactivityTimeout > TimeSpan.Zero;
-			if (isEnabledInactivityTimeout)
+			if (_client.InactivityTimeout > TimeSpan.Zero)
 			{
 				TimeoutExtensions.ObserveFaults(InactivityDelayAsync(_client.InactivityTimeout, cancelToken));
 			}
@@ -66,12 +64,12 @@ namespace Smpp.KeepAlive
 
 				// Each pass waits for either the timeout or an activity signal, then reschedules
 				// itself with a fresh call rather than looping.
-				var checkInactivityTimerTask = await Task.WhenAny(checkInactivityDelayTask, activityTask);
+				var completedTask = await Task.WhenAny(checkInactivityDelayTask, activityTask);
 
-				if (checkInactivityTimerTask.IsCanceled)
+				if (completedTask.IsCanceled)
 					return;
 
-				if (checkInactivityTimerTask == activityTask)
+				if (completedTask == activityTask)
 				{
 					// Cancels the pending delay so the abandoned pass does not keep a timer
 					// running after the next pass starts.
@@ -94,20 +92,19 @@ namespace Smpp.KeepAlive
 					var timeNotifierTask = Task.Delay(interval, combinedTokenSource.Token);
 					Task activityTask = _timerEnquireLinkToken.WaitAsync();
 
-					var checkInactivityTimerTask = await Task.WhenAny(timeNotifierTask, activityTask);
+					var completedTask = await Task.WhenAny(timeNotifierTask, activityTask);
 
-					if (checkInactivityTimerTask.IsCanceled)
+					if (completedTask.IsCanceled)
 						return;
 
-					if (checkInactivityTimerTask == activityTask)
+					if (completedTask == activityTask)
 					{
 						combinedTokenSource.Cancel();
 						TimeoutExtensions.ObserveFaults(EnquireLinkTimerAsync(_client.EnquireLinkInterval, cancelToken));
 						return;
 					}
 
-					var enquireLinkRespTask = _client.EnquireLink();
-					var enquireLinkRespPdu = await enquireLinkRespTask;
+					var enquireLinkRespPdu = await _client.EnquireLink();
 					var status = enquireLinkRespPdu.Header.Status;
 
 					// A lost connection still reschedules, so checks keep running until the token
