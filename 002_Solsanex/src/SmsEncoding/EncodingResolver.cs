@@ -16,7 +16,7 @@ namespace SmsEncoding
     /// </summary>
     internal class EncodingResolver
     {
-        private readonly object map;
+        private readonly EncodingMapper map;
 
         public EncodingResolver(EncodingMapper map)
         {
@@ -29,21 +29,18 @@ namespace SmsEncoding
             // Without a mapper, the process default encoding is used for both members of the pair.
             Encoding encoding = Encoding.GetEncoding(0);
 
-            bool useMapper = map != null;
-            if (useMapper)
+            if (map != null)
             {
-                encoding = ((EncodingMapper)map).GetMappedEncoding(dataCoding);
+                encoding = map.GetMappedEncoding(dataCoding);
             }
 
             EncodingPair container = new EncodingPair { PrimaryEncoding = encoding, PackedEncoding = encoding };
 
             // Only codings that set neither the octet nor the UCS2 bits count as 7-bit. Every
             // other coding keeps the same encoding for both members.
-            bool isSevenBit = IsSevenBitCoding(dataCoding);
-            if (isSevenBit)
+            if (IsSevenBitCoding(dataCoding))
             {
-                bool isGsmEncoding = container.PrimaryEncoding is GSMEncoding;
-                if (isGsmEncoding)
+                if (container.PrimaryEncoding is GSMEncoding)
                 {
                     // Packing wraps the mapped GSM encoding so its alphabets carry over. Any other
                     // mapped encoding gets a packed form with default settings.
@@ -67,8 +64,7 @@ namespace SmsEncoding
 
             //  Choose an extension alphabet from the last single shift header
             List<NationalLanguageSingleShift> singleShifts = headers.Of<NationalLanguageSingleShift>();
-            bool isNLSingleShift = singleShifts != null && singleShifts.Count > 0;
-            if (isNLSingleShift)
+            if (singleShifts != null && singleShifts.Count > 0)
             {
                 NationalLanguageSingleShift lastSingleShift = singleShifts[singleShifts.Count - 1];
                 switch (lastSingleShift.Language)
@@ -87,8 +83,7 @@ namespace SmsEncoding
 
             //  Choose an alphabet from the last locking shift header
             List<NationalLanguageLockingShift> lockingShifts = headers.Of<NationalLanguageLockingShift>();
-            bool isNLLockingShift = lockingShifts != null && lockingShifts.Count > 0;
-            if (isNLLockingShift)
+            if (lockingShifts != null && lockingShifts.Count > 0)
             {
                 NationalLanguageLockingShift lastLockingShift = lockingShifts[lockingShifts.Count - 1];
                 switch (lastLockingShift.Language)
