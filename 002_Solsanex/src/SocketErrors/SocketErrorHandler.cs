@@ -39,23 +39,22 @@ namespace SocketErrors
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static SocketError GetSocketError(this object e)
+        internal static SocketError GetSocketError(this object error)
         {
             // Only the first inner exception is looked at; an AggregateException holding several
             // errors reports just that one.
-            if (e is AggregateException)
-                e = GetInnerException(e);
+            if (error is AggregateException)
+                error = GetInnerException(error);
 
-            var asSock = e as SocketException;
+            var asSock = error as SocketException;
             if (asSock != null)
                 return GetSocketErrorCode(asSock);
 
             // An IOException counts only when its direct inner exception is a SocketException;
             // deeper nesting is not searched.
-            var asIo = e as IOException;
-            if (asIo != null)
+            if (error is IOException)
             {
-                asSock = GetInnerException(e) as SocketException;
+                asSock = GetInnerException(error) as SocketException;
                 if (asSock != null)
                     return GetSocketErrorCode(asSock);
             }
@@ -64,38 +63,29 @@ namespace SocketErrors
             return SocketError.SocketError;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object FormatMessage(object o, object s)// o - format, s - params
+        internal static object FormatMessage(object format, object argument)
         {
-            return string.Format
-                                (
-                                    (string)
-                                    o, //format
-                                    s//params
-                                );
+            return string.Format((string)format, argument);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetMessageText(int o)
+        internal static object GetMessageText(int id)
         {
-            return Localization.StringTable.ejz(o);
+            return Localization.StringTable.ejz(id);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatText(object o, object s)//left and right
+        internal static object ConcatText(object left, object right)
         {
-            return
-                string.Concat(
-                                (string)o,
-                                (string)s
-                            );
+            return string.Concat((string)left, (string)right);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetInnerException(object o)
+        internal static object GetInnerException(object exception)
         {
-            return ((Exception)o).InnerException;
+            return ((Exception)exception).InnerException;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static SocketError GetSocketErrorCode(object o)
+        internal static SocketError GetSocketErrorCode(object exception)
         {
-            return ((SocketException)o).SocketErrorCode;
+            return ((SocketException)exception).SocketErrorCode;
         }
     }
 }
