@@ -285,9 +285,9 @@ namespace Sms
                 // The segmenter gets the same inputs as the binary branch: whether the
                 // concatenation header eats into the part size, the length of the headers in each
                 // part, and the size limit. Convert.ToByte throws if the headers exceed 255 bytes.
-                options.SetBoolFlag(!UseSar);
-                options.SetByteValue(Convert.ToByte(UseSar && MessageInPayloadEnabled ? 0 : SmppWriter.GetLength(userDataHeaders)));
-                options.SetShortValue(MessagePayloadLength);
+                options.SetConcatenateInHeader(!UseSar);
+                options.SetHeadersLength(Convert.ToByte(UseSar && MessageInPayloadEnabled ? 0 : SmppWriter.GetLength(userDataHeaders)));
+                options.SetMessageLength(MessagePayloadLength);
                 source = new MessageSegmenter(MessageText, resolver.ResolveEncoding(DataCoding, userDataHeaders), options);
             }
             else

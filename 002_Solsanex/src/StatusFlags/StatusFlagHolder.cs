@@ -6,38 +6,38 @@ namespace StatusFlags
     /// </summary>
     internal class StatusFlagHolder
     {
-        private bool _boolFlag;
-        private byte _byteValue;
-        private ushort _shortValue;
+        private bool _concatenateInHeader;
+        private byte _headersLength;
+        private ushort _messageLength;
 
-        public bool GetBoolFlag()
+        public bool GetConcatenateInHeader()
         {
-            return this._boolFlag;
+            return this._concatenateInHeader;
         }
 
-        public void SetBoolFlag(bool value)
+        public void SetConcatenateInHeader(bool value)
         {
-            this._boolFlag = value;
+            this._concatenateInHeader = value;
         }
 
-        public byte GetByteValue()
+        public byte GetHeadersLength()
         {
-            return this._byteValue;
+            return this._headersLength;
         }
 
-        public void SetByteValue(byte value)
+        public void SetHeadersLength(byte value)
         {
-            this._byteValue = value;
+            this._headersLength = value;
         }
 
-        public ushort GetShortValue()
+        public ushort GetMessageLength()
         {
-            return this._shortValue;
+            return this._messageLength;
         }
 
-        public void SetShortValue(ushort value)
+        public void SetMessageLength(ushort value)
         {
-            this._shortValue = value;
+            this._messageLength = value;
         }
     }
 }

@@ -34,10 +34,11 @@ namespace App.Messaging
         private List<ArraySegment<byte>> segments;
 
         /// <summary>
-        /// options: bool flag = concatenation in the user data header (no SAR), byte value = length
-        /// of the headers that travel in each part, with the UDHL octet, short value = octets of
-        /// one message. When the text must be split without SAR, the concatenation element (5
-        /// octets, and the UDHL octet when there is no other header) comes off each part as well.
+        /// options: ConcatenateInHeader = concatenation in the user data header (no SAR),
+        /// HeadersLength = length of the headers that travel in each part, with the UDHL octet,
+        /// MessageLength = octets of one message. When the text must be split without SAR, the
+        /// concatenation element (5 octets, and the UDHL octet when there is no other header) comes
+        /// off each part as well.
         /// </summary>
         public MessageSegmenter(string text, EncodingPair encodingPair, StatusFlagHolder options)
         {
@@ -45,10 +46,10 @@ namespace App.Messaging
             chars = text.ToCharArray();
             boundaries = StringInfo.ParseCombiningCharacters(text);
 
-            int headersLength = options.GetByteValue();
-            int maxBytes = options.GetShortValue() - headersLength;
+            int headersLength = options.GetHeadersLength();
+            int maxBytes = options.GetMessageLength() - headersLength;
             int totalBytes = encodingPair.PackedEncoding.GetByteCount(chars);
-            if (options.GetBoolFlag() && totalBytes > maxBytes)
+            if (options.GetConcatenateInHeader() && totalBytes > maxBytes)
             {
                 maxBytes -= headersLength == 0 ? 6 : 5;
                 headersLength += headersLength == 0 ? 6 : 5;
