@@ -31,7 +31,7 @@ queues[i] = new ConcurrentQueue<Task>();
 [MethodImpl(MethodImplOptions.NoInlining)]
 public bool TryAdd(Task item)
 {
-IdentifiedTask identified = (object)item as IdentifiedTask;
+IdentifiedTask identified = item as IdentifiedTask;
 // Adds take the same lock as takes and ToArray, so the count always matches the queued items.
 lock (queues)
 {
