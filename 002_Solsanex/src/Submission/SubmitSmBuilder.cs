@@ -12,8 +12,8 @@ namespace Submission
     /// </summary>
     class SubmitSmBuilder : SmppRequestBuilderBase<ISubmitSmBuilder, SubmitSm>, ISubmitSmBuilder, IBuilder<SubmitSm>, ISourceAddressBuilder<ISubmitSmBuilder>, IDestinationAddressBuilder<ISubmitSmBuilder>, IParametersBuilder<ISubmitSmBuilder>, IRegisteredDeliveryBuilder<ISubmitSmBuilder>
     {
-        private object scheduledDeliveryTime;
-        private object validityPeriod;
+        private string scheduledDeliveryTime;
+        private string validityPeriod;
         private byte registeredDelivery;
         private byte protocolId;
 
@@ -21,10 +21,7 @@ namespace Submission
             : base()
         {
             scheduledDeliveryTime = String.Empty;
-
-            {
-                validityPeriod = String.Empty;
-            }
+            validityPeriod = String.Empty;
         }
 
         public ISubmitSmBuilder DeliveryReceipt(SMSCDeliveryReceipt value)
@@ -105,8 +102,6 @@ namespace Submission
             }
             else
             {
-                // The result is stored as object, and CreatePdu casts it back to string, so the
-                // formatted value must be a string or null.
                 validityPeriod = FormatTimeSpan(timeSpan);
             }
 
@@ -139,77 +134,56 @@ namespace Submission
         /// </summary>
         protected override SubmitSm CreatePdu()
         {
-            SubmitSm localPDU;
-            {
-                localPDU = new SubmitSm();
-                SetServiceType((object)localPDU, ServiceTypeValue);
-                localPDU.SourceAddress = SourceAddress;
-                localPDU.DestinationAddress = DestinationAddress;
-                SetDataCoding((object)localPDU, DataCoding);
-                localPDU.RegisteredDelivery = (registeredDelivery);
-                localPDU.ProtocolId = (protocolId);
-                SetScheduledDeliveryTime((object)localPDU, scheduledDeliveryTime);
-                // A direct cast, so a value that isn't a string or null throws
-                // InvalidCastException here.
-                localPDU.ValidityPeriod = ((string)validityPeriod);
-                return localPDU;
-            }
+            SubmitSm localPDU = new SubmitSm();
+            SetServiceType(localPDU, ServiceTypeValue);
+            localPDU.SourceAddress = SourceAddress;
+            localPDU.DestinationAddress = DestinationAddress;
+            SetDataCoding(localPDU, DataCoding);
+            localPDU.RegisteredDelivery = registeredDelivery;
+            localPDU.ProtocolId = protocolId;
+            SetScheduledDeliveryTime(localPDU, scheduledDeliveryTime);
+            localPDU.ValidityPeriod = validityPeriod;
+            return localPDU;
         }
 
-        internal static byte ToByteValue(object o)
+        internal static byte ToByteValue(object value)
         {
-            {
-                return Convert.ToByte(o);
-            }
+            return Convert.ToByte(value);
         }
 
-        internal static bool AreDateTimesEqual(DateTime o, DateTime s)
+        internal static bool AreDateTimesEqual(DateTime left, DateTime right)
         {
-            {
-                return o == s;
-            }
+            return left == right;
         }
 
-        internal static object FormatDateTime(DateTime dateTime)
+        internal static string FormatDateTime(DateTime dateTime)
         {
-            {
-                return SmppTime.Format(dateTime);
-            }
+            return SmppTime.Format(dateTime);
         }
 
-        internal static bool AreTimeSpansEqual(TimeSpan o, TimeSpan s)
+        internal static bool AreTimeSpansEqual(TimeSpan left, TimeSpan right)
         {
-            {
-                return o == s;
-            }
+            return left == right;
         }
 
-        internal static object FormatTimeSpan(TimeSpan timeSpan)
+        internal static string FormatTimeSpan(TimeSpan timeSpan)
         {
-            {
-                return SmppTime.Format(timeSpan);
-            }
+            return SmppTime.Format(timeSpan);
         }
 
-        internal static void SetServiceType(object o, object s)
+        internal static void SetServiceType(object pdu, object serviceType)
         {
-            {
-                ((SubmitSm)o).ServiceType = (string)s;
-            }
+            ((SubmitSm)pdu).ServiceType = (string)serviceType;
         }
 
-        internal static void SetDataCoding(object o, DataCodings value)
+        internal static void SetDataCoding(object pdu, DataCodings value)
         {
-            {
-                ((SubmitSm)o).DataCoding = value;
-            }
+            ((SubmitSm)pdu).DataCoding = value;
         }
 
-        internal static void SetScheduledDeliveryTime(object o, object s)
+        internal static void SetScheduledDeliveryTime(object pdu, object time)
         {
-            {
-                ((SubmitSm)o).ScheduledDeliveryTime = (string)s;
-            }
+            ((SubmitSm)pdu).ScheduledDeliveryTime = (string)time;
         }
     }
 }
