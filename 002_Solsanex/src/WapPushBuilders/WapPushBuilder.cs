@@ -19,11 +19,11 @@ namespace WapPushBuilders
         IWapPushBuilder,
         IBuilder<SubmitSm>
     {
-        private object _scheduleDeliveryTime = null;
-        private object _validityPeriod = null;
+        private string _scheduleDeliveryTime = null;
+        private string _validityPeriod = null;
         private byte _transactionId = 0;
-        private object _url = null;
-        private object _title = null;
+        private string _url = null;
+        private string _title = null;
 
         public WapPushBuilder()
         {
@@ -50,7 +50,7 @@ namespace WapPushBuilders
         {
             using (var writer = new PduWriter())
             {
-                string url = (string)_url;
+                string url = _url;
 
                 // WSP: transaction id, PDU type Push, headers length 1, content type
                 // application/vnd.wap.sic (well-known 0x2E)
@@ -109,7 +109,7 @@ namespace WapPushBuilders
                 // of <indication> and <si>
                 writer.WriteByte2(0x07);
                 writer.WriteByte2(0x01);
-                WriteMessage(writer, (string)_title);
+                WriteMessage(writer, _title);
                 writer.WriteByte2(0x01);
                 writer.WriteByte2(0x01);
 
@@ -121,14 +121,12 @@ namespace WapPushBuilders
         {
             var submitSm = new SubmitSm();
 
-            submitSm.ServiceType = (string)this.ServiceTypeValue;
+            submitSm.ServiceType = this.ServiceTypeValue;
             submitSm.DataCoding = this.DataCoding;
-            // Both time fields hold either null or a string from SmppTime.Format, so these casts
-            // only see strings or null.
-            submitSm.ScheduledDeliveryTime = (string)this._scheduleDeliveryTime;
-            submitSm.ValidityPeriod = (string)this._validityPeriod;
-            submitSm.SourceAddress = (SmeAddress)this.SourceAddress;
-            submitSm.DestinationAddress = (SmeAddress)this.DestinationAddress;
+            submitSm.ScheduledDeliveryTime = this._scheduleDeliveryTime;
+            submitSm.ValidityPeriod = this._validityPeriod;
+            submitSm.SourceAddress = this.SourceAddress;
+            submitSm.DestinationAddress = this.DestinationAddress;
 
             return submitSm;
         }
@@ -145,72 +143,72 @@ namespace WapPushBuilders
             writer.WriteByte2(0);
         }
 
-        IWapPushBuilder IWapPushBuilder.TransactionId(byte o)
+        IWapPushBuilder IWapPushBuilder.TransactionId(byte value)
         {
-            this._transactionId = o;
+            this._transactionId = value;
             return this;
         }
 
-        IWapPushBuilder IWapPushBuilder.Title(string o)
+        IWapPushBuilder IWapPushBuilder.Title(string value)
         {
-            this._title = o;
+            this._title = value;
             return this;
         }
 
-        IWapPushBuilder IWapPushBuilder.Url(string o)
+        IWapPushBuilder IWapPushBuilder.Url(string value)
         {
-            this._url = o;
+            this._url = value;
             return this;
         }
 
-        IWapPushBuilder IWapPushBuilder.To(string o)
+        IWapPushBuilder IWapPushBuilder.To(string address)
         {
-            return base.To(o);
+            return base.To(address);
         }
 
-        IWapPushBuilder IWapPushBuilder.To(string o, AddressTON s, AddressNPI x)
+        IWapPushBuilder IWapPushBuilder.To(string address, AddressTON ton, AddressNPI npi)
         {
-            return base.To(o, s, x);
+            return base.To(address, ton, npi);
         }
 
-        IWapPushBuilder IWapPushBuilder.DeliverAt(DateTime o)
+        IWapPushBuilder IWapPushBuilder.DeliverAt(DateTime dateTime)
         {
             // DateTime.MinValue clears a previously set delivery time instead of formatting it.
-            if (o == DateTime.MinValue)
+            if (dateTime == DateTime.MinValue)
                 this._scheduleDeliveryTime = null;
             else
-                this._scheduleDeliveryTime = SmppTime.Format(o);
+                this._scheduleDeliveryTime = SmppTime.Format(dateTime);
             return this;
         }
 
-        IWapPushBuilder IWapPushBuilder.DeliverIn(TimeSpan o)
+        IWapPushBuilder IWapPushBuilder.DeliverIn(TimeSpan timeSpan)
         {
             // A zero span clears the delivery time, so DeliverIn(TimeSpan.Zero) undoes an earlier
             // DeliverAt.
-            if (o == TimeSpan.Zero)
+            if (timeSpan == TimeSpan.Zero)
                 this._scheduleDeliveryTime = null;
             else
-                this._scheduleDeliveryTime = SmppTime.Format(o);
+                this._scheduleDeliveryTime = SmppTime.Format(timeSpan);
             return this;
         }
 
-        IWapPushBuilder IWapPushBuilder.ExpireAt(DateTime o)
+        IWapPushBuilder IWapPushBuilder.ExpireAt(DateTime dateTime)
         {
             // DeliverAt/DeliverIn and ExpireAt/ExpireIn share one field each, so the last call
             // wins.
-            if (o == DateTime.MinValue)
+            if (dateTime == DateTime.MinValue)
                 this._validityPeriod = null;
             else
-                this._validityPeriod = SmppTime.Format(o);
+                this._validityPeriod = SmppTime.Format(dateTime);
             return this;
         }
 
-        IWapPushBuilder IWapPushBuilder.ExpireIn(TimeSpan o)
+        IWapPushBuilder IWapPushBuilder.ExpireIn(TimeSpan timeSpan)
         {
-            if (o == TimeSpan.Zero)
+            if (timeSpan == TimeSpan.Zero)
                 this._validityPeriod = null;
             else
-                this._validityPeriod = SmppTime.Format(o);
+                this._validityPeriod = SmppTime.Format(timeSpan);
             return this;
         }
     }
