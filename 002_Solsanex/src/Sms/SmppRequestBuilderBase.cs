@@ -23,10 +23,10 @@ using UserDataContracts;
 namespace Sms
 {
     /// <summary>
-    /// Fluent base for building SMPP request packets: setters return this as T0, so T0 must be a
-    /// type this instance can be cast to, or every setter returns null.
+    /// Fluent base for building SMPP request packets: setters return this as TBuilder, so
+    /// TBuilder must be a type this instance can be cast to, or every setter returns null.
     /// </summary>
-    internal abstract class SmppRequestBuilderBase<T0,T1>: IBuilder<T1>, ISourceAddressBuilder<T0>, IDestinationAddressBuilder<T0>, IParametersBuilder<T0> where T0: class where T1: SmppRequest
+    internal abstract class SmppRequestBuilderBase<TBuilder,TRequest>: IBuilder<TRequest>, ISourceAddressBuilder<TBuilder>, IDestinationAddressBuilder<TBuilder>, IParametersBuilder<TBuilder> where TBuilder: class where TRequest: SmppRequest
     {
         protected byte[] ShortMessage;
 
@@ -46,14 +46,14 @@ namespace Sms
         protected bool UseSar;
         protected byte ConcatenationReference;
 
-        private readonly List<Action<T1>> callbacks;
+        private readonly List<Action<TRequest>> callbacks;
 
-        protected abstract T1 CreatePdu();
+        protected abstract TRequest CreatePdu();
 
         #region IParametersBuilder<T> Members
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual T0 Text(string text)
+        public virtual TBuilder Text(string text)
         {
             // Text and binary data cannot both be set. Whichever is set first fixes the message
             // kind.
@@ -62,17 +62,17 @@ namespace Sms
                 throw new InvalidOperationException(StringTable.GetString(13148));
             }
             MessageText = text;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual T0 Data(byte[] data)
+        public virtual TBuilder Data(byte[] data)
         {
             return Data(null, data);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual T0 Data(byte[] headerData, byte[] data)
+        public virtual TBuilder Data(byte[] headerData, byte[] data)
         {
             if (MessageText != null)
             {
@@ -89,140 +89,140 @@ namespace Sms
                 }
             }
             ShortMessage = data;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 From(string address)
+        public TBuilder From(string address)
         {
             SourceAddress = new SmeAddress(address);
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 From(SmeAddress address)
+        public TBuilder From(SmeAddress address)
         {
             SourceAddress = address;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 From(string address, AddressTON ton, AddressNPI npi)
+        public TBuilder From(string address, AddressTON ton, AddressNPI npi)
         {
             SourceAddress = new SmeAddress(address, ton, npi);
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual T0 To(string address)
+        public virtual TBuilder To(string address)
         {
             DestinationAddress = new SmeAddress(address);
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual T0 To(SmeAddress address)
+        public virtual TBuilder To(SmeAddress address)
         {
             DestinationAddress = address;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual T0 To(string address, AddressTON ton, AddressNPI npi)
+        public virtual TBuilder To(string address, AddressTON ton, AddressNPI npi)
         {
             DestinationAddress = new SmeAddress(address, ton, npi);
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 Coding(DataCodings coding)
+        public TBuilder Coding(DataCodings coding)
         {
             DataCoding = coding;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 ServiceType(string type)
+        public TBuilder ServiceType(string type)
         {
             ServiceTypeValue = type;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 MessageInPayload(ushort maxLength = 65535)
+        public TBuilder MessageInPayload(ushort maxLength = 65535)
         {
             // Payload mode also switches on SAR, so a later ConcatenationInUDH turns SAR off again
             // while payload mode stays on. Payload mode still adds SAR TLVs regardless.
             MessageInPayloadEnabled = true;
             MessagePayloadLength = maxLength;
             UseSar = true;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 ConcatenationInSAR()
+        public TBuilder ConcatenationInSAR()
         {
             // Reference 0 is left for Create with a client to fill in.
             return ConcatenationInSAR(0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 ConcatenationInSAR(byte referenceNumber)
+        public TBuilder ConcatenationInSAR(byte referenceNumber)
         {
             ConcatenationReference = referenceNumber;
             UseSar = true;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 ConcatenationInUDH()
+        public TBuilder ConcatenationInUDH()
         {
             return ConcatenationInUDH(0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 ConcatenationInUDH(byte referenceNumber)
+        public TBuilder ConcatenationInUDH(byte referenceNumber)
         {
             UseSar = false;
             ConcatenationReference = referenceNumber;
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 AddParameter(TLV tlv)
+        public TBuilder AddParameter(TLV tlv)
         {
             optionalParameters.Add(tlv);
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 AddParameter(ushort tag, byte[] value)
+        public TBuilder AddParameter(ushort tag, byte[] value)
         {
             optionalParameters.Add(new TLV(tag, value));
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 AddParameter(OptionalTags tag, byte[] value)
+        public TBuilder AddParameter(OptionalTags tag, byte[] value)
         {
             optionalParameters.Add(new TLV(tag, value));
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 AddParameter(ushort tag, string value)
+        public TBuilder AddParameter(ushort tag, string value)
         {
             // String values are sent as ASCII with a trailing NUL terminator. Characters outside
             // ASCII become '?'.
             optionalParameters.Add(new TLV(tag, ASCIIEncoding.ASCII.GetBytes(value + Convert.ToChar(0))));
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 AddUserDataHeader(UserDataHeader header)
+        public TBuilder AddUserDataHeader(UserDataHeader header)
         {
             userDataHeaders.Add(header);
-            return this as T0;
+            return this as TBuilder;
         }
 
         #endregion IParametersBuilder<T> Members
@@ -230,16 +230,16 @@ namespace Sms
         #region IBuilder<T> Members
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        T1[] IBuilder<T1>.Create(SmppClientBase client)
+        TRequest[] IBuilder<TRequest>.Create(SmppClientBase client)
         {
             // When a client is supplied, a zero reference is presumably replaced from the client's
             // sequence generator. The mapper-only overload returns the parts with the reference as
             // set.
-            return EncodeSegments(client.EncodingMapper).EnsureReferenceNumber(client.SequenceGenerator).ToArray<T1>();
+            return EncodeSegments(client.EncodingMapper).EnsureReferenceNumber(client.SequenceGenerator).ToArray<TRequest>();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        T1[] IBuilder<T1>.Create(EncodingMapper mapper)
+        TRequest[] IBuilder<TRequest>.Create(EncodingMapper mapper)
         {
             return EncodeSegments(mapper);
         }
@@ -247,7 +247,7 @@ namespace Sms
         #endregion IBuilder<T> Members
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected virtual T1[] EncodeSegments(EncodingMapper mapper)
+        protected virtual TRequest[] EncodeSegments(EncodingMapper mapper)
         {
             ISegmentSource source = null;
 
@@ -297,7 +297,7 @@ namespace Sms
                 source = new ReadOnlySegmentList();
             }
 
-            List<T1> requests = new List<T1>();
+            List<TRequest> requests = new List<TRequest>();
             // Part numbers are 1-based, as the concatenation fields expect. The byte wraps after
             // 255, and Convert.ToByte on the count throws beyond that, so more than 255 parts
             // cannot be built.
@@ -308,7 +308,7 @@ namespace Sms
             {
                 byte[] message = segments[index].ToByteArray();
 
-                T1 request = CreatePdu();
+                TRequest request = CreatePdu();
                 request.SetEncodingMapper(mapper);
 
                 if (MessageInPayloadEnabled)
@@ -317,7 +317,7 @@ namespace Sms
 
                     if (parameterHolder == null)
                     {
-                        throw new InvalidOperationException(StringTable.GetString(13260) + typeof(T1).Name + StringTable.GetString(13290));
+                        throw new InvalidOperationException(StringTable.GetString(13260) + typeof(TRequest).Name + StringTable.GetString(13290));
                     }
 
                     // Part fields are only added when there is more than one part. A single
@@ -342,7 +342,7 @@ namespace Sms
 
                     if (userDataHolder == null)
                     {
-                        throw new InvalidOperationException(StringTable.GetString(13260) + typeof(T1).Name + StringTable.GetString(13392));
+                        throw new InvalidOperationException(StringTable.GetString(13260) + typeof(TRequest).Name + StringTable.GetString(13392));
                     }
 
                     // The PDU may already carry user data from CreatePdu. It is reused, not
@@ -369,7 +369,7 @@ namespace Sms
 
                             if (parameterHolder == null)
                             {
-                                throw new InvalidOperationException(StringTable.GetString(13474) + typeof(T1).Name + StringTable.GetString(13290));
+                                throw new InvalidOperationException(StringTable.GetString(13474) + typeof(TRequest).Name + StringTable.GetString(13290));
                             }
 
                             parameterHolder.Parameters.Add(new SARReferenceNumberParamter((ushort)ConcatenationReference));
@@ -397,14 +397,14 @@ namespace Sms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public T0 Set(Action<T1> action)
+        public TBuilder Set(Action<TRequest> action)
         {
             callbacks.Add(action);
-            return this as T0;
+            return this as TBuilder;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected void InvokeCallbacks(T1 request)
+        protected void InvokeCallbacks(TRequest request)
         {
             foreach (var callback in callbacks)
             {
@@ -413,13 +413,13 @@ namespace Sms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected void ApplyOptionalParameters(T1 request)
+        protected void ApplyOptionalParameters(TRequest request)
         {
             if (optionalParameters != null && optionalParameters.Count > 0)
             {
                 IParameterHolder parameterHolder = request as IParameterHolder;
 
-                if (parameterHolder == null) throw new InvalidOperationException(StringTable.GetString(13260) + typeof(T1).Name + StringTable.GetString(13290));
+                if (parameterHolder == null) throw new InvalidOperationException(StringTable.GetString(13260) + typeof(TRequest).Name + StringTable.GetString(13290));
 
                 foreach (TLV tlv in optionalParameters)
                 {
@@ -443,7 +443,7 @@ namespace Sms
             MessagePayloadLength = 140;
             ServiceTypeValue = string.Empty;
 
-            callbacks = new List<Action<T1>>();
+            callbacks = new List<Action<TRequest>>();
         }
     }
 }
