@@ -67,11 +67,11 @@ namespace SmppTransport
 
         private EventHandler<CertificateValidationEventArgs> certificateValidation;
 
-        internal object connectedHandler = new ConnectedEventHandler((sender, success) => { });
+        internal ConnectedEventHandler connectedHandler = new ConnectedEventHandler((sender, success) => { });
         public Func<Task> closeHandler = () => Task.FromResult(0);
         public Action<byte[]> dataHandler = data => { };
         public Action<SmppReaderException> errorHandler = exception => { };
-        public object connectionLostCallback = new ConnectionLostCallback(() => { });
+        public ConnectionLostCallback connectionLostCallback = new ConnectionLostCallback(() => { });
 
         private ILog Log => (ILog)logger;
 
@@ -250,14 +250,14 @@ namespace SmppTransport
                 if (ipEndPoint != null)
                 {
                     Task connectTask = Task.Factory.FromAsync(socket.BeginConnect(ipEndPoint.Address, ipEndPoint.Port, null, null), socket.EndConnect);
-                    await ((Task)TimeoutExtensions.WithTimeout(connectTask, GetTimeout())).ConfigureAwait(false);
+                    await TimeoutExtensions.WithTimeout(connectTask, GetTimeout()).ConfigureAwait(false);
                 }
 
                 DnsEndPoint dnsEndPoint = endPoint as DnsEndPoint;
                 if (dnsEndPoint != null)
                 {
                     Task connectTask = Task.Factory.FromAsync(socket.BeginConnect(dnsEndPoint.Host, dnsEndPoint.Port, null, null), socket.EndConnect);
-                    await ((Task)TimeoutExtensions.WithTimeout(connectTask, GetTimeout())).ConfigureAwait(false);
+                    await TimeoutExtensions.WithTimeout(connectTask, GetTimeout()).ConfigureAwait(false);
                 }
 
                 SetLocalEndPoint((IPEndPoint)socket.LocalEndPoint);
@@ -536,7 +536,7 @@ namespace SmppTransport
                 Interlocked.Exchange(ref disconnected, 0L);
 
                 if (connectedHandler != null)
-                    ((ConnectedEventHandler)connectedHandler).Invoke(this, true);
+                    connectedHandler.Invoke(this, true);
 
                 // Both events are reset only after the connected handler runs; ShutdownAsync reads
                 // them to see which halves still need closing.
@@ -566,7 +566,7 @@ namespace SmppTransport
                     LogExtension.Error(Log, exception, StringTable.ejz(11408), message);
 
                 if (connectedHandler != null)
-                    ((ConnectedEventHandler)connectedHandler).Invoke(this, false);
+                    connectedHandler.Invoke(this, false);
             }
             catch (Exception ex)
             {
@@ -631,9 +631,9 @@ namespace SmppTransport
                 // reader can finish what is in flight.
                 if (!writerStopped.IsSet)
                 {
-                    object callback = connectionLostCallback;
+                    ConnectionLostCallback callback = connectionLostCallback;
                     if (callback != null)
-                        ((ConnectionLostCallback)callback).Invoke();
+                        callback.Invoke();
 
                     if (Log.IsEnabled(LogLevel.Debug))
                         LogExtension.Debug(Log, string.Format(StringTable.ejz(16210), GetLocalEndPoint(), GetRemoteEndPoint()));
@@ -715,14 +715,14 @@ namespace SmppTransport
                 // bufferOffset moves to where the parser stopped.
                 if (count >= 16 && reader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.BinaryHeader.Signature))
                 {
-                    endpointInfo = (EndpointParser.EndpointInfo)EndpointParser.ParseEndpointInfo(reader);
+                    endpointInfo = EndpointParser.ParseEndpointInfo(reader);
                     bufferOffset = reader.Position;
                     return true;
                 }
 
                 if (count >= 8 && reader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.TextHeader.Prefix))
                 {
-                    endpointInfo = (EndpointParser.EndpointInfo)EndpointParser.ParseEndpointLine(reader);
+                    endpointInfo = EndpointParser.ParseEndpointLine(reader);
                     bufferOffset = reader.Position;
                     return true;
                 }
