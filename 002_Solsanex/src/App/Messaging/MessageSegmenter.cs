@@ -97,8 +97,8 @@ namespace App.Messaging
             if (charPosition >= chars.Length)
                 return new ArraySegment<byte>(buffer, 0, 0);
 
-            System.Text.Encoding packedEncoding = (System.Text.Encoding)encodingPair.PackedEncoding;
-            System.Text.Encoding primaryEncoding = (System.Text.Encoding)encodingPair.PrimaryEncoding;
+            System.Text.Encoding packedEncoding = encodingPair.PackedEncoding;
+            System.Text.Encoding primaryEncoding = encodingPair.PrimaryEncoding;
 
             int start = charPosition;
             int index = boundaryIndex;
