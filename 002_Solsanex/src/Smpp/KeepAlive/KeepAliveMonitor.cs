@@ -18,12 +18,12 @@ namespace Smpp.KeepAlive
 	internal class KeepAliveMonitor : IDisposable
 	{
 		private readonly SmppClientBase _client;
-		private readonly AsyncLock _timerEnquireLinkToken;
+		private readonly AsyncLock _activitySignal;
 
 		internal KeepAliveMonitor(SmppClientBase client)
 		{
 			_client = client;
-			_timerEnquireLinkToken = new AsyncLock();
+			_activitySignal = new AsyncLock();
 		}
 
 		#region Methods
@@ -48,7 +48,7 @@ namespace Smpp.KeepAlive
 		{
 			// Releasing the lock counts as activity: a waiting timer loop wakes early and restarts
 			// its full interval.
-			_timerEnquireLinkToken.Release();
+			_activitySignal.Release();
 		}
 
 		#endregion
@@ -60,7 +60,7 @@ namespace Smpp.KeepAlive
 			using (var combinedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancelToken))
 			{
 				var checkInactivityDelayTask = Task.Delay(inactivityTimeout, combinedTokenSource.Token);
-				Task activityTask = _timerEnquireLinkToken.WaitAsync();
+				Task activityTask = _activitySignal.WaitAsync();
 
 				// Each pass waits for either the timeout or an activity signal, then reschedules
 				// itself with a fresh call rather than looping.
@@ -90,7 +90,7 @@ namespace Smpp.KeepAlive
 			try {
 				using (var combinedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancelToken)) {
 					var timeNotifierTask = Task.Delay(interval, combinedTokenSource.Token);
-					Task activityTask = _timerEnquireLinkToken.WaitAsync();
+					Task activityTask = _activitySignal.WaitAsync();
 
 					var completedTask = await Task.WhenAny(timeNotifierTask, activityTask);
 
@@ -151,7 +151,7 @@ namespace Smpp.KeepAlive
 		//     resetting unmanaged resources.
 		public void Dispose()
 		{
-			_timerEnquireLinkToken?.Dispose();
+			_activitySignal?.Dispose();
 		}
 		#endregion
 	}
