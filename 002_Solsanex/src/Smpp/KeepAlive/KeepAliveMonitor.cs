@@ -18,12 +18,12 @@ namespace Smpp.KeepAlive
 	internal class KeepAliveMonitor : IDisposable
 	{
 		private readonly SmppClientBase _client;
-		private readonly AsyncLock _timerEnquireLinkToken;
+		private readonly AsyncLock _activitySignal;
 
 		internal KeepAliveMonitor(SmppClientBase client)
 		{
 			_client = client;
-			_timerEnquireLinkToken = new AsyncLock();
+			_activitySignal = new AsyncLock();
 		}
 
 		#region Methods
@@ -32,15 +32,13 @@ namespace Smpp.KeepAlive
 		{
 			// A zero or negative interval disables enquire-link; only then is the inactivity
 			// timeout used.
-			bool isEnabledEnquireLink = _client.EnquireLinkInterval > TimeSpan.Zero;
-			if (isEnabledEnquireLink)
+			if (_client.EnquireLinkInterval > TimeSpan.Zero)
 			{
 				TimeoutExtensions.ObserveFaults(EnquireLinkTimerAsync(_client.EnquireLinkInterval, cancelToken));
 				return;
 			}
 
-			bool isEnabledInactivityTimeout = _client.InactivityTimeout > TimeSpan.Zero;
-			if (isEnabledInactivityTimeout)
+			if (_client.InactivityTimeout > TimeSpan.Zero)
 			{
 				TimeoutExtensions.ObserveFaults(InactivityDelayAsync(_client.InactivityTimeout, cancelToken));
 			}
@@ -50,7 +48,7 @@ namespace Smpp.KeepAlive
 		{
 			// Releasing the lock counts as activity: a waiting timer loop wakes early and restarts
 			// its full interval.
-			_timerEnquireLinkToken.Release();
+			_activitySignal.Release();
 		}
 
 		#endregion
@@ -62,16 +60,16 @@ namespace Smpp.KeepAlive
 			using (var combinedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancelToken))
 			{
 				var checkInactivityDelayTask = Task.Delay(inactivityTimeout, combinedTokenSource.Token);
-				Task activityTask = _timerEnquireLinkToken.WaitAsync();
+				Task activityTask = _activitySignal.WaitAsync();
 
 				// Each pass waits for either the timeout or an activity signal, then reschedules
 				// itself with a fresh call rather than looping.
-				var checkInactivityTimerTask = await Task.WhenAny(checkInactivityDelayTask, activityTask);
+				var completedTask = await Task.WhenAny(checkInactivityDelayTask, activityTask);
 
-				if (checkInactivityTimerTask.IsCanceled)
+				if (completedTask.IsCanceled)
 					return;
 
-				if (checkInactivityTimerTask == activityTask)
+				if (completedTask == activityTask)
 				{
 					// Cancels the pending delay so the abandoned pass does not keep a timer
 					// running after the next pass starts.
@@ -92,22 +90,21 @@ namespace Smpp.KeepAlive
 			try {
 				using (var combinedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancelToken)) {
 					var timeNotifierTask = Task.Delay(interval, combinedTokenSource.Token);
-					Task activityTask = _timerEnquireLinkToken.WaitAsync();
+					Task activityTask = _activitySignal.WaitAsync();
 
-					var checkInactivityTimerTask = await Task.WhenAny(timeNotifierTask, activityTask);
+					var completedTask = await Task.WhenAny(timeNotifierTask, activityTask);
 
-					if (checkInactivityTimerTask.IsCanceled)
+					if (completedTask.IsCanceled)
 						return;
 
-					if (checkInactivityTimerTask == activityTask)
+					if (completedTask == activityTask)
 					{
 						combinedTokenSource.Cancel();
 						TimeoutExtensions.ObserveFaults(EnquireLinkTimerAsync(_client.EnquireLinkInterval, cancelToken));
 						return;
 					}
 
-					var enquireLinkRespTask = _client.EnquireLink();
-					var enquireLinkRespPdu = await enquireLinkRespTask;
+					var enquireLinkRespPdu = await _client.EnquireLink();
 					var status = enquireLinkRespPdu.Header.Status;
 
 					// A lost connection still reschedules, so checks keep running until the token
@@ -154,7 +151,7 @@ namespace Smpp.KeepAlive
 		//     resetting unmanaged resources.
 		public void Dispose()
 		{
-			_timerEnquireLinkToken?.Dispose();
+			_activitySignal?.Dispose();
 		}
 		#endregion
 	}

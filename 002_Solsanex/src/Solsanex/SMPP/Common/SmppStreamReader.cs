@@ -160,7 +160,7 @@ namespace Solsanex.SMPP.Common
 
             var headerReader = new BinaryBufferReader(buffer, offset, available);
 
-            if (headerReader.MatchesBufferAtPosition(EndpointParser.Resources2.BinaryBlobs.BinaryData))
+            if (headerReader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.BinaryHeader.Signature))
             {
                 endpoint = EndpointParser.ParseEndpointInfo(headerReader);
                 // Skip past the parsed header so the next PDU read starts at the first SMPP byte.
@@ -168,7 +168,7 @@ namespace Solsanex.SMPP.Common
                 return true;
             }
 
-            if (headerReader.MatchesBufferAtPosition(EndpointParser.Resources2.AsciiStrings.AsciiBytes))
+            if (headerReader.MatchesBufferAtPosition(EndpointParser.ProxySignatures.TextHeader.Prefix))
             {
                 endpoint = EndpointParser.ParseEndpointLine(headerReader);
                 offset = headerReader.Position;

@@ -6,7 +6,7 @@ using StatusFlags;
 using Solsanex.SMPP.Encodings;
 using SegmentContracts;
 
-namespace App.Messaging2
+namespace App.Messaging
 {
     /// <summary>
     /// Splits encoded message text into segments that fit the maximum segment size.
@@ -34,10 +34,11 @@ namespace App.Messaging2
         private List<ArraySegment<byte>> segments;
 
         /// <summary>
-        /// options: bool flag = concatenation in the user data header (no SAR), byte value = length
-        /// of the headers that travel in each part, with the UDHL octet, short value = octets of
-        /// one message. When the text must be split without SAR, the concatenation element (5
-        /// octets, and the UDHL octet when there is no other header) comes off each part as well.
+        /// options: ConcatenateInHeader = concatenation in the user data header (no SAR),
+        /// HeadersLength = length of the headers that travel in each part, with the UDHL octet,
+        /// MessageLength = octets of one message. When the text must be split without SAR, the
+        /// concatenation element (5 octets, and the UDHL octet when there is no other header) comes
+        /// off each part as well.
         /// </summary>
         public MessageSegmenter(string text, EncodingPair encodingPair, StatusFlagHolder options)
         {
@@ -45,10 +46,10 @@ namespace App.Messaging2
             chars = text.ToCharArray();
             boundaries = StringInfo.ParseCombiningCharacters(text);
 
-            int headersLength = options.GetByteValue();
-            int maxBytes = options.GetShortValue() - headersLength;
+            int headersLength = options.GetHeadersLength();
+            int maxBytes = options.GetMessageLength() - headersLength;
             int totalBytes = encodingPair.PackedEncoding.GetByteCount(chars);
-            if (options.GetBoolFlag() && totalBytes > maxBytes)
+            if (options.GetConcatenateInHeader() && totalBytes > maxBytes)
             {
                 maxBytes -= headersLength == 0 ? 6 : 5;
                 headersLength += headersLength == 0 ? 6 : 5;
@@ -96,8 +97,8 @@ namespace App.Messaging2
             if (charPosition >= chars.Length)
                 return new ArraySegment<byte>(buffer, 0, 0);
 
-            System.Text.Encoding packedEncoding = (System.Text.Encoding)encodingPair.PackedEncoding;
-            System.Text.Encoding primaryEncoding = (System.Text.Encoding)encodingPair.PrimaryEncoding;
+            System.Text.Encoding packedEncoding = encodingPair.PackedEncoding;
+            System.Text.Encoding primaryEncoding = encodingPair.PrimaryEncoding;
 
             int start = charPosition;
             int index = boundaryIndex;
