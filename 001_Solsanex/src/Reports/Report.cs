@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
-using au;
+using Authentication;
 using Tickets;
 
 namespace Reports

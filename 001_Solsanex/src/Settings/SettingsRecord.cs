@@ -2,7 +2,7 @@ namespace Settings {
     using System;
     using System.Diagnostics;
 
-    using au;
+    using Authentication;
     using Resources3;
     using Bootstrap3;
     using Bootstrap4;

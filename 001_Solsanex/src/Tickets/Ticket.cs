@@ -42,7 +42,7 @@ namespace Tickets
             return parameters;
         }
 
-        public override au.LicenseBase Normalize()
+        public override Authentication.LicenseBase Normalize()
         {
             return this;
         }

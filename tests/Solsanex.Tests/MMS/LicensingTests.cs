@@ -42,7 +42,7 @@ namespace Solsanex.Tests.MMS
         public void CredentialsAnswerTheRfcExamples()
         {
             // RFC 7617 §2: Basic carries base64 of user:password.
-            Assert.Equal("QWxhZGRpbjpvcGVuIHNlc2FtZQ==", new av.LicenseInfo("Aladdin", "open sesame").Normalize().GetEncodedValue());
+            Assert.Equal("QWxhZGRpbjpvcGVuIHNlc2FtZQ==", new Authentication.LicenseInfo("Aladdin", "open sesame").Normalize().GetEncodedValue());
 
             // RFC 2617 §3.5: realm, nonce, opaque and qop of the example challenge.
             var challenge = new Challenge("GET", "testrealm@host.com", "dcd98b7102dd2f0e8b11d0f600bfb0c093", "5ccc069c403ebaf9f0171e9517f40e41");

@@ -1,4 +1,4 @@
-namespace au
+namespace Authentication
 {
     internal abstract class LicenseBase
     {

@@ -1,9 +1,8 @@
-using au;
 using Resources3;
 using System;
 using System.Text;
 
-namespace av
+namespace Authentication
 {
     internal class LicenseInfo : LicenseBase
     {
@@ -13,9 +12,9 @@ namespace av
         {
         }
 
-        public LicenseInfo(string version, string buildDate)
+        public LicenseInfo(string user, string password)
         {
-            string notEncodedKey = version + ":" + buildDate;
+            string notEncodedKey = user + ":" + password;
             key = Convert.ToBase64String(Encoding.ASCII.GetBytes(notEncodedKey));
         }
 
