@@ -60,7 +60,7 @@ namespace Captions
 
 		internal static string GetResource(int id)
 		{
-			return (string)StringTable.GetString(id);
+			return StringTable.GetString(id);
 		}
 
 	}

@@ -131,7 +131,7 @@ namespace Configuration
 
 		internal static string GetResource(int id)
 		{
-			return (string)StringTable.GetString(id);
+			return StringTable.GetString(id);
 		}
 
 		string currentValue;

@@ -22,7 +22,7 @@ namespace MimeDecoding
         {
             StringBuilder sb = new StringBuilder((string)str);
             sb.Replace("\"", "");
-            sb.Replace((string)Resources3.StringTable.cvp(2088), (string)Resources3.StringTable.cvp(2094));
+            sb.Replace(Resources3.StringTable.cvp(2088), Resources3.StringTable.cvp(2094));
             return sb.ToString();
         }
 
@@ -33,7 +33,7 @@ namespace MimeDecoding
         {
             StringBuilder builder = new StringBuilder((string)value);
             builder.Replace("\"", "");
-            builder.Replace((string)Resources3.StringTable.cvp(2088), (string)Resources3.StringTable.cvp(2094));
+            builder.Replace(Resources3.StringTable.cvp(2088), Resources3.StringTable.cvp(2094));
             return builder.ToString();
         }
 
@@ -108,7 +108,7 @@ namespace MimeDecoding
         public static void WriteContentByType(object part, object data, ref int n)
         {
             ContentTypeHeader contentType = (ContentTypeHeader)((MimePart)part).GetHeaders()
-                .GetItem((string)Resources3.StringTable.cvp(26732));
+                .GetItem(Resources3.StringTable.cvp(26732));
             if (contentType == null)
             {
                 contentType = new ContentTypeHeader();
@@ -175,7 +175,7 @@ namespace MimeDecoding
                 if (sub.GetHeaders().Count > 0)
                 {
                     ContentTypeHeader contentType = (ContentTypeHeader)sub.GetHeaders()
-                        .GetItem((string)Resources3.StringTable.cvp(26732));
+                        .GetItem(Resources3.StringTable.cvp(26732));
                     // Nested multiparts are split recursively from the same buffer, and they
                     // advance n past their own parts.
                     if (contentType != null && contentType.GetMediaType() == MimeMediaType.Multipart)

@@ -70,7 +70,7 @@ namespace Parsing
                         result.Count = position - lineStart;
                         result.Text = TrimDashes(line);
                         // IsMatch depends only on the suffix read from the string table.
-                        result.IsMatch = line.EndsWith((string)Resources3.StringTable.cvp(26674));
+                        result.IsMatch = line.EndsWith(Resources3.StringTable.cvp(26674));
                         return result;
                     }
                 }

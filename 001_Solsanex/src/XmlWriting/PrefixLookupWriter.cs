@@ -24,7 +24,7 @@ namespace XmlWriting
 		{
 			// A match on either namespace yields an empty prefix, so elements in it are written in
 			// the default namespace; any other namespace falls back to the normal lookup.
-			bool noPrefix = ns == "http://schemas.xmlsoap.org/soap/envelope/" || ns == (string)StringTable.cvp(24920);
+			bool noPrefix = ns == "http://schemas.xmlsoap.org/soap/envelope/" || ns == StringTable.cvp(24920);
 			string prefix;
 			if (noPrefix)
 				prefix = "";

@@ -437,7 +437,7 @@ namespace Solsanex.MMS
 
 		internal static string GetParameterName(int id)
 		{
-			return (string)Resources3.StringTable.GetString(id);
+			return Resources3.StringTable.GetString(id);
 		}
 	}
 }

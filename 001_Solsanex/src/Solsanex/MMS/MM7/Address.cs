@@ -89,7 +89,7 @@ namespace Solsanex.MMS.MM7
             // Text ending in either table suffix or starting with "+" is treated as a phone
             // number; this test runs before the "@" test, so such text is never read as an e-mail
             // style address.
-            if (lowerCaseAddress.EndsWith((string)StringTable.cvp(25006)) || lowerCaseAddress.StartsWith("+") || lowerCaseAddress.EndsWith((string)StringTable.cvp(25036)))
+            if (lowerCaseAddress.EndsWith(StringTable.cvp(25006)) || lowerCaseAddress.StartsWith("+") || lowerCaseAddress.EndsWith(StringTable.cvp(25036)))
             {
                 // Anything from the first "/" onward is dropped, e.g. "+4512345678/TYPE=PLMN"
                 // keeps "+4512345678".

@@ -118,7 +118,7 @@ namespace Solsanex.SMPP.Buffers
 			{
 				if (value.Length >= length)
 				{
-					throw new ArgumentOutOfRangeException((string)StringTable.ejz(6240), (string)StringTable.ejz(6246));
+					throw new ArgumentOutOfRangeException(StringTable.ejz(6240), StringTable.ejz(6246));
 				}
 				// With "AB" and length 5, this loop adds two zeros and the next line adds the
 				// last, giving five bytes.

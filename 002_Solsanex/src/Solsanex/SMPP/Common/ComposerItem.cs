@@ -98,7 +98,7 @@ namespace Solsanex.SMPP.Common
                     {
                         // A missing segment is replaced by a localized placeholder, so the text
                         // can still be built before all segments arrive.
-                        builder.Append((string)Localization.StringTable.ejz(6882));
+                        builder.Append(Localization.StringTable.ejz(6882));
                     }
                     else
                     {
